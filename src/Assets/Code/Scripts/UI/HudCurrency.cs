@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class HudCurrency : UIScreen
+{
+	void Start ()
+	{	
+	}
+	
+	void Update ()
+	{	
+	}
+}

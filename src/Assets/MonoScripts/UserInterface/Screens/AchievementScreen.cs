@@ -1,0 +1,13 @@
+using UnityEngine;
+using AllalorEngine;
+
+
+public class AchievementScreen : UIScreen
+{
+	public void OnClickBack()
+	{
+		GameManager.Instance.ShowGameUI();
+		ScreenManagerMobs.Instance.HideScreen(this);
+	}
+
+}

@@ -1,0 +1,7 @@
+using FrimaEngine;
+using UnityEngine;
+
+public abstract class CurrencyWalletMode : WalletMode
+{
+    
+}

@@ -1,0 +1,7 @@
+using FrimaEngine;
+using UnityEngine;
+
+public class ChainMonsterSounds : UnityBehaviour
+{
+    public void PlayAttackSound() { }
+} 

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BaseCurveData
+{
+    public int m_Level;
+}

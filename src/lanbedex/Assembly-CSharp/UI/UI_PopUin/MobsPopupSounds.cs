@@ -1,0 +1,5 @@
+using FrimaEngine;
+
+public abstract class MobsPopupSounds : UnityBehaviour
+{
+}
