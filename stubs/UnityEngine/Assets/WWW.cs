@@ -1,0 +1,188 @@
+// Stand-in for Unity's UnityEngine.WWW: a real HTTP request (GET, or POST when it has a body)
+// made in the background; file paths and file:// URLs are read from disk.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		private static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+
+		private readonly Task m_Task;
+		private byte[] m_Bytes = new byte[0];
+		private string m_Error;
+		private Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
+
+		public WWW(string aUrl) : this(aUrl, null, null)
+		{
+		}
+
+		public WWW(string aUrl, WWWForm aForm) : this(aUrl, aForm.data, aForm.headers)
+		{
+		}
+
+		public WWW(string aUrl, byte[] aPostData) : this(aUrl, aPostData, null)
+		{
+		}
+
+		public WWW(string aUrl, byte[] aPostData, Dictionary<string, string> aHeaders)
+		{
+			url = aUrl;
+			m_Task = Task.Run(() => Run(aUrl, aPostData, aHeaders));
+		}
+
+		public string url { get; private set; }
+
+		public bool isDone
+		{
+			get { return m_Task.IsCompleted; }
+		}
+
+		public float progress
+		{
+			get { return isDone ? 1f : 0f; }
+		}
+
+		public override bool keepWaiting
+		{
+			get { return !isDone; }
+		}
+
+		public string error
+		{
+			get { return isDone ? m_Error : null; }
+		}
+
+		public byte[] bytes
+		{
+			get { return isDone ? m_Bytes : new byte[0]; }
+		}
+
+		public string text
+		{
+			get { return isDone ? Encoding.UTF8.GetString(m_Bytes) : string.Empty; }
+		}
+
+		public Dictionary<string, string> responseHeaders
+		{
+			get { return isDone ? m_ResponseHeaders : new Dictionary<string, string>(); }
+		}
+
+		public Texture2D texture
+		{
+			get { return new Texture2D(1, 1); }
+		}
+
+		// Blocks until the request is done; for the tests and the start.
+		public void Wait()
+		{
+			try
+			{
+				m_Task.Wait();
+			}
+			catch (AggregateException)
+			{
+			}
+		}
+
+		private async Task Run(string aUrl, byte[] aPostData, Dictionary<string, string> aHeaders)
+		{
+			try
+			{
+				if (!aUrl.Contains("://") || aUrl.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+				{
+					string path = aUrl.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(aUrl).LocalPath : aUrl;
+					if (File.Exists(path))
+					{
+						m_Bytes = File.ReadAllBytes(path);
+					}
+					else
+					{
+						m_Error = "Couldn't open file " + path;
+					}
+					return;
+				}
+				HttpRequestMessage request = new HttpRequestMessage(aPostData != null ? HttpMethod.Post : HttpMethod.Get, aUrl);
+				if (aPostData != null)
+				{
+					request.Content = new ByteArrayContent(aPostData);
+				}
+				if (aHeaders != null)
+				{
+					foreach (KeyValuePair<string, string> header in aHeaders)
+					{
+						if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value) && request.Content != null)
+						{
+							request.Content.Headers.Remove(header.Key);
+							request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+						}
+					}
+				}
+				using (HttpResponseMessage response = await s_Client.SendAsync(request))
+				{
+					m_Bytes = await response.Content.ReadAsByteArrayAsync();
+					Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+					foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers.Concat(response.Content.Headers))
+					{
+						headers[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
+					}
+					headers["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+					m_ResponseHeaders = headers;
+					if (!response.IsSuccessStatusCode)
+					{
+						m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				m_Error = e.InnerException != null ? e.InnerException.Message : e.Message;
+			}
+		}
+
+		public static string EscapeURL(string aText)
+		{
+			return Uri.EscapeDataString(aText).Replace("%20", "+");
+		}
+
+		public static string UnEscapeURL(string aText)
+		{
+			return Uri.UnescapeDataString(aText.Replace("+", " "));
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	public class WWWForm
+	{
+		private readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
+
+		public void AddField(string aName, string aValue)
+		{
+			m_Fields.Add(new KeyValuePair<string, string>(aName, aValue));
+		}
+
+		public void AddField(string aName, int aValue)
+		{
+			AddField(aName, aValue.ToString());
+		}
+
+		public Dictionary<string, string> headers
+		{
+			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
+		}
+
+		public byte[] data
+		{
+			get { return Encoding.UTF8.GetBytes(string.Join("&", m_Fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)))); }
+		}
+	}
+}

@@ -1,0 +1,211 @@
+// Stand-in for Unity's UnityEngine.Component and Behaviour: what is attached to a GameObject.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject m_GameObject;
+
+		public GameObject gameObject
+		{
+			get { return m_GameObject; }
+		}
+
+		public Transform transform
+		{
+			get { return m_GameObject != null ? m_GameObject.transform : null; }
+		}
+
+		public string tag
+		{
+			get { return m_GameObject.tag; }
+			set { m_GameObject.tag = value; }
+		}
+
+		public override string name
+		{
+			get { return m_GameObject != null ? m_GameObject.name : base.name; }
+			set { if (m_GameObject != null) { m_GameObject.name = value; } else { base.name = value; } }
+		}
+
+		public bool CompareTag(string aTag)
+		{
+			return m_GameObject.CompareTag(aTag);
+		}
+
+		public T GetComponent<T>()
+		{
+			return m_GameObject.GetComponent<T>();
+		}
+
+		public Component GetComponent(Type aType)
+		{
+			return m_GameObject.GetComponent(aType);
+		}
+
+		public Component GetComponent(string aType)
+		{
+			return m_GameObject.GetComponent(aType);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			return m_GameObject.GetComponents<T>();
+		}
+
+		public Component[] GetComponents(Type aType)
+		{
+			return m_GameObject.GetComponents(aType);
+		}
+
+		public void GetComponents<T>(List<T> aResults)
+		{
+			m_GameObject.GetComponents(aResults);
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return m_GameObject.GetComponentInChildren<T>();
+		}
+
+		public T GetComponentInChildren<T>(bool aIncludeInactive)
+		{
+			return m_GameObject.GetComponentInChildren<T>(aIncludeInactive);
+		}
+
+		public Component GetComponentInChildren(Type aType)
+		{
+			return m_GameObject.GetComponentInChildren(aType);
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return m_GameObject.GetComponentsInChildren<T>();
+		}
+
+		public T[] GetComponentsInChildren<T>(bool aIncludeInactive)
+		{
+			return m_GameObject.GetComponentsInChildren<T>(aIncludeInactive);
+		}
+
+		public void GetComponentsInChildren<T>(bool aIncludeInactive, List<T> aResults)
+		{
+			m_GameObject.GetComponentsInChildren(aIncludeInactive, aResults);
+		}
+
+		public Component[] GetComponentsInChildren(Type aType, bool aIncludeInactive = false)
+		{
+			return m_GameObject.GetComponentsInChildren(aType, aIncludeInactive);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			return m_GameObject.GetComponentInParent<T>();
+		}
+
+		public Component GetComponentInParent(Type aType)
+		{
+			return m_GameObject.GetComponentInParent(aType);
+		}
+
+		public T[] GetComponentsInParent<T>(bool aIncludeInactive = false)
+		{
+			return m_GameObject.GetComponentsInParent<T>(aIncludeInactive);
+		}
+
+		public void SendMessage(string aMethodName)
+		{
+			m_GameObject.SendMessage(aMethodName);
+		}
+
+		public void SendMessage(string aMethodName, object aValue)
+		{
+			m_GameObject.SendMessage(aMethodName, aValue);
+		}
+
+		public void SendMessage(string aMethodName, object aValue, SendMessageOptions aOptions)
+		{
+			m_GameObject.SendMessage(aMethodName, aValue, aOptions);
+		}
+
+		public void SendMessage(string aMethodName, SendMessageOptions aOptions)
+		{
+			m_GameObject.SendMessage(aMethodName, null, aOptions);
+		}
+
+		public void SendMessageUpwards(string aMethodName, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver)
+		{
+			m_GameObject.SendMessageUpwards(aMethodName, aValue, aOptions);
+		}
+
+		public void BroadcastMessage(string aMethodName, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver)
+		{
+			m_GameObject.BroadcastMessage(aMethodName, aValue, aOptions);
+		}
+
+		internal override void DestroyNow()
+		{
+			if (m_Destroyed)
+			{
+				return;
+			}
+			if (this is Transform)
+			{
+				m_GameObject.DestroyNow();
+				return;
+			}
+			Behaviour behaviour = this as Behaviour;
+			if (behaviour != null && behaviour.m_Awoken)
+			{
+				if (behaviour.enabled && m_GameObject.activeInHierarchy)
+				{
+					Messages.Send(this, "OnDisable");
+				}
+				MonoBehaviour mono = this as MonoBehaviour;
+				if (mono != null)
+				{
+					mono.StopAllCoroutines();
+				}
+				Messages.Send(this, "OnDestroy");
+			}
+			m_GameObject.m_Components.Remove(this);
+			base.DestroyNow();
+		}
+	}
+
+	public class Behaviour : Component
+	{
+		private bool m_Enabled = true;
+		internal bool m_Awoken;
+
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				if (m_Enabled == value)
+				{
+					return;
+				}
+				m_Enabled = value;
+				if (m_Awoken && m_GameObject != null && m_GameObject.activeInHierarchy)
+				{
+					Messages.Send(this, value ? "OnEnable" : "OnDisable");
+				}
+			}
+		}
+
+		public bool isActiveAndEnabled
+		{
+			get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; }
+		}
+	}
+
+	public enum SendMessageOptions
+	{
+		RequireReceiver,
+		DontRequireReceiver
+	}
+}

@@ -1,0 +1,148 @@
+// Stand-in for Unity's UnityEngine.Random: random numbers from one seeded generator, so runs repeat unless reseeded.
+using System;
+
+namespace UnityEngine
+{
+	public static class Random
+	{
+		private const int DefaultSeed = 0;
+
+		private static readonly object s_Lock = new object();
+		private static int s_Seed = DefaultSeed;
+		private static System.Random s_Rng = new System.Random(DefaultSeed);
+
+		public static void InitState(int seed)
+		{
+			lock (s_Lock)
+			{
+				s_Seed = seed;
+				s_Rng = new System.Random(seed);
+			}
+		}
+
+		public static int seed
+		{
+			get { return s_Seed; }
+			set { InitState(value); }
+		}
+
+		// A float in [0, 1], both ends included.
+		public static float value
+		{
+			get
+			{
+				lock (s_Lock)
+				{
+					return s_Rng.Next(0, 16777217) / 16777216f;
+				}
+			}
+		}
+
+		private static double NextDouble()
+		{
+			lock (s_Lock)
+			{
+				return s_Rng.NextDouble();
+			}
+		}
+
+		public static float Range(float minInclusive, float maxInclusive)
+		{
+			return minInclusive + (maxInclusive - minInclusive) * value;
+		}
+
+		public static int Range(int minInclusive, int maxExclusive)
+		{
+			if (maxExclusive <= minInclusive)
+			{
+				return minInclusive;
+			}
+			lock (s_Lock)
+			{
+				return s_Rng.Next(minInclusive, maxExclusive);
+			}
+		}
+
+		public static Vector3 insideUnitSphere
+		{
+			get
+			{
+				while (true)
+				{
+					Vector3 p = new Vector3((float)(NextDouble() * 2 - 1), (float)(NextDouble() * 2 - 1), (float)(NextDouble() * 2 - 1));
+					if (p.sqrMagnitude <= 1f)
+					{
+						return p;
+					}
+				}
+			}
+		}
+
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				while (true)
+				{
+					Vector2 p = new Vector2((float)(NextDouble() * 2 - 1), (float)(NextDouble() * 2 - 1));
+					if (p.sqrMagnitude <= 1f)
+					{
+						return p;
+					}
+				}
+			}
+		}
+
+		public static Vector3 onUnitSphere
+		{
+			get
+			{
+				while (true)
+				{
+					Vector3 p = new Vector3((float)(NextDouble() * 2 - 1), (float)(NextDouble() * 2 - 1), (float)(NextDouble() * 2 - 1));
+					float sqr = p.sqrMagnitude;
+					if (sqr <= 1f && sqr > 1E-4f)
+					{
+						return p / (float)Math.Sqrt(sqr);
+					}
+				}
+			}
+		}
+
+		// Uniformly distributed rotation (Shoemake's method).
+		public static Quaternion rotationUniform
+		{
+			get
+			{
+				double u1 = NextDouble(), u2 = NextDouble() * 2 * Math.PI, u3 = NextDouble() * 2 * Math.PI;
+				double a = Math.Sqrt(1 - u1), b = Math.Sqrt(u1);
+				return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
+			}
+		}
+
+		public static Quaternion rotation { get { return rotationUniform; } }
+
+		public static Color ColorHSV() { return ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f); }
+		public static Color ColorHSV(float hueMin, float hueMax) { return ColorHSV(hueMin, hueMax, 0f, 1f, 0f, 1f, 1f, 1f); }
+
+		public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax)
+		{
+			return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, 0f, 1f, 1f, 1f);
+		}
+
+		public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
+		{
+			return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax, 1f, 1f);
+		}
+
+		public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
+		{
+			float h = Mathf.Lerp(hueMin, hueMax, value);
+			float s = Mathf.Lerp(saturationMin, saturationMax, value);
+			float v = Mathf.Lerp(valueMin, valueMax, value);
+			Color c = Color.HSVToRGB(h, s, v, true);
+			c.a = Mathf.Lerp(alphaMin, alphaMax, value);
+			return c;
+		}
+	}
+}

@@ -1,0 +1,229 @@
+// Stand-in for Unity's UnityEngine.Input: touches, mouse and keys that the start, the tests and
+// checks feed (Set... calls); what is fed holds from the next frame on, and the Down/Up queries
+// report what changed between two frames.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began,
+		Moved,
+		Stationary,
+		Ended,
+		Canceled
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public enum KeyCode
+	{
+		None = 0,
+		Backspace = 8,
+		Tab = 9,
+		Return = 13,
+		Escape = 27,
+		Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+		Mouse0 = 323, Mouse1, Mouse2
+	}
+
+	public enum LocationServiceStatus
+	{
+		Stopped,
+		Initializing,
+		Running,
+		Failed
+	}
+
+	public struct LocationInfo
+	{
+		public float latitude { get; set; }
+		public float longitude { get; set; }
+		public float altitude { get; set; }
+		public float horizontalAccuracy { get; set; }
+		public double timestamp { get; set; }
+	}
+
+	public class LocationService
+	{
+		public bool isEnabledByUser { get; set; }
+		public LocationServiceStatus status { get; set; } = LocationServiceStatus.Stopped;
+		public LocationInfo lastData { get; set; }
+
+		public void Start()
+		{
+			status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed;
+		}
+
+		public void Start(float aDesiredAccuracy, float aUpdateDistance)
+		{
+			Start();
+		}
+
+		public void Stop()
+		{
+			status = LocationServiceStatus.Stopped;
+		}
+	}
+
+	public static class Input
+	{
+		private static readonly List<Touch> s_FedTouches = new List<Touch>();
+		private static Touch[] s_Touches = new Touch[0];
+		private static readonly HashSet<KeyCode> s_FedKeys = new HashSet<KeyCode>();
+		private static HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
+		private static HashSet<KeyCode> s_PreviousKeys = new HashSet<KeyCode>();
+		private static readonly bool[] s_FedMouse = new bool[3];
+		private static readonly bool[] s_Mouse = new bool[3];
+		private static readonly bool[] s_PreviousMouse = new bool[3];
+		private static Vector3 s_FedMousePosition;
+
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static bool simulateMouseWithTouches { get; set; }
+		public static bool mousePresent { get; set; }
+		public static bool touchSupported { get { return true; } }
+		public static Vector3 mousePosition { get; private set; }
+		public static Vector3 acceleration { get; set; }
+		public static LocationService location { get; } = new LocationService();
+		public static bool anyKey { get { return s_Keys.Count > 0 || s_Mouse.Any(b => b); } }
+		public static bool anyKeyDown { get { return s_Keys.Except(s_PreviousKeys).Any() || Enumerable.Range(0, 3).Any(GetMouseButtonDown); } }
+
+		#region Feeding
+
+		// Feeds the touches of the next frame (none once cleared).
+		public static void SetTouches(params Touch[] aTouches)
+		{
+			s_FedTouches.Clear();
+			s_FedTouches.AddRange(aTouches);
+		}
+
+		public static void SetMousePosition(Vector3 aPosition)
+		{
+			s_FedMousePosition = aPosition;
+		}
+
+		public static void SetMouseButton(int aButton, bool aPressed)
+		{
+			s_FedMouse[aButton] = aPressed;
+		}
+
+		public static void SetKey(KeyCode aKey, bool aPressed)
+		{
+			if (aPressed)
+			{
+				s_FedKeys.Add(aKey);
+			}
+			else
+			{
+				s_FedKeys.Remove(aKey);
+			}
+		}
+
+		internal static void BeginFrame()
+		{
+			s_Touches = s_FedTouches.ToArray();
+			// A touch that began or ended is reported once: the next frame it moves on.
+			for (int i = 0; i < s_FedTouches.Count; ++i)
+			{
+				Touch touch = s_FedTouches[i];
+				if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+				{
+					s_FedTouches.RemoveAt(i--);
+					continue;
+				}
+				if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved)
+				{
+					touch.phase = TouchPhase.Stationary;
+					touch.deltaPosition = Vector2.zero;
+					s_FedTouches[i] = touch;
+				}
+			}
+			s_PreviousKeys = s_Keys;
+			s_Keys = new HashSet<KeyCode>(s_FedKeys);
+			for (int i = 0; i < 3; ++i)
+			{
+				s_PreviousMouse[i] = s_Mouse[i];
+				s_Mouse[i] = s_FedMouse[i];
+			}
+			mousePosition = s_FedMousePosition;
+		}
+
+		internal static void Reset()
+		{
+			s_FedTouches.Clear();
+			s_Touches = new Touch[0];
+			s_FedKeys.Clear();
+			s_Keys.Clear();
+			s_PreviousKeys.Clear();
+			for (int i = 0; i < 3; ++i)
+			{
+				s_FedMouse[i] = s_Mouse[i] = s_PreviousMouse[i] = false;
+			}
+		}
+
+		#endregion
+
+		public static int touchCount
+		{
+			get { return s_Touches.Length; }
+		}
+
+		public static Touch[] touches
+		{
+			get { return (Touch[])s_Touches.Clone(); }
+		}
+
+		public static Touch GetTouch(int aIndex)
+		{
+			return s_Touches[aIndex];
+		}
+
+		public static bool GetMouseButton(int aButton)
+		{
+			return s_Mouse[aButton];
+		}
+
+		public static bool GetMouseButtonDown(int aButton)
+		{
+			return s_Mouse[aButton] && !s_PreviousMouse[aButton];
+		}
+
+		public static bool GetMouseButtonUp(int aButton)
+		{
+			return !s_Mouse[aButton] && s_PreviousMouse[aButton];
+		}
+
+		public static bool GetKey(KeyCode aKey)
+		{
+			return s_Keys.Contains(aKey);
+		}
+
+		public static bool GetKeyDown(KeyCode aKey)
+		{
+			return s_Keys.Contains(aKey) && !s_PreviousKeys.Contains(aKey);
+		}
+
+		public static bool GetKeyUp(KeyCode aKey)
+		{
+			return !s_Keys.Contains(aKey) && s_PreviousKeys.Contains(aKey);
+		}
+
+		public static float GetAxis(string aAxisName)
+		{
+			return 0f;
+		}
+	}
+}

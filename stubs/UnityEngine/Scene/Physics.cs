@@ -1,0 +1,203 @@
+// Stand-in for Unity's colliders and UnityEngine.Physics: raycasts against the colliders' world
+// bounds (axis-aligned boxes), filtered by layer mask.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+
+		protected virtual Bounds LocalBounds
+		{
+			get { return new Bounds(Vector3.zero, Vector3.one); }
+		}
+
+		public Bounds bounds
+		{
+			get
+			{
+				Bounds local = LocalBounds;
+				Vector3 scale = transform.lossyScale;
+				Vector3 size = new Vector3(Mathf.Abs(local.size.x * scale.x), Mathf.Abs(local.size.y * scale.y), Mathf.Abs(local.size.z * scale.z));
+				return new Bounds(transform.TransformPoint(local.center), size);
+			}
+		}
+
+		public Vector3 ClosestPointOnBounds(Vector3 aPosition)
+		{
+			return bounds.ClosestPoint(aPosition);
+		}
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+
+		protected override Bounds LocalBounds
+		{
+			get { return new Bounds(center, size); }
+		}
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+
+		protected override Bounds LocalBounds
+		{
+			get { return new Bounds(center, Vector3.one * radius * 2f); }
+		}
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+
+		protected override Bounds LocalBounds
+		{
+			get { return new Bounds(center, new Vector3(radius * 2f, height, radius * 2f)); }
+		}
+	}
+
+	public class MeshCollider : Collider
+	{
+	}
+
+	public struct RaycastHit
+	{
+		public Collider collider { get; set; }
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+
+		public Transform transform
+		{
+			get { return collider != null ? collider.transform : null; }
+		}
+
+		public Rigidbody rigidbody
+		{
+			get { return collider != null ? collider.GetComponent<Rigidbody>() : null; }
+		}
+	}
+
+	public class Rigidbody : Component
+	{
+		public bool isKinematic { get; set; }
+		public bool useGravity { get; set; } = true;
+		public Vector3 velocity { get; set; }
+	}
+
+	public struct LayerMask
+	{
+		private static readonly string[] s_Names = new string[32];
+
+		static LayerMask()
+		{
+			s_Names[0] = "Default";
+			s_Names[1] = "TransparentFX";
+			s_Names[2] = "Ignore Raycast";
+			s_Names[4] = "Water";
+			s_Names[5] = "UI";
+		}
+
+		public int value { get; set; }
+
+		public static implicit operator int(LayerMask aMask)
+		{
+			return aMask.value;
+		}
+
+		public static implicit operator LayerMask(int aValue)
+		{
+			return new LayerMask { value = aValue };
+		}
+
+		// A name the project's layers do not hold yet gets the next free user layer.
+		public static int NameToLayer(string aName)
+		{
+			int index = System.Array.IndexOf(s_Names, aName);
+			if (index >= 0)
+			{
+				return index;
+			}
+			for (int i = 8; i < 32; ++i)
+			{
+				if (s_Names[i] == null)
+				{
+					s_Names[i] = aName;
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		public static string LayerToName(int aLayer)
+		{
+			return aLayer >= 0 && aLayer < 32 ? s_Names[aLayer] ?? string.Empty : string.Empty;
+		}
+
+		public static int GetMask(params string[] aNames)
+		{
+			return aNames.Aggregate(0, (mask, name) => mask | (1 << NameToLayer(name)));
+		}
+	}
+
+	public static class Physics
+	{
+		public const int DefaultRaycastLayers = ~(1 << 2);
+		public const int AllLayers = -1;
+
+		public static RaycastHit[] RaycastAll(Ray aRay, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
+		{
+			List<RaycastHit> hits = new List<RaycastHit>();
+			foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+			{
+				if (!collider.enabled || (aLayerMask & (1 << collider.gameObject.layer)) == 0)
+				{
+					continue;
+				}
+				float distance;
+				if (collider.bounds.IntersectRay(aRay, out distance) && distance <= aMaxDistance)
+				{
+					hits.Add(new RaycastHit { collider = collider, distance = distance, point = aRay.GetPoint(distance), normal = -aRay.direction });
+				}
+			}
+			return hits.OrderBy(h => h.distance).ToArray();
+		}
+
+		public static RaycastHit[] RaycastAll(Vector3 aOrigin, Vector3 aDirection, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
+		{
+			return RaycastAll(new Ray(aOrigin, aDirection), aMaxDistance, aLayerMask);
+		}
+
+		public static bool Raycast(Ray aRay, out RaycastHit aHit, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
+		{
+			RaycastHit[] hits = RaycastAll(aRay, aMaxDistance, aLayerMask);
+			aHit = hits.FirstOrDefault();
+			return hits.Length > 0;
+		}
+
+		public static bool Raycast(Ray aRay, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
+		{
+			return RaycastAll(aRay, aMaxDistance, aLayerMask).Length > 0;
+		}
+
+		public static bool Raycast(Vector3 aOrigin, Vector3 aDirection, out RaycastHit aHit, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
+		{
+			return Raycast(new Ray(aOrigin, aDirection), out aHit, aMaxDistance, aLayerMask);
+		}
+
+		public static bool Raycast(Vector3 aOrigin, Vector3 aDirection, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
+		{
+			return Raycast(new Ray(aOrigin, aDirection), aMaxDistance, aLayerMask);
+		}
+	}
+}

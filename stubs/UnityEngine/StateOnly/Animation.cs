@@ -1,0 +1,225 @@
+// Stand-in for Unity's animation types: Animator keeps its parameters and the state it was told to
+// play, Animation its playing clip; no animation runs.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class RuntimeAnimatorController : Object
+	{
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal int m_Hash;
+
+		public float normalizedTime { get; internal set; }
+		public float length { get; internal set; }
+
+		public bool IsName(string aName)
+		{
+			return Animator.StringToHash(aName) == m_Hash;
+		}
+
+		public int shortNameHash
+		{
+			get { return m_Hash; }
+		}
+
+		public int fullPathHash
+		{
+			get { return m_Hash; }
+		}
+	}
+
+	public class Animator : Behaviour
+	{
+		private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
+		private readonly HashSet<int> m_Triggers = new HashSet<int>();
+
+		public float speed { get; set; } = 1f;
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public bool applyRootMotion { get; set; }
+		public AnimatorCullingMode cullingMode { get; set; }
+
+		// The hash of the state that Play asked for last.
+		public int CurrentStateHash { get; private set; }
+
+		public static int StringToHash(string aName)
+		{
+			unchecked
+			{
+				int hash = (int)2166136261;
+				foreach (char character in aName)
+				{
+					hash = (hash ^ character) * 16777619;
+				}
+				return hash;
+			}
+		}
+
+		private T Get<T>(int aId)
+		{
+			object value;
+			return m_Parameters.TryGetValue(aId, out value) && value is T ? (T)value : default(T);
+		}
+
+		public void SetBool(string aName, bool aValue) { SetBool(StringToHash(aName), aValue); }
+		public void SetBool(int aId, bool aValue) { m_Parameters[aId] = aValue; }
+		public bool GetBool(string aName) { return GetBool(StringToHash(aName)); }
+		public bool GetBool(int aId) { return Get<bool>(aId); }
+		public void SetInteger(string aName, int aValue) { SetInteger(StringToHash(aName), aValue); }
+		public void SetInteger(int aId, int aValue) { m_Parameters[aId] = aValue; }
+		public int GetInteger(string aName) { return GetInteger(StringToHash(aName)); }
+		public int GetInteger(int aId) { return Get<int>(aId); }
+		public void SetFloat(string aName, float aValue) { SetFloat(StringToHash(aName), aValue); }
+		public void SetFloat(int aId, float aValue) { m_Parameters[aId] = aValue; }
+		public float GetFloat(string aName) { return GetFloat(StringToHash(aName)); }
+		public float GetFloat(int aId) { return Get<float>(aId); }
+		public void SetTrigger(string aName) { SetTrigger(StringToHash(aName)); }
+		public void SetTrigger(int aId) { m_Triggers.Add(aId); }
+		public void ResetTrigger(string aName) { ResetTrigger(StringToHash(aName)); }
+		public void ResetTrigger(int aId) { m_Triggers.Remove(aId); }
+
+		public bool IsTriggerSet(string aName)
+		{
+			return m_Triggers.Contains(StringToHash(aName));
+		}
+
+		public void Play(string aStateName, int aLayer = -1, float aNormalizedTime = 0f)
+		{
+			Play(StringToHash(aStateName), aLayer, aNormalizedTime);
+		}
+
+		public void Play(int aStateHash, int aLayer = -1, float aNormalizedTime = 0f)
+		{
+			CurrentStateHash = aStateHash;
+		}
+
+		public void CrossFade(string aStateName, float aDuration, int aLayer = -1, float aNormalizedTime = 0f)
+		{
+			Play(aStateName, aLayer, aNormalizedTime);
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int aLayer)
+		{
+			return new AnimatorStateInfo { m_Hash = CurrentStateHash, normalizedTime = 1f, length = 0f };
+		}
+
+		public void Rebind()
+		{
+			m_Parameters.Clear();
+			m_Triggers.Clear();
+		}
+
+		public void Update(float aDeltaTime)
+		{
+		}
+	}
+
+	public enum AnimatorCullingMode
+	{
+		AlwaysAnimate,
+		CullUpdateTransforms,
+		CullCompletely
+	}
+
+	public enum WrapMode
+	{
+		Default = 0,
+		Once = 1,
+		Loop = 2,
+		PingPong = 4,
+		ClampForever = 8
+	}
+
+	public class AnimationClip : Object
+	{
+		public float length { get; set; }
+		public WrapMode wrapMode { get; set; }
+	}
+
+	public class AnimationState
+	{
+		public string name { get; set; }
+		public float speed { get; set; } = 1f;
+		public float time { get; set; }
+		public float normalizedTime { get; set; }
+		public float length { get; set; }
+		public bool enabled { get; set; }
+		public WrapMode wrapMode { get; set; }
+		public AnimationClip clip { get; set; }
+	}
+
+	public class Animation : Behaviour, System.Collections.IEnumerable
+	{
+		private readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
+
+		public AnimationClip clip { get; set; }
+		public bool playAutomatically { get; set; } = true;
+		public WrapMode wrapMode { get; set; }
+		public string PlayingClip { get; private set; }
+
+		public bool isPlaying
+		{
+			get { return PlayingClip != null; }
+		}
+
+		public AnimationState this[string aName]
+		{
+			get
+			{
+				AnimationState state;
+				if (!m_States.TryGetValue(aName, out state))
+				{
+					state = new AnimationState { name = aName };
+					m_States[aName] = state;
+				}
+				return state;
+			}
+		}
+
+		public bool Play()
+		{
+			return Play(clip != null ? clip.name : string.Empty);
+		}
+
+		public bool Play(string aName)
+		{
+			PlayingClip = aName;
+			this[aName].enabled = true;
+			return true;
+		}
+
+		public void CrossFade(string aName, float aFadeLength = 0.3f)
+		{
+			Play(aName);
+		}
+
+		public bool IsPlaying(string aName)
+		{
+			return PlayingClip == aName;
+		}
+
+		public void Stop()
+		{
+			PlayingClip = null;
+		}
+
+		public void Stop(string aName)
+		{
+			if (PlayingClip == aName)
+			{
+				PlayingClip = null;
+			}
+		}
+
+		public void Sample()
+		{
+		}
+
+		public System.Collections.IEnumerator GetEnumerator()
+		{
+			return m_States.Values.GetEnumerator();
+		}
+	}
+}
