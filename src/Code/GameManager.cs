@@ -2,12 +2,12 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using AllalorEngine;
+using FrimaEngine;
 using AllalorAnalytics;
 using DG.Tweening;
 using UnityStandardAssets.ImageEffects;
 
-[AllalorManager]
+[FrimaManager]
 public class GameManager : MonoSingleton<GameManager>, IManager
 {
     #region Member Variables
@@ -405,7 +405,7 @@ public class GameManager : MonoSingleton<GameManager>, IManager
 	  public void BlurIn(float aSize = 4,int aDownsample = 1,float aSeconds = 0)
     {
 
-		if(PlayerProfile.Instance.Quality == AllalorEngine.EQuality.LOW)
+		if(PlayerProfile.Instance.Quality == FrimaEngine.EQuality.LOW)
 			aSize = 0;
 
         List<BlurOptimized> cameraBlur = new List<BlurOptimized>();

@@ -1,5 +1,5 @@
 using System.IO;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 
 public class FTUEArtifacts : FTUEBaseStep, FTUE

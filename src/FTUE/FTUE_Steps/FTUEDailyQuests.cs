@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
-using AllalorEngine;
-using AllalorEngine.Quests;
+using FrimaEngine;
+using FrimaEngine.Quests;
 using UnityEngine;
 
 public class FTUEDailyQuests : FTUEBaseStep, FTUE

@@ -1,5 +1,5 @@
 using System.IO;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 
 [System.Serializable]
@@ -98,8 +98,8 @@ public class FTUEFaceSelector : FTUEBaseStep, FTUE
     {
         string[] Texts = new string[]
         {
-            AllalorEngine.MonoSingleton<LocManager>.Instance.GetString (LocData.SECTION_TUTORIAL_POPUP, "TUTORIAL_POPUP_FTUE_FACE_SELECTOR_1"),
-            AllalorEngine.MonoSingleton<LocManager>.Instance.GetString (LocData.SECTION_TUTORIAL_POPUP, "TUTORIAL_POPUP_FTUE_FACE_SELECTOR_3")
+            FrimaEngine.MonoSingleton<LocManager>.Instance.GetString (LocData.SECTION_TUTORIAL_POPUP, "TUTORIAL_POPUP_FTUE_FACE_SELECTOR_1"),
+            FrimaEngine.MonoSingleton<LocManager>.Instance.GetString (LocData.SECTION_TUTORIAL_POPUP, "TUTORIAL_POPUP_FTUE_FACE_SELECTOR_3")
         };
         
         BubbleScreenManager.TextBubbleCreationInfo CreationInfo = new BubbleScreenManager.TextBubbleCreationInfo()
@@ -108,7 +108,7 @@ public class FTUEFaceSelector : FTUEBaseStep, FTUE
             m_Position = TextBubblePosition.Bottom,
             m_OnClose = OnBubbleComplete
         };
-        AllalorEngine.MonoSingleton<BubbleScreenManager>.Instance.ShowTextBubble(CreationInfo);
+        FrimaEngine.MonoSingleton<BubbleScreenManager>.Instance.ShowTextBubble(CreationInfo);
     }
 
     void OnBubbleComplete(BubbleScreenManager.TextBubbleInfo info)

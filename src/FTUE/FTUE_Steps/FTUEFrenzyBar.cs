@@ -1,6 +1,6 @@
 using System.Collections;
 using System.IO;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 
 public class FTUEFrenzyBar : FTUEBaseStep, FTUE
@@ -9,7 +9,7 @@ public class FTUEFrenzyBar : FTUEBaseStep, FTUE
 
     private const int FTUE_FACE_LEVEL = 8;
     
-    public AllalorEngine.ScreenManager.Layer m_PiercedBlockerLayer;
+    public FrimaEngine.ScreenManager.Layer m_PiercedBlockerLayer;
 
     //Screen of the finger pointing the frenzy button
     private UIScreen m_FingerScreen;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 using DG.Tweening;
 

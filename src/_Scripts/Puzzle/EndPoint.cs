@@ -50,13 +50,13 @@ public class EndPoint : InterractiveObject
     protected override void OnEnterActive()
     {
         base.OnEnterActive();
-        AllalorEngine.MonoSingleton<InterractiveObjectManager>.Instance.RegisterEndPoint(this);
+        FrimaEngine.MonoSingleton<InterractiveObjectManager>.Instance.RegisterEndPoint(this);
     }
 
     protected override void OnExitActive()
     {
         base.OnExitActive();
-        AllalorEngine.MonoSingleton<InterractiveObjectManager>.Instance.UnregisterEndPoint(this);
+        FrimaEngine.MonoSingleton<InterractiveObjectManager>.Instance.UnregisterEndPoint(this);
     }
 
     protected override void OnEnterEjecting()

@@ -1,4 +1,4 @@
-using AllalorEngine;
+using FrimaEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,7 +11,7 @@ public class MobAnimData
     public List<Vector3> m_Rotation;
 }
 
-[AllalorManager]
+[FrimaManager]
 public class AnimationManager : MonoSingleton<AnimationManager>
 {
     public delegate void OnManagerReady();

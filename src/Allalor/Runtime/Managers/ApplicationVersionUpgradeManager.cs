@@ -1,11 +1,11 @@
-using AllalorEngine;
+using FrimaEngine;
 using Snowstorm.Versioning.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
-[AllalorManager]
+[FrimaManager]
 public class ApplicationVersionUpgradeManager : MonoSingleton<ApplicationVersionUpgradeManager>, IManager, ISavable
 {
     private const int SAVE_VERSION = 0;

@@ -1,6 +1,6 @@
 using Pelrotix.Messaging;
 using Pelrotix.Impl.Json;
-using AllalorEngine;
+using FrimaEngine;
 using System.Collections.Generic;
 using System.Text;
 

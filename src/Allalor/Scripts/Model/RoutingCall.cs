@@ -15,15 +15,15 @@ public class RoutingCall
 
         if (ENVIRONMENT == "dev")
         {
-            SERVER_ROUTING_SERVICE = SERVER_ROUTING_SERVICE.Replace("URL", AllalorEngine.MonoSingleton<VersioningManager>.Instance.m_ServerConfig.m_DevRoutingService);
+            SERVER_ROUTING_SERVICE = SERVER_ROUTING_SERVICE.Replace("URL", FrimaEngine.MonoSingleton<VersioningManager>.Instance.m_ServerConfig.m_DevRoutingService);
         }
         else if (ENVIRONMENT == "staging")
         {
-            SERVER_ROUTING_SERVICE = SERVER_ROUTING_SERVICE.Replace("URL", AllalorEngine.MonoSingleton<VersioningManager>.Instance.m_ServerConfig.m_StagingRoutingService);
+            SERVER_ROUTING_SERVICE = SERVER_ROUTING_SERVICE.Replace("URL", FrimaEngine.MonoSingleton<VersioningManager>.Instance.m_ServerConfig.m_StagingRoutingService);
         }
         else if (ENVIRONMENT == "live")
         {
-            SERVER_ROUTING_SERVICE = SERVER_ROUTING_SERVICE.Replace("URL", AllalorEngine.MonoSingleton<VersioningManager>.Instance.m_ServerConfig.m_LiveRoutingService);
+            SERVER_ROUTING_SERVICE = SERVER_ROUTING_SERVICE.Replace("URL", FrimaEngine.MonoSingleton<VersioningManager>.Instance.m_ServerConfig.m_LiveRoutingService);
         }
 
         m_InBuildTemplatesVersion = 117;
@@ -32,7 +32,7 @@ public class RoutingCall
         m_LocVersion = 117;
 
         m_CdnPath = "http://dev-cdn.example/versionables/";
-        m_LoginPath = AllalorEngine.MonoSingleton<VersioningManager>.Instance.m_ServerConfig.m_LiveRoutingService + "/";
+        m_LoginPath = FrimaEngine.MonoSingleton<VersioningManager>.Instance.m_ServerConfig.m_LiveRoutingService + "/";
         m_MessagingPath = m_LoginPath;
         m_ReportingPath = m_LoginPath;        
         m_TransactionPath = m_LoginPath;

@@ -6,8 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using AllalorEngine;
-using AllalorEngine.ScreenManager;
+using FrimaEngine;
 
 using com.garrarel.mobs.module.news.template;
 using com.garrarel.mobs.module.quest.template;
@@ -16,7 +15,7 @@ using DG.Tweening;
 
 using System.IO;
 
-[AllalorManager]
+[FrimaManager]
 public class NewsManager : MonoSingleton<NewsManager>, ISavable
 {
     private const int SAVE_VERSION = 0;
@@ -77,12 +76,12 @@ public class NewsManager : MonoSingleton<NewsManager>, ISavable
             news = saveNews[i];
             if (news.m_Template != null)
             {
-                if (!AllalorEngine.MonoSingleton<AvailabilityManager>.Instance.IsActive(news.m_Template.Id))
+                if (!FrimaEngine.MonoSingleton<AvailabilityManager>.Instance.IsActive(news.m_Template.Id))
                     saveNews.RemoveAt(i--);
             }
             else if (news.m_TemplateQuest != null)
             {
-                if (!AllalorEngine.MonoSingleton<AvailabilityManager>.Instance.IsActive(news.m_TemplateQuest.Id))
+                if (!FrimaEngine.MonoSingleton<AvailabilityManager>.Instance.IsActive(news.m_TemplateQuest.Id))
                     saveNews.RemoveAt(i--);
             }                
         }
@@ -190,7 +189,7 @@ public class NewsManager : MonoSingleton<NewsManager>, ISavable
                                 MonoSingleton<AvailabilityManager>.Instance.m_AllQuests[news.m_TemplateQuest.Id];
                 
                 PopupManagerMobs.Instance.ShowNewsPopup(news.Title, news.Subtitle, news.Description,
-                    AllalorEngine.MonoSingleton<AvailabilityManager>.Instance.EndDate(news.m_Template) - DateTime.UtcNow,
+                    FrimaEngine.MonoSingleton<AvailabilityManager>.Instance.EndDate(news.m_Template) - DateTime.UtcNow,
                     goldGained,
                     (bool x) => { aCallback(); },
                     questInNews);
@@ -215,7 +214,7 @@ public class NewsManager : MonoSingleton<NewsManager>, ISavable
 
     private void ManageTemplates()
     {
-        m_News = AllalorEngine.MonoSingleton<AvailabilityManager>.Instance.m_CurrentNews;
+        m_News = FrimaEngine.MonoSingleton<AvailabilityManager>.Instance.m_CurrentNews;
     }
 
     /// <summary>
@@ -225,7 +224,7 @@ public class NewsManager : MonoSingleton<NewsManager>, ISavable
     /// <param name="aFilterMethod">A filter method.</param>
     public bool ExistsNews(Func<News, bool> aFilterMethod)
     {
-        List<News> lNews = AllalorEngine.MonoSingleton<AvailabilityManager>.Instance.m_CurrentNews;
+        List<News> lNews = FrimaEngine.MonoSingleton<AvailabilityManager>.Instance.m_CurrentNews;
 
         for(int i = 0; i < lNews.Count; ++i)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using FrimaEngine.EnumMapper;
 using System.Threading;
 
 [System.Serializable]

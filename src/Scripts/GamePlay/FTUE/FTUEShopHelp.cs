@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.IO;
-using AllalorEngine;
+using FrimaEngine;
 
 public class FTUEShopHelp : FTUEBaseStep, FTUE
 {

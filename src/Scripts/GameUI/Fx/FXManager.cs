@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Linq;
-using AllalorEngine;
+using FrimaEngine;
 using System;
 
 public class FXManager : MonoSingleton<FXManager>, IManager

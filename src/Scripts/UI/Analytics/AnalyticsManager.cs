@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Text;
-using AllalorEngine;
+using FrimaEngine;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.IO;
 using FrimaEngine;
 using UnityEngine;
 using DG.Tweening;
-using FrimaEngine.Button;
 using UnityEngine.Purchasing;
 using com.garrarel.mobs.module.shop.template;
 using FrimaEngine.FrimaTools;

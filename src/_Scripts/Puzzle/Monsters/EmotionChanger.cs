@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class EmotionChanger : AllalorEngine.UnityBehaviour
+public class EmotionChanger : FrimaEngine.UnityBehaviour
 {
 	private const string SPRITE_SHEET_TILE_ID = "_UseTile";
 
@@ -36,7 +36,7 @@ public class EmotionChanger : AllalorEngine.UnityBehaviour
 
 	public void Init ()
 	{
-		m_GameManager = AllalorEngine.MonoSingleton<GameManager>.Instance;
+		m_GameManager = FrimaEngine.MonoSingleton<GameManager>.Instance;
 		// If component is created outside the monster prefab. This will clean it if needed.
 		m_Eye_Opened = (int)Emotion.EYE_OPENED;
 		m_Eye_Closed = (int)Emotion.EYE_CLOSED;

@@ -121,7 +121,7 @@ public class FanMonster : InterractiveObject
 		m_CurrentPos = transform.position;
 		m_CurrentForward = transform.forward;
 
-		m_MobCache = new List<Mob>(AllalorEngine.MonoSingleton<MobManager>.Instance.m_MobHardCap);
+		m_MobCache = new List<Mob>(FrimaEngine.MonoSingleton<MobManager>.Instance.m_MobHardCap);
 
 		m_SM = new StateMachine();
 		m_SM.AddState(State.NONE,		StateMachine.TypeActionState.OnEnter,		OnEnterNone);
@@ -188,7 +188,7 @@ public class FanMonster : InterractiveObject
 
 	void OnEnterIdle()
 	{
-        AllalorEngine.MonoSingleton<AllalorEngine.AudioManager>.Instance.StopSound(ESFXs.Sfx_Monster_Fan_Start.ToString(), 0.5f);
+        FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.StopSound(ESFXs.Sfx_Monster_Fan_Start.ToString(), 0.5f);
 
 		m_EmotionChanger.SetIdle();
 		FXManager.Instance.EnableEmission(m_PS.gameObject, false);
@@ -200,7 +200,7 @@ public class FanMonster : InterractiveObject
 	{
 		m_EmotionChanger.ChangeEmotion(2);
 
-		AllalorEngine.MonoSingleton<AllalorEngine.AudioManager>.Instance.PlaySound(ESFXs.Sfx_Monster_Fan_Start.ToString(), 1.0f, 0.0f);
+		FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound(ESFXs.Sfx_Monster_Fan_Start.ToString(), 1.0f, 0.0f);
 
 		FXManager.Instance.EnableEmission(m_PS.gameObject, true);
 		m_AllalorAnim.PlayAnim(ANIM_ATTACK);

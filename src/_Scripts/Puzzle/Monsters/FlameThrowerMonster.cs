@@ -183,7 +183,7 @@ public class FlameThrowerMonster : InterractiveObject
     {
         base.OnExitActive();
 
-        AllalorEngine.MonoSingleton<AllalorEngine.AudioManager>.Instance.StopSound(ESFXs.SFX_Monster_CracheFeu_Atk.ToString(), 0.5f);
+        FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.StopSound(ESFXs.SFX_Monster_CracheFeu_Atk.ToString(), 0.5f);
 
         if (m_SM != null)
         {
@@ -239,8 +239,8 @@ public class FlameThrowerMonster : InterractiveObject
 
 	void OnEnterAttack()
 	{
-		AllalorEngine.MonoSingleton<AllalorEngine.AudioManager>.Instance.PlaySound(ESFXs.SFX_Monster_CracheFeu_Atk.ToString(), 1.0f, 0.0f);
-		AllalorEngine.MonoSingleton<AllalorEngine.AudioManager>.Instance.PlaySound(ESFXs.SFX_Monster_CracheFeu_Atk_Lp.ToString(), 1.0f, 0.0f);
+		FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound(ESFXs.SFX_Monster_CracheFeu_Atk.ToString(), 1.0f, 0.0f);
+		FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound(ESFXs.SFX_Monster_CracheFeu_Atk_Lp.ToString(), 1.0f, 0.0f);
 
 		m_EmotionChanger.ChangeEmotion((int)Emotion.BURNING_FURY);
 		EnableEmission(true);
@@ -263,7 +263,7 @@ public class FlameThrowerMonster : InterractiveObject
 
 	void OnExitAttack()
 	{
-		AllalorEngine.MonoSingleton<AllalorEngine.AudioManager>.Instance.StopSound(ESFXs.SFX_Monster_CracheFeu_Atk_Lp.ToString());
+		FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.StopSound(ESFXs.SFX_Monster_CracheFeu_Atk_Lp.ToString());
 	}
 
 	private void ApplyDamage()

@@ -1,11 +1,11 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using allalor.common.patterns;
+using frima.common.patterns;
 using com.garrarel.snowstorm.extensions.patterns.states;
 using com.garrarel.mobs.module.planet;
-using allalor.common.extension.messaging;
-using allalor.common.patterns;
+using frima.common.extension.messaging;
+using frima.common.patterns;
 using com.garrarel.mobs.module.artefact;
 
 using com.garrarel.snowstorm.service;
@@ -13,8 +13,8 @@ using com.garrarel.snowstorm.service;
 /// <summary>
 /// Handles scene loading, planet changes and the application lifecycle.
 /// </summary>
-[AllalorManager]
-public class MainManager : AllalorEngine.MonoSingleton<MainManager>
+[FrimaManager]
+public class MainManager : FrimaEngine.MonoSingleton<MainManager>
 {
 	//==================================================
 	//  MEMBERS
@@ -53,8 +53,8 @@ public class MainManager : AllalorEngine.MonoSingleton<MainManager>
 	//  PROPERTIES
 	//==================================================
 	public bool IsShowingLoading { get { return ScreenManagerMobs.Instance.IsLoadingScreenShown(); } }
-	public AllalorEngine.AllalorEvent m_OnStartPlanetChange;
-	public AllalorEngine.AllalorEvent m_OnTransitionToMegaBossStarted;
+	public FrimaEngine.FrimaEvent m_OnStartPlanetChange;
+	public FrimaEngine.FrimaEvent m_OnTransitionToMegaBossStarted;
 	
 	//==================================================
 	//	PUBLIC MANAGER FUNCTIONS
@@ -71,7 +71,7 @@ public class MainManager : AllalorEngine.MonoSingleton<MainManager>
 			OnManagerReadyEvent();
 		}
 
-		AllalorEngine.ScreenManager.OnScreenDestroyed += ScreenManager_OnScreenDestroyed;
+		FrimaEngine.ScreenManager.OnScreenDestroyed += ScreenManager_OnScreenDestroyed;
 	}
 						
 	/// <summary>
@@ -94,7 +94,7 @@ public class MainManager : AllalorEngine.MonoSingleton<MainManager>
 	/// </summary>
 	void OnApplicationQuit()
 	{
-		if (SaveManager.Instance != null && AllalorEngine.ProfileManager.Instance != null)
+		if (SaveManager.Instance != null && FrimaEngine.ProfileManager.Instance != null)
 		{
 			SaveManager.Instance.SaveAll();
 		}
@@ -130,8 +130,8 @@ public class MainManager : AllalorEngine.MonoSingleton<MainManager>
 		if (GameManager.IsInstantiated)
 			GameManager.Instance.CleanupBeforeSceneClosure();
 
-		yield return AllalorEngine.ScreenManager.Instance.HideScreenLayer(AllalorEngine.ScreenManager.Instance.GetLayerByName("MainMenu"));
-		yield return AllalorEngine.ScreenManager.Instance.ChangeLevel("EmptyScene");
+		yield return FrimaEngine.ScreenManager.Instance.HideScreenLayer(FrimaEngine.ScreenManager.Instance.GetLayerByName("MainMenu"));
+		yield return FrimaEngine.ScreenManager.Instance.ChangeLevel("EmptyScene");
 	}
 	
 	
@@ -157,7 +157,7 @@ public class MainManager : AllalorEngine.MonoSingleton<MainManager>
   {
 	ScreenManagerMobs.Instance.ShowInterPlanetTransition();
 		WorldManager.Instance.SetActiveWorldFaceInstant(1);
-		yield return AllalorEngine.ScreenManager.Instance.ChangeLevelWithoutTransition(LevelManager.Instance.GetCurrentLevelDefinition.m_Scene);
+		yield return FrimaEngine.ScreenManager.Instance.ChangeLevelWithoutTransition(LevelManager.Instance.GetCurrentLevelDefinition.m_Scene);
 		GameManager.Instance.InitManager();
 		System.GC.Collect();
 		Resources.UnloadUnusedAssets();
@@ -183,7 +183,7 @@ public class MainManager : AllalorEngine.MonoSingleton<MainManager>
 
 	private IEnumerator DoLoadScene()
 	{
-		yield return AllalorEngine.ScreenManager.Instance.ChangeLevelWithoutTransition(LevelManager.Instance.GetCurrentLevelDefinition.m_Scene);
+		yield return FrimaEngine.ScreenManager.Instance.ChangeLevelWithoutTransition(LevelManager.Instance.GetCurrentLevelDefinition.m_Scene);
 		GameManager.Instance.InitManager();
 
 		while(!GameManager.Instance.Initialized){yield return null;}
@@ -241,7 +241,7 @@ public class MainManager : AllalorEngine.MonoSingleton<MainManager>
 	{
 		if (ScreenManagerMobs.IsInstantiated)
 		{
-			AllalorEngine.ScreenManager.OnScreenDestroyed -= ScreenManager_OnScreenDestroyed;
+			FrimaEngine.ScreenManager.OnScreenDestroyed -= ScreenManager_OnScreenDestroyed;
 		}
 		m_Initialized = false;
 		base.OnDestroy();
@@ -252,7 +252,7 @@ public class MainManager : AllalorEngine.MonoSingleton<MainManager>
 		
 	}
 
-	private void ScreenManager_OnScreenDestroyed(AllalorEngine.RData aRData, AllalorEngine.UIScreen aUiScreen)
+	private void ScreenManager_OnScreenDestroyed(FrimaEngine.RData aRData, FrimaEngine.UIScreen aUiScreen)
 	{
 		DoCleanMemory();
 	}

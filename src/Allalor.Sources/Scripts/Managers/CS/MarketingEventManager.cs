@@ -1,6 +1,6 @@
 using System;
-using allalor.localization.driver.messaging;
-using allalor.common.patterns;
+using frima.localization.driver.messaging;
+using frima.common.patterns;
 using com.garrarel.mobs.module.availability.template;
 using com.garrarel.mobs.module.eventmobs.template;
 using com.garrarel.mobs.module.planet;
@@ -13,8 +13,8 @@ using System.Collections.Generic;
 using System.Collections;
 
 // Tracks the active marketing events and the game theme they set.
-[AllalorManager]
-public class MarketingEventManager : AllalorEngine.MonoSingleton<MarketingEventManager>
+[FrimaManager]
+public class MarketingEventManager : FrimaEngine.MonoSingleton<MarketingEventManager>
 {
 	List<EventTemplate> m_ActiveEvents;
 	List<AvailabilityTemplate> m_ActiveAvailability;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 using DG.Tweening;
 
@@ -168,7 +168,7 @@ public class BossMonster : InterractiveObject {
 	}
 
 	private void ProcessClick(TouchInfo aInfo) {
-		if(m_BaseSM.CurrentState != (int)AllalorEngine.BaseStateEnum.ACTIVE) 
+		if(m_BaseSM.CurrentState != (int)FrimaEngine.BaseStateEnum.ACTIVE) 
 		{
 			return;
 		}
@@ -184,7 +184,7 @@ public class BossMonster : InterractiveObject {
 			Vector3 fingerPos = MonoSingleton<GridManager>.Instance.GetValidTouchPosition(aInfo.m_GroundHit.point);
 			
 			MonoSingleton<FXManager>.Instance.SpawnFX(EFX.FINGER_POWERUP_ATTACK, fingerPos);
-			MonoSingleton<AllalorEngine.AudioManager>.Instance.PlaySound(ESFXs.SFX_Map_MobsHole_Appear.ToString(), 1.0f, 0.0f, 0.0f);	
+			MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound(ESFXs.SFX_Map_MobsHole_Appear.ToString(), 1.0f, 0.0f, 0.0f);	
 		}
 		
 		if(m_HP <= 0) {
@@ -209,7 +209,7 @@ public class BossMonster : InterractiveObject {
 	}
 	
 	public void ProcessArmageddon(MobUnit aDamage) {
-		if(m_BaseSM.CurrentState != (int)AllalorEngine.BaseStateEnum.ACTIVE) 
+		if(m_BaseSM.CurrentState != (int)FrimaEngine.BaseStateEnum.ACTIVE) 
 		{
 			return;
 		}
@@ -243,7 +243,7 @@ public class BossMonster : InterractiveObject {
 	}
 
 	public void ProcessBattleFairyDamage(MobUnit aDamage) {
-		if(m_BaseSM.CurrentState != (int)AllalorEngine.BaseStateEnum.ACTIVE) 
+		if(m_BaseSM.CurrentState != (int)FrimaEngine.BaseStateEnum.ACTIVE) 
 		{
 			return;
 		}
@@ -279,7 +279,7 @@ public class BossMonster : InterractiveObject {
 	protected override void OnEnterSpawning() {
 		base.OnEnterSpawning ();
 
-		MonoSingleton<AllalorEngine.AudioManager>.Instance.PlaySound(ESFXs.Sfx_Map_BigMonster_Appear.ToString(), 1.0f, 0.0f, 0.0f);	
+		MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound(ESFXs.Sfx_Map_BigMonster_Appear.ToString(), 1.0f, 0.0f, 0.0f);	
 	}
 
 	protected override void OnEnterInitializing()

@@ -5,8 +5,8 @@ using com.garrarel.mobs.module.shop.template;
 using com.garrarel.mobs.module.stat.impl;
 using com.garrarel.mobs.module.stat.template;
 using com.garrarel.snowstorm.template;
-using AllalorEngine;
-using AllalorTools;
+using FrimaEngine;
+using FrimaTools;
 
 public abstract class BasePerk : BaseConfig
 {

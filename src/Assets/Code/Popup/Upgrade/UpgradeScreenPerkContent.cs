@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 using com.garrarel.mobs.module.shop.template;
 using com.garrarel.snowstorm.template;
-using allalor.common.patterns;
+using frima.common.patterns;
 
 public class UpgradeScreenPerkContent : UpgradeScreenBaseContent
 {

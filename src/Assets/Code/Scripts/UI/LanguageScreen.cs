@@ -4,7 +4,7 @@ using com.garrarel.mobs.module.clientenum;
 using com.garrarel.mobs.module.clientenum.template;
 using UnityEngine;
 using com.garrarel.snowstorm.template;
-using allalor.localization.driver;
+using frima.localization.driver;
 
 
 public class LanguageScreen : UIScreen

@@ -2,7 +2,7 @@ using UnityEngine;
 using PelrotixAPI;
 
 
-public class AdsScreen : AllalorEngine.UIScreen
+public class AdsScreen : FrimaEngine.UIScreen
 {
 	public UILabel m_InterstitialLabel;
 	public UILabel m_VideoLabel;

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 public class BossBarContainer : UnityBehaviour
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using ObjectManagerNamespace;
 
 public class InterractiveObject : UnityBehaviour, IPoolableObject
@@ -81,7 +81,7 @@ public class InterractiveObject : UnityBehaviour, IPoolableObject
 	protected bool m_IsDown;
 	protected bool m_IsHeldDown;
 
-	public AllalorEvent m_OnBtnRelease;
+	public FrimaEvent m_OnBtnRelease;
 	private bool m_WasTouchedOnce;
 	#endregion
 
@@ -178,7 +178,7 @@ public class InterractiveObject : UnityBehaviour, IPoolableObject
         }
 
 		// Clean touch event
-		m_OnBtnRelease = default(AllalorEvent);
+		m_OnBtnRelease = default(FrimaEvent);
 	}
 
     private void RefreshMonsterPowerUpShader()

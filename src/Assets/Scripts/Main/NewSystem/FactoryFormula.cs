@@ -1,4 +1,4 @@
-using AllalorEngine;
+using FrimaEngine;
 using Snowstorm;
 using Snowstorm.Missions;
 using System.Linq;

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using AllalorEngine;
-using AllalorEngine.ProfileManager;
-using AllalorEngine.LocalizationDriver;
+using FrimaEngine;
 
 using com.garrarel.mobs.module.quest.template;
 using com.garrarel.snowstorm.template;

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using AllalorEngine;
-using AllalorEngine.ProfileManager;
-using AllalorEngine.LocalizationDriver;
+using FrimaEngine;
 
 using com.garrarel.mobs.core.dataprovider;
 
@@ -11,7 +9,6 @@ using com.garrarel.mobs.module.quest.template;
 using com.garrarel.mobs.module.interactiveobject.template;
 using com.garrarel.mobs.module.quizz.template;
 
-using AllalorEngine.MultiSprite;
 
 public class WaveInfos
 {

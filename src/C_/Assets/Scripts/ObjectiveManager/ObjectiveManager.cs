@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using allalor.common.patterns;
-using AllalorEngine;
+using frima.common.patterns;
+using FrimaEngine;
 using UnityEngine;
 
 public class ObjectiveManager : AbstractManager<ObjectiveManager>, ISavable

@@ -3,14 +3,14 @@ using System.IO;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using allalor.common.patterns;
-using AllalorEngine;
+using frima.common.patterns;
+using FrimaEngine;
 using UnityEngine;
 
 using com.garrarel.mobs.module.shop.template;
 using com.garrarel.mobs.module.inventory.template;
 
-[AllalorManager]
+[FrimaManager]
 public class PerkManager : MonoSingleton<PerkManager> , ISavable
 {
     #region constants
@@ -157,7 +157,7 @@ public class PerkManager : MonoSingleton<PerkManager> , ISavable
                 m_OperationalPerks.Add(l_ArticleTemplate.reward.rewardTemplateId, l_Perk);
 
                 //assign reset to curve
-                PerkTemplate l_PerkTemplate = allalor.common.patterns.Singleton<com.garrarel.snowstorm.template.TemplateManager>.Instance.GetTemplate<PerkTemplate>(l_ArticleTemplate.reward.rewardTemplateId);
+                PerkTemplate l_PerkTemplate = frima.common.patterns.Singleton<com.garrarel.snowstorm.template.TemplateManager>.Instance.GetTemplate<PerkTemplate>(l_ArticleTemplate.reward.rewardTemplateId);
                 if (l_PerkTemplate != null)
                 {
                     ECurveId l_CurveId = ECurveIdUtil.GetClientCurveIdByServerEnumFieldId(l_PerkTemplate.enumFieldId);

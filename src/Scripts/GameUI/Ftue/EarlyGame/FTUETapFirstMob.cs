@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 using System.IO;
 
-using AllalorEngine;
+using FrimaEngine;
 
 [Serializable]
 public class FTUETapFirstMob : UnityBehaviour, FTUE

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.IO;
-using AllalorEngine;
+using FrimaEngine;
 using System.Collections;
 
 public abstract class FTUEShopTuto : FTUEBaseStep, FTUE

@@ -1,7 +1,6 @@
 using System;
 using TelleVia;
 using FrimaEngine;
-using FrimaEngine.EnumMapper;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using AllalorEngine;
+using FrimaEngine;
 
 public class BuffPerk : TimedDurationPerk
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using AllalorEngine;
+using FrimaEngine;
 
 public class DoomPerk : TimedDurationPerk
 {

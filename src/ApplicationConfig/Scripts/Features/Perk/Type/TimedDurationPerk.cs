@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using AllalorEngine;
+using FrimaEngine;
 
 public abstract class TimedDurationPerk : BasePerk
 {

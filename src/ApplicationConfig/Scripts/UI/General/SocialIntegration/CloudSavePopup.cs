@@ -2,7 +2,7 @@ using System;
 using System.Text;
 
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 public class CloudSavePopup : MobsPopup
 {

@@ -1,18 +1,18 @@
-using AllalorEngine;
+using FrimaEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using UnityEngine;
 
-[AllalorManagerAttribute]
+[FrimaManagerAttribute]
 public class UpgradeManager : MonoSingleton<UpgradeManager>, ISavable
 {
 	Dictionary<ECurveId, UpgradableConfig> m_UpgradeUnlocked = new Dictionary<ECurveId, UpgradableConfig>();
 	Dictionary<ECurveId, int> m_UpgradeLevel = new Dictionary<ECurveId, int>();
 	
-	public AllalorEvent<ECurveId, int, bool> OnObjectUpgraded;
-	public AllalorEvent<ECurveId> OnUpgradeUnlocked;
+	public FrimaEvent<ECurveId, int, bool> OnObjectUpgraded;
+	public FrimaEvent<ECurveId> OnUpgradeUnlocked;
 
 	const int SAVE_VERSION = 3;
 

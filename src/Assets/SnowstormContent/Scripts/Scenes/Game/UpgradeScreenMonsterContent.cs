@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using com.garrarel.mobs.module.shop.template;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 
 public class UpgradeScreenMonsterContent : UpgradeScreenJuiceContent

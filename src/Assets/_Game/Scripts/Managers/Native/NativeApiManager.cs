@@ -3,20 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 
-using AllalorEngine;
-using AllalorEngine.LocalizationDriver;
-using AllalorEngine.MultiSprite;
-using AllalorEngine.AudioManager;
-using AllalorEngine.ScreenManager;
-using AllalorEngine.ProfileManager;
-using AllalorEngine.EnumMapper;
+using FrimaEngine;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
 using DG.Tweening;
 
 using UnityEngine.SceneManagement;
 
-[AllalorManager]
+[FrimaManager]
 public class NativeApiManager : MonoSingleton<NativeApiManager>, IManager
 {
 	private AbstractNativeApi m_Api;
@@ -417,7 +411,7 @@ public class NativeApiManager : MonoSingleton<NativeApiManager>, IManager
         if (aSuccess &&
         aData != null && aData.Length > 0)
         {
-            AllalorEngine.MonoSingleton<MainManager>.Instance.m_IsRestoringCloudSave = true;
+            FrimaEngine.MonoSingleton<MainManager>.Instance.m_IsRestoringCloudSave = true;
 
             yield return ScreenManagerMobs.Instance.ShowScreen(ScreenEnumMapper.Value[EScreen.NormalTransition], LayerMask.NameToLayer("Transition"));
             yield return ScreenManagerMobs.Instance.HideScreen(ScreenEnumMapper.Value[EScreen.MainScreen]);
@@ -425,17 +419,17 @@ public class NativeApiManager : MonoSingleton<NativeApiManager>, IManager
             yield return ScreenManagerMobs.Instance.HideScreen(ScreenEnumMapper.Value[EScreen.GameUI]);
             yield return ScreenManagerMobs.Instance.HideScreen(ScreenEnumMapper.Value[EScreen.Upgrade]);
             ScreenManagerMobs.Instance.HideScreenLayer(m_FingerLayer);
-            yield return StartCoroutine(AllalorEngine.MonoSingleton<MainManager>.Instance.LoadEmptyScene());
+            yield return StartCoroutine(FrimaEngine.MonoSingleton<MainManager>.Instance.LoadEmptyScene());
             yield return new WaitForSeconds(0.5f);
 
-            AllalorEngine.MonoSingleton<PoolManager>.Instance.GetPoolGroup(EPoolGroup.INTERRACTIVE_OBJECT.ToString()).RemoveAllPools();
-            AllalorEngine.MonoSingleton<PoolManager>.Instance.GetPoolGroup(EPoolGroup.INTERRACTIVE_OBJECT.ToString()).Clear();
+            FrimaEngine.MonoSingleton<PoolManager>.Instance.GetPoolGroup(EPoolGroup.INTERRACTIVE_OBJECT.ToString()).RemoveAllPools();
+            FrimaEngine.MonoSingleton<PoolManager>.Instance.GetPoolGroup(EPoolGroup.INTERRACTIVE_OBJECT.ToString()).Clear();
 
             SaveManager.Instance.ResetAll();
 
             LoadSaveZip(aData);
 
-            AllalorEngine.MonoSingleton<MainManager>.Instance.RestartGame();
+            FrimaEngine.MonoSingleton<MainManager>.Instance.RestartGame();
         }
 
         HidePopup();
@@ -579,7 +573,7 @@ public class NativeApiManager : MonoSingleton<NativeApiManager>, IManager
     {
         if (m_LoadingPopupDisplayed || m_BlockerId >= 0)
         {
-            AllalorEngine.MonoSingleton<MainManager>.Instance.HideLoading(m_BlockerId);
+            FrimaEngine.MonoSingleton<MainManager>.Instance.HideLoading(m_BlockerId);
             m_BlockerId = -1;
             m_LoadingPopupDisplayed = false;
         }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 public class FairyPromoPopup : MobsPopup
 {

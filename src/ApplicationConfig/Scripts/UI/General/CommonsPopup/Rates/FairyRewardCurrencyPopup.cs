@@ -1,7 +1,7 @@
 using System;
 
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 public class FairyRewardCurrencyPopup : MobsPopup
 {

@@ -203,8 +203,8 @@ public class VacuumMonster : InterractiveObject
     private void OnEnterBlowing()
     {
         m_EmotionChanger.ChangeEmotion((int)Emotion.ATTACK);
-        AllalorEngine.AudioManager.Instance.PlaySound(ESFXs.SFX_Monster_Vacuum_Activate.ToString());
-        AllalorEngine.AudioManager.Instance.PlaySound(ESFXs.SFX_Monster_Vacuum_Lp.ToString());
+        FrimaEngine.AudioManager.Instance.PlaySound(ESFXs.SFX_Monster_Vacuum_Activate.ToString());
+        FrimaEngine.AudioManager.Instance.PlaySound(ESFXs.SFX_Monster_Vacuum_Lp.ToString());
         FXManager.Instance.EnableEmission(m_PS.gameObject, true);
         m_AllalorAnim.PlayAnim(ANIM_ATTACK);
     }
@@ -243,7 +243,7 @@ public class VacuumMonster : InterractiveObject
 
     private void OnExitBlowing()
     {
-        AllalorEngine.AudioManager.Instance.StopSound(ESFXs.SFX_Monster_Vacuum_Lp.ToString());
+        FrimaEngine.AudioManager.Instance.StopSound(ESFXs.SFX_Monster_Vacuum_Lp.ToString());
     }
 
     private void ApplyMovementModifier(Mob aMob)

@@ -8,14 +8,14 @@ struct VortexSpinSound
     {
         if (!m_IsPlayingSpinSound)
         {
-            AllalorEngine.AudioManager.Instance.PlaySound(ESFXs.SFX_Monster_Vortex_Atk_Lp.ToString());
+            FrimaEngine.AudioManager.Instance.PlaySound(ESFXs.SFX_Monster_Vortex_Atk_Lp.ToString());
             m_IsPlayingSpinSound = true;
         }
     }
 
     public void StopSpinSound()
     {
-        AllalorEngine.AudioManager.Instance.StopSound(ESFXs.SFX_Monster_Vortex_Atk_Lp.ToString(), 0.5f);
+        FrimaEngine.AudioManager.Instance.StopSound(ESFXs.SFX_Monster_Vortex_Atk_Lp.ToString(), 0.5f);
         m_IsPlayingSpinSound = false;
     }
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 public class UpgradeScreenPrestigeContent : UpgradeScreenUpgradableContent {
 	public Breadcrumb m_Breadcrumb;

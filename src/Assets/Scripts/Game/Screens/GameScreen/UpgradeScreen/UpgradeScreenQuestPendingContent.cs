@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 using com.garrarel.mobs.module.commons.template;
 
 public class UpgradeScreenQuestPendingContent : UpgradeScreenBaseContent {

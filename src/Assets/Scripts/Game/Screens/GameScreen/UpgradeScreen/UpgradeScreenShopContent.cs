@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 using com.garrarel.mobs.module.shop.template;
 
 public class UpgradeScreenShopContent : UpgradeScreenBaseContent {

@@ -11,7 +11,6 @@ using FrimaEngine;
 using frima.common.patterns;
 using com.garrarel.mobs.module.shop.template;
 
-using FrimaEngine.EnumMapper;
 using com.garrarel.snowstorm.template;
 using com.garrarel.mobs.template.achievement;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using FrimaEngine;
-using FrimaEngine.EnumMapper;
 
 public class FaceStart
 {
