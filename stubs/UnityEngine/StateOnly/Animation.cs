@@ -1,5 +1,5 @@
-// Stand-in for Unity's animation types: Animator keeps its parameters and the state it was told to
-// play, Animation its playing clip; no animation runs.
+// Stand-in for Unity's animation types: Animator keeps its parameters (a trigger reads as a bool
+// until reset) and the state it was told to play, Animation its playing clip; no animation runs.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -34,7 +34,6 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
-		private readonly HashSet<int> m_Triggers = new HashSet<int>();
 
 		public float speed { get; set; } = 1f;
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -76,14 +75,9 @@ namespace UnityEngine
 		public float GetFloat(string aName) { return GetFloat(StringToHash(aName)); }
 		public float GetFloat(int aId) { return Get<float>(aId); }
 		public void SetTrigger(string aName) { SetTrigger(StringToHash(aName)); }
-		public void SetTrigger(int aId) { m_Triggers.Add(aId); }
+		public void SetTrigger(int aId) { m_Parameters[aId] = true; }
 		public void ResetTrigger(string aName) { ResetTrigger(StringToHash(aName)); }
-		public void ResetTrigger(int aId) { m_Triggers.Remove(aId); }
-
-		public bool IsTriggerSet(string aName)
-		{
-			return m_Triggers.Contains(StringToHash(aName));
-		}
+		public void ResetTrigger(int aId) { m_Parameters[aId] = false; }
 
 		public void Play(string aStateName, int aLayer = -1, float aNormalizedTime = 0f)
 		{
@@ -108,7 +102,6 @@ namespace UnityEngine
 		public void Rebind()
 		{
 			m_Parameters.Clear();
-			m_Triggers.Clear();
 		}
 
 		public void Update(float aDeltaTime)

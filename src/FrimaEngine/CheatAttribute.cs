@@ -1,0 +1,27 @@
+using System;
+
+namespace FrimaEngine
+{
+	/// <summary>
+	/// Marks a method (an action) or a field (a value, with its default) that the cheat menu
+	/// offers, under a category and a name.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
+	public class CheatAttribute : Attribute
+	{
+		public readonly string m_Category;
+		public readonly string m_Name;
+		public readonly object m_DefaultValue;
+
+		public CheatAttribute(string aCategory, string aName)
+		{
+			m_Category = aCategory;
+			m_Name = aName;
+		}
+
+		public CheatAttribute(string aCategory, string aName, object aDefaultValue) : this(aCategory, aName)
+		{
+			m_DefaultValue = aDefaultValue;
+		}
+	}
+}

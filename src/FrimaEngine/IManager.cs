@@ -1,0 +1,14 @@
+namespace FrimaEngine
+{
+	/// <summary>
+	/// A manager that its owner initializes, then updates each frame.
+	/// </summary>
+	public interface IManager
+	{
+		bool Initialized { get; }
+
+		void InitManager();
+
+		void UpdateManager(float aDeltaTime);
+	}
+}

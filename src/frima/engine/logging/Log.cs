@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace frima.engine.logging
+{
+	/// <summary>
+	/// The engine's log: each message goes to the Unity log under its key.
+	/// </summary>
+	public static class Log
+	{
+		public static void Info(object aKey, string aMessage)
+		{
+			Debug.Log("[" + aKey + "] " + aMessage);
+		}
+
+		public static void Warning(object aKey, string aMessage)
+		{
+			Debug.LogWarning("[" + aKey + "] " + aMessage);
+		}
+
+		public static void Error(object aKey, string aMessage)
+		{
+			Debug.LogError("[" + aKey + "] " + aMessage);
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The value of a promise or a callback that carries none.
+/// </summary>
+public struct Void
+{
+}
