@@ -58,6 +58,7 @@ namespace FrimaEngine
 	/// An event with one argument: handlers are added with += and removed with -= (on a null
 	/// event too), a handler is held once, and Invoke runs them.
 	/// </summary>
+	[Serializable]
 	public class FrimaEvent<T>
 	{
 		private readonly List<Action<T>> m_Actions = new List<Action<T>>();
@@ -98,6 +99,7 @@ namespace FrimaEngine
 	/// <summary>
 	/// An event with two arguments, as FrimaEvent&lt;T&gt;.
 	/// </summary>
+	[Serializable]
 	public class FrimaEvent<T1, T2>
 	{
 		private readonly List<Action<T1, T2>> m_Actions = new List<Action<T1, T2>>();
@@ -133,6 +135,7 @@ namespace FrimaEngine
 	/// <summary>
 	/// An event with three arguments, as FrimaEvent&lt;T&gt;.
 	/// </summary>
+	[Serializable]
 	public class FrimaEvent<T1, T2, T3>
 	{
 		private readonly List<Action<T1, T2, T3>> m_Actions = new List<Action<T1, T2, T3>>();

@@ -252,6 +252,7 @@ namespace UnityEngine
 				else
 				{
 					asset = (Object)Cloner.CreateInstance(FindType(typeName));
+					Cloner.FillSerializedDefaults(asset);
 					asset.name = Path.GetFileName(m_Path);
 					if (aRoot.TryGetProperty("fields", out JsonElement fields))
 					{
@@ -406,6 +407,7 @@ namespace UnityEngine
 					return list;
 				}
 				object instance = Cloner.CreateInstance(aType);
+				Cloner.FillSerializedDefaults(instance);
 				SetFields(instance, aElement);
 				return instance;
 			}

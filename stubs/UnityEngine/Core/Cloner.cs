@@ -136,6 +136,42 @@ namespace UnityEngine
 			}
 		}
 
+		// As Unity's serializer does, a script's serialized string, list, array and serializable
+		// class fields that hold nothing get an empty value.
+		internal static void FillSerializedDefaults(object aTarget, int aDepth = 0)
+		{
+			if (IsEngineType(aTarget.GetType()) || aDepth > MAX_DEPTH)
+			{
+				return;
+			}
+			foreach (FieldInfo field in SerializedFields(aTarget.GetType()))
+			{
+				if (field.GetValue(aTarget) != null)
+				{
+					continue;
+				}
+				Type type = field.FieldType;
+				if (type == typeof(string))
+				{
+					field.SetValue(aTarget, string.Empty);
+				}
+				else if (type.IsArray && type.GetArrayRank() == 1)
+				{
+					field.SetValue(aTarget, Array.CreateInstance(type.GetElementType(), 0));
+				}
+				else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				{
+					field.SetValue(aTarget, Activator.CreateInstance(type));
+				}
+				else if (type.IsClass && !type.IsAbstract && !type.IsGenericType && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type))
+				{
+					object value = CreateInstance(type);
+					FillSerializedDefaults(value, aDepth + 1);
+					field.SetValue(aTarget, value);
+				}
+			}
+		}
+
 		private static void CopyFields(object aSource, object aTarget, Dictionary<Object, Object> aMap, int aDepth)
 		{
 			foreach (FieldInfo field in SerializedFields(aSource.GetType()))

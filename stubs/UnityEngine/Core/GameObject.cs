@@ -163,6 +163,7 @@ namespace UnityEngine
 			}
 			Component component = (Component)Activator.CreateInstance(aType, true);
 			component.m_GameObject = this;
+			Cloner.FillSerializedDefaults(component);
 			m_Components.Add(component);
 			if (activeInHierarchy)
 			{
@@ -179,6 +180,7 @@ namespace UnityEngine
 			}
 			Component component = (Component)Activator.CreateInstance(aType, true);
 			component.m_GameObject = this;
+			Cloner.FillSerializedDefaults(component);
 			m_Components.Add(component);
 			return component;
 		}

@@ -13,6 +13,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type aType)
 		{
 			ScriptableObject instance = (ScriptableObject)Cloner.CreateInstance(aType);
+			Cloner.FillSerializedDefaults(instance);
 			Messages.SendScriptable(instance, "Awake");
 			Messages.SendScriptable(instance, "OnEnable");
 			return instance;

@@ -1,0 +1,254 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace FrimaEngine
+{
+	/// <summary>
+	/// What the ScreenManager knows of a screen it shows.
+	/// </summary>
+	public class ScreenInfos
+	{
+		public UIScreen m_UIScreen;
+		public RData m_RData;
+		public ScreenManager.Layer m_Layer;
+	}
+
+	/// <summary>
+	/// How a popup leaves: hidden to be shown again, or destroyed.
+	/// </summary>
+	public enum HideMethod
+	{
+		DESTROY,
+		HIDE
+	}
+
+	/// <summary>
+	/// Shows screens and popups from their prefabs (RData) in named layers: a screen is made
+	/// once, given its infos, and plays its intro with input blocked; hiding plays its outro and
+	/// destroys it. It also changes the level (scene), behind the transition screen or not.
+	/// </summary>
+	public class ScreenManager : MonoSingleton<ScreenManager>
+	{
+		/// <summary>A named layer of screens, drawn above the layers of lower depth.</summary>
+		[Serializable]
+		public class Layer
+		{
+			public string m_Name;
+			public int m_Depth;
+
+			[NonSerialized]
+			internal Transform m_Root;
+		}
+
+		public static event Action<RData, UIScreen> OnScreenDestroyed;
+
+		public List<Layer> m_Layers = new List<Layer>();
+		public string m_TransitionLayerName = "Transition";
+		public RData m_TransitionScreen;
+
+		private readonly List<ScreenInfos> m_Screens = new List<ScreenInfos>();
+
+		#region Layers
+
+		public Layer GetLayerByName(string aName)
+		{
+			Layer layer = m_Layers.Find(l => l.m_Name == aName);
+			if (layer == null)
+			{
+				layer = new Layer { m_Name = aName, m_Depth = m_Layers.Count };
+				m_Layers.Add(layer);
+			}
+			return layer;
+		}
+
+		private Transform LayerRoot(Layer aLayer)
+		{
+			if (aLayer.m_Root == null)
+			{
+				aLayer.m_Root = new GameObject(aLayer.m_Name).transform;
+				aLayer.m_Root.SetParent(transform, false);
+				aLayer.m_Root.localPosition = new Vector3(0f, 0f, -aLayer.m_Depth);
+			}
+			return aLayer.m_Root;
+		}
+
+		private Layer DefaultLayer
+		{
+			get { return m_Layers.Count > 0 ? m_Layers[0] : GetLayerByName("Default"); }
+		}
+
+		#endregion
+
+		#region Showing
+
+		public Coroutine ShowScreen(RData aScreen, Action<UIScreen> aCallback = null)
+		{
+			return ShowScreen(aScreen, null, aCallback, DefaultLayer);
+		}
+
+		public Coroutine ShowScreen(RData aScreen, Action<UIScreen> aCallback, Layer aLayer)
+		{
+			return ShowScreen(aScreen, null, aCallback, aLayer);
+		}
+
+		public Coroutine ShowScreen(RData aScreen, object aInfos, Action<UIScreen> aCallback)
+		{
+			return ShowScreen(aScreen, aInfos, aCallback, DefaultLayer);
+		}
+
+		public Coroutine ShowScreen(RData aScreen, object aInfos, Action<UIScreen> aCallback, Layer aLayer)
+		{
+			return StartCoroutine(Show(aScreen, aInfos, aCallback, aLayer ?? DefaultLayer));
+		}
+
+		public Coroutine<UIScreen> ShowAndGetScreen(RData aScreen, object aInfos = null)
+		{
+			return this.StartCoroutine<UIScreen>(Show(aScreen, aInfos, null, DefaultLayer));
+		}
+
+		public Coroutine<UIScreen> ShowAndGetScreen(RData aScreen, int aUnityLayer)
+		{
+			return this.StartCoroutine<UIScreen>(Show(aScreen, null, null, GetLayerByName(LayerMask.LayerToName(aUnityLayer))));
+		}
+
+		// Makes the screen (or takes the one already shown), plays its intro, then yields it.
+		private IEnumerator Show(RData aScreen, object aInfos, Action<UIScreen> aCallback, Layer aLayer)
+		{
+			ScreenInfos infos = Find(aScreen);
+			if (infos == null)
+			{
+				GameObject prefab = aScreen.target as GameObject;
+				if (prefab == null)
+				{
+					Debug.LogError("ScreenManager: " + aScreen + " is not a screen prefab");
+					yield break;
+				}
+				GameObject instance = Instantiate(prefab, LayerRoot(aLayer), false);
+				instance.name = prefab.name;
+				infos = new ScreenInfos { m_UIScreen = instance.GetComponent<UIScreen>(), m_RData = aScreen, m_Layer = aLayer };
+				infos.m_UIScreen.m_RData = aScreen;
+				m_Screens.Add(infos);
+				OnScreenFinishedLoading(infos);
+			}
+			UIScreen screen = infos.m_UIScreen;
+			screen.gameObject.SetActive(true);
+			screen.InitInfos(aInfos);
+			ChangeScreenInput(infos, false);
+			yield return screen.StartIntro();
+			if (screen != null)
+			{
+				ChangeScreenInput(infos, true);
+				aCallback?.Invoke(screen);
+				yield return screen;
+			}
+		}
+
+		protected virtual void OnScreenFinishedLoading(ScreenInfos aScreen)
+		{
+		}
+
+		protected virtual void ChangeScreenInput(ScreenInfos aScreen, bool aAllowInput)
+		{
+		}
+
+		public UIScreen GetScreen(RData aScreen)
+		{
+			ScreenInfos infos = Find(aScreen);
+			return infos != null ? infos.m_UIScreen : null;
+		}
+
+		private ScreenInfos Find(RData aScreen)
+		{
+			return m_Screens.Find(s => s.m_RData.Equals(aScreen) && s.m_UIScreen != null);
+		}
+
+		#endregion
+
+		#region Hiding
+
+		public Coroutine HideScreen(RData aScreen)
+		{
+			return StartCoroutine(Hide(Find(aScreen)));
+		}
+
+		public Coroutine HideScreen(UIScreen aScreen)
+		{
+			return StartCoroutine(Hide(m_Screens.Find(s => s.m_UIScreen == aScreen)));
+		}
+
+		public Coroutine HideScreenLayer(Layer aLayer)
+		{
+			return StartCoroutine(HideAll(m_Screens.FindAll(s => s.m_Layer == aLayer)));
+		}
+
+		private IEnumerator HideAll(List<ScreenInfos> aScreens)
+		{
+			foreach (ScreenInfos infos in aScreens)
+			{
+				yield return StartCoroutine(Hide(infos));
+			}
+		}
+
+		private IEnumerator Hide(ScreenInfos aInfos)
+		{
+			if (aInfos == null || aInfos.m_UIScreen == null)
+			{
+				yield break;
+			}
+			ChangeScreenInput(aInfos, false);
+			if (aInfos.m_UIScreen.gameObject.activeInHierarchy)
+			{
+				yield return aInfos.m_UIScreen.StartOutro();
+			}
+			if (aInfos.m_UIScreen != null)
+			{
+				Destroy(aInfos.m_UIScreen.gameObject);
+			}
+		}
+
+		internal void ScreenDestroyed(UIScreen aScreen)
+		{
+			ScreenInfos infos = m_Screens.Find(s => s.m_UIScreen == aScreen);
+			if (infos == null)
+			{
+				return;
+			}
+			m_Screens.Remove(infos);
+			OnScreenDestroyed?.Invoke(infos.m_RData, aScreen);
+		}
+
+		#endregion
+
+		#region Levels
+
+		public Coroutine ChangeLevel(string aLevel)
+		{
+			return StartCoroutine(LoadLevel(aLevel, true));
+		}
+
+		public Coroutine ChangeLevelWithoutTransition(string aLevel)
+		{
+			return StartCoroutine(LoadLevel(aLevel, false));
+		}
+
+		// Loads the scene behind the transition screen when asked, keeping the screens
+		// (the ScreenManager is kept across levels).
+		private IEnumerator LoadLevel(string aLevel, bool aWithTransition)
+		{
+			if (aWithTransition && !RData.IsNullOrEmpty(m_TransitionScreen))
+			{
+				yield return StartCoroutine(Show(m_TransitionScreen, null, null, GetLayerByName(m_TransitionLayerName)));
+			}
+			yield return SceneManager.LoadSceneAsync(aLevel);
+			if (aWithTransition && !RData.IsNullOrEmpty(m_TransitionScreen))
+			{
+				yield return HideScreen(m_TransitionScreen);
+			}
+		}
+
+		#endregion
+	}
+}

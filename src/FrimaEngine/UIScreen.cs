@@ -1,0 +1,60 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace FrimaEngine
+{
+	/// <summary>
+	/// Animations that a screen plays when it opens (intro) and closes (outro).
+	/// </summary>
+	public interface IUIScreenAnimation
+	{
+		IEnumerator PlayIntro();
+
+		IEnumerator PlayOutro();
+	}
+
+	/// <summary>
+	/// A screen or popup shown by the ScreenManager: its prefab's root script. It receives the
+	/// infos it was shown with, plays its intro and outro animations, and tells the
+	/// ScreenManager when it is destroyed.
+	/// </summary>
+	public class UIScreen : UnityBehaviour
+	{
+		public List<Camera> m_ScreenCameras = new List<Camera>();
+
+		/// <summary>The asset the screen was made from.</summary>
+		public RData m_RData { get; internal set; }
+
+		public virtual void InitInfos(object aInfos)
+		{
+		}
+
+		public virtual Coroutine StartIntro()
+		{
+			return StartCoroutine(PlayAnimations(true));
+		}
+
+		public virtual Coroutine StartOutro()
+		{
+			return StartCoroutine(PlayAnimations(false));
+		}
+
+		private IEnumerator PlayAnimations(bool aIntro)
+		{
+			foreach (IUIScreenAnimation animation in GetComponents<IUIScreenAnimation>())
+			{
+				yield return aIntro ? animation.PlayIntro() : animation.PlayOutro();
+			}
+		}
+
+		protected override void OnDestroy()
+		{
+			if (ScreenManager.IsInstantiated)
+			{
+				ScreenManager.Instance.ScreenDestroyed(this);
+			}
+			base.OnDestroy();
+		}
+	}
+}
