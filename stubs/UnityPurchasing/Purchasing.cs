@@ -1,0 +1,222 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a local store that lists the configured
+// products and answers every purchase as unpaid, unless a test allowed that purchase first
+// (UnityPurchasing.AllowNextPurchase). The store knows no prices: each product is listed at 0 USD.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace UnityEngine.Purchasing
+{
+	public enum ProductType
+	{
+		Consumable,
+		NonConsumable,
+	}
+
+	public enum PurchaseProcessingResult
+	{
+		Complete,
+		Pending,
+	}
+
+	public enum PurchaseFailureReason
+	{
+		ProductUnavailable,
+		PaymentDeclined,
+		DuplicateTransaction,
+	}
+
+	public enum InitializationFailureReason
+	{
+		NoProductsAvailable,
+	}
+
+	public interface IStoreListener
+	{
+		void OnInitialized(IStoreController aController, IExtensionProvider aExtensions);
+		void OnInitializeFailed(InitializationFailureReason aError);
+		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs aArgs);
+		void OnPurchaseFailed(Product aProduct, PurchaseFailureReason aReason);
+	}
+
+	public interface IStoreController
+	{
+		ProductCollection products { get; }
+		void InitiatePurchase(string aProductId);
+	}
+
+	public interface IExtensionProvider
+	{
+	}
+
+	public class ProductDefinition
+	{
+		public string id { get; private set; }
+		public ProductType type { get; private set; }
+
+		internal ProductDefinition(string aId, ProductType aType)
+		{
+			id = aId;
+			type = aType;
+		}
+	}
+
+	public class ProductMetadata
+	{
+		public decimal localizedPrice { get; private set; }
+		public string isoCurrencyCode { get; private set; }
+
+		public string localizedPriceString
+		{
+			get { return "$" + localizedPrice.ToString("0.00", CultureInfo.InvariantCulture); }
+		}
+
+		internal ProductMetadata(decimal aPrice, string aCurrencyCode)
+		{
+			localizedPrice = aPrice;
+			isoCurrencyCode = aCurrencyCode;
+		}
+	}
+
+	public class Product
+	{
+		public ProductDefinition definition { get; private set; }
+		public ProductMetadata metadata { get; private set; }
+		public string receipt { get; internal set; }
+		public string transactionID { get; internal set; }
+
+		internal Product(ProductDefinition aDefinition)
+		{
+			definition = aDefinition;
+			metadata = new ProductMetadata(0m, "USD");
+		}
+	}
+
+	public class ProductCollection
+	{
+		public Product[] all { get; private set; }
+
+		internal ProductCollection(Product[] aProducts)
+		{
+			all = aProducts;
+		}
+	}
+
+	public class PurchaseEventArgs
+	{
+		public Product purchasedProduct { get; private set; }
+
+		internal PurchaseEventArgs(Product aProduct)
+		{
+			purchasedProduct = aProduct;
+		}
+	}
+
+	public class StandardPurchasingModule
+	{
+		private static readonly StandardPurchasingModule s_Instance = new StandardPurchasingModule();
+
+		public static StandardPurchasingModule Instance()
+		{
+			return s_Instance;
+		}
+	}
+
+	public class ConfigurationBuilder
+	{
+		internal readonly List<ProductDefinition> m_Products = new List<ProductDefinition>();
+
+		public static ConfigurationBuilder Instance(StandardPurchasingModule aModule)
+		{
+			return new ConfigurationBuilder();
+		}
+
+		// Adds a product to the configuration; a product added twice is kept once.
+		public ConfigurationBuilder AddProduct(string aId, ProductType aType)
+		{
+			if (!m_Products.Any(p => p.id == aId))
+			{
+				m_Products.Add(new ProductDefinition(aId, aType));
+			}
+			return this;
+		}
+	}
+
+	public static class UnityPurchasing
+	{
+		private class Extensions : IExtensionProvider
+		{
+		}
+
+		private class StoreController : IStoreController
+		{
+			private readonly IStoreListener m_Listener;
+
+			public ProductCollection products { get; private set; }
+
+			public StoreController(IStoreListener aListener, ProductCollection aProducts)
+			{
+				m_Listener = aListener;
+				products = aProducts;
+			}
+
+			public void InitiatePurchase(string aProductId)
+			{
+				Product product = products.all.FirstOrDefault(p => p.definition.id == aProductId);
+				if (product == null)
+				{
+					m_Listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
+					return;
+				}
+				if (product.definition.type == ProductType.NonConsumable && s_Owned.Contains(aProductId))
+				{
+					m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.DuplicateTransaction);
+					return;
+				}
+				if (!s_Allowed.Remove(aProductId))
+				{
+					m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+					return;
+				}
+				product.transactionID = Guid.NewGuid().ToString("N");
+				product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + product.transactionID
+					+ "\",\"Payload\":\"" + aProductId + "\"}";
+				if (product.definition.type == ProductType.NonConsumable)
+				{
+					s_Owned.Add(aProductId);
+				}
+				s_TransactionLog.Add(product.transactionID);
+				m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
+			}
+		}
+
+		private static readonly List<string> s_Allowed = new List<string>();
+		private static readonly HashSet<string> s_Owned = new HashSet<string>();
+		private static readonly List<string> s_TransactionLog = new List<string>();
+
+		// Lists the configured products and tells the listener that the store is ready.
+		public static void Initialize(IStoreListener aListener, ConfigurationBuilder aBuilder)
+		{
+			if (aBuilder.m_Products.Count == 0)
+			{
+				aListener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+				return;
+			}
+			Product[] products = aBuilder.m_Products.Select(d => new Product(d)).ToArray();
+			aListener.OnInitialized(new StoreController(aListener, new ProductCollection(products)), new Extensions());
+		}
+
+		// Forgets the transactions that the store has processed.
+		public static void ClearTransactionLog()
+		{
+			s_TransactionLog.Clear();
+		}
+
+		// For tests only: lets the next purchase of aProductId go through as paid.
+		public static void AllowNextPurchase(string aProductId)
+		{
+			s_Allowed.Add(aProductId);
+		}
+	}
+}
