@@ -100,4 +100,13 @@ namespace FrimaEngine
 			return aChange * Mathf.Pow(2f, -10f * aTime) * wave * 0.5f + aChange + aStart;
 		}
 	}
+
+	public static class Circ
+	{
+		public static float EaseOut(float aTime, float aStart, float aChange, float aDuration)
+		{
+			aTime = aTime / aDuration - 1f;
+			return aChange * Mathf.Sqrt(1f - aTime * aTime) + aStart;
+		}
+	}
 }

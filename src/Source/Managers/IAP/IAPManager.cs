@@ -5,7 +5,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.Purchasing;
 using com.garrarel.mobs.module.shop.template;
-using FrimaEngine.FrimaTools;
 
 
 

@@ -286,7 +286,7 @@ public class FairyManager : AbstractManager<FairyManager>
                 {
                     m_FairyBonuses[i].m_RandomWeight = 0f;
                 }
-                else if (powerUp.m_PowerUpType == PowerUpType.Inferno)
+                else if (powerUp.m_PowerUpType == EPowerUp.ARMAGEDDON)
                 {
                     // INFERNO PU : Grinders or last boss wave of a prestige
                     if (SpawnManager.Instance.IsGrinding || (LevelManager.Instance.FaceLevel % 6 == 0))

@@ -22,7 +22,7 @@ public class NativeApiManager : MonoSingleton<NativeApiManager>, IManager
 
 	public LeaderboardConfig m_LeaderboardConfig;
 	public Texture2D m_SaveIcon;
-	public Layer m_FingerLayer;
+	public ScreenManager.Layer m_FingerLayer;
 	private bool m_LoadingPopupDisplayed = false;
 
 	public event System.Action<bool> OnAuthenticationFinished;
