@@ -6,7 +6,6 @@ using FrimaTools;
 using System.Collections.Generic;
 using DG.Tweening;
 using System;
-using SceneManagemer;
 
 public class PrestigeScreen : UIScreen
 {

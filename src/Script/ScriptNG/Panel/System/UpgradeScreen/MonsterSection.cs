@@ -33,7 +33,7 @@ public class UpgradeScreenMonsterSection : UpgradeScreenSection
         for (int i = 0; i < lUpgradableUS.Count; i++)
         {
             UpgradableConfig lUpgradable = lUpgradableUS[i];
-            if (lUpgradable.m_UpgradeSection == UpgradeScreen.UpgradeSection.Monsters)
+            if (lUpgradable.m_UpgradeSection == UpgradeScreen.UpgradeSection.Monster)
             {
                 UpgradeScreen.UpgradableScrollData lInfoModel = new UpgradeScreen.UpgradableScrollData();
                 lInfoModel.m_UpgradableConfig = lUpgradable;
@@ -57,7 +57,7 @@ public class UpgradeScreenMonsterSection : UpgradeScreenSection
 
     public override void SectionChanged(UpgradeScreen.UpgradeSection aUpgradeSection, int aEnumTarget, bool aShowFinger)
     {
-        if (aUpgradeSection == UpgradeScreen.UpgradeSection.Monsters)
+        if (aUpgradeSection == UpgradeScreen.UpgradeSection.Monster)
         {
             RefreshUpgradableList();
             ShowScrollList(m_MonsterUpgradeInfoList, aUpgradeSection, aEnumTarget, aShowFinger);

@@ -67,7 +67,7 @@ public abstract class UpgradeScreenSection : UnityBehaviour
         {
             if (aUpgradeSection == UpgradeScreen.UpgradeSection.Buff ||
                 aUpgradeSection == UpgradeScreen.UpgradeSection.PowerUps ||
-                aUpgradeSection == UpgradeScreen.UpgradeSection.Monsters)
+                aUpgradeSection == UpgradeScreen.UpgradeSection.Monster)
             {
                 UpgradeScreen.UpgradableScrollData lModel = aModels[i].m_InfoModel as UpgradeScreen.UpgradableScrollData;
                 if(lModel != null)
