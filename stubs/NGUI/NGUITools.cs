@@ -22,7 +22,7 @@ public static class NGUITools
 		return aObject != null && aObject.activeInHierarchy;
 	}
 
-	public static T AddMissingComponent<T>(GameObject aObject) where T : Component
+	public static T AddMissingComponent<T>(this GameObject aObject) where T : Component
 	{
 		T component = aObject.GetComponent<T>();
 		return component != null ? component : aObject.AddComponent<T>();
