@@ -16,6 +16,7 @@ public static class Program
 				frames = int.Parse(aArgs[i + 1]);
 			}
 		}
+		GameServer server = GameServerStart.Start();
 		FirstScene.Build();
 		PlayerLoop.RunFrames(frames);
 		int ran = Time.frameCount;
@@ -23,6 +24,7 @@ public static class Program
 		{
 			Application.Quit();
 		}
+		server.Dispose();
 		Console.WriteLine("Ran " + ran + " frames (" + Time.time.ToString("0.0") + " s of game time).");
 		return 0;
 	}

@@ -762,6 +762,8 @@ namespace Pelrotix.Reporting.Impl
         {
             return new Promise<SessionData>((resolver) =>
                                     {
+                                        var tLoadedData = new SessionData();
+                                        tLoadedData.SetSerializedData(m_FileIO.ReadFile(PERSISTENT_FOLDER_NAME, a_SessionId), m_Threading).Then(() => { resolver.Fulfill(tLoadedData); });
                                     });
         }
        
@@ -772,6 +774,8 @@ namespace Pelrotix.Reporting.Impl
                 Logger.Debug("Received request to save a null session. How did this get here? Make sure it doesn't happen again.");
                 return;
             }
+            m_FileIO.WriteFile(PERSISTENT_FOLDER_NAME, a_Session.GetSessionId(), a_Session.GetSerializedData());
+            m_SessionList.Add(a_Session.GetSessionId(), true);
         }
 
         

@@ -1,0 +1,11 @@
+namespace Pelrotix.Transaction
+{
+	/// <summary>
+	/// Has the transaction server check a store purchase before its content is given.
+	/// </summary>
+	public interface ITransactionService
+	{
+		Promise<TransactionValidationResponse> ValidateTransaction(object transactionDataObj, int quantity, string appId);
+		Promise<TransactionValidationResponse> ValidateTransaction(object transactionDataObj, int quantity, string appId, string allalorId);
+	}
+}
