@@ -129,11 +129,6 @@ namespace FrimaEngine
 			}));
 		}
 
-		public Promise<T> Then(Action aOnFulfilled)
-		{
-			return Then(value => aOnFulfilled());
-		}
-
 		public Promise<TNext> Then<TNext>(Func<T, Promise<TNext>> aOnFulfilled)
 		{
 			return new Promise<TNext>(resolver => WhenSettled(() =>
@@ -173,6 +168,17 @@ namespace FrimaEngine
 					resolver.Reject(e);
 				}
 			}));
+		}
+	}
+
+	/// <summary>
+	/// Then with a callback that takes no value.
+	/// </summary>
+	public static class PromiseExtensions
+	{
+		public static Promise<T> Then<T>(this Promise<T> aPromise, Action aOnFulfilled)
+		{
+			return aPromise.Then(value => aOnFulfilled());
 		}
 	}
 }

@@ -1,5 +1,7 @@
 // Stand-in for Unity's UnityEngine.WWW: a real HTTP request (GET, or POST when it has a body)
-// made in the background; file paths and file:// URLs are read from disk.
+// made in the background; file paths and file:// URLs are read from disk. So that runs repeat,
+// the player loop waits at the start of each frame for the requests still running: a request
+// made in one frame is done by the next.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +15,7 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		private static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		private static readonly List<Task> s_Running = new List<Task>();
 
 		private readonly Task m_Task;
 		private byte[] m_Bytes = new byte[0];
@@ -35,6 +38,21 @@ namespace UnityEngine
 		{
 			url = aUrl;
 			m_Task = Task.Run(() => Run(aUrl, aPostData, aHeaders));
+			lock (s_Running)
+			{
+				s_Running.Add(m_Task);
+			}
+		}
+
+		internal static void WaitForRunning()
+		{
+			Task[] running;
+			lock (s_Running)
+			{
+				running = s_Running.ToArray();
+				s_Running.Clear();
+			}
+			Task.WaitAll(running, TimeSpan.FromSeconds(35));
 		}
 
 		public string url { get; private set; }

@@ -47,6 +47,7 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			WWW.WaitForRunning();
 			Time.Advance(FrameTime);
 			Input.BeginFrame();
 			SceneManagement.SceneManager.ProcessPendingLoad();
