@@ -1,7 +1,7 @@
 namespace Pelrotix.Transaction
 {
 	/// <summary>
-	/// The server's verdict on a purchase.
+	/// What the transaction server found a purchase to be.
 	/// </summary>
 	public enum TransactionValidationResponse
 	{
