@@ -90,6 +90,11 @@ namespace UnityEngine
 			return m_GameObject.GetComponentsInChildren<T>(aIncludeInactive);
 		}
 
+		public void GetComponentsInChildren<T>(List<T> aResults)
+		{
+			m_GameObject.GetComponentsInChildren(false, aResults);
+		}
+
 		public void GetComponentsInChildren<T>(bool aIncludeInactive, List<T> aResults)
 		{
 			m_GameObject.GetComponentsInChildren(aIncludeInactive, aResults);

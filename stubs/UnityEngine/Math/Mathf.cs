@@ -97,6 +97,12 @@ namespace UnityEngine
 			return value;
 		}
 
+		// The scripts also clamp the double ratio of two MobUnit amounts.
+		public static float Clamp01(double value)
+		{
+			return Clamp01((float)value);
+		}
+
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
 

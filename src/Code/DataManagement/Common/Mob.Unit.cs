@@ -377,7 +377,7 @@ public struct MobUnit
         return (float)m_Value * Mathf.Pow(1000, m_Unit);
     }
 
-    public static explicit operator MobUnit(double aValue)
+    public static implicit operator MobUnit(double aValue)
     {
         return UpdateUnitScale(aValue, 0);
     }

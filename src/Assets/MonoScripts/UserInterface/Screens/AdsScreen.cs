@@ -1,5 +1,4 @@
 using UnityEngine;
-using PelrotixAPI;
 
 
 public class AdsScreen : FrimaEngine.UIScreen

@@ -95,7 +95,7 @@ public class NativeApiManager : MonoSingleton<NativeApiManager>, IManager
         return m_Api.GetLastSaveTimeString();
     }
 
-    public void Auth(System.Action<bool> aCallback, bool aCanRetry, bool aSilent = false)
+    public void Auth(System.Action<bool> aCallback, bool aCanRetry = true, bool aSilent = false)
     {
         m_IsWaiting = true;
 
