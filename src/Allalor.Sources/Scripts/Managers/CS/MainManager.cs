@@ -2,13 +2,9 @@ using System;
 using System.Collections;
 using UnityEngine;
 using frima.common.patterns;
-using com.garrarel.snowstorm.extensions.patterns.states;
 using com.garrarel.mobs.module.planet;
-using frima.common.extension.messaging;
 using frima.common.patterns;
-using com.garrarel.mobs.module.artefact;
 
-using com.garrarel.snowstorm.service;
 
 /// <summary>
 /// Handles scene loading, planet changes and the application lifecycle.

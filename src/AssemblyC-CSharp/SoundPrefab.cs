@@ -1,0 +1,9 @@
+/// <summary>
+/// The sound bank prefabs (Resources/SoundPrefab/&lt;name&gt;).
+/// </summary>
+public enum SoundPrefab
+{
+	MainMusic,
+	SFX,
+	SFX_GUI
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace FrimaTools.Template
+{
+	/// <summary>
+	/// Marks a field as a design value that tweaking tools show, under its category.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Field)]
+	public class TweakAttribute : Attribute
+	{
+		public string Category { get; private set; }
+
+		public TweakAttribute(string aCategory)
+		{
+			Category = aCategory;
+		}
+	}
+}
