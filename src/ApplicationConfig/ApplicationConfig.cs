@@ -16,6 +16,7 @@ public static class ApplicationConfig
 		FrenzyManager,
 		IAPManager,
 		IdleGameManager,
+		LevelManager,
 		NewsManager,
 		ObjectiveManager,
 		PerkManager,
