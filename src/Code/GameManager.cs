@@ -18,6 +18,8 @@ public class GameManager : MonoSingleton<GameManager>, IManager
         STARTING_FACE,
         ROTATING
     };
+    public static class MOBGAMESTATE { public const int MAIN_MENU = (int)MobGameState.CAMERA_HOVER; }
+    public static class GameState { public const int INGAME = (int)MobGameState.STARTING_FACE; }
 
     public bool m_IsGamePaused;
     public bool m_IsMegaBoss;
@@ -405,7 +407,7 @@ public class GameManager : MonoSingleton<GameManager>, IManager
 	  public void BlurIn(float aSize = 4,int aDownsample = 1,float aSeconds = 0)
     {
 
-		if(PlayerProfile.Instance.Quality == FrimaEngine.EQuality.LOW)
+		if(PlayerProfile.Instance.Quality == PlayerProfile.MobQuality.LOW)
 			aSize = 0;
 
         List<BlurOptimized> cameraBlur = new List<BlurOptimized>();
@@ -617,7 +619,7 @@ public class GameManager : MonoSingleton<GameManager>, IManager
                     faceSelectorPopup.m_FaceSelectionDone.Register(
                         (FaceSelectorResult faceSelectorResult) => {
 
-                           if (faceSelectorResult.m_Action == FaceSelectorResult.EAction.CANCEL)
+                           if (faceSelectorResult.m_Action == FaceSelectorAction.Cancel)
                             {
                                
                             }

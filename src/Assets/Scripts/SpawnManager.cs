@@ -202,7 +202,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
     {
         UpgradableConfig upgradeConfig = MonoSingleton<UpgradeManager>.Instance.GetUpgradeConfig(aCurveId);
 
-        if (upgradeConfig != null && upgradeConfig.m_UpgradeSection == UpgradeSection.Tower)
+        if (upgradeConfig != null && upgradeConfig.m_UpgradeSection == UpgradeScreen.UpgradeSection.Monster)
         {
             MonoSingleton<WaveSelectionManager>.Instance.SelectPlayableWaves(aCurveId);
         }

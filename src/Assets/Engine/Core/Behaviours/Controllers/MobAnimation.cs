@@ -14,7 +14,8 @@ public enum MobAnimation
     DayDeath,
     DayEntrance,
     DayEnd,
-    Yawning
+    Yawning,
+    Run, Hit, Surprise, Spawn, Unspawn, FrozenWalk, PoisonedWalk
 }
 
 public class MobAnimationController : BaseBehavior

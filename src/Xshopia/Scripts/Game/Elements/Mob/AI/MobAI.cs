@@ -409,7 +409,7 @@ public class MobAI : UnityBehaviour
 		if (m_ActiveMoveController != null)
 		{
 			var ma = m_ActiveMoveController.CurrentMobAnimation;
-			if (ma == MobAnimation.Walk || ma == MobAnimation.IDLE)
+			if (ma == MobAnimation.Walk || ma == MobAnimation.Idle)
 			{
 				if (m_Mob.HasMobStatus(MobStatus.Freeze))
 				{

@@ -1,0 +1,7 @@
+/// <summary>
+/// The races of mobs; each one indexes its definition in MobConfig.m_Mobs.
+/// </summary>
+public enum MobRace
+{
+	STANDARD,
+}
