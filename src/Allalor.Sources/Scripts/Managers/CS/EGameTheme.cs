@@ -1,11 +1,11 @@
 /// <summary>
-/// The seasonal themes of the game.
+/// The seasonal theme of the game's screens, set by marketing events.
 /// </summary>
 public enum EGameTheme
 {
 	DEFAULT,
-	CHRISTMAS,
 	VALENTIN,
 	SUMMER,
-	AUTUMN
+	AUTUMN,
+	CHRISTMAS,
 }

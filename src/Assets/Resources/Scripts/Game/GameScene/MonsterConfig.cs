@@ -1,21 +1,22 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The upgrade config of a monster: the interactive object it places, its stillframe, the waves that
-/// teach it, and its saved state (unlock level, mass, tutorial progress).
+/// A monster (tower) upgrade: the interactive object it places, its mass, its stillframe and the waves
+/// that teach it.
 /// </summary>
 public class MonsterConfig : UpgradableConfig
 {
 	public EInterractiveObject m_InterractiveObject;
+	public float m_Mass = 1.0f;
 	public EStillframe m_StillframeId;
+
 	public List<WaveConfig> m_TutorialWaveList = new List<WaveConfig>();
-	public int m_DefaultUnlockLevel;
-	public float m_Mass;
 	public int m_TutorialIndex;
 	public bool m_IsTutorialComplete;
 
+	/// <summary>Goes back to the configured unlock level.</summary>
 	public void SetDefaultUnlockLevel()
 	{
-		UnlockLevel = m_DefaultUnlockLevel;
+		UnlockLevel = m_UnlockLevel;
 	}
 }
