@@ -27,6 +27,12 @@ public struct PlayerProgression
 		m_IsBoss = aIsBoss;
 	}
 
+	/// <summary>A face of 1 to 6 on a planet from 1.</summary>
+	public bool IsValid()
+	{
+		return m_PlanetNumber >= 1 && m_FaceNumber >= 1 && m_FaceNumber <= FACES_PER_PLANET;
+	}
+
 	public int ToFaceLevel()
 	{
 		return (m_PlanetNumber - 1) * FACES_PER_PLANET + m_FaceNumber;

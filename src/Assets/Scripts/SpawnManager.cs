@@ -237,7 +237,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
         m_WaveIndex = -1;
         m_WavePacketDataList.Clear();
 
-        OnWavesStarted();
+        OnWavesStarted.Invoke();
     }
 
     //============================================================//
@@ -313,7 +313,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
     {
         if (IsInBossWave)
         {
-            SpawnBossEvent();
+            SpawnBossEvent.Invoke();
         }
     }
 
@@ -322,7 +322,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
     {
         CheckBossFTUE();
 
-        OnStateSpawningObjects();
+        OnStateSpawningObjects.Invoke();
 
         m_AllObjectsAreInPipeline = false;
 
@@ -389,7 +389,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
 
         NextWavePacket();
 
-       OnEnterWaitingEvent();
+       OnEnterWaitingEvent.Invoke();
         m_WaitForSetup = StartCoroutine(SetupMonsters());
     }
 
@@ -426,7 +426,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
     {      
         MonoSingleton<QuestManager>.Instance.OnWaveStart();
 
-        OnFirstMobSpawned();
+        OnFirstMobSpawned.Invoke();
         
         m_WavePacketIndex = 0;
 
@@ -492,7 +492,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
         MonoSingleton<PowerUpsManager>.Instance.ResumePowerUps();
         m_WavePacketIndex = 0;
 
-        EnterBossWave();
+        EnterBossWave.Invoke();
     }
 
     //============================================================//
@@ -512,7 +512,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
                         m_BossBeaten = false;
                         boss.ReportBossFight();
 
-                        m_BossFled();
+                        m_BossFled.Invoke();
                     }
                 }
                 else if (boss.IsDead)
@@ -521,7 +521,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
                     m_BossBeaten = true;
 
                     boss.ReportBossFight();
-                    m_BossKilled();
+                    m_BossKilled.Invoke();
                 }                
             }
             else
@@ -579,7 +579,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
             MonoSingleton<GameManager>.Instance.m_GameUI.SetBossUI(false);
         }
 
-        ExitBossWave();
+        ExitBossWave.Invoke();
 
         m_FaceEnd = new FaceEnd
         {
@@ -607,7 +607,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
         MonoSingleton<PowerUpsManager>.Instance.ResumePowerUps();
         m_WavePacketIndex = 0;
 
-        EnterMegaBossWave();
+        EnterMegaBossWave.Invoke();
     }
 
     private void OnUpdateMegaBoss()
@@ -649,7 +649,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
             MonoSingleton<GameManager>.Instance.m_GameUI.SetBossUI(false);
         }
 
-        ExitMegaBossWave();
+        ExitMegaBossWave.Invoke();
     }
 
     //============================================================//
@@ -680,7 +680,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
     //============================================================//
     private void OnEnterDestroyObjects()
     {
-        OnWavesEnded();
+        OnWavesEnded.Invoke();
 
         m_IsShowingObjectiveCompleteScreen = false;
 
@@ -697,7 +697,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
             yield return null;
         }
 
-        OnStateDestroyObjects();
+        OnStateDestroyObjects.Invoke();
         MonoSingleton<GameManager>.Instance.m_GameUI.SetHud(EHudState.Hidden);
         MonoSingleton<GameManager>.Instance.m_UpgradeScreen.Out();
         

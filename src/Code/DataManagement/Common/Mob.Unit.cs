@@ -25,7 +25,7 @@ public struct MobUnit
     private static readonly string[] NEW_LETTERS = new string[] { "mL", "L", "kL" };
 
 
-    public MobUnit(double aValue, int aUnit)
+    public MobUnit(double aValue, int aUnit = 0)
     {
         if (!m_IsLoaded)
         {
