@@ -13,11 +13,11 @@ public class FallthroughUiManager : MonoSingleton<FallthroughUiManager>
         UICamera.fallThrough = gameObject;
     }
 
-    private List<Registration> m_Listeners = new List<Registration>();
+    private List<MobsEvent.Registration> m_Listeners = new List<MobsEvent.Registration>();
 
     public void AddListener(Action aAction, Component aComponent)
     {
-        m_Listeners.Add(new Registration
+        m_Listeners.Add(new MobsEvent.Registration
         {
             m_Component = aComponent,
             m_Action = aAction

@@ -38,11 +38,11 @@ public class BubbleTextScreen : BaseBubbleScreen
 		m_Info = (BubbleScreenManager.TextBubbleInfo)a_Infos;
 		m_MaxSlides = m_Info.m_Texts.Length;
 
-		m_Content.parent = (m_Info.m_Position == BubblePosition.TOP) ? m_ContainerTop:m_ContainerBottom;
+		m_Content.parent = (m_Info.m_Position == TextBubblePosition.Top) ? m_ContainerTop:m_ContainerBottom;
 		m_Content.localPosition = Vector3.zero;
-		m_ContentName.parent = (m_Info.m_Position == BubblePosition.TOP) ? m_ContainerTop : m_ContainerBottom;
+		m_ContentName.parent = (m_Info.m_Position == TextBubblePosition.Top) ? m_ContainerTop : m_ContainerBottom;
 		m_ContentName.localPosition = Vector3.zero;
-		m_Fairy.parent = (m_Info.m_Position == BubblePosition.TOP) ? m_ContainerTop : m_ContainerBottom;
+		m_Fairy.parent = (m_Info.m_Position == TextBubblePosition.Top) ? m_ContainerTop : m_ContainerBottom;
 		m_Fairy.localPosition = new Vector3(-882f, 139f);
 
 		base.OnShowPopup(a_Infos);

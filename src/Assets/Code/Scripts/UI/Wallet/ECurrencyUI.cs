@@ -1,0 +1,11 @@
+/// <summary>
+/// The currency a wallet shows.
+/// </summary>
+public enum ECurrencyUI
+{
+	NONE,
+	JUICE,
+	HARD_CURRENCY,
+	RELIC,
+	STAR
+}
