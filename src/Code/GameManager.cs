@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using FrimaEngine;
-using AllalorAnalytics;
 using DG.Tweening;
 using UnityStandardAssets.ImageEffects;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CMTE;
 using System.Collections.Generic;
 
 public class FlameThrowerMonster : InterractiveObject

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using UnityEngine;
 using FrimaEngine;
-using FrimaEngine.CommonInterface;
 
 [System.Serializable]
 public class FTUEPlanet1Boss : UnityBehaviour, FTUE

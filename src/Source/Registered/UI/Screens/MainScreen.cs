@@ -1,5 +1,4 @@
 using System;
-using TelleVia;
 using FrimaEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Frima;
 using FrimaEngine;
 using System;
 using System.Collections.Generic;
