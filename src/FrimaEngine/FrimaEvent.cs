@@ -55,17 +55,18 @@ namespace FrimaEngine
 	}
 
 	/// <summary>
-	/// An event with one argument: handlers are added with += and removed with -= (on a null
-	/// event too), a handler is held once, and Invoke runs them.
+	/// An event with one argument, as FrimaEvent.
 	/// </summary>
-	[Serializable]
-	public class FrimaEvent<T>
+	public struct FrimaEvent<T>
 	{
-		private readonly List<Action<T>> m_Actions = new List<Action<T>>();
+		private List<Action<T>> m_Actions;
 
 		public static FrimaEvent<T> operator +(FrimaEvent<T> aEvent, Action<T> aAction)
 		{
-			aEvent = aEvent ?? new FrimaEvent<T>();
+			if (aEvent.m_Actions == null)
+			{
+				aEvent.m_Actions = new List<Action<T>>();
+			}
 			if (aAction != null && !aEvent.m_Actions.Contains(aAction))
 			{
 				aEvent.m_Actions.Add(aAction);
@@ -75,7 +76,7 @@ namespace FrimaEngine
 
 		public static FrimaEvent<T> operator -(FrimaEvent<T> aEvent, Action<T> aAction)
 		{
-			if (aEvent != null)
+			if (aEvent.m_Actions != null)
 			{
 				aEvent.m_Actions.Remove(aAction);
 			}
@@ -84,29 +85,30 @@ namespace FrimaEngine
 
 		public void Invoke(T aArg)
 		{
+			if (m_Actions == null)
+			{
+				return;
+			}
 			foreach (Action<T> action in m_Actions.ToArray())
 			{
 				action(aArg);
 			}
 		}
-
-		public void Clear()
-		{
-			m_Actions.Clear();
-		}
 	}
 
 	/// <summary>
-	/// An event with two arguments, as FrimaEvent&lt;T&gt;.
+	/// An event with two arguments, as FrimaEvent.
 	/// </summary>
-	[Serializable]
-	public class FrimaEvent<T1, T2>
+	public struct FrimaEvent<T1, T2>
 	{
-		private readonly List<Action<T1, T2>> m_Actions = new List<Action<T1, T2>>();
+		private List<Action<T1, T2>> m_Actions;
 
 		public static FrimaEvent<T1, T2> operator +(FrimaEvent<T1, T2> aEvent, Action<T1, T2> aAction)
 		{
-			aEvent = aEvent ?? new FrimaEvent<T1, T2>();
+			if (aEvent.m_Actions == null)
+			{
+				aEvent.m_Actions = new List<Action<T1, T2>>();
+			}
 			if (aAction != null && !aEvent.m_Actions.Contains(aAction))
 			{
 				aEvent.m_Actions.Add(aAction);
@@ -116,7 +118,7 @@ namespace FrimaEngine
 
 		public static FrimaEvent<T1, T2> operator -(FrimaEvent<T1, T2> aEvent, Action<T1, T2> aAction)
 		{
-			if (aEvent != null)
+			if (aEvent.m_Actions != null)
 			{
 				aEvent.m_Actions.Remove(aAction);
 			}
@@ -125,6 +127,10 @@ namespace FrimaEngine
 
 		public void Invoke(T1 aArg1, T2 aArg2)
 		{
+			if (m_Actions == null)
+			{
+				return;
+			}
 			foreach (Action<T1, T2> action in m_Actions.ToArray())
 			{
 				action(aArg1, aArg2);
@@ -133,16 +139,18 @@ namespace FrimaEngine
 	}
 
 	/// <summary>
-	/// An event with three arguments, as FrimaEvent&lt;T&gt;.
+	/// An event with three arguments, as FrimaEvent.
 	/// </summary>
-	[Serializable]
-	public class FrimaEvent<T1, T2, T3>
+	public struct FrimaEvent<T1, T2, T3>
 	{
-		private readonly List<Action<T1, T2, T3>> m_Actions = new List<Action<T1, T2, T3>>();
+		private List<Action<T1, T2, T3>> m_Actions;
 
 		public static FrimaEvent<T1, T2, T3> operator +(FrimaEvent<T1, T2, T3> aEvent, Action<T1, T2, T3> aAction)
 		{
-			aEvent = aEvent ?? new FrimaEvent<T1, T2, T3>();
+			if (aEvent.m_Actions == null)
+			{
+				aEvent.m_Actions = new List<Action<T1, T2, T3>>();
+			}
 			if (aAction != null && !aEvent.m_Actions.Contains(aAction))
 			{
 				aEvent.m_Actions.Add(aAction);
@@ -152,7 +160,7 @@ namespace FrimaEngine
 
 		public static FrimaEvent<T1, T2, T3> operator -(FrimaEvent<T1, T2, T3> aEvent, Action<T1, T2, T3> aAction)
 		{
-			if (aEvent != null)
+			if (aEvent.m_Actions != null)
 			{
 				aEvent.m_Actions.Remove(aAction);
 			}
@@ -161,6 +169,10 @@ namespace FrimaEngine
 
 		public void Invoke(T1 aArg1, T2 aArg2, T3 aArg3)
 		{
+			if (m_Actions == null)
+			{
+				return;
+			}
 			foreach (Action<T1, T2, T3> action in m_Actions.ToArray())
 			{
 				action(aArg1, aArg2, aArg3);

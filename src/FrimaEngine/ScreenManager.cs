@@ -234,6 +234,17 @@ namespace FrimaEngine
 			return StartCoroutine(LoadLevel(aLevel, false));
 		}
 
+		/// <summary>Changes to the level (scene) named by the asset reference.</summary>
+		public Coroutine ChangeLevel(RData aLevel)
+		{
+			return ChangeLevel(aLevel.name);
+		}
+
+		public Coroutine ChangeLevelWithoutTransition(RData aLevel)
+		{
+			return ChangeLevelWithoutTransition(aLevel.name);
+		}
+
 		// Loads the scene behind the transition screen when asked, keeping the screens
 		// (the ScreenManager is kept across levels).
 		private IEnumerator LoadLevel(string aLevel, bool aWithTransition)

@@ -203,7 +203,7 @@ using UnityEngine;
         m_PrecomputedBuffMultiplier[buff.m_AffectedCurveId][buff.m_AffectedCurveProperty] += FormulaManager.Instance.GetFloatValue(buff.m_CurveId, ECurveProperty.MULTIPLIER, entry.Value);
       }
 
-      OnBuffRefreshed();
+      OnBuffRefreshed.Invoke();
     }
 
 
@@ -390,7 +390,7 @@ using UnityEngine;
 
       SaveManager.Instance.Save(this);
 
-      OnBuffUnlocked(aBuff);
+      OnBuffUnlocked.Invoke(aBuff);
     }
 
     /**
@@ -486,7 +486,7 @@ using UnityEngine;
 
       SaveManager.Instance.Save(this);
 
-      OnBuffUpgraded();
+      OnBuffUpgraded.Invoke();
       return true;
     }
 

@@ -92,7 +92,7 @@ public class IAPManager : MonoSingleton<IAPManager>, IStoreListener, ISavable {
 		if(!MonoSingleton<SaveManager>.Instance.Load(this)) {
 			MonoSingleton<SaveManager>.Instance.Reset(this);
 		}
-		OnReadyEvent();
+		OnReadyEvent.Invoke();
 	}
 	
 	public void OnInitializeFailed(InitializationFailureReason error) {

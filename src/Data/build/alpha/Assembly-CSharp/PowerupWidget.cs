@@ -256,7 +256,7 @@ public class PowerupWidget : MonoBehaviour
 				if (!MonoSingleton<UpgradeManager>.Instance.UpgradeIsUnlocked(powerUp.m_CurveId))
 				{
 					MonoSingleton<GameManager>.Instance.m_UpgradeScreen.SetPanelOpenState(true, UpgradeScreen.UpgradeSection.PowerUps);
-					MonoSingleton<GameManager>.Instance.m_OnFirstUnlockPowerUp(powerUp.m_CurveId);
+					MonoSingleton<GameManager>.Instance.m_OnFirstUnlockPowerUp.Invoke(powerUp.m_CurveId);
 				}
 				else if (MonoSingleton<PowerUpsManager>.Instance.CanActivatePowerUp(m_PowerUpType))
 				{

@@ -139,7 +139,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 		AddToShow(createdPopup);
 	}
 	
-	public void ShowGenericOkPopup(string aTitle, string aMessage, string aButtonText, Action aAnswerCallback, Action<GenericOkPopup> aPopupReadyCallback)
+	public void ShowGenericOkPopup(string aTitle, string aMessage, string aButtonText, Action aAnswerCallback = null, Action<GenericOkPopup> aPopupReadyCallback = null)
 	{	
 		object[] initObjects = new object[] {aTitle, aMessage, aButtonText, aAnswerCallback};
 		
@@ -194,7 +194,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 		AddToShow(createdPopup);
 	}
 
-	public void ShowYesNoPopup(string aTitle, string aMessage, string aSubMessage, string aYes, string aNo, Action aYesCallback, Action aNoCallback, Action aPopupReadyCallback, bool aIsHard = false)
+	public void ShowYesNoPopup(string aTitle, string aMessage, string aSubMessage, string aYes, string aNo, Action aYesCallback, Action aNoCallback = null, Action aPopupReadyCallback = null, bool aIsHard = false)
 	{
 		object[] initObjects = new object[] {aTitle, aMessage, aSubMessage, aYes, aNo, aYesCallback, aNoCallback, aIsHard};
 		
@@ -237,7 +237,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 		AddToShow(createdPopup);
 	}
 
-	public void ShowNotEnoughHCPopup(string aTitle, string aMessage, string aSubMessage, string aYes, string aNo, Action aYesCallback, Action aNoCallback, Action aPopupReadyCallback)
+	public void ShowNotEnoughHCPopup(string aTitle, string aMessage, string aSubMessage, string aYes, string aNo, Action aYesCallback, Action aNoCallback, Action aPopupReadyCallback = null)
 	{
 		object[] initObjects = new object[] {aTitle, aMessage, aSubMessage, aYes, aNo, aYesCallback, aNoCallback, true};
 
