@@ -28,7 +28,7 @@ public struct MobsEvent
         }
     }
 
-    public void Register(System.Action aAction, Component aComponent)
+    public void Register(System.Action aAction, Component aComponent = null)
     {
         for (int i = 0; i < Actions.Count; ++i)
         {

@@ -93,13 +93,13 @@ namespace UnityEngine
 			set { SetActive(value); }
 		}
 
-		public void SetActive(bool aValue)
+		public void SetActive(bool value)
 		{
-			if (m_ActiveSelf == aValue)
+			if (m_ActiveSelf == value)
 			{
 				return;
 			}
-			m_ActiveSelf = aValue;
+			m_ActiveSelf = value;
 			RefreshActiveState();
 		}
 

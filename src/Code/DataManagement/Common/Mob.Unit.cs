@@ -377,6 +377,11 @@ public struct MobUnit
         return (float)m_Value * Mathf.Pow(1000, m_Unit);
     }
 
+    public static explicit operator double(MobUnit aValue)
+    {
+        return aValue.m_Value * Math.Pow(1000, aValue.m_Unit);
+    }
+
     public static implicit operator MobUnit(double aValue)
     {
         return UpdateUnitScale(aValue, 0);

@@ -122,15 +122,15 @@ public class IAPManager : MonoSingleton<IAPManager>, IStoreListener, ISavable {
 		}
 		MonoSingleton<SaveManager>.Instance.Save(this);
 		m_BuyingItem = string.Empty;
-		OnPurchaseEvent(true, prodId);
-		OnPurchaseEventValidated(true, prodId);
+		OnPurchaseEvent.Invoke(true, prodId);
+		OnPurchaseEventValidated.Invoke(true, prodId);
 		return PurchaseProcessingResult.Complete;
 	}
 	
 	public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
 	{
-		OnPurchaseEvent(false, string.Empty);
-		OnPurchaseEventValidated(false, string.Empty);
+		OnPurchaseEvent.Invoke(false, string.Empty);
+		OnPurchaseEventValidated.Invoke(false, string.Empty);
 	}
 	
 	#endregion

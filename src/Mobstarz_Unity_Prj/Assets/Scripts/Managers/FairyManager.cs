@@ -312,7 +312,7 @@ public class FairyManager : AbstractManager<FairyManager>
                 }
 
                 // Adjust to player speed
-                PowerUpCDResetPerk resetCDPerk = PerkManager.Instance.GetPerkFromPowerUp((this.m_FairyBonuses[i] as ResetCDFairyBonus).m_PowerUpType);
+                PowerUpCDResetPerk resetCDPerk = PerkManager.Instance.GetPerkFromPowerUp(PowerUpsManager.Instance.GetCurve((this.m_FairyBonuses[i] as ResetCDFairyBonus).m_PowerUpType));
                 if (resetCDPerk != null)
                 {
                     m_FairyBonuses[i].m_RandomWeight *= 1f - resetCDPerk.GetCurrentPriceRatioNormalized();

@@ -72,7 +72,7 @@ public class MainScreen : UIScreen
 		{
 			UniRate.Instance.ShowPrompt();
 		}
-		MonoSingleton<MusicManager>.Instance.ChangeMusicMode(MusicMode.MainMenu, replay: false);
+		MonoSingleton<MusicManager>.Instance.ChangeMusicMode(MusicMode.MainMenu, false);
 		ForceShowNews();
 	}
 

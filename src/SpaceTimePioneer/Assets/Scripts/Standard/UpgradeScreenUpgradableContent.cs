@@ -27,7 +27,7 @@ public class UpgradeScreenUpgradableContent : UpgradeScreenBaseContent
 			FingerScreenInfo lInfo = new FingerScreenInfo(EFingerType.PointingFinger, GameManager.Instance.m_UpgradeScreen.CurrentScrollList.m_Cam, lElementToAttach, -135, false);
 			
             ScreenManager.Layer lRewardLayer = ScreenManager.Instance.GetLayerByName("FaceSelector");
-            ScreenManagerMobs.Instance.ShowScreen(EScreen.FingerScreen.GetValue(), lInfo, lRewardLayer);
+            ScreenManagerMobs.Instance.ShowScreen(ScreenEnumMapper.GetValue(EScreen.FingerScreen), lInfo, lRewardLayer);
         }
 
 		if(m_EventDelegate == null)
@@ -42,7 +42,7 @@ public class UpgradeScreenUpgradableContent : UpgradeScreenBaseContent
 	{
 		if (m_UpgradeData.m_ShowFinger)
 		{
-			ScreenManagerMobs.Instance.HideScreen(EScreen.FingerScreen.GetValue());
+			ScreenManagerMobs.Instance.HideScreen(ScreenEnumMapper.GetValue(EScreen.FingerScreen));
 		}
 
 		m_Button.onClick.Remove(m_EventDelegate);
@@ -54,7 +54,7 @@ public class UpgradeScreenUpgradableContent : UpgradeScreenBaseContent
 	{
 		if (m_UpgradeData.m_ShowFinger)
 		{
-			ScreenManagerMobs.Instance.HideScreen(EScreen.FingerScreen.GetValue());
+			ScreenManagerMobs.Instance.HideScreen(ScreenEnumMapper.GetValue(EScreen.FingerScreen));
 		}
 
 		base.OnPool();
@@ -64,7 +64,7 @@ public class UpgradeScreenUpgradableContent : UpgradeScreenBaseContent
 	{
 		if (m_UpgradeData.m_ShowFinger)
 		{
-			ScreenManagerMobs.Instance.HideScreen(EScreen.FingerScreen.GetValue());
+			ScreenManagerMobs.Instance.HideScreen(ScreenEnumMapper.GetValue(EScreen.FingerScreen));
 		}
 
 		base.OnButtonClick();

@@ -68,7 +68,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 		AddToShow(createdPopup);
 	}
 	
-	public void ShowFairyVideoCurrencyPopup(Action<bool> aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback)
+	public void ShowFairyVideoCurrencyPopup(Action<bool> aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback = null)
 	{
 		RData popupRData = EPopupEnumMapper.Value[EPopup.FairyVideoCurrency];
 		object[] initObjects = new object[] {aFairyBonus, aAnswerCallback};
@@ -80,7 +80,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 		AddToShow(createdPopup);
 	}
 	
-	public void ShowFairyVideoPowerupPopup(Action<bool> aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback)
+	public void ShowFairyVideoPowerupPopup(Action<bool> aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback = null)
 	{
 		RData popupRData = EPopupEnumMapper.Value[EPopup.FairyVideoPowerUp];
 		object[] initObjects = new object[] {aFairyBonus, aAnswerCallback};
@@ -92,7 +92,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 		AddToShow(createdPopup);
 	}
 	
-	public void ShowFairyRewardCurrencyPopup(Action aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback)
+	public void ShowFairyRewardCurrencyPopup(Action aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback = null)
 	{
 		RData popupRData = EPopupEnumMapper.Value[EPopup.FairyRewardCurrency];
 		object[] initObjects = new object[] {aFairyBonus, aAnswerCallback};
@@ -104,7 +104,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 		AddToShow(createdPopup);
 	}
 	
-	public void ShowFairyRewardPowerupPopup(Action aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback)
+	public void ShowFairyRewardPowerupPopup(Action aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback = null)
 	{
 		RData popupRData = EPopupEnumMapper.Value[EPopup.FairyRewardPowerUp];
 		object[] initObjects = new object[] {aFairyBonus, aAnswerCallback};
@@ -116,7 +116,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 		AddToShow(createdPopup);
 	}
 
-	public void ShowFairyPromoPopup(Action aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback)
+	public void ShowFairyPromoPopup(Action aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback = null)
 	{
 		RData popupRData = EPopupEnumMapper.Value[EPopup.FairyPromo];
 		object[] initObjects = new object[] {aFairyBonus, aAnswerCallback};

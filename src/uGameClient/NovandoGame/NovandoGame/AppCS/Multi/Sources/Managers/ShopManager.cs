@@ -528,7 +528,7 @@ public class ShopManager : MonoSingleton<ShopManager>, ISavable
 		{
             if (!item.Value.mPurchased)
             {
-                retVal.Add(item);
+                retVal.Add(item.Key, item.Value);
             }
 		}
 
