@@ -76,6 +76,17 @@ public struct PlayerProgression
 		return !(a1 == a2);
 	}
 
+	/// <summary>Later in the game: a higher face level, or the boss after the faces of the same level.</summary>
+	public static bool operator >(PlayerProgression a1, PlayerProgression a2)
+	{
+		return a1.ToFaceLevel() > a2.ToFaceLevel() || (a1.ToFaceLevel() == a2.ToFaceLevel() && a1.m_IsBoss && !a2.m_IsBoss);
+	}
+
+	public static bool operator <(PlayerProgression a1, PlayerProgression a2)
+	{
+		return a2 > a1;
+	}
+
 	public override string ToString()
 	{
 		return "Planet " + m_PlanetNumber + (m_IsBoss ? " boss" : " face " + m_FaceNumber);
