@@ -31,7 +31,7 @@ public class ApplicationVersion
                       m_PatchVersion.ToString();
     }
 
-    public bool IsVersion(int a_GameVersion, int a_Major, int a_Minor, int a_Patch)
+    public bool IsVersion(int a_GameVersion, int a_Major, int a_Minor = 0, int a_Patch = 0)
     {
         return m_GameVersion == a_GameVersion &&
                m_MajorVersion == a_Major &&

@@ -123,14 +123,14 @@ public class IAPManager : MonoSingleton<IAPManager>, IStoreListener, ISavable {
 		MonoSingleton<SaveManager>.Instance.Save(this);
 		m_BuyingItem = string.Empty;
 		OnPurchaseEvent.Invoke(true, prodId);
-		OnPurchaseEventValidated.Invoke(true, prodId);
+		OnPurchaseEventValidated(true, prodId);
 		return PurchaseProcessingResult.Complete;
 	}
 	
 	public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
 	{
 		OnPurchaseEvent.Invoke(false, string.Empty);
-		OnPurchaseEventValidated.Invoke(false, string.Empty);
+		OnPurchaseEventValidated(false, string.Empty);
 	}
 	
 	#endregion

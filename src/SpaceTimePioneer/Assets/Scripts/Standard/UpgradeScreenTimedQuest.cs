@@ -72,7 +72,7 @@ public class UpgradeScreenTimedQuest : UpgradeScreenBaseContent
             FingerScreenInfo lInfo = new FingerScreenInfo(EFingerType.PointingFinger, GameManager.Instance.m_UpgradeScreen.CurrentScrollList.m_Cam, lElementToAttach, -135, false);
 
 			ScreenManager.Layer lRewardLayer = ScreenManager.Instance.GetLayerByName("Options");
-            ScreenManagerMobs.Instance.ShowScreen(EScreen.FingerScreen.GetValue(), lInfo, lRewardLayer);
+            ScreenManagerMobs.Instance.ShowScreen(ScreenEnumMapper.GetValue(EScreen.FingerScreen), lInfo, lRewardLayer);
 
             m_IsFingerDisplayed = true;
             m_ScrollData.m_ShowFinger = false;
@@ -179,7 +179,7 @@ public class UpgradeScreenTimedQuest : UpgradeScreenBaseContent
 
         if(m_IsFingerDisplayed)
         {
-            ScreenManagerMobs.Instance.HideScreen(EScreen.FingerScreen.GetValue());
+            ScreenManagerMobs.Instance.HideScreen(ScreenEnumMapper.GetValue(EScreen.FingerScreen));
             m_IsFingerDisplayed = false;
         }
         
@@ -231,7 +231,7 @@ public class UpgradeScreenTimedQuest : UpgradeScreenBaseContent
 
         if(m_IsFingerDisplayed)
         {
-            ScreenManagerMobs.Instance.HideScreen(EScreen.FingerScreen.GetValue());
+            ScreenManagerMobs.Instance.HideScreen(ScreenEnumMapper.GetValue(EScreen.FingerScreen));
             m_IsFingerDisplayed = false;
         }
         
