@@ -3,10 +3,11 @@ using FrimaEngine;
 using UnityEngine;
 
 /// <summary>
-/// A status effect of a mob (burning, frozen, afraid...): a behaviour of the mob that sets its status flag
-/// while attached, runs UpdateStatusEffect every m_UpdateTimer seconds (spreading to nearby mobs when
-/// contagious), may drain the mob's juice, and ends by itself after m_StatusEndTimer seconds (never when
-/// negative), killing the mob if m_DieAfterEffect.
+/// A status that a mob carries for a while (its flag in the mob's status, its FX on the mob):
+/// attached by Mob.AddStatusEffect, ticked by the mob each frame, it runs UpdateStatusEffect every
+/// m_UpdateTimer seconds (spreading to nearby mobs when contagious), drains the mob's juice when
+/// it says so and ends after m_StatusEndTimer seconds (never when negative), killing the mob when
+/// m_DieAfterEffect is set.
 /// </summary>
 public class BaseStatusEffect : BaseBehavior
 {
@@ -18,7 +19,7 @@ public class BaseStatusEffect : BaseBehavior
 
 	protected float m_StatusEndTimer = -1.0f;
 	protected float m_StatusEndTime;
-	protected float m_UpdateTimer = 1.0f;
+	protected float m_UpdateTimer;
 	protected float m_UpdateTime;
 
 	protected bool m_IsContagious;
@@ -32,32 +33,28 @@ public class BaseStatusEffect : BaseBehavior
 	protected bool m_DieAfterEffect;
 	protected bool m_Curable;
 
+	private FXManager.FXData m_FXData;
+
 	#endregion
 
 	#region Properties
-
-	/// <summary>How many mobs this effect (and the one that spread it) already spread to.</summary>
-	public int MobSpread
-	{
-		get { return m_MobSpread; }
-		set { m_MobSpread = value; }
-	}
-
-	/// <summary>The animation the mob plays while this effect moves it.</summary>
-	public MobAnimation CurrentMobAnimation
-	{
-		get { return m_MobAnimation; }
-		set { m_MobAnimation = value; }
-	}
 
 	public MobStatus Status
 	{
 		get { return m_Status; }
 	}
 
-	public bool Curable
+	// Number of mobs that this effect's chain of spreading already reached
+	public int MobSpread
 	{
-		get { return m_Curable; }
+		get { return m_MobSpread; }
+		set { m_MobSpread = value; }
+	}
+
+	public MobAnimation CurrentMobAnimation
+	{
+		get { return m_MobAnimation; }
+		set { m_MobAnimation = value; }
 	}
 
 	#endregion
@@ -66,21 +63,16 @@ public class BaseStatusEffect : BaseBehavior
 
 	public override void OnBehaviorAttached()
 	{
-		if (m_Attached)
-		{
-			return;
-		}
-
 		base.OnBehaviorAttached();
 
-		EMobStatus.AddFlag(ref m_Mob.m_MobStatus, m_Status);
 		m_StatusEndTime = 0.0f;
 		m_UpdateTime = 0.0f;
 		m_MobSpread = 0;
+		EMobStatus.AddFlag(ref m_Mob.m_MobStatus, m_Status);
 
 		if (m_FX != EFX.NONE && MonoSingleton<FXManager>.IsInstantiated)
 		{
-			MonoSingleton<FXManager>.Instance.SpawnFX(m_FX, m_Mob.m_Position, m_Mob.transform);
+			m_FXData = MonoSingleton<FXManager>.Instance.SpawnFX(m_FX, m_Mob.m_Position, m_Mob.transform);
 		}
 	}
 
@@ -89,8 +81,90 @@ public class BaseStatusEffect : BaseBehavior
 		if (m_Attached)
 		{
 			Clean();
-			base.OnBehaviorDetached();
 		}
+		base.OnBehaviorDetached();
+	}
+
+	public override void OnBehaviorTick()
+	{
+		base.OnBehaviorTick();
+		if (!m_Attached)
+		{
+			return;
+		}
+
+		float dt = Time.deltaTime;
+		m_StatusEndTime += dt;
+
+		if (m_UpdateTimer > 0.0f)
+		{
+			m_UpdateTime += dt;
+			if (m_UpdateTime >= m_UpdateTimer)
+			{
+				m_UpdateTime -= m_UpdateTimer;
+				UpdateStatusEffect();
+			}
+		}
+
+		if (m_RemoveHPPercentPerSec > 0.0f && !m_Mob.Dying)
+		{
+			m_Mob.RemoveJuice(m_Mob.TotalJuice * (m_RemoveHPPercentPerSec * dt), EQuestRestriction.MONSTERS_ONLY);
+		}
+
+		if (m_Attached && m_StatusEndTimer >= 0.0f && m_StatusEndTime >= m_StatusEndTimer)
+		{
+			OnStatusEffectEnd();
+		}
+	}
+
+	// Runs every m_UpdateTimer seconds: a contagious effect passes to the mobs around
+	protected virtual void UpdateStatusEffect()
+	{
+		if (!m_IsContagious || m_MobSpread >= m_MaxMobSpread || m_GridManager == null || m_Mob.m_RegisteredGridTile == null)
+		{
+			return;
+		}
+
+		List<Mob> surroundingMobs = m_GridManager.GetSurroundingMobs(m_Mob, m_GridManager.WorldToGrid(m_SpreadRange), true);
+		for (int i = 0; i < surroundingMobs.Count && m_MobSpread < m_MaxMobSpread; ++i)
+		{
+			Mob mob = surroundingMobs[i];
+			if (!mob.Dying && !mob.HasMobStatus(m_EffectToPropagate) && Random.value <= m_ChanceToSpread)
+			{
+				SpreadEffectOnMob(mob);
+			}
+		}
+	}
+
+	// Gives the propagated status to a mob; returns the effect it got (null when it resisted)
+	protected virtual BaseStatusEffect SpreadEffectOnMob(Mob aMob)
+	{
+		BaseStatusEffect effect = aMob.AddStatusEffect(m_EffectToPropagate);
+		if (effect != null)
+		{
+			m_MobSpread++;
+		}
+		return effect;
+	}
+
+	protected virtual void OnStatusEffectEnd()
+	{
+		if (m_DieAfterEffect)
+		{
+			m_Mob.Kill(EQuestRestriction.MONSTERS_ONLY);
+		}
+		else
+		{
+			m_Mob.RemoveStatusEffect(m_Status);
+		}
+	}
+
+	public virtual void OnFingerProximity(float aWorldDistance, bool aHasKillMob)
+	{
+	}
+
+	public virtual void OnKillMob(bool aFromFinger)
+	{
 	}
 
 	protected override void RegisterToMob()
@@ -112,93 +186,15 @@ public class BaseStatusEffect : BaseBehavior
 		{
 			EMobStatus.RemoveFlag(ref m_Mob.m_MobStatus, m_Status);
 		}
+		if (m_FXData != null)
+		{
+			if (MonoSingleton<FXManager>.IsInstantiated)
+			{
+				MonoSingleton<FXManager>.Instance.PoolFx(m_FXData.fx);
+			}
+			m_FXData = null;
+		}
 		base.Clean();
-	}
-
-	public override void OnBehaviorTick()
-	{
-		base.OnBehaviorTick();
-		if (!m_Attached || m_Mob == null)
-		{
-			return;
-		}
-
-		float deltaTime = Time.deltaTime;
-		m_StatusEndTime += deltaTime;
-
-		if (m_RemoveHPPercentPerSec > 0.0f && !m_Mob.Dying)
-		{
-			if (m_Mob.RemoveJuice(m_Mob.MaxJuice * (m_RemoveHPPercentPerSec * deltaTime), EQuestRestriction.MONSTERS_ONLY, ECurveId.INVALID_ALL))
-			{
-				return;
-			}
-		}
-
-		m_UpdateTime += deltaTime;
-		if (m_UpdateTime >= m_UpdateTimer)
-		{
-			m_UpdateTime -= m_UpdateTimer;
-			UpdateStatusEffect();
-		}
-
-		if (m_Attached && m_StatusEndTimer >= 0.0f && m_StatusEndTime >= m_StatusEndTimer)
-		{
-			OnStatusEffectEnd();
-		}
-	}
-
-	#endregion
-
-	#region Status effect
-
-	/// <summary>Runs every m_UpdateTimer seconds: a contagious effect spreads to the mobs around.</summary>
-	protected virtual void UpdateStatusEffect()
-	{
-		if (!m_IsContagious || m_MobSpread >= m_MaxMobSpread || m_GridManager == null)
-		{
-			return;
-		}
-
-		List<Mob> surroundingMobs = m_GridManager.GetSurroundingMobs(m_Mob, m_GridManager.WorldToGrid(m_SpreadRange), true);
-		if (surroundingMobs == null)
-		{
-			return;
-		}
-
-		for (int i = 0; i < surroundingMobs.Count && m_MobSpread < m_MaxMobSpread; i++)
-		{
-			Mob mob = surroundingMobs[i];
-			if (!mob.Dying && !mob.HasMobStatus(m_EffectToPropagate) && Random.Range(0.0f, 1.0f) <= m_ChanceToSpread)
-			{
-				m_MobSpread++;
-				SpreadEffectOnMob(mob);
-			}
-		}
-	}
-
-	protected virtual BaseStatusEffect SpreadEffectOnMob(Mob aMob)
-	{
-		return aMob.AddStatusEffect(m_EffectToPropagate);
-	}
-
-	/// <summary>The effect's time is over: it leaves the mob, which dies if the effect says so.</summary>
-	protected virtual void OnStatusEffectEnd()
-	{
-		Mob mob = m_Mob;
-		bool die = m_DieAfterEffect;
-		mob.RemoveStatusEffect(m_Status);
-		if (die)
-		{
-			mob.Kill(EQuestRestriction.MONSTERS_ONLY, ECurveId.INVALID_ALL);
-		}
-	}
-
-	public virtual void OnKillMob(bool aFromFinger)
-	{
-	}
-
-	public virtual void OnFingerProximity(float aWorldDistance, bool aHasKillMob)
-	{
 	}
 
 	#endregion

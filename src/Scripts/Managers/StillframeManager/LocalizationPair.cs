@@ -1,5 +1,5 @@
 /// <summary>
-/// A localized string that a config names: its section and key.
+/// A localized string named by its section and its id.
 /// </summary>
 [System.Serializable]
 public class LocalizationPair
