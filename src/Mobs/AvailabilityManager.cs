@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
 
-using Snowstorm.Versioning;
 using frima.common.patterns;
 using com.garrarel.snowstorm.template;
 using com.garrarel.mobs;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.IO;
 using FrimaEngine;
-using Snowstorm.Extensions;
 
 [System.Serializable]
 public class FTUEWaitForFace6 : FTUEBaseStep, FTUE

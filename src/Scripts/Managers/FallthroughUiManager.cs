@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using FrimaEngine;
 using FrimaTools;
-using Snowstorm.Debugging;
 
 [FrimaManager]
 public class FallthroughUiManager : MonoSingleton<FallthroughUiManager>

@@ -8,7 +8,9 @@ public enum PrestigeChoiceFTUEStep
 	INVALID = -1,
 	INTRO,
 	STATES,
-	PLANETS
+	PLANETS,
+	TEACH_PLANET = STATES,
+	TEACH_JUICEBAX = PLANETS
 };
 
 public class FTUEPrestigeChoice : FTUEBaseStep, FTUE

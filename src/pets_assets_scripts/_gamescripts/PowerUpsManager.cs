@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using DG.Tweening;
-using Snowstorm.Common;
 using FrimaEngine;
 using UnityEngine;
-using Snowstorm.Serialization.Amf;
-using Snowstorm.Versioning;
-using Snowstorm.Extensions;
 
 [FrimaManager]
 public class PowerUpsManager : MonoSingleton<PowerUpsManager>, ISavable

@@ -1,5 +1,4 @@
 using FrimaEngine;
-using Snowstorm.Versioning.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;

@@ -1,6 +1,5 @@
 using FrimaEngine;
 using Pelrotix.Impl.Json;
-using Pelrotix.Logging;
  	 	 
 using System;
 using System.Collections.Generic;

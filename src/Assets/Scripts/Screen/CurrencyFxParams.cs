@@ -6,7 +6,7 @@ using UnityEngine;
 /// wallet), the screen point it starts from instead of the screen's centre, whether it is drawn
 /// above everything, and what to call when it arrives.
 /// </summary>
-public class CurrencyFxParams
+public struct CurrencyFxParams
 {
 	public WalletType MWalletType { get; set; }
 	public Action m_Callback;

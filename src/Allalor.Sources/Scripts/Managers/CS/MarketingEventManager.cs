@@ -4,10 +4,7 @@ using frima.common.patterns;
 using com.garrarel.mobs.module.availability.template;
 using com.garrarel.mobs.module.eventmobs.template;
 using com.garrarel.mobs.module.planet;
-using com.garrarel.snowstorm.extensions.enums;
-using com.garrarel.snowstorm.extensions.logic;
 using com.garrarel.snowstorm.template;
-using com.garrarel.snowstorm.user;
 
 using System.Collections.Generic;
 using System.Collections;

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using com.garrarel.mobs.module.inventory.template;
 using com.garrarel.mobs.module.shop.template;
-using com.garrarel.mobs.module.stat.impl;
-using com.garrarel.mobs.module.stat.template;
 using com.garrarel.snowstorm.template;
 using FrimaEngine;
 using FrimaTools;

@@ -1,3 +1,4 @@
+using frima.common.patterns;
 using System;
 using System.Collections.Generic;
 using com.garrarel.mobs.module.clientenum;

@@ -20,12 +20,12 @@ public class AdsScreen : FrimaEngine.UIScreen
 
     public void OnClickSendViewButton()
     {
-        ABTestService.RecordEvent("ALPHA_TEST_VIEW_EVENT");
+        PelrotixAPI.ABTestService.RecordEvent("ALPHA_TEST_VIEW_EVENT");
     }
 
     public void OnClickConversionEventButton()
     {
-        ABTestService.RecordEvent("ALPHA_TEST_CONVERSION_EVENT");
+        PelrotixAPI.ABTestService.RecordEvent("ALPHA_TEST_CONVERSION_EVENT");
     }
 
 	public void OnClickBack()

@@ -1,6 +1,4 @@
 using FrimaEngine;
-using Snowstorm;
-using Snowstorm.Missions;
 using System.Linq;
 using UnityEngine;
 

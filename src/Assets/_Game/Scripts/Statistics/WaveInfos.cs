@@ -2,12 +2,9 @@ using UnityEngine;
 
 using FrimaEngine;
 
-using com.garrarel.mobs.core.dataprovider;
 
 using com.garrarel.snowstorm.template;
 using com.garrarel.mobs.module.quest.template;
-using com.garrarel.mobs.module.interactiveobject.template;
-using com.garrarel.mobs.module.quizz.template;
 
 
 public class WaveInfos

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using ICSharpCode.SharpZipLib.GZip;
-using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib.Zip;
 
 using Ionic.Zlib;

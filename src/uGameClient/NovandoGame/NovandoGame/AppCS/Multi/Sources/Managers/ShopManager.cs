@@ -12,7 +12,6 @@ using frima.common.patterns;
 using com.garrarel.mobs.module.shop.template;
 
 using com.garrarel.snowstorm.template;
-using com.garrarel.mobs.template.achievement;
 
 [FrimaManager]
 public class ShopManager : MonoSingleton<ShopManager>, ISavable
