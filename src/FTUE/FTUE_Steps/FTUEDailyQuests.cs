@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using FrimaEngine;
-using FrimaEngine.Quests;
 using UnityEngine;
 
 public class FTUEDailyQuests : FTUEBaseStep, FTUE

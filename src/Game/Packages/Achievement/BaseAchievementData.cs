@@ -58,8 +58,8 @@ public abstract class BaseAchievementData : ScriptableObject
 	{
 		int rewardToCollect = GetRewardToCollect();
 
-		HardCurrencyGain l_Gain = MonoSingleton<CurrencyManager>.Instance.AddHardCurrency(rewardToCollect);
-		MonoSingleton<GameFeedbackManager>.Instance.ShowCurrencyFx(l_Gain, null);
+		HardCurrencyGain l_Gain = MonoSingleton<CurrencyManager>.Instance.AddHardCurrency(rewardToCollect, false);
+		MonoSingleton<GameFeedbackManager>.Instance.ShowCurrencyFx(l_Gain);
 
 		m_LastTierCollected++;
 	}

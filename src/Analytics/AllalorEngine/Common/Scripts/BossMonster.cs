@@ -168,7 +168,7 @@ public class BossMonster : InterractiveObject {
 	}
 
 	private void ProcessClick(TouchInfo aInfo) {
-		if(m_BaseSM.CurrentState != (int)FrimaEngine.BaseStateEnum.ACTIVE) 
+		if(m_BaseSM.CurrentState != (int)ObjectState.ACTIVE) 
 		{
 			return;
 		}
@@ -209,7 +209,7 @@ public class BossMonster : InterractiveObject {
 	}
 	
 	public void ProcessArmageddon(MobUnit aDamage) {
-		if(m_BaseSM.CurrentState != (int)FrimaEngine.BaseStateEnum.ACTIVE) 
+		if(m_BaseSM.CurrentState != (int)ObjectState.ACTIVE) 
 		{
 			return;
 		}
@@ -243,7 +243,7 @@ public class BossMonster : InterractiveObject {
 	}
 
 	public void ProcessBattleFairyDamage(MobUnit aDamage) {
-		if(m_BaseSM.CurrentState != (int)FrimaEngine.BaseStateEnum.ACTIVE) 
+		if(m_BaseSM.CurrentState != (int)ObjectState.ACTIVE) 
 		{
 			return;
 		}

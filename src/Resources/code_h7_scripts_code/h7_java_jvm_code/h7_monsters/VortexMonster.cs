@@ -41,7 +41,7 @@ public class VortexMonster : InterractiveObject
 	public float m_EffectRange = 0.0f;
 	private float m_ActualSpinRatio = 0.0f;
 
-	private VortexSpinSound m_SpinSound = null;
+	private VortexSpinSound m_SpinSound;
 	private enum State
 	{
 		IDLE = 0,

@@ -44,17 +44,17 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavable
 	
 	private bool m_Initialized = false;
 
-	public MobsEvent< Quest > OnQuestCollectedEvent = null;
+	public MobsEvent< Quest > OnQuestCollectedEvent;
 	public FrimaEvent< Quest > OnQuestStartedEvent = null;
 	public FrimaEvent< Quest > OnQuestCanceledEvent = null;
 	
-	public MobsEvent< bool > OnWaveEndedEvent = null;
+	public MobsEvent< bool > OnWaveEndedEvent;
 
     // Ratio to get the value of the quest reward in juice (soft currency)
     public float m_RatioHC_To_Juice_Reward = 6f;
     public float m_RatioPrestige_To_Juice_Reward = 2f;
 
-	public MobsEvent m_OnDailiesChanged = null;
+	public MobsEvent m_OnDailiesChanged;
 	
 	private DateTime m_LastCompletionTime = new DateTime();
 	private DateTime m_LastBeginingTime = new DateTime();
@@ -370,7 +370,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavable
         {
             aQuest.CollectReward(aDaily);
 
-            OnQuestCollectedEvent( aQuest );
+            OnQuestCollectedEvent.Invoke( aQuest );
             
 		    if( aDaily )
 		    {
@@ -449,7 +449,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavable
 					}
 				}
 			
-			m_OnDailiesChanged();
+			m_OnDailiesChanged.Invoke();
         }
         else
         {
@@ -510,7 +510,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavable
 	public void CancelQuest(Quest aQuest)
 	{
 		aQuest.Cancel();
-		OnQuestCanceledEvent(aQuest);
+		OnQuestCanceledEvent?.Invoke(aQuest);
 	}
 
 	
@@ -721,7 +721,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavable
 			
 		}
 		
-		OnWaveEndedEvent( lPerfect );
+		OnWaveEndedEvent.Invoke( lPerfect );
 		AnalyticsManager.Instance.IncrementWaveCount( lPerfect );
 		
 		if(m_AmountKilled + m_AmountFled >= m_MinMobsToKillForQuest)
@@ -866,7 +866,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavable
     // For Cloud save purpose: resetting on game version upgrade before v1.1
     public void CleanDataForAppVersionUpgrade(ApplicationVersion a_StartingVersion, ApplicationVersion a_TargetVersion)
     {
-        if (a_TargetVersion.IsVersion(1, 1))
+        if (a_TargetVersion.IsVersion(1, 1, 0, 0))
         {
             m_LastCompletionTime = DateTime.MinValue;
 
