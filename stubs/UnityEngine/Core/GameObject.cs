@@ -268,11 +268,6 @@ namespace UnityEngine
 			return SelfAndDescendants(aIncludeInactive).SelectMany(go => go.GetComponents<T>()).ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(List<T> aResults)
-		{
-			GetComponentsInChildren(false, aResults);
-		}
-
 		public void GetComponentsInChildren<T>(bool aIncludeInactive, List<T> aResults)
 		{
 			aResults.Clear();
