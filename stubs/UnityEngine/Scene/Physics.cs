@@ -19,10 +19,15 @@ namespace UnityEngine
 		{
 			get
 			{
+				// The world box that holds the collider's box turned with its transform
 				Bounds local = LocalBounds;
-				Vector3 scale = transform.lossyScale;
-				Vector3 size = new Vector3(Mathf.Abs(local.size.x * scale.x), Mathf.Abs(local.size.y * scale.y), Mathf.Abs(local.size.z * scale.z));
-				return new Bounds(transform.TransformPoint(local.center), size);
+				Bounds world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+				for (int corner = 0; corner < 8; ++corner)
+				{
+					Vector3 offset = new Vector3((corner & 1) == 0 ? -local.extents.x : local.extents.x, (corner & 2) == 0 ? -local.extents.y : local.extents.y, (corner & 4) == 0 ? -local.extents.z : local.extents.z);
+					world.Encapsulate(transform.TransformPoint(local.center + offset));
+				}
+				return world;
 			}
 		}
 

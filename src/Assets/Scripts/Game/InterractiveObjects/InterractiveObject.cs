@@ -317,6 +317,7 @@ public class InterractiveObject : UnityBehaviour, IPoolableObject
 			m_BehaviorList[i].Init(this);
 		}
 		ComputeCollisionTile();
+		ComputeAffectedTile();
 
 		// Enter Active state for each behavior
 		for (int i = 0; i < m_BehaviorList.Count; ++i)

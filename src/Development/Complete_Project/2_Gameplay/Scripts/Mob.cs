@@ -58,6 +58,8 @@ public class EMobStatus
             case MobStatus.SeekGoal: return aMob.m_SeekGoalStatusEffect;
             case MobStatus.Electric: return aMob.m_ElectricStatusEffect;
             case MobStatus.Freeze: return aMob.m_FreezeStatusEffect;
+            case MobStatus.Charmed: return aMob.GetComponent<CharmedStatusEffect>();
+            case MobStatus.Poisoned: return aMob.GetComponent<PoisonedStatusEffect>();
             default:
                 break;
         }
