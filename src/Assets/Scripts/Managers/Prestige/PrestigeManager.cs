@@ -153,6 +153,7 @@ public class PrestigeManager : MonoSingleton<PrestigeManager>
 			MonoSingleton<CurrencyManager>.Instance.AddPrestigePoint(reward, CurrencyManager.PrestigeSource.PRESTIGE);
 		}
 		MonoSingleton<AnalyticsManager>.Instance.NumberOfPrestige++;
+		MonoSingleton<AchievementManagerMobs>.Instance.IncrementIntAchievement(EAchievement.PRESTIGE_COUNT, 1);
 
 		starManager.PrestigeReset();
 		MonoSingleton<CurrencyManager>.Instance.PrestigeReset();

@@ -1,15 +1,15 @@
 /// <summary>
-/// What a quest counts: mobs killed, waves ended with a share of the mobs killed, bosses beaten,
-/// upgrades, prestiges, perks activated, or other quests completed. A quest template's type is
-/// one of these values.
+/// What a quest counts: perks activated, bosses beaten, waves ended with a share of the mobs
+/// killed, mobs killed, upgrades, prestiges, or other quests completed. A quest template's type
+/// is the number of one of these values.
 /// </summary>
 public enum EQuestType
 {
-	KILL_MOB_NB,
-	KILL_MOBS_PCT,
-	BEAT_BOSS,
-	LEVEL_UP,
-	PRESTIGE,
-	ACTIVATE,
-	COMPLETE_QUESTS
+	ACTIVATE = 0,
+	BEAT_BOSS = 1,
+	KILL_MOBS_PCT = 2,
+	KILL_MOB_NB = 3,
+	LEVEL_UP = 4,
+	PRESTIGE = 5,
+	COMPLETE_QUESTS = 6
 }
