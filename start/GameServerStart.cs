@@ -1,5 +1,7 @@
 // Starts the stand-in of the game's servers and points the ServerConfig settings at it: each address
-// keeps its path and moves to the stand-in's host and port.
+// keeps its path and moves to the stand-in's host and port. It also gives the Pelrotix cache the
+// address of the A/B test (insights) platform, which the game never sets: on a device the native
+// insights SDK holds it.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -16,6 +18,7 @@ public static class GameServerStart
 		config.m_LiveRoutingService = pointAt(config.m_LiveRoutingService);
 		config.m_InternetCheckAddress = config.m_InternetCheckAddress.Select(pointAt).ToList();
 		config.m_PageViewPixelAddress = pointAt(config.m_PageViewPixelAddress);
+		PelrotixAPI.Cache(CacheKey.ABTEST_URL, server.Url);
 		return server;
 	}
 }

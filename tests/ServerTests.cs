@@ -1,20 +1,27 @@
-// The game's server side: the Pelrotix client, as PelrotixAPI wires it, against the server stand-in
-// that GameServerStart starts and points ServerConfig at.
+// The game's server side, as the first scene's ServerManager, AnalyticsManager and the game's popups
+// join it, against the server stand-in that GameServerStart starts and points ServerConfig at.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Threading;
+using System.Linq;
+using System.Reflection;
 using FrimaEngine;
 using Pelrotix.ABTest;
-using Pelrotix.Login;
 using Pelrotix.Messaging;
-using Pelrotix.Routing;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class ServerTests : EngineTest
 {
-	private readonly GameServer m_Server = GameServerStart.Start();
+	private readonly GameServer m_Server;
+	private readonly ServerConfig m_Config;
+
+	public ServerTests()
+	{
+		StartNewProcess();
+		m_Server = GameServerStart.Start();
+		m_Config = Resources.Load<ServerConfig>(ServerConfig.RESOURCE_PATH);
+	}
 
 	public override void Dispose()
 	{
@@ -22,140 +29,242 @@ public class ServerTests : EngineTest
 		base.Dispose();
 	}
 
-	// Runs frames, in step with the server's answers, until the condition holds.
+	#region The scene
+
+	// What a new process starts without: the routing answer and the transaction caller that the game
+	// keeps in static fields.
+	private static void StartNewProcess()
+	{
+		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	// The player leaves the game and starts it again.
+	private static void Restart()
+	{
+		PlayerLoop.Reset();
+		StartNewProcess();
+	}
+
+	// The first scene's VersioningManager and ServerManager with the server settings, the ServerManager
+	// started as the Starter starts it.
+	private ServerManager StartServerManager()
+	{
+		new GameObject("VersioningManager").AddComponent<VersioningManager>().m_ServerConfig = m_Config;
+		ServerManager manager = new GameObject("ServerManager").AddComponent<ServerManager>();
+		manager.m_ServerConfig = m_Config;
+		manager.InitManager();
+		return manager;
+	}
+
+	// The ServerManager, started, once its guest is logged in.
+	private ServerManager StartAndLogIn()
+	{
+		ServerManager manager = StartServerManager();
+		RunUntil(() => manager.AccessToken != null);
+		return manager;
+	}
+
+	// The PelrotixMessagePopup as its prefab holds it.
+	private static PelrotixMessagePopup MessagePopup()
+	{
+		GameObject root = new GameObject("PelrotixMessagePopup");
+		root.SetActive(false);
+		PelrotixMessagePopup popup = root.AddComponent<PelrotixMessagePopup>();
+		popup.m_DescriptionLabel = Child<UILabel>(root, "Description");
+		popup.m_RewardContainer = Child<UIWidget>(root, "Reward");
+		popup.m_RewardSprite = Child<UISprite>(popup.m_RewardContainer.gameObject, "Background");
+		popup.m_RewardIcon = Child<UISprite>(popup.m_RewardContainer.gameObject, "Icon");
+		popup.m_QuantityLabel = Child<UILabel>(popup.m_RewardContainer.gameObject, "Quantity");
+		root.SetActive(true);
+		return popup;
+	}
+
+	private static T Child<T>(GameObject aParent, string aName) where T : Component
+	{
+		GameObject child = new GameObject(aName);
+		child.transform.SetParent(aParent.transform, false);
+		return child.AddComponent<T>();
+	}
+
+	#endregion
+
 	private static void RunUntil(Func<bool> aCondition)
 	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!aCondition() && watch.Elapsed < TimeSpan.FromSeconds(10))
-		{
-			PlayerLoop.Frame();
-			Thread.Sleep(2);
-		}
-		Assert.True(aCondition());
+		Assert.True(PlayerLoop.RunUntil(aCondition, 300));
 	}
 
 	private static T Await<T>(Promise<T> aPromise)
 	{
 		RunUntil(() => aPromise.State != PromiseState.Pending);
-		if (aPromise.State == PromiseState.Rejected)
-		{
-			throw new Exception("The promise was rejected", aPromise.Error);
-		}
+		Assert.Equal(PromiseState.Fulfilled, aPromise.State);
 		return aPromise.Value;
 	}
 
 	[Fact]
-	public void TheRoutingAnswerGivesTheCdnLoginMessagingAndReportingPaths()
+	public void AtStartTheRoutingAnswerSetsTheCdnLoginMessagingAndReportingPaths()
 	{
-		ServerConfig config = Resources.Load<ServerConfig>(ServerConfig.RESOURCE_PATH);
-		PelrotixAPI.RoutingService.SetContext(config.m_LiveRoutingService, "splashpop_android", Application.version, "live");
+		ServerManager manager = StartAndLogIn();
 
-		IRoutingData routing = Await(PelrotixAPI.RoutingService.FetchData());
-
-		Assert.Equal(m_Server.Url + "/cdn/", routing.GetValueOrCrash<string>("cdn-path"));
-		Assert.Equal(m_Server.TemplatesVersion, routing.GetValueOrCrash<int>("version-templates"));
-		Assert.Equal(m_Server.Url, routing.GetValueOrCrash<string>("login-url"));
-		Assert.Equal(m_Server.Url, routing.GetValueOrCrash<string>("messaging-url"));
-		Assert.Equal(m_Server.Url, routing.GetValueOrCrash<string>("reporting-url"));
+		RoutingCall routing = RoutingCall.GetInstance();
+		Assert.True(routing.SuccesCall);
+		Assert.Equal(m_Server.Url + "/cdn/", routing.CdnPath);
+		Assert.Equal(m_Server.Url, routing.LoginPath);
+		Assert.Equal(m_Server.Url, routing.MessagingPath);
+		Assert.Equal(m_Server.Url, routing.ReportingPath);
 		Dictionary<string, string> asked = Assert.Single(m_Server.RoutingRequests);
 		Assert.Equal("splashpop_android", asked["app"]);
 		Assert.Equal("live", asked["env"]);
+		Assert.Equal(BundleVersion.GetBundleVersion, asked["v"]);
+		Assert.Equal(manager.AccessToken.FrimaId, Assert.Single(m_Server.Guests).FrimaId);
+		RunUntil(() => manager.Initialized);
+		Assert.True(manager.InternetAvailable);
 	}
 
+	#region Guest login
+
 	[Fact]
-	public void AGuestLogsInAndIsTheSameGuestAfterARestart()
+	public void AGuestLogsInAndKeepsItsIdAcrossRestarts()
 	{
-		PelrotixAPI.Cache(CacheKey.LOGIN_URL, m_Server.Url);
-		PelrotixAccessToken first = Await(PelrotixAPI.LoginService.GuestLogin());
+		string frimaId = StartAndLogIn().GetGuestFrimaId();
 
-		PlayerLoop.Reset();
-		PelrotixAccessToken second = Await(PelrotixAPI.LoginService.GuestLogin());
+		Restart();
+		ServerManager manager = StartAndLogIn();
 
-		Assert.Equal(first.FrimaId, second.FrimaId);
-		Assert.Equal(first.FrimaId, PelrotixAPI.LoginService.GetGuestFrimaId());
+		Assert.Equal(frimaId, manager.AccessToken.FrimaId);
 		GameServer.Guest guest = Assert.Single(m_Server.Guests);
+		Assert.Equal(frimaId, guest.FrimaId);
 		Assert.Equal(2, guest.Logins);
-		Assert.Equal(second.Token, guest.Token);
+		Assert.Equal(guest.Token, manager.AccessToken.Token);
 	}
 
 	[Fact]
-	public void AGuestTheServerDoesNotKnowIsRefusedUntilCleared()
+	public void AGuestTheServerDoesNotKnowIsClearedAndLogsInAnew()
 	{
-		PelrotixAPI.Cache(CacheKey.LOGIN_URL, m_Server.Url);
-		string forgotten = Await(PelrotixAPI.LoginService.GuestLogin()).FrimaId;
-		using (GameServer other = GameServer.Start())
-		{
-			PelrotixAPI.Cache(CacheKey.LOGIN_URL, other.Url);
-			Promise<PelrotixAccessToken> refused = PelrotixAPI.LoginService.GuestLogin();
-			RunUntil(() => refused.State != PromiseState.Pending);
-			Assert.Contains("418", refused.Error.Message);
+		string forgotten = StartAndLogIn().GetGuestFrimaId();
+		m_Server.Dispose();
 
-			PelrotixAPI.LoginService.ClearGuest();
-			Assert.NotEqual(forgotten, Await(PelrotixAPI.LoginService.GuestLogin()).FrimaId);
-			Assert.Single(other.Guests);
+		Restart();
+		using (GameServer other = GameServerStart.Start())
+		{
+			ServerManager manager = StartAndLogIn();
+
+			Assert.NotEqual(forgotten, manager.AccessToken.FrimaId);
+			Assert.Equal(manager.AccessToken.FrimaId, Assert.Single(other.Guests).FrimaId);
+			Assert.Equal(manager.AccessToken.FrimaId, manager.GetGuestFrimaId());
+		}
+	}
+
+	#endregion
+
+	[Fact]
+	public void AGameEventReachesTheServerWithItsFields()
+	{
+		new GameObject("ProfileManager").AddComponent<ProfileManager>();
+		new GameObject("SaveManager").AddComponent<SaveManager>();
+		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
+		StartAndLogIn();
+
+		// The player leaves the game, and the reporting service sends what it kept.
+		PlayerLoop.SendToAll("OnApplicationPause", true);
+		Await(PelrotixAPI.ReportingService.ForceSendBatchedEvents());
+
+		List<Dictionary<string, string>> events = m_Server.Events;
+		Assert.Equal(new[] { "InitialLoading_Started", "LoginSuccessful" }, events.Select(e => e["eventId"]));
+		Dictionary<string, string> first = events[0];
+		Assert.Equal(Application.identifier, first["projectId"]);
+		Assert.Equal(Application.platform.ToString(), first["deviceType"]);
+		Assert.Equal(Application.version, first["buildVersion"]);
+		Assert.Equal(BundleVersion.GetBundleVersion, first["gameVersion"]);
+		Assert.Equal(SystemInfo.deviceUniqueIdentifier, first["deviceId"]);
+		Assert.Equal(PelrotixAPI.ReportingService.InstallUID, first["installId"]);
+		Assert.Equal(new[] { "0", "1" }, events.Select(e => e["sequenceNb"]));
+		Assert.Equal(PelrotixAPI.ReportingService.InstallUID, Assert.Single(m_Server.PixelHits)["uid"]);
+	}
+
+	[Fact]
+	public void AnUnreadMessageShowsInItsPopupAndIsMarkedRead()
+	{
+		string frimaId = StartAndLogIn().GetGuestFrimaId();
+		m_Server.AddMessage(frimaId, new Dictionary<string, string> { { "txt", "MESSAGE=Welcome back&HC=5" } });
+
+		Restart();
+		new GameObject("BackButtonManager").AddComponent<BackButtonManager>();
+		ServerManager manager = StartAndLogIn();
+		RunUntil(() => manager.IsMessagePending());
+		PelrotixMessage message = manager.Messaging.GetFirstMessage();
+		PelrotixMessagePopup popup = MessagePopup();
+		popup.ShowPopup(new object[] { message, null });
+
+		Assert.Equal("Welcome back", popup.m_DescriptionLabel.text);
+		Assert.Equal("5", popup.m_QuantityLabel.text);
+		Assert.Equal("ico_currencyhard_UI", popup.m_RewardIcon.spriteName);
+		Assert.True(Assert.Single(m_Server.Messages).Read);
+	}
+
+	[Fact]
+	public void AnABTestVariationIsRead()
+	{
+		m_Server.AddTestVariation("DummyTest", "B", new Dictionary<string, string> { { "DummyTestingVariable", "blue" } });
+		ServerManager manager = StartAndLogIn();
+
+		typeof(ServerManager).GetMethod("DoABTestExample", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
+		RunUntil(() => m_Server.TestEvents.Count == 2);
+
+		Assert.Equal(new[] { "DummyTestingViewEvent", "DummyTestingConversionEvent" }, m_Server.TestEvents.Select(e => e["event"]));
+		Assert.All(m_Server.TestEvents, e => Assert.Equal(m_Config.m_ABTestPublicKey, e["key"]));
+		Assert.All(m_Server.TestEvents, e => Assert.Equal(SystemInfo.deviceUniqueIdentifier, e["user"]));
+		PelrotixTestVariation variation = Await(PelrotixAPI.ABTestService.GetTestVariation("DummyTest"));
+		Assert.Equal("blue", variation.GetOrDefault("DummyTestingVariable", "defaultValue"));
+		Assert.Equal("defaultValue", variation.GetOrDefault("MissingVariable", "defaultValue"));
+	}
+
+	#region Transactions
+
+	private class Store : IStoreListener
+	{
+		public IStoreController m_Controller;
+		public Product m_Bought;
+
+		public void OnInitialized(IStoreController aController, IExtensionProvider aExtensions)
+		{
+			m_Controller = aController;
+		}
+
+		public void OnInitializeFailed(InitializationFailureReason aError)
+		{
+		}
+
+		public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs aArgs)
+		{
+			m_Bought = aArgs.purchasedProduct;
+			return PurchaseProcessingResult.Complete;
+		}
+
+		public void OnPurchaseFailed(Product aProduct, PurchaseFailureReason aReason)
+		{
 		}
 	}
 
 	[Fact]
-	public void AGameEventReachesTheServerWithItsFieldsGrouped()
+	public void TheTransactionServerValidatesOnlyAReceiptTheStoreWasPaidFor()
 	{
-		PelrotixAPI.Cache(CacheKey.REPORTING_URL, m_Server.Url);
-		ReportingUtil.SendEvent("Boss_Fight", new Dictionary<string, object> { { "Planet", 3 }, { "Clicks_Per_Second", 1234.5f } }, true);
-		PlayerLoop.Frame();
-		PlayerLoop.SendToAll("OnApplicationPause", true);
+		ServerManager manager = StartAndLogIn();
+		Store store = new Store();
+		UnityPurchasing.Initialize(store, ConfigurationBuilder.Instance(StandardPurchasingModule.Instance()).AddProduct("hc_pack_1", ProductType.Consumable));
+		UnityPurchasing.AllowNextPurchase("hc_pack_1");
+		store.m_Controller.InitiatePurchase("hc_pack_1");
 
-		Await(PelrotixAPI.ReportingService.ForceSendBatchedEvents());
+		bool answered = false;
+		manager.StartCoroutine(TransactionCall.GetInstance().CallTransactionAndroid(store.m_Bought.transactionID, "hc_pack_1", "order-1", () => answered = true));
+		RunUntil(() => answered);
+		Assert.True(TransactionCall.GetInstance().SuccesCall);
 
-		Dictionary<string, string> reported = Assert.Single(m_Server.Events);
-		Assert.Equal("Boss_Fight", reported["eventId"]);
-		Assert.Equal("3", reported["Planet"]);
-		Assert.Equal("1200", reported["Clicks_Per_Second"]);
-		Assert.Equal(Application.identifier, reported["projectId"]);
-		Assert.Equal(PelrotixAPI.ReportingService.InstallUID, reported["installId"]);
+		answered = false;
+		manager.StartCoroutine(TransactionCall.GetInstance().CallTransactionAndroid("made-up-token", "hc_pack_1", "order-2", () => answered = true));
+		RunUntil(() => answered);
+		Assert.False(TransactionCall.GetInstance().SuccesCall);
 	}
 
-	[Fact]
-	public void ThePageViewPixelReachesTheAnalyticsServer()
-	{
-		ReportingUtil.SendPageViewPixel();
-
-		RunUntil(() => m_Server.PixelHits.Count == 1);
-		Assert.Equal(PelrotixAPI.ReportingService.InstallUID, m_Server.PixelHits[0]["uid"]);
-	}
-
-	[Fact]
-	public void AnUnreadMessageIsFetchedOnceThenReadUntilDeleted()
-	{
-		PelrotixAPI.Cache(CacheKey.LOGIN_URL, m_Server.Url);
-		PelrotixAPI.Cache(CacheKey.MESSAGING_URL, m_Server.Url);
-		PelrotixAccessToken token = Await(PelrotixAPI.LoginService.GuestLogin());
-		m_Server.AddMessage(token.FrimaId, new Dictionary<string, string> { { "txt", "MESSAGE=Welcome back&HC=5" } });
-
-		PelrotixMessage message = Assert.Single(Await(PelrotixAPI.MessagingService.FetchUnreadMessages()));
-		Assert.Equal("MESSAGE=Welcome back&HC=5", message.Payload["txt"].ToString());
-		Assert.Empty(Await(PelrotixAPI.MessagingService.FetchUnreadMessages()));
-		Assert.Equal(message.Id, Assert.Single(Await(PelrotixAPI.MessagingService.FetchReadMessages())).Id);
-
-		Await(PelrotixAPI.MessagingService.DeleteMessage(message.Id));
-		Assert.Empty(m_Server.Messages);
-	}
-
-	[Fact]
-	public void AnABTestVariationIsReadAndItsEventsRecorded()
-	{
-		ServerConfig config = Resources.Load<ServerConfig>(ServerConfig.RESOURCE_PATH);
-		PelrotixAPI.Cache(CacheKey.ABTEST_URL, m_Server.Url);
-		PelrotixAPI.Cache(CacheKey.ABTEST_PUBLIC_KEY, config.m_ABTestPublicKey);
-		PelrotixAPI.Cache(CacheKey.ABTEST_USER_ID, "player-1");
-		m_Server.AddTestVariation("DummyTest", "B", new Dictionary<string, string> { { "DummyTestingVariable", "blue" } });
-
-		PelrotixTestVariation variation = Await(PelrotixAPI.ABTestService.GetTestVariation("DummyTest"));
-		Assert.Equal("blue", variation.GetOrDefault("DummyTestingVariable", "defaultValue"));
-		Assert.Equal("defaultValue", variation.GetOrDefault("MissingVariable", "defaultValue"));
-
-		PelrotixAPI.ABTestService.RecordEvent("DummyTestingViewEvent");
-		RunUntil(() => m_Server.TestEvents.Count == 1);
-		Assert.Equal("DummyTestingViewEvent", m_Server.TestEvents[0]["event"]);
-		Assert.Equal("player-1", m_Server.TestEvents[0]["user"]);
-	}
+	#endregion
 }

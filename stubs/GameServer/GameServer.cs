@@ -1,5 +1,5 @@
 // Stand-in for the game's servers (routing, guest login, messaging, event reporting and its page view
-// pixel, A/B tests, the internet check page): one HTTP server on 127.0.0.1 at a free port, which keeps
+// pixel, A/B tests, transaction validation, the internet check page): one HTTP server on 127.0.0.1 at a free port, which keeps
 // in memory what the game sends so that the start and the tests can read it.
 using System;
 using System.Collections.Generic;
@@ -11,6 +11,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
+using UnityEngine.Purchasing;
 
 public class GameServer : IDisposable
 {
@@ -182,6 +183,8 @@ public class GameServer : IDisposable
 			case "/api/abtest/event":
 				m_TestEvents.Add(Fields(aBody));
 				return "{}";
+			case "/api/transaction/android/validate":
+				return ValidateTransaction(Fields(aBody), ref aStatus);
 		}
 		if (aPath.StartsWith("/api/messages/"))
 		{
@@ -244,6 +247,18 @@ public class GameServer : IDisposable
 		}
 		aStatus = 404;
 		return "No such messaging action: " + aAction;
+	}
+
+	// A receipt is valid when the store took payment for its product under its purchase token;
+	// any other is refused with the answer the Pelrotix transaction service reads as a cheat.
+	private string ValidateTransaction(Dictionary<string, string> aBody, ref int aStatus)
+	{
+		if (!UnityPurchasing.IsPaid(aBody.GetValueOrDefault("purchaseToken"), aBody.GetValueOrDefault("productId")))
+		{
+			aStatus = 403;
+			return "Please do not cheat. The receipt was not paid.";
+		}
+		return "{}";
 	}
 
 	private void ReceiveEvents(string aBody)

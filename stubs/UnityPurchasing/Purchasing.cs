@@ -187,6 +187,7 @@ namespace UnityEngine.Purchasing
 					s_Owned.Add(aProductId);
 				}
 				s_TransactionLog.Add(product.transactionID);
+				s_Paid[product.transactionID] = aProductId;
 				m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
 			}
 		}
@@ -194,6 +195,7 @@ namespace UnityEngine.Purchasing
 		private static readonly List<string> s_Allowed = new List<string>();
 		private static readonly HashSet<string> s_Owned = new HashSet<string>();
 		private static readonly List<string> s_TransactionLog = new List<string>();
+		private static readonly Dictionary<string, string> s_Paid = new Dictionary<string, string>();
 
 		// Lists the configured products and tells the listener that the store is ready.
 		public static void Initialize(IStoreListener aListener, ConfigurationBuilder aBuilder)
@@ -211,6 +213,14 @@ namespace UnityEngine.Purchasing
 		public static void ClearTransactionLog()
 		{
 			s_TransactionLog.Clear();
+		}
+
+		// Whether the store took payment for this product in this transaction: what the game's
+		// transaction server asks the store about a receipt.
+		internal static bool IsPaid(string aTransactionId, string aProductId)
+		{
+			string productId;
+			return aTransactionId != null && s_Paid.TryGetValue(aTransactionId, out productId) && productId == aProductId;
 		}
 
 		// For tests only: lets the next purchase of aProductId go through as paid.

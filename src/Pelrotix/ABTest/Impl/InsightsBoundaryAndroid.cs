@@ -12,7 +12,8 @@ namespace Pelrotix.ABTest.Impl
 {
 	/// <summary>
 	/// The insights platform's side on Android: asks the insights server with WWW for a user's variation
-	/// of a test, keeps the variables of the variations it got, and posts the recorded events.
+	/// of a test, keeps the variables of the variations it got, and posts the recorded events. Without
+	/// a user id, the user is the device, as for the native insights SDK.
 	/// </summary>
 	public class InsightsBoundaryAndroid : MonoBehaviour, IInsightsBoundary
 	{
@@ -20,7 +21,7 @@ namespace Pelrotix.ABTest.Impl
 
 		public Promise<string> FetchVariation(string a_Url, string a_PublicKey, string a_UserId, string a_TestName)
 		{
-			string url = a_Url.TrimEnd('/') + "/api/abtest/variation" + HttpRequest.QueryString(new { test = a_TestName, user = a_UserId, key = a_PublicKey });
+			string url = a_Url.TrimEnd('/') + "/api/abtest/variation" + HttpRequest.QueryString(new { test = a_TestName, user = User(a_UserId), key = a_PublicKey });
 			return new Promise<string>(resolver => StartCoroutine(FetchRoutine(url, resolver)));
 		}
 
@@ -37,8 +38,13 @@ namespace Pelrotix.ABTest.Impl
 
 		public void RecordEvent(string a_Url, string a_PublicKey, string a_UserId, string a_EventName)
 		{
-			string body = Json.Serialize(new Dictionary<string, string> { { "event", a_EventName }, { "user", a_UserId }, { "key", a_PublicKey } });
+			string body = Json.Serialize(new Dictionary<string, string> { { "event", a_EventName }, { "user", User(a_UserId) }, { "key", a_PublicKey } });
 			StartCoroutine(PostRoutine(a_Url.TrimEnd('/') + "/api/abtest/event", body));
+		}
+
+		private static string User(string a_UserId)
+		{
+			return string.IsNullOrEmpty(a_UserId) ? SystemInfo.deviceUniqueIdentifier : a_UserId;
 		}
 
 		private IEnumerator FetchRoutine(string a_Url, Promise<string>.Resolver a_Resolver)
