@@ -71,11 +71,11 @@ public class ServerTests : EngineTest
 		GameObject root = new GameObject("PelrotixMessagePopup");
 		root.SetActive(false);
 		PelrotixMessagePopup popup = root.AddComponent<PelrotixMessagePopup>();
-		popup.m_DescriptionLabel = Child<UILabel>(root, "Description");
-		popup.m_RewardContainer = Child<UIWidget>(root, "Reward");
-		popup.m_RewardSprite = Child<UISprite>(popup.m_RewardContainer.gameObject, "Background");
-		popup.m_RewardIcon = Child<UISprite>(popup.m_RewardContainer.gameObject, "Icon");
-		popup.m_QuantityLabel = Child<UILabel>(popup.m_RewardContainer.gameObject, "Quantity");
+		popup.m_DescriptionLabel = Child<UILabel>(root, "DescriptionLabel");
+		popup.m_QuantityLabel = Child<UILabel>(root, "QuantityLabel");
+		popup.m_RewardSprite = Child<UISprite>(root, "RewardSprite");
+		popup.m_RewardContainer = Child<UIWidget>(root, "RewardContainer");
+		popup.m_RewardIcon = Child<UISprite>(root, "RewardIcon");
 		root.SetActive(true);
 		return popup;
 	}
