@@ -1,24 +1,37 @@
-// The first scene, as the scene file would hold it: the main camera and the Starter component with
-// the objects that its fields name.
-using System;
+// The first scene, as the scene file would hold it: the Start scene's prefab
+// (Resources/Scenes/Start: the Starter component, the objects its fields name, the managers and
+// the cameras), instantiated under its own name. A level that the game loads later is built
+// the same way from Resources/Scenes/<level name> when that prefab exists.
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class FirstScene
 {
+	public const string SCENES_FOLDER = "Scenes/";
+	public const string START_SCENE = "Start";
+
 	public static GameObject Build()
 	{
-		GameObject camera = new GameObject("Main Camera", typeof(Camera));
-		camera.tag = "MainCamera";
-		camera.transform.position = new Vector3(0f, 0f, -10f);
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+		SceneManager.sceneLoaded += OnSceneLoaded;
+		return BuildScene(START_SCENE);
+	}
 
-		Type starterType = Type.GetType("Starter, Assembly-CSharp");
-		if (starterType == null)
+	// Instantiates the scene's prefab and gives the copy the prefab's name.
+	private static GameObject BuildScene(string aName)
+	{
+		GameObject prefab = Resources.Load<GameObject>(SCENES_FOLDER + aName);
+		if (prefab == null)
 		{
-			Debug.Log("Starter is not in the build yet: the first scene holds only the main camera.");
-			return camera;
+			return null;
 		}
-		GameObject starter = new GameObject("Starter");
-		starter.AddComponent(starterType);
-		return starter;
+		GameObject scene = Object.Instantiate(prefab);
+		scene.name = prefab.name;
+		return scene;
+	}
+
+	private static void OnSceneLoaded(Scene aScene, LoadSceneMode aMode)
+	{
+		BuildScene(aScene.name);
 	}
 }

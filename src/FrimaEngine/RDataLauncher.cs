@@ -5,7 +5,9 @@ using UnityEngine;
 namespace FrimaEngine
 {
 	/// <summary>
-	/// Loads a list of assets once begun, one a frame, counting how many are loaded.
+	/// Loads a list of assets once begun, one a frame, counting how many are loaded; a prefab
+	/// of the list (the game's managers) is launched: instantiated under the launcher, under
+	/// its own name.
 	/// </summary>
 	public class RDataLauncher : UnityBehaviour
 	{
@@ -31,7 +33,15 @@ namespace FrimaEngine
 		{
 			foreach (RData data in m_ToLoad)
 			{
-				m_Loaded.Add(data.Load());
+				Object asset = data.Load();
+				GameObject prefab = asset as GameObject;
+				if (prefab != null)
+				{
+					GameObject instance = Instantiate(prefab, transform);
+					instance.name = prefab.name;
+					asset = instance;
+				}
+				m_Loaded.Add(asset);
 				++ProgressionLoading;
 				yield return null;
 			}
