@@ -75,6 +75,12 @@ namespace FrimaEngine
 			return aLayer.m_Root;
 		}
 
+		// A layer that a script holds (serialized with its name) stands for the manager's layer of that name.
+		private Layer OwnLayer(Layer aLayer)
+		{
+			return aLayer == null || string.IsNullOrEmpty(aLayer.m_Name) ? DefaultLayer : GetLayerByName(aLayer.m_Name);
+		}
+
 		private Layer DefaultLayer
 		{
 			get { return m_Layers.Count > 0 ? m_Layers[0] : GetLayerByName("Default"); }
@@ -101,7 +107,7 @@ namespace FrimaEngine
 
 		public Coroutine ShowScreen(RData aScreen, object aInfos, Action<UIScreen> aCallback, Layer aLayer)
 		{
-			return StartCoroutine(Show(aScreen, aInfos, aCallback, aLayer ?? DefaultLayer));
+			return StartCoroutine(Show(aScreen, aInfos, aCallback, OwnLayer(aLayer)));
 		}
 
 		public Coroutine<UIScreen> ShowAndGetScreen(RData aScreen, object aInfos = null)
@@ -181,7 +187,8 @@ namespace FrimaEngine
 
 		public Coroutine HideScreenLayer(Layer aLayer)
 		{
-			return StartCoroutine(HideAll(m_Screens.FindAll(s => s.m_Layer == aLayer)));
+			Layer layer = OwnLayer(aLayer);
+			return StartCoroutine(HideAll(m_Screens.FindAll(s => s.m_Layer == layer)));
 		}
 
 		private IEnumerator HideAll(List<ScreenInfos> aScreens)
