@@ -418,6 +418,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
             if(shouldYield)
                 yield return null;
         }
+        yield return null;
         m_WaitForSetup = null;
     }
 

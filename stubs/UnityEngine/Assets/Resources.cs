@@ -28,6 +28,12 @@ namespace UnityEngine
 		{
 			get { return System.Text.Encoding.UTF8.GetBytes(text); }
 		}
+
+		// As in Unity, a text asset reads as its text.
+		public override string ToString()
+		{
+			return text;
+		}
 	}
 
 	public static class Resources

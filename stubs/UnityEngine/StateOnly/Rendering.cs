@@ -409,7 +409,8 @@ namespace UnityEngine
 		public static float fogStartDistance { get; set; }
 		public static float fogEndDistance { get; set; } = 300f;
 		public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
-		public static Material skybox { get; set; }
+		// A scene starts with Unity's default skybox material.
+		public static Material skybox { get; set; } = new Material((Shader)null) { name = "Default-Skybox" };
 		public static Color ambientLight { get; set; }
 	}
 }

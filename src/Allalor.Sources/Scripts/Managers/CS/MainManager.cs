@@ -291,5 +291,9 @@ public class MainManager : FrimaEngine.MonoSingleton<MainManager>
 	private void Update()
 	{
 		m_TimeSinceLastPause += Time.deltaTime;
+		if (GameManager.IsInstantiated)
+		{
+			GameManager.Instance.UpdateManager(Time.deltaTime);
+		}
 	}
 }

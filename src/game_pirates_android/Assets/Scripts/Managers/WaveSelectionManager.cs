@@ -202,7 +202,7 @@ public class WaveSelectionManager : MonoSingleton<WaveSelectionManager>, ISavabl
                     objectSpawnData.m_Object != EInterractiveObject.END_POINT)
                 {
                     ECurveId curveId = InterractiveObjectManager.GetCurveIdByInterractiveObject(objectSpawnData.m_Object);
-                    if (curveId != ECurveId.NONE)
+                    if (curveId != ECurveId.INVALID_ALL)
                     {
                         if (!UpgradeManager.Instance.UpgradeIsUnlocked(curveId))
                         {
