@@ -13,11 +13,13 @@ public abstract class MonsterWaveTest : EngineTest
 {
 	private readonly GameServer m_Server;
 
-	// The mobs killed, by the monster that killed them
+	// The mobs killed, by the monster that killed them, and the mobs that went into the burrow
 	protected readonly List<ECurveId> m_Kills = new List<ECurveId>();
+	protected int m_Fled;
 
 	protected MonsterWaveTest()
 	{
+		UnityEngine.Random.InitState(0);
 		m_Server = GameServerStart.Start();
 		FirstScene.Build();
 		Assert.True(PlayerLoop.RunUntil(() => GameManager.IsInstantiated && GameManager.Instance.m_Initialized && MainScreenShown(), 600));
@@ -35,13 +37,16 @@ public abstract class MonsterWaveTest : EngineTest
 		return screen != null && screen.gameObject.activeInHierarchy;
 	}
 
-	// The player, past the first faces, unlocks the monster and plays: the face starts with the monster's first wave
-	protected void PlayWaveOf(ECurveId aMonster)
+	// The player, past the first faces, unlocks the monster on the third face and plays a face of the
+	// first planet: the face starts with the monster's first wave
+	protected void PlayWaveOf(ECurveId aMonster, int aFace = 3)
 	{
 		PlayerProfile.Instance.ChangePlayerName("Player", true);
 		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(3, 1));
 		UpgradeManager.Instance.UnlockUpgrade(aMonster, true);
-		MobManager.Instance.MobKilled.Register((aSource, aMonster2) => m_Kills.Add(aMonster2), MobManager.Instance);
+		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(aFace, 1));
+		MobManager.Instance.MobKilled.Register((aSource, aKiller) => m_Kills.Add(aKiller), MobManager.Instance);
+		MobManager.Instance.MobFinished.Register(aMob => ++m_Fled, MobManager.Instance);
 		GameManager.Instance.OnClickPlay();
 		Assert.True(PlayerLoop.RunUntil(() => SpawnManager.Instance.IsInActiveLevel, 900));
 	}
@@ -51,9 +56,64 @@ public abstract class MonsterWaveTest : EngineTest
 		return InterractiveObjectManager.Instance.GetInterractiveObjectCopy().OfType<T>().First();
 	}
 
+	protected static T Object<T>(EInterractiveObject aType) where T : InterractiveObject
+	{
+		return InterractiveObjectManager.Instance.GetInterractiveObjectByType(aType).OfType<T>().First();
+	}
+
+	// The mobs out of the hole and alive
 	protected static List<Mob> Mobs
 	{
-		get { return MobManager.Instance.GetAllMobs().Where(m => !m.Dying).ToList(); }
+		get { return MobManager.Instance.GetAllMobs().Where(m => !m.Dying && !m.IsSpawningOrUnspawning()).ToList(); }
+	}
+
+	protected static List<Mob> MobsWith(MobStatus aStatus)
+	{
+		return Mobs.Where(m => m.HasMobStatus(aStatus)).ToList();
+	}
+
+	// Runs frames for a number of seconds of game time and gives how long each mob carried the status
+	// each time it lost it while alive
+	protected static List<float> RunAndTimeStatus(float aSeconds, MobStatus aStatus)
+	{
+		HashSet<Mob> carriers;
+		return RunAndTimeStatus(aSeconds, aStatus, out carriers);
+	}
+
+	protected static List<float> RunAndTimeStatus(float aSeconds, MobStatus aStatus, out HashSet<Mob> aCarriers)
+	{
+		HashSet<Mob> carriers = aCarriers = new HashSet<Mob>();
+		Dictionary<Mob, float> since = new Dictionary<Mob, float>();
+		List<float> spans = new List<float>();
+		RunFor(aSeconds, () =>
+		{
+			foreach (Mob mob in MobManager.Instance.GetAllMobs().Where(m => !m.Dying))
+			{
+				bool has = mob.HasMobStatus(aStatus);
+				if (has && !since.ContainsKey(mob))
+				{
+					carriers.Add(mob);
+					since[mob] = Time.time;
+				}
+				else if (!has && since.ContainsKey(mob))
+				{
+					spans.Add(Time.time - since[mob]);
+					since.Remove(mob);
+				}
+			}
+			foreach (Mob gone in since.Keys.Where(m => m.Dying || !m.Registered).ToList())
+			{
+				since.Remove(gone);
+			}
+			return false;
+		});
+		return spans;
+	}
+
+	// The grid tiles under an object's collider
+	protected static List<GridTile> TilesUnder(Component aObject)
+	{
+		return GridManager.Instance.GetTileByObjectBounds(aObject.gameObject);
 	}
 
 	// Runs frames until the condition holds, within a number of seconds of game time
@@ -113,5 +173,408 @@ public class SawMonsterTests : MonsterWaveTest
 
 		Assert.True(RunFor(20f, () => m_Kills.Contains(ECurveId.SAW_MONSTER)));
 		Assert.NotEqual(bladeStart, saw.m_MoveOnPath.transform.position);
+	}
+}
+
+public class TrapAndWallTests : MonsterWaveTest
+{
+	[Fact]
+	public void SpikesKillTheMobsThatCrossThem()
+	{
+		PlayWaveOf(ECurveId.SAW_MONSTER);
+		List<GridTile> spikeTiles = TilesUnder(Object<Spikes>());
+
+		Assert.True(RunFor(20f, () => m_Kills.Contains(ECurveId.NONE)));
+		Assert.Equal(0, m_Fled);
+		Assert.DoesNotContain(Mobs, m => spikeTiles.Contains(m.m_RegisteredGridTile));
+	}
+
+	[Fact]
+	public void WallsBlockTheTilesUnderThemAndTheMobsGoRoundThemToTheBurrow()
+	{
+		PlayWaveOf(ECurveId.FREEZE_MONSTER);
+		List<GridTile> wallTiles = new[] { EInterractiveObject.WALL_STRAIGHT, EInterractiveObject.WALL_STRAIGHT_SHORT, EInterractiveObject.DEFAULT_WALL }
+			.SelectMany(w => TilesUnder(Object<InterractiveObject>(w))).ToList();
+
+		Assert.All(wallTiles, t => Assert.False(t.CanWalk()));
+		bool mobOnWall = false;
+		Assert.True(RunFor(30f, () => (mobOnWall |= Mobs.Any(m => wallTiles.Contains(m.m_RegisteredGridTile))) || m_Fled >= 3));
+		Assert.False(mobOnWall);
+	}
+
+	[Fact]
+	public void AWallMonsterTakesTheFaceThemeForEmotionAndBlocksItsTiles()
+	{
+		PlayWaveOf(ECurveId.ROTATING_RIFFLE_MONSTER);
+		WallMonster wall = Object<WallMonster>();
+
+		Assert.All(TilesUnder(wall), t => Assert.False(t.CanWalk()));
+		Dictionary<EWeatherTheme, int> emotionOfTheme = new Dictionary<EWeatherTheme, int> { { EWeatherTheme.CANDY, 0 }, { EWeatherTheme.WINTER, 1 }, { EWeatherTheme.FOREST, 2 }, { EWeatherTheme.VOLCANO, 3 } };
+		Assert.Equal(emotionOfTheme[WorldManager.Instance.GetCurrentWorldFace().m_WeatherTheme], wall.m_EmotionChangerTarget.material.GetInt("_UseTile"));
+	}
+
+	[Fact]
+	public void ATappedToggableWallOpensAndClosesTheWallOfTheOppositeGroup()
+	{
+		PlayWaveOf(ECurveId.FAN_MONSTER);
+		ToggableWall[] walls = InterractiveObjectManager.Instance.GetInterractiveObjectByType(EInterractiveObject.TOGGABLE_WALL).OfType<ToggableWall>().OrderBy(w => w.m_GroupName).ToArray();
+		List<GridTile> tilesA = TilesUnder(walls[0]);
+		List<GridTile> tilesB = TilesUnder(walls[1]);
+		Assert.All(tilesA, t => Assert.False(t.CanWalk()));
+		Assert.All(tilesB, t => Assert.True(t.CanWalk()));
+
+		Tap(walls[0].transform.position);
+
+		Assert.All(tilesA, t => Assert.True(t.CanWalk()));
+		Assert.All(tilesB, t => Assert.False(t.CanWalk()));
+		Assert.False(walls[0].GetComponent<Renderer>().enabled);
+		Assert.True(walls[1].GetComponent<Renderer>().enabled);
+	}
+
+	[Fact]
+	public void AMobOnAProximitySwitchTakesItsGateAway()
+	{
+		PlayWaveOf(ECurveId.PROXIMITY_MINE_MONSTER);
+		ProximitySwitch plate = Object<ProximitySwitch>();
+		InterractiveObject gate = Object<InterractiveObject>(EInterractiveObject.DEFAULT_WALL);
+		List<GridTile> gateTiles = TilesUnder(gate);
+		List<GridTile> plateTiles = TilesUnder(plate);
+		Assert.All(gateTiles, t => Assert.False(t.CanWalk()));
+
+		Assert.True(RunFor(20f, () => Mobs.Any(m => plateTiles.Contains(m.m_RegisteredGridTile))));
+		PlayerLoop.RunFrames(10);
+
+		Assert.False(gate);
+		Assert.All(gateTiles, t => Assert.True(t.CanWalk()));
+	}
+
+	[Fact]
+	public void AMobOnTheSwitchPlateRunsTheSwitchTaskListThatTakesTheGateAway()
+	{
+		PlayWaveOf(ECurveId.CHAIN_MONSTER);
+		InterractiveSwitch switchObject = Object<InterractiveSwitch>();
+		InterractiveObject gate = Object<InterractiveObject>(EInterractiveObject.DEFAULT_WALL);
+		List<GridTile> gateTiles = TilesUnder(gate);
+		Assert.All(gateTiles, t => Assert.False(t.CanWalk()));
+
+		Assert.True(RunFor(20f, () => !gate));
+
+		Assert.All(gateTiles, t => Assert.True(t.CanWalk()));
+		Assert.True(RunFor(3f, () => switchObject.IsActive()));
+	}
+}
+
+public class HoleAndBurrowTests : MonsterWaveTest
+{
+	[Fact]
+	public void TheMobsComeOutOfTheHoleSeekTheBurrowAndGoIntoIt()
+	{
+		PlayWaveOf(ECurveId.FREEZE_MONSTER);
+		SpawnPoint hole = Object<SpawnPoint>();
+		EndPoint burrow = Object<EndPoint>();
+
+		Assert.True(RunFor(10f, () => Mobs.Count > 0));
+		Assert.All(Mobs, m => Assert.True(Vector3.Distance(m.m_Position, hole.transform.position) <= hole.m_RadiusSpawn + 2f));
+		Assert.True(RunFor(10f, () => MobsWith(MobStatus.SeekGoal).Count > 0));
+		Assert.True(RunFor(30f, () => m_Fled > 0));
+		Assert.Equal(burrow, InterractiveObjectManager.Instance.GetNearestEndPoint(Mobs.First()));
+	}
+}
+
+public class MonsterTests : MonsterWaveTest
+{
+	// Presses the monster, drags the finger to a point and holds it there a while, then lifts it
+	private static void Drag(InterractiveObject aMonster, Vector3 aTo, float aHold = 0.5f)
+	{
+		Press(aMonster.transform.position);
+		Hold(aTo, aHold);
+		Release(aTo);
+	}
+
+	private static Vector3 MobsCenter()
+	{
+		List<Mob> mobs = Mobs;
+		return mobs.Aggregate(Vector3.zero, (sum, m) => sum + m.m_Position) / mobs.Count;
+	}
+
+	[Fact]
+	public void ATappedSawRunsAlongItsPathAndItsBladeKillsTheMobsItCrosses()
+	{
+		PlayWaveOf(ECurveId.SAW_MONSTER);
+		SawMonster saw = Object<SawMonster>();
+		Vector3 bladeStart = saw.m_MoveOnPath.transform.position;
+
+		Assert.False(RunFor(2f, () => saw.m_MoveOnPath.transform.position != bladeStart));
+		Tap(saw.transform.position);
+
+		Assert.True(RunFor(20f, () => m_Kills.Contains(ECurveId.SAW_MONSTER)));
+		Assert.NotEqual(bladeStart, saw.m_MoveOnPath.transform.position);
+	}
+
+	[Fact]
+	public void AFreezeMonsterTurnedToTheMobsFreezesAndHurtsThemAndTheFreezeEndsAfterSixSeconds()
+	{
+		PlayWaveOf(ECurveId.FREEZE_MONSTER, 5);
+		FreezeMonster freezer = Object<FreezeMonster>();
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+
+		Drag(freezer, MobsCenter());
+
+		Assert.True(RunFor(3f, () => MobsWith(MobStatus.Freeze).Count > 0));
+		List<float> spans = RunAndTimeStatus(8f, MobStatus.Freeze);
+		Assert.Contains(spans, t => t > 5.9f && t < 6.2f);
+		Assert.Contains(ECurveId.FREEZE_MONSTER, m_Kills);
+	}
+
+	[Fact]
+	public void AFlameThrowerTurnedToTheMobsSetsThemOnFireTheFireSpreadsAndGoesOut()
+	{
+		PlayWaveOf(ECurveId.FLAME_THROWER, 5);
+		FlameThrowerMonster thrower = Object<FlameThrowerMonster>();
+		Assert.True(RunFor(15f, () => Mobs.Count >= 3));
+
+		Drag(thrower, MobsCenter());
+
+		Assert.True(RunFor(3f, () => MobsWith(MobStatus.Burning).Count > 0));
+		bool spread = false;
+		Assert.True(RunFor(6f, () => spread = Mobs.Any(m => m.HasMobStatus(MobStatus.Burning) && m.m_BurningStatusEffect.MobSpread > 0)));
+		List<float> spans = RunAndTimeStatus(8f, MobStatus.Burning);
+		Assert.Contains(spans, t => t >= 2f && t <= 4.1f);
+		Assert.Contains(ECurveId.FLAME_THROWER, m_Kills);
+	}
+
+	[Fact]
+	public void AHeldVortexPullsTheMobsAroundItAndGrindsThoseInItsCenter()
+	{
+		PlayWaveOf(ECurveId.VORTEX_MONSTER);
+		VortexMonster vortex = Object<VortexMonster>();
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+
+		Press(vortex.transform.position);
+		Hold(vortex.transform.position, 8f);
+		Release(vortex.transform.position);
+
+		Assert.Contains(ECurveId.VORTEX_MONSTER, m_Kills);
+	}
+
+	[Fact]
+	public void AVacuumTurnedToTheMobsPullsThemToItself()
+	{
+		PlayWaveOf(ECurveId.VACUUM_MONSTER);
+		VacuumMonster vacuum = Object<VacuumMonster>();
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+		Vector3 center = MobsCenter();
+
+		Press(vacuum.transform.position);
+		Hold(center, 0.5f);
+		Release(center);
+		RunFor(3f, () => false);
+
+		Assert.True(Vector3.Distance(MobsCenter(), vacuum.transform.position) < Vector3.Distance(center, vacuum.transform.position));
+	}
+
+	[Fact]
+	public void AFanTurnedToTheMobsBlowsThemAway()
+	{
+		PlayWaveOf(ECurveId.FAN_MONSTER);
+		FanMonster fan = Object<FanMonster>();
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+		Vector3 center = MobsCenter();
+		List<Mob> mobs = Mobs;
+		Dictionary<Mob, float> before = mobs.ToDictionary(m => m, m => Vector3.Distance(m.m_Position, fan.transform.position));
+
+		Press(fan.transform.position);
+		Hold(center, 1.5f);
+		Release(center);
+
+		Assert.Contains(mobs, m => !m.Dying && Vector3.Distance(m.m_Position, fan.transform.position) > before[m]);
+	}
+
+	[Fact]
+	public void AHeldTeleportMonsterSendsTheMobsThatReachItToItsExit()
+	{
+		PlayWaveOf(ECurveId.TELEPORT_MONSTER);
+		TeleportMonster portal = Object<TeleportMonster>();
+		TeleportMonsterExit exit = Object<TeleportMonsterExit>();
+		Assert.Equal(portal.m_Id, exit.m_Id);
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+
+		Press(portal.transform.position);
+		bool teleported = false;
+		RunFor(6f, () => teleported |= Mobs.Any(m => Vector3.Distance(m.m_Position, exit.transform.position) < 8f));
+		Release(portal.transform.position);
+
+		Assert.True(teleported);
+	}
+
+	[Fact]
+	public void ATappedStatueCharmsTheMobsAroundItWhoWalkToItUntilTheCharmBreaks()
+	{
+		PlayWaveOf(ECurveId.TELEPORT_MONSTER);
+		StatueMonster statue = Object<StatueMonster>();
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+
+		Tap(statue.transform.position);
+
+		List<Mob> charmed = MobsWith(MobStatus.Charmed);
+		Assert.NotEmpty(charmed);
+		Assert.True(RunFor(15f, () => charmed.Any(m => !m.Dying && !m.HasMobStatus(MobStatus.Charmed))));
+		Mob freed = charmed.First(m => !m.Dying && !m.HasMobStatus(MobStatus.Charmed));
+		Assert.True(Vector3.Distance(freed.m_Position, statue.m_SafePosition.position) <= statue.m_RemoveEffectRange + 2f);
+	}
+
+	[Fact]
+	public void ATappedPoisonerPoisonsTheMobsInItsRangeForFiveSeconds()
+	{
+		PlayWaveOf(ECurveId.ELECTRIC_BOMB_MONSTER);
+		PoisonerMonster poisoner = Object<PoisonerMonster>();
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+
+		Tap(poisoner.transform.position);
+
+		Assert.NotEmpty(MobsWith(MobStatus.Poisoned));
+		List<float> spans = RunAndTimeStatus(7f, MobStatus.Poisoned);
+		Assert.Contains(spans, t => t > 4.9f && t < 5.2f);
+	}
+
+	[Fact]
+	public void ATappedElectricBombShocksTheMobsInItsChargedRangeAndTheShockDrainsThemJumpsAndEnds()
+	{
+		PlayWaveOf(ECurveId.ELECTRIC_BOMB_MONSTER, 5);
+		ElectricBombMonster bomb = Object<ElectricBombMonster>();
+		// Fully charged, while mobs still come out of the hole next to those already out
+		RunFor(5f, () => false);
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3 && MobManager.Instance.GetAllMobs().Any(m => m.IsSpawningOrUnspawning())));
+
+		Tap(bomb.transform.position);
+		PlayerLoop.RunFrames(3);
+
+		List<Mob> shocked = MobsWith(MobStatus.Electric);
+		Assert.NotEmpty(shocked);
+		Assert.All(shocked, m => Assert.True(m.HealthRatio < 1f));
+		float health = shocked[0].HealthRatio;
+		PlayerLoop.RunFrames(5);
+		Assert.True(shocked[0].Dying || shocked[0].HealthRatio < health);
+		HashSet<Mob> carriers;
+		List<float> spans = RunAndTimeStatus(8f, MobStatus.Electric, out carriers);
+		Assert.Contains(carriers, m => !shocked.Contains(m));
+		Assert.Contains(spans, t => t > 2.9f && t < 3.2f);
+	}
+
+	[Fact]
+	public void ATappedProximityMineExplodesAndKillsTheMobsAroundIt()
+	{
+		PlayWaveOf(ECurveId.PROXIMITY_MINE_MONSTER);
+		ProximityMineMonster mine = Object<ProximityMineMonster>();
+		Assert.True(RunFor(10f, () => Mobs.Any(m => Vector3.Distance(m.m_Position, mine.transform.position) < mine.m_EffectRange - 2f)));
+
+		Tap(mine.transform.position);
+
+		Assert.Contains(ECurveId.PROXIMITY_MINE_MONSTER, m_Kills);
+	}
+
+	[Fact]
+	public void AChainMonsterHeldOverTheMobsBitesThem()
+	{
+		PlayWaveOf(ECurveId.CHAIN_MONSTER);
+		ChainMonster chain = Object<ChainMonster>();
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+
+		Press(chain.transform.position);
+		bool bitten = false;
+		for (int i = 0; i < 60 && !bitten; ++i)
+		{
+			Hold(Mobs.Count > 0 ? Mobs.First().m_Position : chain.transform.position, 0.1f);
+			bitten = m_Kills.Contains(ECurveId.CHAIN_MONSTER);
+		}
+		Release(chain.transform.position);
+
+		Assert.True(bitten);
+	}
+
+	[Fact]
+	public void ARotatingRiffleFiresItsLaserWhereTheFingerTurnsItAndBurnsTheMobsOnIt()
+	{
+		PlayWaveOf(ECurveId.ROTATING_RIFFLE_MONSTER);
+		RotatingRiffleMonster riffle = Object<RotatingRiffleMonster>();
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+
+		Press(riffle.transform.position);
+		bool burnt = false;
+		for (int i = 0; i < 60 && !burnt; ++i)
+		{
+			Hold(Mobs.Count > 0 ? Mobs.First().m_Position : riffle.transform.position, 0.1f);
+			burnt = m_Kills.Contains(ECurveId.ROTATING_RIFFLE_MONSTER);
+		}
+		Release(riffle.transform.position);
+
+		Assert.True(burnt);
+		Assert.True(riffle.m_LineRenderer.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ATappedPuffyMonsterSwellsItsWallForThreeSeconds()
+	{
+		PlayWaveOf(ECurveId.VACUUM_MONSTER);
+		PuffyMonster puffy = Object<PuffyMonster>();
+		int Walls() { return puffy.transform.Cast<Transform>().Count() > 0 ? GridManager.Instance.GetTileByArea(puffy.m_LargeBounds).Count(t => !t.CanWalk()) : 0; }
+		int small = Walls();
+
+		Tap(puffy.transform.position);
+		int large = Walls();
+		Assert.True(large > small);
+		Assert.Equal(new Vector3(7.6f, 7.6f, 7.6f), puffy.m_Visual.transform.localScale);
+
+		Assert.True(RunFor(3.5f, () => Walls() == small));
+	}
+
+	[Fact]
+	public void AnEatingMonsterWakesUpWhenMobsComeNearAndEatsThoseInItsMouth()
+	{
+		PlayWaveOf(ECurveId.FLAME_THROWER);
+		EatingMonster eater = Object<EatingMonster>();
+		LegacyAnimation animation = eater.GetComponent<LegacyAnimation>();
+		List<GridTile> mouth = GridManager.Instance.GetTileByArea(eater.m_EatArea);
+		List<Mob> inMouth = new List<Mob>();
+		bool woke = false;
+
+		Assert.True(RunFor(30f, () =>
+		{
+			woke |= animation.GetNormalizedAnimTime("WakeUp") > 0f;
+			if (inMouth.Any(m => m.Dying && !m.Finished))
+			{
+				return true;
+			}
+			inMouth = Mobs.Where(m => mouth.Contains(m.m_RegisteredGridTile)).ToList();
+			return false;
+		}));
+		Assert.True(woke);
+	}
+
+	[Fact]
+	public void AnExplosiveBarrelBlowsUpWhenAMobStepsOnItsFuseAndTheMobsAroundDie()
+	{
+		PlayWaveOf(ECurveId.FLAME_THROWER);
+		ExplosiveObject barrel = Object<ExplosiveObject>();
+
+		Assert.True(RunFor(20f, () => barrel.Exploding));
+		Assert.NotEmpty(MobsWith(MobStatus.Dead));
+		Assert.True(RunFor(2f, () => !barrel && MobsWith(MobStatus.Dead).Count == 0));
+		Assert.Contains(ECurveId.NONE, m_Kills);
+	}
+
+	[Fact]
+	public void AHeldWormHolePullsTheMobsAndSendsThoseThatReachItToTheOtherHole()
+	{
+		PlayWaveOf(ECurveId.VORTEX_MONSTER);
+		WormHole hole = InterractiveObjectManager.Instance.GetInterractiveObjectByType(EInterractiveObject.WORM_HOLE).OfType<WormHole>().First(w => w.transform.parent == null || w.GetComponentInParent<WormHole>() == w);
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+
+		Press(hole.transform.position);
+		bool sent = false;
+		RunFor(8f, () => sent |= Mobs.Any(m => Vector3.Distance(m.m_Position, hole.m_Destination.transform.position) < 3f));
+		Release(hole.transform.position);
+
+		Assert.True(sent);
 	}
 }
