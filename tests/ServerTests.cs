@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using FrimaEngine;
 using Pelrotix.ABTest;
-using Pelrotix.Messaging;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -65,26 +64,12 @@ public class ServerTests : EngineTest
 		return manager;
 	}
 
-	// The PelrotixMessagePopup as its prefab holds it.
-	private static PelrotixMessagePopup MessagePopup()
+	// A manager of the application, made from its prefab as the application manager launches it.
+	private static T Launch<T>(string aName) where T : Component
 	{
-		GameObject root = new GameObject("PelrotixMessagePopup");
-		root.SetActive(false);
-		PelrotixMessagePopup popup = root.AddComponent<PelrotixMessagePopup>();
-		popup.m_DescriptionLabel = Child<UILabel>(root, "DescriptionLabel");
-		popup.m_QuantityLabel = Child<UILabel>(root, "QuantityLabel");
-		popup.m_RewardSprite = Child<UISprite>(root, "RewardSprite");
-		popup.m_RewardContainer = Child<UIWidget>(root, "RewardContainer");
-		popup.m_RewardIcon = Child<UISprite>(root, "RewardIcon");
-		root.SetActive(true);
-		return popup;
-	}
-
-	private static T Child<T>(GameObject aParent, string aName) where T : Component
-	{
-		GameObject child = new GameObject(aName);
-		child.transform.SetParent(aParent.transform, false);
-		return child.AddComponent<T>();
+		GameObject instance = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Managers/" + aName));
+		instance.name = aName;
+		return instance.GetComponent<T>();
 	}
 
 	#endregion
@@ -160,6 +145,7 @@ public class ServerTests : EngineTest
 	[Fact]
 	public void AGameEventReachesTheServerWithItsFields()
 	{
+		// The scene's managers that the Starter turns on before the ServerManager.
 		new GameObject("ProfileManager").AddComponent<ProfileManager>();
 		new GameObject("SaveManager").AddComponent<SaveManager>();
 		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
@@ -188,13 +174,18 @@ public class ServerTests : EngineTest
 		string frimaId = StartAndLogIn().GetGuestFrimaId();
 		m_Server.AddMessage(frimaId, new Dictionary<string, string> { { "txt", "MESSAGE=Welcome back&HC=5" } });
 
+		// At the next start, the scene's screen manager and the launched managers that show popups.
 		Restart();
-		new GameObject("BackButtonManager").AddComponent<BackButtonManager>();
+		new GameObject("NGUIScreenManager").AddComponent<NGUIScreenManager>();
+		Launch<NativeApiManager>("NativeApiManager");
+		Launch<ScreenManagerMobs>("ScreenManagerMobs");
+		PopupManagerMobs popups = Launch<PopupManagerMobs>("PopupManagerMobs");
+		Launch<BackButtonManager>("BackButtonManager");
 		ServerManager manager = StartAndLogIn();
 		RunUntil(() => manager.IsMessagePending());
-		PelrotixMessage message = manager.Messaging.GetFirstMessage();
-		PelrotixMessagePopup popup = MessagePopup();
-		popup.ShowPopup(new object[] { message, null });
+		Assert.True(manager.Messaging.ShowMessage(null));
+		RunUntil(() => popups.GetPopup<PelrotixMessagePopup>() != null);
+		PelrotixMessagePopup popup = (PelrotixMessagePopup)popups.GetPopup<PelrotixMessagePopup>();
 
 		Assert.Equal("Welcome back", popup.m_DescriptionLabel.text);
 		Assert.Equal("5", popup.m_QuantityLabel.text);
