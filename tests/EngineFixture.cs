@@ -1,5 +1,6 @@
 // The engine stand-in is one global state: the tests run one at a time, each from an empty scene.
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,6 +13,20 @@ public abstract class EngineTest : IDisposable
 		PlayerLoop.Reset();
 		Debug.WriteToConsole = false;
 		Application.RunFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mobs-tests-" + Guid.NewGuid().ToString("N"));
+		ForgetProcessState();
+	}
+
+	// Ends the scene and forgets what the game keeps for the whole process (the routing answer), as
+	// when the program is started again; the run folder stays.
+	protected static void Restart()
+	{
+		PlayerLoop.Reset();
+		ForgetProcessState();
+	}
+
+	private static void ForgetProcessState()
+	{
+		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	public virtual void Dispose()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Text.Json;
 
 namespace com.garrarel.banzai.module.loc
@@ -28,6 +29,27 @@ namespace com.garrarel.banzai.module.loc
 				return null;
 			}
 			return new LocTable(aLanguage, JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(path)));
+		}
+
+		/// <summary>The table of a language in a zip archive of tables (lang.json entries), or null when it has none.</summary>
+		public static LocTable ReadFromArchive(string aArchive, string aLanguage)
+		{
+			if (!File.Exists(aArchive))
+			{
+				return null;
+			}
+			using (ZipArchive archive = ZipFile.OpenRead(aArchive))
+			{
+				ZipArchiveEntry entry = archive.GetEntry(aLanguage + ".json");
+				if (entry == null)
+				{
+					return null;
+				}
+				using (StreamReader reader = new StreamReader(entry.Open()))
+				{
+					return new LocTable(aLanguage, JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(reader.ReadToEnd()));
+				}
+			}
 		}
 
 		public bool TryGet(string aSection, string aKey, out string aText)

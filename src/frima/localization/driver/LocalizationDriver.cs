@@ -1,10 +1,12 @@
+using System.IO;
 using com.garrarel.banzai.module.loc;
 
 namespace frima.localization.driver
 {
 	/// <summary>
 	/// The strings of the current language and of the fallback language, read from the
-	/// localization folder; a string missing in the current language is taken from the fallback.
+	/// localization folder, or from the in-build archive of tables while the folder has none;
+	/// a string missing in the current language is taken from the fallback.
 	/// </summary>
 	public class LocalizationDriver
 	{
@@ -22,14 +24,15 @@ namespace frima.localization.driver
 			get { return m_Current != null || m_Fallback != null; }
 		}
 
-		public void ChangeLanguage(string aFolder, string aLanguage)
+		public void ChangeLanguage(string aFolder, string aArchive, string aLanguage)
 		{
 			LanguageChangeInProgress = true;
 			try
 			{
 				Language = aLanguage;
-				m_Fallback = LocTable.Read(aFolder, FALLBACK_LANGUAGE);
-				m_Current = aLanguage == FALLBACK_LANGUAGE ? m_Fallback : LocTable.Read(aFolder, aLanguage);
+				bool inBuild = !Directory.Exists(aFolder);
+				m_Fallback = inBuild ? LocTable.ReadFromArchive(aArchive, FALLBACK_LANGUAGE) : LocTable.Read(aFolder, FALLBACK_LANGUAGE);
+				m_Current = aLanguage == FALLBACK_LANGUAGE ? m_Fallback : inBuild ? LocTable.ReadFromArchive(aArchive, aLanguage) : LocTable.Read(aFolder, aLanguage);
 			}
 			finally
 			{

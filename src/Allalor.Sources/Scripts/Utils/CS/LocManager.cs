@@ -7,8 +7,9 @@ using UnityEngine;
 
 /// <summary>
 /// The game's strings in the player's language: the string tables sit in
-/// persistentDataPath/loc (one file a language); a string the language lacks falls back to
-/// English. RefreshLang reads the player's language again and tells the listeners.
+/// persistentDataPath/loc (one file a language), or in the in-build archive
+/// (StreamingAssets/loc.zip) until the versioning extracts it there; a string the language
+/// lacks falls back to English. RefreshLang reads the player's language again and tells the listeners.
 /// </summary>
 public class LocManager : MonoSingleton<LocManager>
 {
@@ -26,9 +27,20 @@ public class LocManager : MonoSingleton<LocManager>
 		get { return Application.persistentDataPath + "/loc/"; }
 	}
 
+	public static string InBuildArchive
+	{
+		get { return Application.streamingAssetsPath + "/loc.zip"; }
+	}
+
 	public string Language
 	{
 		get { return Singleton<LocalizationDriver>.Instance.Language; }
+	}
+
+	// The strings are readable as soon as the manager wakes, in the player's language once the profile is known.
+	protected override void Init()
+	{
+		RefreshLang();
 	}
 
 	public void InitManager()
@@ -40,7 +52,7 @@ public class LocManager : MonoSingleton<LocManager>
 	public void RefreshLang()
 	{
 		string lang = PlayerProfile.IsInstantiated ? PlayerProfile.Instance.Lang : LocData.LANG_EN;
-		Singleton<LocalizationDriver>.Instance.ChangeLanguage(LocFolder, lang);
+		Singleton<LocalizationDriver>.Instance.ChangeLanguage(LocFolder, InBuildArchive, lang);
 		if (LangChangedEvent != null)
 		{
 			LangChangedEvent();
