@@ -1,0 +1,80 @@
+// The game as the start runs it, for the meta tests (quests, achievements, stillframes, game
+// feedback, tutorial): the server stand-in, the first scene, and frames run in step with the
+// server's answers. A restart destroys the scene and builds it again over the same run folder,
+// as the player closing and opening the game.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+public sealed class MetaGame : IDisposable
+{
+	private GameServer m_Server;
+
+	/// <summary>The exceptions and errors logged since the game started.</summary>
+	public readonly List<string> Errors = new List<string>();
+
+	public MetaGame()
+	{
+		UnityEngine.Debug.LogReceived += OnLog;
+		Start();
+	}
+
+	private void Start()
+	{
+		m_Server = GameServerStart.Start();
+		FirstScene.Build();
+	}
+
+	private void OnLog(string aMessage, LogType aType)
+	{
+		if (aType == LogType.Error || aType == LogType.Exception)
+		{
+			Errors.Add(aMessage);
+		}
+	}
+
+	/// <summary>Runs frames, in step with the server's answers, until the condition holds.</summary>
+	public void RunUntil(Func<bool> aCondition, double aSeconds = 10)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!aCondition() && watch.Elapsed < TimeSpan.FromSeconds(aSeconds) && !PlayerLoop.QuitRequested)
+		{
+			PlayerLoop.Frame();
+			if (Time.frameCount % 20 == 0)
+			{
+				Thread.Sleep(1);
+			}
+		}
+		Assert.True(aCondition(), "Not reached in " + aSeconds + " s; errors: " + string.Join("\n", Errors));
+	}
+
+	/// <summary>Runs the start until the application managers are launched and the quests handed out.</summary>
+	public MetaGame UntilManagersReady()
+	{
+		RunUntil(() =>
+		{
+			RDataLauncher launcher = UnityEngine.Object.FindObjectOfType<RDataLauncher>();
+			return launcher != null && launcher.ProgressionLoading > 0 && launcher.ProgressionLoading >= launcher.CountObjectLoading
+				&& QuestManager.IsInstantiated && QuestManager.Instance.Initialized;
+		});
+		return this;
+	}
+
+	/// <summary>Closes the game and opens it again on the same saves.</summary>
+	public void Restart()
+	{
+		m_Server.Dispose();
+		PlayerLoop.Reset();
+		Start();
+	}
+
+	public void Dispose()
+	{
+		UnityEngine.Debug.LogReceived -= OnLog;
+		m_Server.Dispose();
+	}
+}
