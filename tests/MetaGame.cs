@@ -64,9 +64,10 @@ public sealed class MetaGame : IDisposable
 		return this;
 	}
 
-	/// <summary>Closes the game and opens it again on the same saves.</summary>
+	/// <summary>Closes the game (the application quits) and opens it again on the same saves.</summary>
 	public void Restart()
 	{
+		Application.Quit();
 		m_Server.Dispose();
 		PlayerLoop.Reset();
 		Start();
