@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using FrimaEngine;
 using UnityEngine;
 using Xunit;
@@ -40,5 +41,28 @@ public class EngineCoreTests : EngineTest
 		PlayerLoop.RunFrames(2);
 		Assert.True(triggers.IsTriggerSet(NewBuffScreenAnimationTriggers.InTriggerName));
 		Assert.False(triggers.IsTriggerSet(NewBuffScreenAnimationTriggers.OutTriggerName));
+	}
+}
+
+public class FrimaEventTests : EngineTest
+{
+	[Fact]
+	public void AQualityChangeReachesEachHandlerOnceUntilItIsRemoved()
+	{
+		GameObject holder = new GameObject("PlayerProfile");
+		holder.SetActive(false);
+		PlayerProfile profile = holder.AddComponent<PlayerProfile>();
+		List<string> calls = new List<string>();
+		System.Action<bool> first = aHigh => calls.Add("first " + aHigh);
+		System.Action<bool> second = aHigh => calls.Add("second " + aHigh);
+
+		profile.QualityChangedEvent += first;
+		profile.QualityChangedEvent += first;
+		profile.QualityChangedEvent += second;
+		profile.Quality = PlayerProfile.MobQuality.LOW;
+		profile.QualityChangedEvent -= first;
+		profile.Quality = PlayerProfile.MobQuality.HIGH;
+
+		Assert.Equal(new[] { "first False", "second False", "second True" }, calls);
 	}
 }
