@@ -1,5 +1,5 @@
 // Stand-in for the game's servers (routing, guest login, messaging, event reporting and its page view
-// pixel, A/B tests, the internet check page): one HTTP server on 127.0.0.1 at a free port, which keeps
+// pixel, A/B tests, the internet check page, the validation of store transactions): one HTTP server on 127.0.0.1 at a free port, which keeps
 // in memory what the game sends so that the start and the tests can read it.
 using System;
 using System.Collections.Generic;
@@ -47,6 +47,8 @@ public class GameServer : IDisposable
 	private readonly Dictionary<string, List<Variation>> m_Tests = new Dictionary<string, List<Variation>>();
 	private readonly Dictionary<string, Variation> m_Assignments = new Dictionary<string, Variation>();
 	private readonly List<Dictionary<string, string>> m_TestEvents = new List<Dictionary<string, string>>();
+	private readonly List<Dictionary<string, string>> m_Transactions = new List<Dictionary<string, string>>();
+	private readonly HashSet<string> m_ValidatedTokens = new HashSet<string>();
 	private int m_NextMessageId = 1;
 
 	// The templates version that the routing answer names.
@@ -83,6 +85,8 @@ public class GameServer : IDisposable
 	public List<Dictionary<string, string>> Events { get { lock (m_Lock) { return m_Events.ToList(); } } }
 	public List<Dictionary<string, string>> PixelHits { get { lock (m_Lock) { return m_PixelHits.ToList(); } } }
 	public List<Dictionary<string, string>> TestEvents { get { lock (m_Lock) { return m_TestEvents.ToList(); } } }
+	// Each transaction sent for validation, with "valid" set to what the server answered.
+	public List<Dictionary<string, string>> Transactions { get { lock (m_Lock) { return m_Transactions.ToList(); } } }
 
 	#endregion
 
@@ -182,6 +186,8 @@ public class GameServer : IDisposable
 			case "/api/abtest/event":
 				m_TestEvents.Add(Fields(aBody));
 				return "{}";
+			case "/api/transaction/android/validate":
+				return ValidateTransaction(Fields(aBody), ref aStatus);
 		}
 		if (aPath.StartsWith("/api/messages/"))
 		{
@@ -261,6 +267,22 @@ public class GameServer : IDisposable
 				m_Events.Add(fields);
 			}
 		}
+	}
+
+	// A transaction is valid when the store was paid for it and it was not validated before; an
+	// invalid one is refused (400) with the message the game's transaction client looks for.
+	private string ValidateTransaction(Dictionary<string, string> aTransaction, ref int aStatus)
+	{
+		string token = aTransaction.GetValueOrDefault("purchaseToken", string.Empty);
+		bool valid = UnityEngine.Purchasing.UnityPurchasing.WasPaid(token, aTransaction.GetValueOrDefault("productId")) && m_ValidatedTokens.Add(token);
+		aTransaction["valid"] = valid ? "true" : "false";
+		m_Transactions.Add(aTransaction);
+		if (!valid)
+		{
+			aStatus = 400;
+			return "Please do not cheat. ";
+		}
+		return "{}";
 	}
 
 	private string TestVariation(string aTest, string aUser, ref int aStatus)

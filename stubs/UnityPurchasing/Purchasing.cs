@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a local store that lists the configured
 // products and answers every purchase as unpaid, unless a test allowed that purchase first
 // (UnityPurchasing.AllowNextPurchase). The store knows no prices: each product is listed at 0 USD.
+// The store keeps the transactions it was paid for, which the game server stand-in checks.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -187,6 +188,10 @@ namespace UnityEngine.Purchasing
 					s_Owned.Add(aProductId);
 				}
 				s_TransactionLog.Add(product.transactionID);
+				lock (s_Paid)
+				{
+					s_Paid[product.transactionID] = aProductId;
+				}
 				m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
 			}
 		}
@@ -194,6 +199,7 @@ namespace UnityEngine.Purchasing
 		private static readonly List<string> s_Allowed = new List<string>();
 		private static readonly HashSet<string> s_Owned = new HashSet<string>();
 		private static readonly List<string> s_TransactionLog = new List<string>();
+		private static readonly Dictionary<string, string> s_Paid = new Dictionary<string, string>();
 
 		// Lists the configured products and tells the listener that the store is ready.
 		public static void Initialize(IStoreListener aListener, ConfigurationBuilder aBuilder)
@@ -211,6 +217,16 @@ namespace UnityEngine.Purchasing
 		public static void ClearTransactionLog()
 		{
 			s_TransactionLog.Clear();
+		}
+
+		// The store's answer to the game's server: whether this transaction paid for this product.
+		internal static bool WasPaid(string aTransactionId, string aProductId)
+		{
+			lock (s_Paid)
+			{
+				string product;
+				return aTransactionId != null && s_Paid.TryGetValue(aTransactionId, out product) && product == aProductId;
+			}
 		}
 
 		// For tests only: lets the next purchase of aProductId go through as paid.
