@@ -1,5 +1,7 @@
 // Stand-in for Google Play Games' PlayGamesPlatform: showing a leaderboard only counts as shown
-// (through UnityEngine.Social) and remembers which board was asked for.
+// (through UnityEngine.Social) and remembers which board was asked for; the saved games are files
+// of the run (GooglePlayGames.BasicApi.SavedGame).
+using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 
 namespace GooglePlayGames
@@ -11,6 +13,13 @@ namespace GooglePlayGames
 		public static PlayGamesPlatform Instance
 		{
 			get { return s_Instance; }
+		}
+
+		private readonly ISavedGameClient m_SavedGame = new SavedGameClient();
+
+		public ISavedGameClient SavedGame
+		{
+			get { return m_SavedGame; }
 		}
 
 		// The id of the leaderboard shown last, or null.

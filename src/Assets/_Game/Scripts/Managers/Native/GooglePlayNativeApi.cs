@@ -1,24 +1,21 @@
 using System;
-using System.IO;
+using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 
 /// <summary>
-/// Google Play's game services through Unity's Social API: the local player signs in, a cloud
-/// save is a file of the cloud folder (under the run's data folder), with its save time.
+/// Google Play's game services: the local player signs in through Unity's Social API; the cloud
+/// save is a saved game of Google Play Games, dated by its last modification.
 /// </summary>
 public class GooglePlayNativeApi : AbstractNativeApi
 {
 	private bool m_Authenticated;
 	private DateTime m_LastSaveTime = DateTime.MinValue;
 
-	private static string CloudFolder
+	private static ISavedGameClient SavedGameClient
 	{
-		get
-		{
-			string folder = Path.Combine(Application.RunFolder, "cloud");
-			Directory.CreateDirectory(folder);
-			return folder;
-		}
+		get { return PlayGamesPlatform.Instance.SavedGame; }
 	}
 
 	public override bool IsAuthenticated
@@ -44,11 +41,23 @@ public class GooglePlayNativeApi : AbstractNativeApi
 		});
 	}
 
+	/// <summary>Reads the cloud save's time.</summary>
 	public override void RefreshMeta(Action<bool> aCallback)
 	{
-		string[] saves = Directory.GetFiles(CloudFolder);
-		m_LastSaveTime = saves.Length > 0 ? File.GetLastWriteTime(saves[0]) : DateTime.MinValue;
-		aCallback(IsAuthenticatedForCloud);
+		if (!IsAuthenticatedForCloud)
+		{
+			aCallback(false);
+			return;
+		}
+		SavedGameClient.OpenWithAutomaticConflictResolution(NativeApiManager.CLOUD_FILE_NAME, DataSource.ReadNetworkOnly, ConflictResolutionStrategy.UseLongestPlaytime, (status, metadata) =>
+		{
+			bool success = status == SavedGameRequestStatus.Success;
+			if (success)
+			{
+				m_LastSaveTime = metadata.LastModifiedTimestamp;
+			}
+			aCallback(success);
+		});
 	}
 
 	public override DateTime GetLastSaveTime()
@@ -68,29 +77,62 @@ public class GooglePlayNativeApi : AbstractNativeApi
 			aCallback(false);
 			return;
 		}
-		File.WriteAllBytes(Path.Combine(CloudFolder, aFileName), aData);
-		m_LastSaveTime = DateTime.Now;
-		aCallback(true);
+		SavedGameClient.OpenWithAutomaticConflictResolution(aFileName, DataSource.ReadNetworkOnly, ConflictResolutionStrategy.UseLongestPlaytime, (openStatus, metadata) =>
+		{
+			if (openStatus != SavedGameRequestStatus.Success)
+			{
+				aCallback(false);
+				return;
+			}
+			SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder().WithUpdatedPlayedTime(aPlayedTime).Build();
+			SavedGameClient.CommitUpdate(metadata, update, aData, (commitStatus, written) =>
+			{
+				bool success = commitStatus == SavedGameRequestStatus.Success;
+				if (success)
+				{
+					m_LastSaveTime = written.LastModifiedTimestamp;
+				}
+				aCallback(success);
+			});
+		});
 	}
 
 	public override void DownloadCloudSave(string aFileName, Action<bool, byte[]> aCallback)
 	{
-		string path = Path.Combine(CloudFolder, aFileName);
-		bool found = IsAuthenticatedForCloud && File.Exists(path);
-		aCallback(found, found ? File.ReadAllBytes(path) : null);
+		if (!IsAuthenticatedForCloud)
+		{
+			aCallback(false, null);
+			return;
+		}
+		SavedGameClient.OpenWithAutomaticConflictResolution(aFileName, DataSource.ReadNetworkOnly, ConflictResolutionStrategy.UseLongestPlaytime, (openStatus, metadata) =>
+		{
+			if (openStatus != SavedGameRequestStatus.Success)
+			{
+				aCallback(false, null);
+				return;
+			}
+			SavedGameClient.ReadBinaryData(metadata, (readStatus, data) => aCallback(readStatus == SavedGameRequestStatus.Success, data));
+		});
 	}
 
 	public override void DeleteCloudSave(string aFileName, Action<bool> aCallback)
 	{
-		string path = Path.Combine(CloudFolder, aFileName);
 		if (!IsAuthenticatedForCloud)
 		{
 			aCallback(false);
 			return;
 		}
-		File.Delete(path);
-		m_LastSaveTime = DateTime.MinValue;
-		aCallback(true);
+		SavedGameClient.OpenWithAutomaticConflictResolution(aFileName, DataSource.ReadNetworkOnly, ConflictResolutionStrategy.UseLongestPlaytime, (status, metadata) =>
+		{
+			if (status != SavedGameRequestStatus.Success)
+			{
+				aCallback(false);
+				return;
+			}
+			SavedGameClient.Delete(metadata);
+			m_LastSaveTime = DateTime.MinValue;
+			aCallback(true);
+		});
 	}
 
 	public override void ShowNativeAchievementWindow()

@@ -39,7 +39,10 @@ public class CheatManager : MonoSingleton<CheatManager>
 		return Cheats.Find(c => c.m_Attribute.m_Category == aCategory && c.m_Attribute.m_Name == aName);
 	}
 
-	/// <summary>Runs a method cheat, or sets a field cheat to aValue.</summary>
+	/// <summary>
+	/// Runs a method cheat (a method that takes a value is given aValue, or else the cheat's
+	/// default), or sets a field cheat to aValue (or else the default).
+	/// </summary>
 	public void Run(string aCategory, string aName, object aValue = null)
 	{
 		Cheat cheat = Find(aCategory, aName);
@@ -53,7 +56,9 @@ public class CheatManager : MonoSingleton<CheatManager>
 		}
 		if (method != null)
 		{
-			method.Invoke(target, new object[0]);
+			ParameterInfo[] parameters = method.GetParameters();
+			object[] arguments = parameters.Length == 0 ? new object[0] : new object[] { Convert.ChangeType(aValue ?? cheat.m_Attribute.m_DefaultValue, parameters[0].ParameterType) };
+			method.Invoke(target, arguments);
 		}
 		else
 		{
