@@ -1,7 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a local store that lists the configured
 // products and answers every purchase as unpaid, unless a test allowed that purchase first
 // (UnityPurchasing.AllowNextPurchase). The store knows no prices: each product is listed at 0 USD.
-// The store keeps the transactions it was paid for, which the game server stand-in checks.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -188,10 +187,7 @@ namespace UnityEngine.Purchasing
 					s_Owned.Add(aProductId);
 				}
 				s_TransactionLog.Add(product.transactionID);
-				lock (s_Paid)
-				{
-					s_Paid[product.transactionID] = aProductId;
-				}
+				s_Paid[product.transactionID] = aProductId;
 				m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
 			}
 		}
@@ -219,14 +215,12 @@ namespace UnityEngine.Purchasing
 			s_TransactionLog.Clear();
 		}
 
-		// The store's answer to the game's server: whether this transaction paid for this product.
-		internal static bool WasPaid(string aTransactionId, string aProductId)
+		// Whether the store took payment for this product in this transaction: what the game's
+		// transaction server asks the store about a receipt.
+		internal static bool IsPaid(string aTransactionId, string aProductId)
 		{
-			lock (s_Paid)
-			{
-				string product;
-				return aTransactionId != null && s_Paid.TryGetValue(aTransactionId, out product) && product == aProductId;
-			}
+			string productId;
+			return aTransactionId != null && s_Paid.TryGetValue(aTransactionId, out productId) && productId == aProductId;
 		}
 
 		// For tests only: lets the next purchase of aProductId go through as paid.
