@@ -19,6 +19,7 @@ public static class Program
 			}
 		}
 		GameServer server = GameServerStart.Start();
+		StoreStart.Start();
 		FirstScene.Build();
 		string loading = null;
 		UIScreen mainScreen = null;

@@ -1,6 +1,8 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a local store that lists the configured
 // products and answers every purchase as unpaid, unless a test allowed that purchase first
-// (UnityPurchasing.AllowNextPurchase). The store knows no prices: each product is listed at 0 USD.
+// (UnityPurchasing.AllowNextPurchase). A product is listed at the price of the store's catalogue, in
+// US dollars (UnityPurchasing.SetCatalogPrice, as the start and the tests set up the store), or else
+// at 0 USD.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -86,10 +88,10 @@ namespace UnityEngine.Purchasing
 		public string receipt { get; internal set; }
 		public string transactionID { get; internal set; }
 
-		internal Product(ProductDefinition aDefinition)
+		internal Product(ProductDefinition aDefinition, decimal aPrice)
 		{
 			definition = aDefinition;
-			metadata = new ProductMetadata(0m, "USD");
+			metadata = new ProductMetadata(aPrice, "USD");
 		}
 	}
 
@@ -192,6 +194,7 @@ namespace UnityEngine.Purchasing
 			}
 		}
 
+		private static readonly Dictionary<string, decimal> s_Catalog = new Dictionary<string, decimal>();
 		private static readonly List<string> s_Allowed = new List<string>();
 		private static readonly HashSet<string> s_Owned = new HashSet<string>();
 		private static readonly List<string> s_TransactionLog = new List<string>();
@@ -205,7 +208,7 @@ namespace UnityEngine.Purchasing
 				aListener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
 				return;
 			}
-			Product[] products = aBuilder.m_Products.Select(d => new Product(d)).ToArray();
+			Product[] products = aBuilder.m_Products.Select(d => new Product(d, s_Catalog.GetValueOrDefault(d.id))).ToArray();
 			aListener.OnInitialized(new StoreController(aListener, new ProductCollection(products)), new Extensions());
 		}
 
@@ -221,6 +224,12 @@ namespace UnityEngine.Purchasing
 		{
 			string productId;
 			return aTransactionId != null && s_Paid.TryGetValue(aTransactionId, out productId) && productId == aProductId;
+		}
+
+		// Sets the price, in US dollars, at which the store lists a product.
+		public static void SetCatalogPrice(string aProductId, decimal aPrice)
+		{
+			s_Catalog[aProductId] = aPrice;
 		}
 
 		// For tests only: lets the next purchase of aProductId go through as paid.

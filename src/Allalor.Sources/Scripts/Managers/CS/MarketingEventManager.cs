@@ -134,6 +134,7 @@ public class MarketingEventManager : FrimaEngine.MonoSingleton<MarketingEventMan
 	
 	public void UpdateTargetsActivated()
 	{
+		m_IdsInActiveEvent.Clear();
 		foreach(EventTemplate eventTemplate in m_ActiveEvents)
 		{
 			eventTemplate.includedTemplates.ForEach(delegate(string toAdd)

@@ -1,0 +1,73 @@
+// The shop, purchases, currency rates, fairies and ads, as the program starts them: the server and
+// store stand-ins, then the first scene and the managers it launches.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game as the program starts it.</summary>
+public static class ShopGame
+{
+	/// <summary>Starts the server and store stand-ins and the first scene, as a new process would.</summary>
+	public static GameServer Start()
+	{
+		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameServer server = GameServerStart.Start();
+		StoreStart.Start();
+		FirstScene.Build();
+		return server;
+	}
+
+	/// <summary>Runs frames, in step with the server's answers, until the condition holds.</summary>
+	public static void RunUntil(Func<bool> aCondition, int aMaxFrames = 600)
+	{
+		for (int i = 0; i < aMaxFrames && !aCondition(); ++i)
+		{
+			PlayerLoop.Frame();
+			Thread.Sleep(1);
+		}
+		Assert.True(aCondition());
+	}
+
+	/// <summary>Runs until the shop and the store are ready.</summary>
+	public static void RunUntilShopReady()
+	{
+		RunUntil(() => ShopManager.IsInstantiated && ShopManager.Instance.Initialized && IAPManager.IsInstantiated && IAPManager.Instance.IsInit);
+	}
+}
+
+public class ShopTests : EngineTest
+{
+	private readonly GameServer m_Server;
+
+	public ShopTests()
+	{
+		m_Server = ShopGame.Start();
+	}
+
+	public override void Dispose()
+	{
+		m_Server.Dispose();
+		base.Dispose();
+	}
+
+	#region Currency rates
+
+	[Fact]
+	public void TheStoreListsInUSDSoPricesConvertToUSDAtTheRateOne()
+	{
+		ShopGame.RunUntilShopReady();
+		ShopGame.RunUntil(() => CurrencyRateManager.IsCurrencyRateValid);
+
+		Assert.Equal(1d, CurrencyRateManager.CurrencyRate);
+		Assert.Equal("USD", IAPManager.Instance.GetPriceCurrencyCode());
+		Assert.Equal(9.99, double.Parse(IAPManager.Instance.GetPriceInUSD("com.frima.mobs.hc_bundle_2"), System.Globalization.CultureInfo.InvariantCulture));
+		Assert.Equal("-", IAPManager.Instance.GetPriceInUSD("com.frima.mobs.unknown"));
+	}
+
+	#endregion
+}
