@@ -137,11 +137,19 @@ public class GameServer : IDisposable
 				answer = Answer(request.Url.AbsolutePath.TrimEnd('/'), request.QueryString, request.Headers["Authorization"], body, ref status);
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
-			context.Response.StatusCode = status;
-			context.Response.ContentType = "application/json";
-			context.Response.ContentLength64 = bytes.Length;
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			context.Response.Close();
+			try
+			{
+				context.Response.StatusCode = status;
+				context.Response.ContentType = "application/json";
+				context.Response.ContentLength64 = bytes.Length;
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			}
+			catch (Exception)
+			{
+				// The server was closed while it answered: it stops listening.
+				return;
+			}
 		}
 	}
 
