@@ -1,7 +1,10 @@
 // The boot: the first scene's Starter starts the persistent managers, the templates, the strings,
-// the server and the sound banks, then launches the application managers. The tests start the
-// game as the program does (FirstScene.Build) against the server stand-in.
+// the server and the sound banks, launches the application managers, then MainManager loads the
+// level and shows the main screen. The tests start the game as the program does
+// (FirstScene.Build) against the server stand-in.
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using com.garrarel.mobs.module.clientenum.template;
 using com.garrarel.snowstorm.template;
 using FrimaEngine;
@@ -20,6 +23,8 @@ public class BootTests : EngineTest
 		base.Dispose();
 	}
 
+	#region Helpers
+
 	// Builds the first scene and runs frames until the launched managers are up (the quests have
 	// read their templates).
 	private static void StartToLaunchedManagers()
@@ -27,6 +32,98 @@ public class BootTests : EngineTest
 		FirstScene.Build();
 		Assert.True(PlayerLoop.RunUntil(() => QuestManager.IsInstantiated && QuestManager.Instance.Initialized, MAX_BOOT_FRAMES));
 	}
+
+	// Builds the first scene and runs frames until the main screen shows with the gameplay managers
+	// started and the transition gone; returns the loading percentages that the transition showed.
+	private static List<string> StartToMainScreen()
+	{
+		List<string> shown = new List<string>();
+		FirstScene.Build();
+		bool reached = PlayerLoop.RunUntil(() =>
+		{
+			FadeTransition transition = Object.FindObjectOfType<FadeTransition>();
+			string label = transition != null ? transition.m_CompletionLabel.text : null;
+			if (!string.IsNullOrEmpty(label) && (shown.Count == 0 || shown[shown.Count - 1] != label))
+			{
+				shown.Add(label);
+			}
+			return transition == null && MainScreen() != null && GameManager.IsInstantiated && GameManager.Instance.Initialized;
+		}, MAX_BOOT_FRAMES);
+		Assert.True(reached, "The main screen did not show");
+		return shown;
+	}
+
+	private static UIScreen MainScreen()
+	{
+		UIScreen screen = ScreenManager.IsInstantiated ? ScreenManager.Instance.GetScreen(ScreenEnumMapper.Value[EScreen.MainScreen]) : null;
+		return screen != null && screen.gameObject.activeInHierarchy ? screen : null;
+	}
+
+	// Quits as the host does (the game saves), then starts anew with the same run folder.
+	private static void QuitAndRestart()
+	{
+		Application.Quit();
+		Restart();
+	}
+
+	#endregion
+
+	#region Jobs
+
+	[Fact]
+	public void TheGameStartsAndReachesTheMainScreen()
+	{
+		List<string> shown = StartToMainScreen();
+
+		Assert.Equal("MainScreen", MainScreen().name);
+		List<int> percentages = shown.ConvertAll(s => int.Parse(s.Split(' ')[0]));
+		Assert.Equal(0, percentages.First());
+		Assert.Contains(50, percentages);
+		Assert.Equal(100, percentages.Last());
+		Assert.Equal(percentages.OrderBy(p => p), percentages);
+	}
+
+	[Fact]
+	public void ASecondStartLoadsWhatTheFirstSaved()
+	{
+		StartToMainScreen();
+		PlayerProfile.Instance.ChangePlayerName("Zorglub", true);
+		PlayerProfile.Instance.MusicEnabled = false;
+		QuitAndRestart();
+
+		StartToMainScreen();
+
+		Assert.Equal("Zorglub", PlayerProfile.Instance.PlayerName);
+		Assert.True(PlayerProfile.Instance.IsNameValid);
+		Assert.False(PlayerProfile.Instance.MusicEnabled);
+		Assert.True(PlayerProfile.Instance.SFXEnabled);
+	}
+
+	[Fact]
+	public void MusicAndSoundSwitchOffAndOnFromTheProfile()
+	{
+		StartToMainScreen();
+		AudioObject music = AudioController.GetCurrentMusic();
+		Assert.Equal(EMusic.SFX_GUI_Ambiance_Preloading.ToString(), music.audioID);
+		Assert.True(music.volume > 0f);
+
+		PlayerProfile.Instance.MusicEnabled = false;
+		PlayerProfile.Instance.SFXEnabled = false;
+		AudioObject sound = AudioManager.Instance.PlaySound(ESFXs.SFX_GUI_Select_Generic.ToString());
+
+		Assert.Equal(0f, music.volume);
+		Assert.Equal(0f, sound.volume);
+
+		PlayerProfile.Instance.MusicEnabled = true;
+		PlayerProfile.Instance.SFXEnabled = true;
+
+		Assert.True(music.volume > 0f);
+		Assert.True(sound.volume > 0f);
+	}
+
+	#endregion
+
+	#region Rules
 
 	[Fact]
 	public void WithoutTheServerTheGameStartsFromTheInBuildTemplatesAndStrings()
@@ -72,4 +169,6 @@ public class BootTests : EngineTest
 		Assert.False(PlayerProfile.Instance.IsNameValid);
 		Assert.Equal(LocData.LANG_EN, PlayerProfile.Instance.Lang);
 	}
+
+	#endregion
 }
