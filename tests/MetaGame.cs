@@ -52,6 +52,19 @@ public sealed class MetaGame : IDisposable
 		Assert.True(aCondition(), "Not reached in " + aSeconds + " s; errors: " + string.Join("\n", Errors));
 	}
 
+	/// <summary>Runs frames in step with the server's answers.</summary>
+	public void RunFrames(int aCount)
+	{
+		for (int i = 0; i < aCount && !PlayerLoop.QuitRequested; ++i)
+		{
+			PlayerLoop.Frame();
+			if (Time.frameCount % 20 == 0)
+			{
+				Thread.Sleep(1);
+			}
+		}
+	}
+
 	/// <summary>Runs the start until the application managers are launched and the quests handed out.</summary>
 	public MetaGame UntilManagersReady()
 	{
@@ -62,6 +75,35 @@ public sealed class MetaGame : IDisposable
 				&& QuestManager.IsInstantiated && QuestManager.Instance.Initialized;
 		});
 		return this;
+	}
+
+	/// <summary>Runs the start to the main screen, closes the popups it opens with and plays: the game goes to the planet's face until its wave's first mob runs.</summary>
+	public void Play()
+	{
+		RunUntil(() =>
+		{
+			MainScreen main = UnityEngine.Object.FindObjectOfType<MainScreen>();
+			return main != null && main.gameObject.activeInHierarchy;
+		}, 20);
+		PlayerLoop.RunFrames(30);
+		foreach (MobsPopup popup in UnityEngine.Object.FindObjectsOfType<MobsPopup>())
+		{
+			popup.ClosePopup();
+		}
+		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		RunUntil(() => MobManager.Instance.GetAllMobs().Exists(aMob => !aMob.IsSpawningOrUnspawning()), 20);
+	}
+
+	/// <summary>Touches the screen where the game camera shows the position, for one frame, then lifts the finger.</summary>
+	public void Tap(Vector3 aWorldPosition)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(aWorldPosition);
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
+		PlayerLoop.Frame();
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
+		PlayerLoop.Frame();
+		Input.SetTouches();
+		PlayerLoop.Frame();
 	}
 
 	/// <summary>Closes the game (the application quits) and opens it again on the same saves.</summary>
