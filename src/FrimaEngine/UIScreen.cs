@@ -30,14 +30,15 @@ namespace FrimaEngine
 		{
 		}
 
+		// A screen that is inactive (one that hid itself when given its infos) plays nothing.
 		public virtual Coroutine StartIntro()
 		{
-			return StartCoroutine(PlayAnimations(true));
+			return gameObject.activeInHierarchy ? StartCoroutine(PlayAnimations(true)) : null;
 		}
 
 		public virtual Coroutine StartOutro()
 		{
-			return StartCoroutine(PlayAnimations(false));
+			return gameObject.activeInHierarchy ? StartCoroutine(PlayAnimations(false)) : null;
 		}
 
 		private IEnumerator PlayAnimations(bool aIntro)

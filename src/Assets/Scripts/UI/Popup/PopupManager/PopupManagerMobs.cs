@@ -261,7 +261,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 
 	public void ShowGenericTwoChoicePopup(string aTitle, string aMessage, string aSubMessage, string aYes, string aNo, Action aYesCallback, Action aNoCallback, Action aPopupReadyCallback)
 	{
-		object[] initObjects = new object[] {aTitle, aMessage, aSubMessage, aYes, aNo, aYesCallback, aNoCallback};
+		object[] initObjects = new object[] {aTitle, aMessage, aYes, aNo, aYesCallback, aNoCallback};
 
 		RData choosenPopup = EPopupEnumMapper.Value[EPopup.GenericTwoChoice];
 		

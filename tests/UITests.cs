@@ -1,0 +1,270 @@
+// Screens and popups: the screen system as the first scene holds it (the UI root with the
+// NGUIScreenManager, its UI camera, ScreenManagerMobs, PopupManagerMobs, BubbleScreenManager,
+// BackButtonManager and the PoolManager), showing the screens and popups that ScreenEnumMapper
+// and EPopupEnumMapper name.
+using System;
+using System.Collections.Generic;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+public class UITests : EngineTest
+{
+	private readonly List<string> m_Errors = new List<string>();
+
+	public UITests()
+	{
+		Debug.LogReceived += OnLog;
+	}
+
+	public override void Dispose()
+	{
+		Debug.LogReceived -= OnLog;
+		base.Dispose();
+	}
+
+	private void OnLog(string aMessage, LogType aType)
+	{
+		if (aType == LogType.Error || aType == LogType.Exception)
+		{
+			m_Errors.Add(aMessage);
+		}
+	}
+
+	#region Scene
+
+	private void AssertNoErrors()
+	{
+		Assert.True(m_Errors.Count == 0, string.Join("\n", m_Errors));
+	}
+
+	// The UI objects of the first scene, each with its components as the scene sets them.
+	internal static Camera BuildScene()
+	{
+		GameObject root = new GameObject("UI Root", typeof(UIRoot), typeof(UIPanel), typeof(NGUIScreenManager));
+
+		GameObject cameraObject = new GameObject("UI Camera", typeof(Camera));
+		Camera camera = cameraObject.GetComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 1f;
+		cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+		cameraObject.AddComponent<UICamera>();
+
+		new GameObject("PoolManager", typeof(PoolManager));
+		new GameObject("NativeApiManager", typeof(NativeApiManager));
+		new GameObject("LocManager", typeof(LocManager));
+		new GameObject("BackButtonManager", typeof(BackButtonManager));
+		new GameObject("ScreenManagerMobs", typeof(ScreenManagerMobs));
+
+		GameObject popups = new GameObject("PopupManagerMobs");
+		popups.SetActive(false);
+		PopupManagerMobs popupManager = popups.AddComponent<PopupManagerMobs>();
+		popupManager.m_ExtentionLayer = new ScreenManager.Layer { m_Name = "Popup" };
+		popupManager.m_GenericYesNoPopup = new RData("Popups", "GenericPopup", typeof(GameObject));
+		popupManager.m_NotEnoughHCPopup = new RData("Popups", "NotEnoughHCPopup", typeof(GameObject));
+		popupManager.m_GenericOkPopup = new RData("Popups", "GenericOkPopup", typeof(GameObject));
+		popupManager.m_RewardPopup = new RData("Popups", "RewardPopup", typeof(GameObject));
+		popupManager.m_YesNoPopup = new RData("Popups", "YesNoPopup", typeof(GameObject));
+		popupManager.m_NewsPopup = new RData("Popups", "NewsPopup", typeof(GameObject));
+		popups.SetActive(true);
+
+		new GameObject("BubbleScreenManager", typeof(BubbleScreenManager));
+
+		// The managers preload their screens and popups behind the fullscreen blocker.
+		PlayerLoop.RunFrames(5);
+		return camera;
+	}
+
+	// The popup that PopupManagerMobs shows next, once it is up.
+	private static T WaitForPopup<T>() where T : MobsPopup
+	{
+		T popup = null;
+		Assert.True(PlayerLoop.RunUntil(() => (popup = MonoSingleton<PopupManagerMobs>.Instance.GetPopup<T>() as T) != null, 60));
+		return popup;
+	}
+
+	// Taps the child button of a screen through its own UI camera, as a finger does.
+	private static void Tap(UIScreen aScreen, string aButton)
+	{
+		Transform button = aScreen.transform.Find(aButton);
+		Vector3 position = aScreen.m_ScreenCameras[0].WorldToScreenPoint(button.position);
+		Input.SetMousePosition(position);
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frame();
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frame();
+		PlayerLoop.Frame();
+	}
+
+	private static void PressBack()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		PlayerLoop.Frame();
+		PlayerLoop.Frame();
+		Input.SetKey(KeyCode.Escape, false);
+		PlayerLoop.Frame();
+	}
+
+	#endregion
+
+	// The screens of the game scene: their scripts read the gameplay managers (GameManager, LevelManager,
+	// StarManager, UpgradeManager, QuestManager...) that only the running game has.
+	private static readonly EScreen[] GAME_SCREENS =
+	{
+		EScreen.AdsScreen, EScreen.CurrencyFX, EScreen.GameUI, EScreen.MainScreen, EScreen.MainSelector, EScreen.NewBuffScreen,
+		EScreen.NewObjectiveScreen, EScreen.PiercedBlocker, EScreen.PlanetSelector, EScreen.Upgrade
+	};
+
+	[Fact]
+	public void EveryScreenOpensAndClosesThroughScreenManagerMobs()
+	{
+		Camera camera = BuildScene();
+		ScreenManagerMobs screens = MonoSingleton<ScreenManagerMobs>.Instance;
+		Dictionary<EScreen, object> infos = new Dictionary<EScreen, object>
+		{
+			{ EScreen.FingerScreen, new FingerScreenInfo(EFingerType.PointingFinger, camera, camera.transform) }
+		};
+
+		foreach (EScreen value in Enum.GetValues(typeof(EScreen)))
+		{
+			if (value == EScreen.Invalid || Array.IndexOf(GAME_SCREENS, value) >= 0)
+			{
+				continue;
+			}
+			RData data = ScreenEnumMapper.GetValue(value);
+			UIScreen shown = null;
+			object info;
+			infos.TryGetValue(value, out info);
+			screens.ShowScreen(data, info, aScreen => shown = aScreen, null);
+			Assert.True(PlayerLoop.RunUntil(() => shown != null, 60), value + " did not open\n" + string.Join("\n", m_Errors));
+			Assert.Same(shown, ScreenManager.Instance.GetScreen(data));
+			Assert.Equal(data.name, shown.name);
+
+			screens.HideScreen(data);
+			Assert.True(PlayerLoop.RunUntil(() => shown == null, 60), value + " did not close\n" + string.Join("\n", m_Errors));
+			Assert.Null(ScreenManager.Instance.GetScreen(data));
+		}
+		AssertNoErrors();
+	}
+
+	[Theory]
+	[InlineData("GenericOkPopup")]
+	[InlineData("GenericOneChoicePopup")]
+	public void AnOkPopupShowsItsTextsAndItsButtonRunsTheHandler(string aPrefab)
+	{
+		BuildScene();
+		PopupManagerMobs manager = MonoSingleton<PopupManagerMobs>.Instance;
+		manager.m_GenericOkPopup = new RData("Popups", aPrefab, typeof(GameObject));
+		int answers = 0;
+
+		manager.ShowGenericOkPopup("Oops", "Next level is not available for you yet!", "Ok", () => ++answers);
+		MobsPopup popup = WaitForPopup<MobsPopup>();
+
+		Assert.Equal(aPrefab, popup.GetType().Name);
+		Assert.Equal("Oops", popup.transform.Find("TitleLabel").GetComponent<UILabel>().text);
+		Assert.Equal("Next level is not available for you yet!", popup.transform.Find("MessageLabel").GetComponent<UILabel>().text);
+		Assert.Equal("Ok", popup.transform.Find("OkButton/ButtonLabel").GetComponent<UILabel>().text);
+		Tap(popup, "OkButton");
+		Assert.Equal(1, answers);
+		Assert.True(PlayerLoop.RunUntil(() => popup == null, 30));
+		Assert.Equal(0, manager.CurrentPopupCount);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ATwoChoicePopupRunsOnlyTheChosenButtonsHandler()
+	{
+		BuildScene();
+		List<string> answers = new List<string>();
+
+		MonoSingleton<PopupManagerMobs>.Instance.ShowGenericTwoChoicePopup("Retry?", "No connection", string.Empty, "Retry", "Cancel", () => answers.Add("yes"), () => answers.Add("no"), null);
+		GenericTwoChoicePopup popup = WaitForPopup<GenericTwoChoicePopup>();
+
+		Assert.Equal("Retry?", popup.m_TitleLabel.text);
+		Assert.Equal("No connection", popup.m_MessageLabel.text);
+		Assert.Equal("Retry", popup.transform.Find("YesButton/YesLabel").GetComponent<UILabel>().text);
+		Assert.Equal("Cancel", popup.transform.Find("NoButton/NoLabel").GetComponent<UILabel>().text);
+		Tap(popup, "NoButton");
+		Assert.True(PlayerLoop.RunUntil(() => popup == null, 30));
+		Assert.Equal(new[] { "no" }, answers);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ATextBubbleShowsEachTextOnATapAndClosesAfterTheLast()
+	{
+		BuildScene();
+		List<int> slides = new List<int>();
+		BubbleScreenManager.TextBubbleInfo closed = null;
+		BubbleTextScreen bubble = null;
+
+		MonoSingleton<BubbleScreenManager>.Instance.ShowTextBubble(new BubbleScreenManager.TextBubbleCreationInfo
+		{
+			m_Texts = new[] { "Tap the mobs!", "Juice buys upgrades." },
+			m_Position = TextBubblePosition.Top,
+			m_OnSlideDisplay = slides.Add,
+			m_OnClose = aInfo => closed = aInfo,
+			m_OnCreation = aScreen => bubble = (BubbleTextScreen)aScreen
+		});
+		Assert.True(PlayerLoop.RunUntil(() => bubble != null, 60));
+
+		Assert.Equal("Tap the mobs!", bubble.m_Text.text);
+		Assert.Same(bubble.m_ContainerTop, bubble.m_Content.parent);
+		Tap(bubble, "Button");
+		Assert.Equal(new[] { 0, 1 }, slides);
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Juice buys upgrades.", bubble.m_Text.text);
+		Tap(bubble, "Button");
+		Assert.True(PlayerLoop.RunUntil(() => bubble == null, 30));
+		Assert.Equal(new[] { 0, 1 }, slides);
+		Assert.NotNull(closed);
+		Assert.Null(ScreenManager.Instance.GetScreen(ScreenEnumMapper.GetValue(EScreen.BubbleText)));
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheBackButtonClosesTheTopPopupAndTheNextQueuedPopupShows()
+	{
+		BuildScene();
+		PopupManagerMobs manager = MonoSingleton<PopupManagerMobs>.Instance;
+		List<string> answers = new List<string>();
+
+		manager.ShowGenericTwoChoicePopup("Quit?", "Leave the game", string.Empty, "Yes", "No", () => answers.Add("quit"), () => answers.Add("stay"), null);
+		manager.ShowGenericOkPopup("Saved", "Your game is saved", "Ok", () => answers.Add("ok"));
+		GenericTwoChoicePopup first = WaitForPopup<GenericTwoChoicePopup>();
+		PlayerLoop.RunFrames(5);
+		Assert.Equal(1, manager.CurrentPopupCount);
+
+		PressBack();
+		Assert.True(PlayerLoop.RunUntil(() => first == null, 30));
+		Assert.Equal(new[] { "stay" }, answers);
+		GenericOkPopup second = WaitForPopup<GenericOkPopup>();
+		Assert.Equal("Saved", second.m_TitleLabel.text);
+
+		PressBack();
+		Assert.True(PlayerLoop.RunUntil(() => second == null, 30));
+		Assert.Equal(new[] { "stay", "ok" }, answers);
+		Assert.Equal(0, manager.CurrentPopupCount);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheBackButtonDoesNothingWhileTheFullscreenBlockerIsUp()
+	{
+		BuildScene();
+		bool answered = false;
+		MonoSingleton<PopupManagerMobs>.Instance.ShowGenericOkPopup("Saved", "Your game is saved", "Ok", () => answered = true);
+		GenericOkPopup popup = WaitForPopup<GenericOkPopup>();
+
+		int blocker = MonoSingleton<ScreenManagerMobs>.Instance.ShowFullscreenBlocker();
+		PressBack();
+		Assert.False(answered);
+		Assert.NotNull(popup);
+
+		MonoSingleton<ScreenManagerMobs>.Instance.HideFullscreenBlocker(blocker);
+		PressBack();
+		Assert.True(answered);
+		AssertNoErrors();
+	}
+}
