@@ -267,4 +267,41 @@ public class UITests : EngineTest
 		Assert.True(answered);
 		AssertNoErrors();
 	}
+
+	[Fact]
+	public void TheTransitionScreenShowsTheLoadingPercentage()
+	{
+		new GameObject("MainManager", typeof(MainManager));
+		BuildScene();
+
+		Coroutine<UIScreen> routine = ScreenManager.Instance.ShowAndGetScreen(ScreenEnumMapper.Value[EScreen.NormalTransition], LayerMask.NameToLayer("Transition"));
+		Assert.True(PlayerLoop.RunUntil(() => routine.isDone, 30));
+		FadeTransition transition = (FadeTransition)routine.Value;
+		MonoSingleton<MainManager>.Instance.SetFadeTransition(transition);
+		MonoSingleton<MainManager>.Instance.SetLoadingProgression(60);
+
+		Assert.Equal("Transition", transition.transform.parent.name);
+		Assert.Equal("60 %", transition.m_CompletionLabel.text);
+		Assert.Equal(0.6f, transition.m_ProgressBar.value, 3);
+		PlayerLoop.RunFrames(70);
+		Assert.Equal("..", transition.m_RandomMessage.text);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ALevelChangeShowsTheTransitionScreenUntilTheLevelIsLoaded()
+	{
+		BuildScene();
+		ScreenManager manager = ScreenManager.Instance;
+		manager.m_TransitionScreen = ScreenEnumMapper.GetValue(EScreen.NormalTransition);
+		bool loaded = false;
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (aScene, aMode) => loaded = manager.GetScreen(manager.m_TransitionScreen) != null;
+
+		manager.ChangeLevel("EmptyScene");
+		Assert.True(PlayerLoop.RunUntil(() => loaded && manager.GetScreen(manager.m_TransitionScreen) == null, 60));
+
+		Assert.Equal("EmptyScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.NotNull(ScreenManager.Instance);
+		AssertNoErrors();
+	}
 }

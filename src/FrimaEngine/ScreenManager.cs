@@ -51,6 +51,11 @@ namespace FrimaEngine
 
 		private readonly List<ScreenInfos> m_Screens = new List<ScreenInfos>();
 
+		protected override void Init()
+		{
+			DontDestroyOnLoad(gameObject);
+		}
+
 		#region Layers
 
 		public Layer GetLayerByName(string aName)
