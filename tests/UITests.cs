@@ -304,4 +304,48 @@ public class UITests : EngineTest
 		Assert.NotNull(ScreenManager.Instance);
 		AssertNoErrors();
 	}
+
+	[Fact]
+	public void CurrencyFxFlyToTheWalletThatThenShowsTheNewAmount()
+	{
+		new GameObject("MainManager", typeof(MainManager));
+		BuildScene();
+		new GameObject("GameManager", typeof(GameManager));
+		new GameObject("ProfileManager", typeof(ProfileManager));
+		new GameObject("SaveManager", typeof(SaveManager));
+		new GameObject("AnalyticsManager", typeof(AnalyticsManager));
+		new GameObject("CurrencyManager", typeof(CurrencyManager));
+		GameFeedbackManager feedback = new GameObject("GameFeedbackManager", typeof(GameFeedbackManager)).GetComponent<GameFeedbackManager>();
+		feedback.InitManager();
+		CurrencyFX fx = null;
+		Assert.True(PlayerLoop.RunUntil(() => (fx = UnityEngine.Object.FindObjectOfType<CurrencyFX>()) != null, 30));
+		PlayerLoop.RunFrames(60);
+		UILabel walletLabel = fx.m_SlidingWalletUi.transform.Find("WalletLabel").GetComponent<UILabel>();
+		bool arrived = false;
+
+		JuiceGain gain = MonoSingleton<CurrencyManager>.Instance.AddJuice(new MobUnit(5f), CurrencyManager.JuiceSource.QUEST);
+		feedback.ShowCurrencyFx(gain, () => arrived = true);
+		Vector3 wallet = fx.m_SlidingWalletUi.m_IconTarget.position;
+		float closest = float.MaxValue;
+		List<string> shown = new List<string>();
+		for (int frame = 0; frame < 300 && !arrived; ++frame)
+		{
+			PlayerLoop.Frame();
+			foreach (UISprite icon in fx.m_AnimationParent.GetComponentsInChildren<UISprite>())
+			{
+				float distance = Vector2.Distance(icon.transform.position, wallet);
+				closest = Mathf.Min(closest, distance);
+			}
+			if (shown.Count == 0 || shown[shown.Count - 1] != walletLabel.text)
+			{
+				shown.Add(walletLabel.text);
+			}
+		}
+
+		Assert.True(arrived);
+		Assert.True(closest < 0.01f, "the icons came no closer than " + closest + " to the wallet");
+		Assert.Equal(new[] { "0.00mL", "1.00mL", "2.00mL", "3.00mL", "5.00mL" }, shown);
+		Assert.False(fx.gameObject.activeSelf);
+		AssertNoErrors();
+	}
 }
