@@ -1,6 +1,106 @@
-// The gameplay core's rules that need no level: the curves' values per level (formulas and configs).
+// The gameplay core. From the start of the game: GameManager starts its managers in the level that
+// the scene loading brings, a wave spawns mobs on the current face, taps take the mobs' juice and
+// killing a wave's mobs completes the face's objective. Then the rules that need no level: the
+// curves' values per level (formulas and configs).
+using System.Collections.Generic;
+using System.Linq;
+using FrimaEngine;
 using UnityEngine;
 using Xunit;
+
+public class GameplayLoopTests : EngineTest
+{
+	private readonly GameplayScene m_Scene;
+
+	public GameplayLoopTests()
+	{
+		m_Scene = new GameplayScene();
+	}
+
+	public override void Dispose()
+	{
+		m_Scene.Dispose();
+		base.Dispose();
+	}
+
+	private static MobUnit MobJuiceOnThisFace
+	{
+		get { return FormulaManager.Instance.GetMobUnitValue(ECurveId.MOB, ECurveProperty.JUICE, LevelManager.Instance.FaceLevel); }
+	}
+
+	[Fact]
+	public void GameManagerStartsItsManagersInTheLoadedLevel()
+	{
+		Assert.True(GameManager.Instance.Initialized);
+		Assert.Equal("Planet1", GameManager.Instance.gameObject.transform.root.name);
+		Assert.True(GridManager.Instance.Initialized && FlowMapManager.Instance.Initialized && AnimationManager.Instance.Initialized);
+		Assert.True(GameFeedbackManager.Instance.Initialized && MobManager.Instance.Initialized && WorldManager.Instance.Initialized);
+		Assert.True(InterractiveObjectManager.Instance.Initialized && ObjectiveManager.Instance.Initialized && SpawnManager.Instance.Initialized);
+		Assert.True(FXManager.Instance.Initialized && VibrateManager.Instance.Initialized && WeatherManager.Instance.Initialized);
+		Assert.True(FrenzyManager.Instance.Initialized && FairyManager.Instance.Initialized && CrowdSFXManager.Instance.Initialized);
+		Assert.True(ApplicationVersionUpgradeManager.Instance.Initialized && CameraManager.Instance.Initialized);
+		Assert.True(GameManager.Instance.IsInMainScreen());
+		Assert.Equal(1, WorldManager.Instance.CurrentWorldFaceId);
+		Assert.Empty(m_Scene.Errors.Where(e => e.Contains("Exception")));
+	}
+
+	[Fact]
+	public void AWaveSpawnsItsMobsAtItsSpawnPointOnTheCurrentFace()
+	{
+		m_Scene.Play();
+		PlayerLoop.RunFrames(60);
+
+		Assert.Equal("FingerWave1", SpawnManager.Instance.CurrentWaveConfig.name);
+		List<Mob> mobs = MobManager.Instance.GetAllMobs();
+		Assert.Equal(5, mobs.Count);
+		Vector3 spawn = InterractiveObjectManager.Instance.GetInterractiveObjectByType(EInterractiveObject.SPAWN_OBJ).Single().transform.position;
+		foreach (Mob mob in mobs)
+		{
+			Assert.Same(WorldManager.Instance.m_WorldCube.transform, mob.transform.parent);
+			Assert.True(Vector3.Distance(spawn, mob.m_Position) < 20.0f);
+			Assert.Equal(MobJuiceOnThisFace, mob.TotalJuice);
+		}
+		Assert.Equal(5, ObjectiveManager.Instance.TotalMobsInCurrentWave);
+	}
+
+	[Fact]
+	public void ATapOnAMobKillsItAndPaysItsJuice()
+	{
+		m_Scene.Play();
+		PlayerLoop.RunUntil(() => MobManager.Instance.GetMobCount() == 5 && MobManager.Instance.GetAllMobs().TrueForAll(aMob => !aMob.IsSpawningOrUnspawning()), 300);
+		Mob mob = MobManager.Instance.GetAllMobs()[0];
+		int mobsBefore = MobManager.Instance.GetMobCount();
+		MobUnit juiceBefore = CurrencyManager.Instance.JuiceQuantity;
+
+		m_Scene.Tap(mob.m_Position);
+
+		Assert.False(mob.Registered);
+		int killed = mobsBefore - MobManager.Instance.GetMobCount();
+		Assert.True(killed >= 1);
+		Assert.Equal((double)(juiceBefore + MobJuiceOnThisFace * killed), (double)CurrencyManager.Instance.JuiceQuantity, 3);
+	}
+
+	[Fact]
+	public void KillingAllTheWaveMobsCompletesTheFaceWithThreeStars()
+	{
+		m_Scene.Play();
+
+		PlayerLoop.RunUntil(() =>
+		{
+			Mob mob = MobManager.Instance.GetAllMobs().FirstOrDefault(aMob => !aMob.IsSpawningOrUnspawning());
+			if (mob != null)
+			{
+				m_Scene.Tap(mob.m_Position);
+			}
+			return ObjectiveManager.Instance.Completed;
+		}, 1200);
+
+		Assert.Equal(1, ObjectiveManager.Instance.NbWavesDone);
+		Assert.Equal(3, StarManager.Instance.GetStarsAt(1));
+		PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null, 600);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>());
+	}
+}
 
 // The formula rules: the values of the curves per level, from FactoryFormula's formulas and the
 // curve configs (Resources/Configs/Curves), as FormulaManager gives them.

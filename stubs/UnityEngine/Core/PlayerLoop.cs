@@ -153,6 +153,7 @@ namespace UnityEngine
 			s_DestroyQueue.Clear();
 			Time.Reset();
 			Input.Reset();
+			Random.InitState(0);
 			QuitRequested = false;
 		}
 	}
