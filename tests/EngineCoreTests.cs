@@ -66,3 +66,21 @@ public class FrimaEventTests : EngineTest
 		Assert.Equal(new[] { "first False", "second False", "second True" }, calls);
 	}
 }
+
+public class StateMachineTests : EngineTest
+{
+	[Fact]
+	public void TheGameStateMachineLeavesTheMainMenuForTheFaceWhenPlayIsPressed()
+	{
+		using (GameplayScene scene = new GameplayScene())
+		{
+			Assert.Equal((int)GameManager.MobGameState.CAMERA_HOVER, GameManager.Instance.GetMobGameState());
+			Assert.True(GameManager.Instance.IsInMainScreen());
+
+			scene.Play();
+
+			Assert.Equal((int)GameManager.MobGameState.STARTING_FACE, GameManager.Instance.GetMobGameState());
+			Assert.False(GameManager.Instance.IsInMainScreen());
+		}
+	}
+}
