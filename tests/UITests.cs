@@ -148,6 +148,67 @@ public class UITests : EngineTest
 		AssertNoErrors();
 	}
 
+	// The popups that need what only the running game or the server gives: the face selector pauses
+	// the GameManager, the fairy promo reads the news of the templates, the game info asks the
+	// routing, the Pelrotix message asks the server to delete it, the prestige confirmation reads the
+	// GameUI, and the Christmas news shows only under the Christmas theme of the templates.
+	private static readonly EPopup[] GAME_POPUPS =
+	{
+		EPopup.FaceSelector, EPopup.FairyPromo, EPopup.GameInfo, EPopup.PelrotixMessagePopup, EPopup.PrestigeConfirm, EPopup.ChristmasNewsPopup
+	};
+
+	[Fact]
+	public void EveryPopupOpensAndClosesThroughPopupManagerMobs()
+	{
+		BuildScene();
+		// The boot managers that the popups read (the player's name, the theme, the rating prompt).
+		new GameObject("ProfileManager", typeof(ProfileManager));
+		new GameObject("SaveManager", typeof(SaveManager));
+		new GameObject("ServerManager", typeof(ServerManager));
+		new GameObject("AnalyticsManager", typeof(AnalyticsManager));
+		new GameObject("PlayerProfile", typeof(PlayerProfile));
+		new GameObject("VersioningManager", typeof(VersioningManager));
+		new GameObject("MarketingEventManager", typeof(MarketingEventManager));
+		new GameObject("PromptToRateManager", typeof(PromptToRateManager));
+		PopupManagerMobs manager = MonoSingleton<PopupManagerMobs>.Instance;
+		HardCurrencyFairyBonus bonus = ScriptableObject.CreateInstance<HardCurrencyFairyBonus>();
+		Dictionary<string, Action> shows = new Dictionary<string, Action>
+		{
+			{ "CloudSavePopup", manager.ShowMainCloudPopup },
+			{ "FairyVideoCurrency", () => manager.ShowFairyVideoCurrencyPopup(aYes => { }, bonus) },
+			{ "FairyVideoPowerup", () => manager.ShowFairyVideoPowerupPopup(aYes => { }, bonus) },
+			{ "FairyRewardCurrencyPopup", () => manager.ShowFairyRewardCurrencyPopup(() => { }, bonus) },
+			{ "FairyRewardPowerupPopup", () => manager.ShowFairyRewardPowerupPopup(() => { }, bonus) },
+			{ "GenericPopup", () => manager.ShowGenericPopup("Reset", "Reset the quest?", aYes => { }, false, null) },
+			{ "GenericOkPopup", () => manager.ShowGenericOkPopup("Saved", "Your game is saved", "Ok") },
+			{ "GenericTwoChoicePopup", () => manager.ShowGenericTwoChoicePopup("Quit?", "Leave the game", string.Empty, "Yes", "No", null, null, null) },
+			{ "IdleJuicePopup", () => manager.ShowIdleJuicePopup("Welcome back", "Your mobs made juice", "5", "Double it", "Take it", null, null) },
+			{ "NewsPopup", () => manager.ShowNewsPopup("News", "Event", "A new event", TimeSpan.FromHours(1), 3, aGo => { }) },
+			{ "NotEnoughHCPopup", () => manager.ShowNotEnoughHCPopup("Oops", "Not enough gems", "5", "Shop", "Cancel", null, null) },
+			{ "PromptToRateChoicePopup", () => manager.ShowPromptToRateChoicePopup(new PromptProcess()) },
+			{ "PromptToRateCommentPopup", () => manager.ShowPromptToRateCommentPopup(new PromptProcess()) },
+			{ "PromptToRateThanksPopup", () => manager.ShowPromptToRateThanksPopup(new PromptProcess()) },
+			{ "RewardPopup", () => manager.ShowRewardPopup("Reward", "You got gems", "5", "Ok", null, null) },
+			{ "YesNoPopup", () => manager.ShowYesNoPopup("Retry?", "No connection", null, "Retry", "Cancel", null) }
+		};
+		foreach (EPopup value in Enum.GetValues(typeof(EPopup)))
+		{
+			Assert.True(Array.IndexOf(GAME_POPUPS, value) >= 0 || shows.ContainsKey(EPopupEnumMapper.GetValue(value).name), value + " is not shown");
+		}
+
+		foreach (KeyValuePair<string, Action> show in shows)
+		{
+			show.Value();
+			MobsPopup popup = null;
+			Assert.True(PlayerLoop.RunUntil(() => (popup = manager.GetPopup<MobsPopup>() as MobsPopup) != null, 60), show.Key + " did not open\n" + string.Join("\n", m_Errors));
+			Assert.Equal(show.Key, popup.name);
+
+			popup.ClosePopup();
+			Assert.True(PlayerLoop.RunUntil(() => manager.CurrentPopupCount == 0, 60), show.Key + " did not close\n" + string.Join("\n", m_Errors));
+		}
+		AssertNoErrors();
+	}
+
 	[Theory]
 	[InlineData("GenericOkPopup")]
 	[InlineData("GenericOneChoicePopup")]
