@@ -16,8 +16,8 @@ public abstract class EngineTest : IDisposable
 		ForgetProcessState();
 	}
 
-	// Ends the scene and forgets what the game keeps for the whole process (the routing answer), as
-	// when the program is started again; the run folder stays.
+	// Ends the scene and forgets what the game keeps for the whole process (the routing answer and
+	// the transaction caller), as when the program is started again; the run folder stays.
 	protected static void Restart()
 	{
 		PlayerLoop.Reset();
@@ -27,6 +27,7 @@ public abstract class EngineTest : IDisposable
 	private static void ForgetProcessState()
 	{
 		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	public virtual void Dispose()

@@ -12,7 +12,7 @@ public class MiscTests : EngineTest
 	private const string CHRISTMAS_PLANET = "58a000000000000000000031";
 	private const string CHRISTMAS_WINDOW = "58a000000000000000000034";
 
-	private readonly GameServer m_Server;
+	private GameServer m_Server;
 
 	public MiscTests()
 	{
@@ -24,6 +24,37 @@ public class MiscTests : EngineTest
 		m_Server.Dispose();
 		base.Dispose();
 	}
+
+	// The player closes the game and starts it again.
+	private void RestartGame()
+	{
+		m_Server.Dispose();
+		Restart();
+		m_Server = ShopGame.Start();
+	}
+
+	#region News
+
+	[Fact]
+	public void ANewsItemWhoseDatesCoverTodayShowsInTheNewsPopupOnce()
+	{
+		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() != null && ShopGame.Shown<NewsPopup>().m_TitleLabel.text != string.Empty);
+		NewsPopup popup = ShopGame.Shown<NewsPopup>();
+		Assert.NotNull(ShopGame.Shown<MainScreen>());
+		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TITLE"), popup.m_TitleLabel.text);
+		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TEXT"), popup.m_DescriptionLabel.text);
+
+		popup.OnClickGo();
+		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() == null);
+		RestartGame();
+		ShopGame.RunUntilMainScreen();
+		PlayerLoop.RunFrames(30);
+
+		Assert.Null(ShopGame.Shown<NewsPopup>());
+		Assert.True(NewsManager.Instance.AllShown(news => news.m_Template != null && news.m_Template.forceShow));
+	}
+
+	#endregion
 
 	#region Time-limited planets and events
 

@@ -2,7 +2,6 @@
 // store stand-ins, then the first scene and the managers it launches.
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using FrimaEngine;
 using UnityEngine;
@@ -11,11 +10,9 @@ using Xunit;
 /// <summary>The game as the program starts it.</summary>
 public static class ShopGame
 {
-	/// <summary>Starts the server and store stand-ins and the first scene, as a new process would.</summary>
+	/// <summary>Starts the server and store stand-ins and the first scene, as the program does.</summary>
 	public static GameServer Start()
 	{
-		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		GameServer server = GameServerStart.Start();
 		StoreStart.Start();
 		FirstScene.Build();
@@ -31,6 +28,19 @@ public static class ShopGame
 			Thread.Sleep(1);
 		}
 		Assert.True(aCondition());
+	}
+
+	/// <summary>The active object of that type, or null.</summary>
+	public static T Shown<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+	}
+
+	/// <summary>Runs until the main screen shows.</summary>
+	public static MainScreen RunUntilMainScreen()
+	{
+		RunUntil(() => Shown<MainScreen>() != null);
+		return Shown<MainScreen>();
 	}
 
 	/// <summary>Runs until the shop and the store are ready.</summary>
