@@ -38,37 +38,27 @@ public class UITests : EngineTest
 		Assert.True(m_Errors.Count == 0, string.Join("\n", m_Errors));
 	}
 
-	// The UI objects of the first scene, each with its components as the scene sets them.
+	// The UI objects of the first scene, each with its components as the scene sets them, and the
+	// screen managers that its launcher makes from their prefabs; each screen is a UI root with its
+	// own camera.
 	internal static Camera BuildScene()
 	{
-		GameObject root = new GameObject("UI Root", typeof(UIRoot), typeof(UIPanel), typeof(NGUIScreenManager));
+		new GameObject("NGUIScreenManager", typeof(NGUIScreenManager));
 
 		GameObject cameraObject = new GameObject("UI Camera", typeof(Camera));
 		Camera camera = cameraObject.GetComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = 1f;
-		cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+		camera.nearClipPlane = -10f;
+		camera.farClipPlane = 10f;
+		camera.depth = 10f;
 		cameraObject.AddComponent<UICamera>();
 
-		new GameObject("PoolManager", typeof(PoolManager));
-		new GameObject("NativeApiManager", typeof(NativeApiManager));
 		new GameObject("LocManager", typeof(LocManager));
-		new GameObject("BackButtonManager", typeof(BackButtonManager));
-		new GameObject("ScreenManagerMobs", typeof(ScreenManagerMobs));
-
-		GameObject popups = new GameObject("PopupManagerMobs");
-		popups.SetActive(false);
-		PopupManagerMobs popupManager = popups.AddComponent<PopupManagerMobs>();
-		popupManager.m_ExtentionLayer = new ScreenManager.Layer { m_Name = "Popup" };
-		popupManager.m_GenericYesNoPopup = new RData("Popups", "GenericPopup", typeof(GameObject));
-		popupManager.m_NotEnoughHCPopup = new RData("Popups", "NotEnoughHCPopup", typeof(GameObject));
-		popupManager.m_GenericOkPopup = new RData("Popups", "GenericOkPopup", typeof(GameObject));
-		popupManager.m_RewardPopup = new RData("Popups", "RewardPopup", typeof(GameObject));
-		popupManager.m_YesNoPopup = new RData("Popups", "YesNoPopup", typeof(GameObject));
-		popupManager.m_NewsPopup = new RData("Popups", "NewsPopup", typeof(GameObject));
-		popups.SetActive(true);
-
-		new GameObject("BubbleScreenManager", typeof(BubbleScreenManager));
+		foreach (string manager in new[] { "PoolManager", "NativeApiManager", "BackButtonManager", "ScreenManagerMobs", "PopupManagerMobs", "BubbleScreenManager" })
+		{
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Managers/" + manager)).name = manager;
+		}
 
 		// The managers preload their screens and popups behind the fullscreen blocker.
 		PlayerLoop.RunFrames(5);
