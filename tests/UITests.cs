@@ -38,37 +38,27 @@ public class UITests : EngineTest
 		Assert.True(m_Errors.Count == 0, string.Join("\n", m_Errors));
 	}
 
-	// The UI objects of the first scene, each with its components as the scene sets them.
+	// The UI objects of the first scene, each with its components as the scene sets them, and the
+	// screen managers that its launcher makes from their prefabs; each screen is a UI root with its
+	// own camera.
 	internal static Camera BuildScene()
 	{
-		GameObject root = new GameObject("UI Root", typeof(UIRoot), typeof(UIPanel), typeof(NGUIScreenManager));
+		new GameObject("NGUIScreenManager", typeof(NGUIScreenManager));
 
 		GameObject cameraObject = new GameObject("UI Camera", typeof(Camera));
 		Camera camera = cameraObject.GetComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = 1f;
-		cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+		camera.nearClipPlane = -10f;
+		camera.farClipPlane = 10f;
+		camera.depth = 10f;
 		cameraObject.AddComponent<UICamera>();
 
-		new GameObject("PoolManager", typeof(PoolManager));
-		new GameObject("NativeApiManager", typeof(NativeApiManager));
 		new GameObject("LocManager", typeof(LocManager));
-		new GameObject("BackButtonManager", typeof(BackButtonManager));
-		new GameObject("ScreenManagerMobs", typeof(ScreenManagerMobs));
-
-		GameObject popups = new GameObject("PopupManagerMobs");
-		popups.SetActive(false);
-		PopupManagerMobs popupManager = popups.AddComponent<PopupManagerMobs>();
-		popupManager.m_ExtentionLayer = new ScreenManager.Layer { m_Name = "Popup" };
-		popupManager.m_GenericYesNoPopup = new RData("Popups", "GenericPopup", typeof(GameObject));
-		popupManager.m_NotEnoughHCPopup = new RData("Popups", "NotEnoughHCPopup", typeof(GameObject));
-		popupManager.m_GenericOkPopup = new RData("Popups", "GenericOkPopup", typeof(GameObject));
-		popupManager.m_RewardPopup = new RData("Popups", "RewardPopup", typeof(GameObject));
-		popupManager.m_YesNoPopup = new RData("Popups", "YesNoPopup", typeof(GameObject));
-		popupManager.m_NewsPopup = new RData("Popups", "NewsPopup", typeof(GameObject));
-		popups.SetActive(true);
-
-		new GameObject("BubbleScreenManager", typeof(BubbleScreenManager));
+		foreach (string manager in new[] { "PoolManager", "NativeApiManager", "BackButtonManager", "ScreenManagerMobs", "PopupManagerMobs", "BubbleScreenManager" })
+		{
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Managers/" + manager)).name = manager;
+		}
 
 		// The managers preload their screens and popups behind the fullscreen blocker.
 		PlayerLoop.RunFrames(5);
@@ -144,6 +134,67 @@ public class UITests : EngineTest
 			screens.HideScreen(data);
 			Assert.True(PlayerLoop.RunUntil(() => shown == null, 60), value + " did not close\n" + string.Join("\n", m_Errors));
 			Assert.Null(ScreenManager.Instance.GetScreen(data));
+		}
+		AssertNoErrors();
+	}
+
+	// The popups that need what only the running game or the server gives: the face selector pauses
+	// the GameManager, the fairy promo reads the news of the templates, the game info asks the
+	// routing, the Pelrotix message asks the server to delete it, the prestige confirmation reads the
+	// GameUI, and the Christmas news shows only under the Christmas theme of the templates.
+	private static readonly EPopup[] GAME_POPUPS =
+	{
+		EPopup.FaceSelector, EPopup.FairyPromo, EPopup.GameInfo, EPopup.PelrotixMessagePopup, EPopup.PrestigeConfirm, EPopup.ChristmasNewsPopup
+	};
+
+	[Fact]
+	public void EveryPopupOpensAndClosesThroughPopupManagerMobs()
+	{
+		BuildScene();
+		// The boot managers that the popups read (the player's name, the theme, the rating prompt).
+		new GameObject("ProfileManager", typeof(ProfileManager));
+		new GameObject("SaveManager", typeof(SaveManager));
+		new GameObject("ServerManager", typeof(ServerManager));
+		new GameObject("AnalyticsManager", typeof(AnalyticsManager));
+		new GameObject("PlayerProfile", typeof(PlayerProfile));
+		new GameObject("VersioningManager", typeof(VersioningManager));
+		new GameObject("MarketingEventManager", typeof(MarketingEventManager));
+		new GameObject("PromptToRateManager", typeof(PromptToRateManager));
+		PopupManagerMobs manager = MonoSingleton<PopupManagerMobs>.Instance;
+		HardCurrencyFairyBonus bonus = ScriptableObject.CreateInstance<HardCurrencyFairyBonus>();
+		Dictionary<string, Action> shows = new Dictionary<string, Action>
+		{
+			{ "CloudSavePopup", manager.ShowMainCloudPopup },
+			{ "FairyVideoCurrency", () => manager.ShowFairyVideoCurrencyPopup(aYes => { }, bonus) },
+			{ "FairyVideoPowerup", () => manager.ShowFairyVideoPowerupPopup(aYes => { }, bonus) },
+			{ "FairyRewardCurrencyPopup", () => manager.ShowFairyRewardCurrencyPopup(() => { }, bonus) },
+			{ "FairyRewardPowerupPopup", () => manager.ShowFairyRewardPowerupPopup(() => { }, bonus) },
+			{ "GenericPopup", () => manager.ShowGenericPopup("Reset", "Reset the quest?", aYes => { }, false, null) },
+			{ "GenericOkPopup", () => manager.ShowGenericOkPopup("Saved", "Your game is saved", "Ok") },
+			{ "GenericTwoChoicePopup", () => manager.ShowGenericTwoChoicePopup("Quit?", "Leave the game", string.Empty, "Yes", "No", null, null, null) },
+			{ "IdleJuicePopup", () => manager.ShowIdleJuicePopup("Welcome back", "Your mobs made juice", "5", "Double it", "Take it", null, null) },
+			{ "NewsPopup", () => manager.ShowNewsPopup("News", "Event", "A new event", TimeSpan.FromHours(1), 3, aGo => { }) },
+			{ "NotEnoughHCPopup", () => manager.ShowNotEnoughHCPopup("Oops", "Not enough gems", "5", "Shop", "Cancel", null, null) },
+			{ "PromptToRateChoicePopup", () => manager.ShowPromptToRateChoicePopup(new PromptProcess()) },
+			{ "PromptToRateCommentPopup", () => manager.ShowPromptToRateCommentPopup(new PromptProcess()) },
+			{ "PromptToRateThanksPopup", () => manager.ShowPromptToRateThanksPopup(new PromptProcess()) },
+			{ "RewardPopup", () => manager.ShowRewardPopup("Reward", "You got gems", "5", "Ok", null, null) },
+			{ "YesNoPopup", () => manager.ShowYesNoPopup("Retry?", "No connection", null, "Retry", "Cancel", null) }
+		};
+		foreach (EPopup value in Enum.GetValues(typeof(EPopup)))
+		{
+			Assert.True(Array.IndexOf(GAME_POPUPS, value) >= 0 || shows.ContainsKey(EPopupEnumMapper.GetValue(value).name), value + " is not shown");
+		}
+
+		foreach (KeyValuePair<string, Action> show in shows)
+		{
+			show.Value();
+			MobsPopup popup = null;
+			Assert.True(PlayerLoop.RunUntil(() => (popup = manager.GetPopup<MobsPopup>() as MobsPopup) != null, 60), show.Key + " did not open\n" + string.Join("\n", m_Errors));
+			Assert.Equal(show.Key, popup.name);
+
+			popup.ClosePopup();
+			Assert.True(PlayerLoop.RunUntil(() => manager.CurrentPopupCount == 0, 60), show.Key + " did not close\n" + string.Join("\n", m_Errors));
 		}
 		AssertNoErrors();
 	}
