@@ -141,6 +141,33 @@ public class BootTests : EngineTest
 	}
 
 	[Fact]
+	public void ANewerTemplatesVersionThatTheRoutingNamesIsLoadedFromTheCdn()
+	{
+		// The CDN holds the game's templates and a newer census whose language list is English and French only.
+		string cdn = Path.Combine(Application.RunFolder, "cdn");
+		string inBuild = Path.Combine(Application.streamingAssetsPath, "Templates", "versioning", "V117");
+		foreach (string file in Directory.GetFiles(inBuild, "*.json", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(cdn, "versioning", "V117", Path.GetRelativePath(inBuild, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		Directory.CreateDirectory(Path.Combine(cdn, "versioning", "V118", "templates"));
+		File.WriteAllText(Path.Combine(cdn, "versioning", "V118", "census.json"), File.ReadAllText(Path.Combine(inBuild, "census.json")).Replace("V117/templates/ClientEnumTemplate", "V118/templates/ClientEnumTemplate"));
+		File.WriteAllText(Path.Combine(cdn, "versioning", "V118", "templates", "ClientEnumTemplate.json"),
+			"[{ \"Id\": \"" + LocData.ENUM_TEMPLATE_ID + "\", \"enumName\": \"Language\", \"enumFields\": [\"58a000000000000000000001\", \"58a000000000000000000002\"] }]");
+		m_Server.CdnFolder = cdn;
+		m_Server.TemplatesVersion = 118;
+
+		StartToLaunchedManagers();
+
+		ClientEnumTemplate languages = TemplateManager.Instance.GetTemplate<ClientEnumTemplate>(LocData.ENUM_TEMPLATE_ID);
+		Assert.Equal(2, languages.enumFields.Count);
+		Assert.NotNull(TemplateManager.Instance.GetTemplate<ClientEnumFieldTemplate>("58a000000000000000000002"));
+		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "caching", "versioning", "V118", "census.json")));
+	}
+
+	[Fact]
 	public void AStringTheChosenLanguageLacksShowsInEnglishAndAnUnknownOneAsItsKey()
 	{
 		StartToLaunchedManagers();

@@ -55,6 +55,10 @@ public class GameServer : IDisposable
 
 	public string Url { get; private set; }
 
+	// The folder whose files the CDN (Url/cdn/) serves: the versioning files of a templates version
+	// newer than the game's own. None by default.
+	public string CdnFolder { get; set; }
+
 	public static GameServer Start()
 	{
 		GameServer server = new GameServer();
@@ -193,6 +197,10 @@ public class GameServer : IDisposable
 				return "{}";
 			case "/api/transaction/android/validate":
 				return ValidateTransaction(Fields(aBody), ref aStatus);
+		}
+		if (aPath.StartsWith("/cdn/") && CdnFolder != null && File.Exists(Path.Combine(CdnFolder, aPath.Substring("/cdn/".Length))))
+		{
+			return File.ReadAllText(Path.Combine(CdnFolder, aPath.Substring("/cdn/".Length)));
 		}
 		if (aPath.StartsWith("/api/messages/"))
 		{
