@@ -89,6 +89,8 @@ public class BootTests : EngineTest
 		StartToMainScreen();
 		PlayerProfile.Instance.ChangePlayerName("Zorglub", true);
 		PlayerProfile.Instance.MusicEnabled = false;
+		PlayerProgression firstBoss = new PlayerProgression(LevelManager.FACES_PER_PLANET, 1, true);
+		LevelManager.Instance.SeeBoss(firstBoss);
 		QuitAndRestart();
 
 		StartToMainScreen();
@@ -97,6 +99,7 @@ public class BootTests : EngineTest
 		Assert.True(PlayerProfile.Instance.IsNameValid);
 		Assert.False(PlayerProfile.Instance.MusicEnabled);
 		Assert.True(PlayerProfile.Instance.SFXEnabled);
+		Assert.True(LevelManager.Instance.HasBossBeenSeen(firstBoss));
 	}
 
 	[Fact]
