@@ -1,5 +1,6 @@
 // The engine stand-in is one global state: the tests run one at a time, each from an empty scene.
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,8 +11,24 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest()
 	{
 		PlayerLoop.Reset();
+		UnityEngine.Random.InitState(0);
 		Debug.WriteToConsole = false;
 		Application.RunFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mobs-tests-" + Guid.NewGuid().ToString("N"));
+		ForgetProcessState();
+	}
+
+	// Ends the scene and forgets what the game keeps for the whole process (the routing answer and
+	// the transaction caller), as when the program is started again; the run folder stays.
+	protected static void Restart()
+	{
+		PlayerLoop.Reset();
+		ForgetProcessState();
+	}
+
+	private static void ForgetProcessState()
+	{
+		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	public virtual void Dispose()
