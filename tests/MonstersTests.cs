@@ -11,7 +11,7 @@ using Xunit;
 
 public abstract class MonsterWaveTest : EngineTest
 {
-	private readonly GameServer m_Server;
+	private readonly GameplayScene m_Game;
 
 	// The mobs killed, by the monster that killed them, and the mobs that went into the burrow
 	protected readonly List<ECurveId> m_Kills = new List<ECurveId>();
@@ -19,26 +19,17 @@ public abstract class MonsterWaveTest : EngineTest
 
 	protected MonsterWaveTest()
 	{
-		UnityEngine.Random.InitState(0);
-		m_Server = GameServerStart.Start();
-		FirstScene.Build();
-		Assert.True(PlayerLoop.RunUntil(() => GameManager.IsInstantiated && GameManager.Instance.m_Initialized && MainScreenShown(), 600));
+		m_Game = new GameplayScene();
 	}
 
 	public override void Dispose()
 	{
 		base.Dispose();
-		m_Server.Dispose();
-	}
-
-	private static bool MainScreenShown()
-	{
-		UIScreen screen = ScreenManager.Instance.GetScreen(ScreenEnumMapper.Value[EScreen.MainScreen]);
-		return screen != null && screen.gameObject.activeInHierarchy;
+		m_Game.Dispose();
 	}
 
 	// The player, past the first faces, unlocks the monster on the third face and plays a face of the
-	// first planet: the face starts with the monster's first wave
+	// first planet: the face starts with the monster's first wave, once its mobs are out
 	protected void PlayWaveOf(ECurveId aMonster, int aFace = 3)
 	{
 		PlayerProfile.Instance.ChangePlayerName("Player", true);
@@ -47,8 +38,44 @@ public abstract class MonsterWaveTest : EngineTest
 		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(aFace, 1));
 		MobManager.Instance.MobKilled.Register((aSource, aKiller) => m_Kills.Add(aKiller), MobManager.Instance);
 		MobManager.Instance.MobFinished.Register(aMob => ++m_Fled, MobManager.Instance);
-		GameManager.Instance.OnClickPlay();
-		Assert.True(PlayerLoop.RunUntil(() => SpawnManager.Instance.IsInActiveLevel, 900));
+		PlayerLoop.RunUntil(() => CloseTheShownPopups() && false, 30);
+		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		// The monster's stillframe shows as its first wave starts: the player closes it
+		Assert.True(PlayerLoop.RunUntil(() => CloseTheShownPopups() && SpawnManager.Instance.IsInActiveLevel && Mobs.Count > 0, 1500));
+	}
+
+	// The popups shown, since the frame they showed or the player last tapped them
+	private readonly Dictionary<MobsPopup, int> m_ShownPopups = new Dictionary<MobsPopup, int>();
+
+	// The player taps through the bubbles and closes the popups, once they have shown a few frames
+	private bool CloseTheShownPopups()
+	{
+		MobsPopup[] shown = UnityEngine.Object.FindObjectsOfType<MobsPopup>();
+		foreach (MobsPopup gone in m_ShownPopups.Keys.Except(shown).ToList())
+		{
+			m_ShownPopups.Remove(gone);
+		}
+		foreach (MobsPopup popup in shown)
+		{
+			int since;
+			if (!m_ShownPopups.TryGetValue(popup, out since))
+			{
+				m_ShownPopups[popup] = Time.frameCount;
+			}
+			else if (Time.frameCount - since >= 5)
+			{
+				m_ShownPopups[popup] = Time.frameCount;
+				if (popup is BaseBubbleScreen)
+				{
+					((BaseBubbleScreen)popup).ShowNext();
+				}
+				else
+				{
+					popup.ClosePopup();
+				}
+			}
+		}
+		return true;
 	}
 
 	protected static T Object<T>() where T : InterractiveObject
