@@ -35,13 +35,37 @@ public abstract class MonsterWaveTest : EngineTest
 		PlayerProfile.Instance.ChangePlayerName("Player", true);
 		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(3, 1));
 		UpgradeManager.Instance.UnlockUpgrade(aMonster, true);
-		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(aFace, 1));
+		Play(new PlayerProgression(aFace, 1));
+		Assert.True(PlayerLoop.RunUntil(() => CloseTheShownPopups() && SpawnManager.Instance.IsInActiveLevel && Mobs.Count > 0, 1500));
+	}
+
+	// The player plays a planet's boss: the boss wave brings the boss of the planet
+	protected void PlayBossOf(int aPlanet)
+	{
+		PlayerProfile.Instance.ChangePlayerName("Player", true);
+		Play(PlayerProgression.ToBossPlanetAndFace(new PlayerProgression(1, aPlanet)));
+		Assert.True(PlayerLoop.RunUntil(() => CloseTheShownPopups() && InterractiveObjectManager.Instance.IsAllObjectTeleportAnimDone()
+			&& (InterractiveObjectManager.Instance.GetActiveBossMonster() != null || InterractiveObjectManager.Instance.GetActiveMegaBossMonster() != null), 1500));
+	}
+
+	// In the upgrade screen, the player spends the juice he earned on the finger's levels
+	protected static void UpgradeFinger(int aLevel)
+	{
+		while (UpgradeManager.Instance.GetObjectLevel(ECurveId.FINGER) < aLevel)
+		{
+			CurrencyManager.Instance.AddJuice(UpgradeManager.Instance.GetObjectUpgradePrice(ECurveId.FINGER), CurrencyManager.JuiceSource.MOB);
+			UpgradeManager.Instance.UpgradeObject(ECurveId.FINGER);
+		}
+	}
+
+	// Presses Play on the main screen; the monster's stillframe, shown as its first wave starts, the player closes
+	private void Play(PlayerProgression aProgression)
+	{
+		LevelManager.Instance.SetPlayerProgression(aProgression);
 		MobManager.Instance.MobKilled.Register((aSource, aKiller) => m_Kills.Add(aKiller), MobManager.Instance);
 		MobManager.Instance.MobFinished.Register(aMob => ++m_Fled, MobManager.Instance);
 		PlayerLoop.RunUntil(() => CloseTheShownPopups() && false, 30);
 		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
-		// The monster's stillframe shows as its first wave starts: the player closes it
-		Assert.True(PlayerLoop.RunUntil(() => CloseTheShownPopups() && SpawnManager.Instance.IsInActiveLevel && Mobs.Count > 0, 1500));
 	}
 
 	// The popups shown, since the frame they showed or the player last tapped them
@@ -603,5 +627,57 @@ public class MonsterTests : MonsterWaveTest
 		Release(hole.transform.position);
 
 		Assert.True(sent);
+	}
+}
+
+public class BossTests : MonsterWaveTest
+{
+	// Taps the boss until it dies or the fight time runs out
+	private static void TapUntilDead(InterractiveObject aBoss, Func<bool> aDead)
+	{
+		for (int i = 0; i < 200 && !aDead(); ++i)
+		{
+			Tap(aBoss.transform.position);
+		}
+	}
+
+	[Theory]
+	[InlineData(1)]
+	[InlineData(2)]
+	public void ABossTakesTheTapsOfTheFingerAndDiesAndTheBossWaveEndsBeaten(int aPlanet)
+	{
+		int beaten = 0;
+		PlayBossOf(aPlanet);
+		UpgradeFinger(30);
+		SpawnManager.Instance.m_BossKilled.Register(() => ++beaten, SpawnManager.Instance);
+		BossMonster boss = InterractiveObjectManager.Instance.GetActiveBossMonster();
+		Assert.Equal(LevelManager.Instance.GetCurrentLevelDefinition.m_Boss, boss.m_ObjectType);
+		Assert.True(RunFor(5f, () => boss.TimeLeft < boss.m_FightDuration));
+		MobUnit hp = boss.HP;
+
+		Tap(boss.transform.position);
+		Assert.True(boss.HP < hp);
+		TapUntilDead(boss, () => boss.IsDead);
+
+		Assert.True(boss.IsDead);
+		Assert.True(RunFor(5f, () => beaten > 0));
+		Assert.True(boss.CanBeRemoved);
+	}
+
+	[Fact]
+	public void TheMegaBossLosesAtLeastItsShareOfHealthToEachTapAndDies()
+	{
+		PlayBossOf(5);
+		MegaBossMonster megaBoss = InterractiveObjectManager.Instance.GetActiveMegaBossMonster();
+		Assert.True(RunFor(3f, () => megaBoss.IsActive() && megaBoss.IsMegaBossActive));
+		MobUnit hp = megaBoss.HP;
+
+		Tap(megaBoss.transform.position);
+		Assert.True(megaBoss.HP <= hp * 0.991);
+		UpgradeFinger(120);
+		TapUntilDead(megaBoss, () => megaBoss.IsDead);
+
+		Assert.True(megaBoss.IsDead);
+		Assert.True(RunFor(5f, () => megaBoss.CanBeRemoved));
 	}
 }

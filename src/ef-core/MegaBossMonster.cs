@@ -95,7 +95,7 @@ public class MegaBossMonster : InterractiveObject
             minDamage = MobManager.Instance.m_TouchDamage;
         }
 
-        m_HP -= MobManager.Instance.m_TouchDamage;
+        m_HP -= minDamage;
 
         bool powerUpActive = PowerUpsManager.Instance.IsPowerUpActive(EPowerUp.FINGER);
         if(powerUpActive)
