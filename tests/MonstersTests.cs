@@ -26,6 +26,8 @@ public abstract class MonsterWaveTest : EngineTest
 	{
 		base.Dispose();
 		m_Game.Dispose();
+		// The run of the game ends: the assets it changed (configs, achievement tiers) are read afresh by the next one
+		Resources.RootPath = Resources.RootPath;
 	}
 
 	// The player, past the first faces, unlocks the monster on the third face and plays a face of the
@@ -318,16 +320,26 @@ public class TrapAndWallTests : MonsterWaveTest
 public class HoleAndBurrowTests : MonsterWaveTest
 {
 	[Fact]
-	public void TheMobsComeOutOfTheHoleSeekTheBurrowAndGoIntoIt()
+	public void TheMobsComeOutOfTheHolesIdleThenSeekTheBurrowAndGoIntoIt()
 	{
-		PlayWaveOf(ECurveId.FREEZE_MONSTER);
-		SpawnPoint hole = Object<SpawnPoint>();
+		PlayWaveOf(ECurveId.VACUUM_MONSTER);
+		List<SpawnPoint> holes = InterractiveObjectManager.Instance.GetInterractiveObjectCopy().OfType<SpawnPoint>().ToList();
+		Assert.Equal(new[] { EInterractiveObject.SPAWN_POINT, EInterractiveObject.SPAWN_OBJ }, holes.Select(h => h.m_ObjectType).OrderBy(t => t));
 		EndPoint burrow = Object<EndPoint>();
+		bool idled = false;
+		HashSet<SpawnPoint> used = new HashSet<SpawnPoint>();
 
-		Assert.True(RunFor(10f, () => Mobs.Count > 0));
-		Assert.All(Mobs, m => Assert.True(Vector3.Distance(m.m_Position, hole.transform.position) <= hole.m_RadiusSpawn + 2f));
-		Assert.True(RunFor(10f, () => MobsWith(MobStatus.SeekGoal).Count > 0));
-		Assert.True(RunFor(30f, () => m_Fled > 0));
+		Assert.True(RunFor(30f, () =>
+		{
+			foreach (Mob mob in MobManager.Instance.GetAllMobs().Where(m => m.IsSpawningOrUnspawning() && !m.Finished))
+			{
+				used.UnionWith(holes.Where(h => Vector3.Distance(mob.m_Position, h.transform.position) <= h.m_RadiusSpawn + 2f));
+			}
+			idled |= MobsWith(MobStatus.Normal).Count > 0;
+			return m_Fled > 0 && used.Count == 2;
+		}));
+		Assert.True(idled);
+		Assert.NotEmpty(MobsWith(MobStatus.SeekGoal));
 		Assert.Equal(burrow, InterractiveObjectManager.Instance.GetNearestEndPoint(Mobs.First()));
 	}
 }
@@ -409,7 +421,7 @@ public class MonsterTests : MonsterWaveTest
 	}
 
 	[Fact]
-	public void AVacuumTurnedToTheMobsPullsThemToItself()
+	public void AVacuumTurnedToTheMobsPullsThoseInItsConeToItself()
 	{
 		PlayWaveOf(ECurveId.VACUUM_MONSTER);
 		VacuumMonster vacuum = Object<VacuumMonster>();
@@ -417,11 +429,16 @@ public class MonsterTests : MonsterWaveTest
 		Vector3 center = MobsCenter();
 
 		Press(vacuum.transform.position);
-		Hold(center, 0.5f);
+		Hold(center, 0.3f);
+		Vector3 forward = vacuum.transform.forward;
+		float cone = Mathf.Cos(vacuum.m_ConeFOV * Mathf.Deg2Rad);
+		Dictionary<Mob, float> inCone = Mobs.Where(m => Vector3.Distance(m.m_Position, vacuum.transform.position) < vacuum.m_ConeRangeMax - 4f
+			&& Vector3.Dot(forward, (m.m_Position - vacuum.transform.position).normalized) > cone).ToDictionary(m => m, m => Vector3.Distance(m.m_Position, vacuum.transform.position));
+		Hold(center, 1f);
 		Release(center);
-		RunFor(3f, () => false);
 
-		Assert.True(Vector3.Distance(MobsCenter(), vacuum.transform.position) < Vector3.Distance(center, vacuum.transform.position));
+		Assert.NotEmpty(inCone);
+		Assert.All(inCone.Where(p => !p.Key.Dying), p => Assert.True(Vector3.Distance(p.Key.m_Position, vacuum.transform.position) < p.Value));
 	}
 
 	[Fact]
@@ -679,5 +696,45 @@ public class BossTests : MonsterWaveTest
 
 		Assert.True(megaBoss.IsDead);
 		Assert.True(RunFor(5f, () => megaBoss.CanBeRemoved));
+	}
+}
+
+// The statuses that the finger gives: the mobs near a tap take fright, a tapped mob that lives is hit
+public class FingerStatusTests : MonsterWaveTest
+{
+	[Fact]
+	public void TheMobsNearATapTakeFrightTheFrightSpreadsAndPasses()
+	{
+		PlayWaveOf(ECurveId.SAW_MONSTER);
+		Assert.True(RunFor(10f, () => Mobs.Count >= 6));
+		// Beside the mob ahead, far from those still at the hole
+		Mob ahead = Mobs.OrderBy(m => m.m_Position.z).Last();
+		Vector3 tap = ahead.m_Position + new Vector3(8f, 0f, 4f);
+		List<Mob> far = Mobs.Where(m => Vector3.Distance(m.m_Position, tap) > 15f).ToList();
+
+		Tap(tap);
+
+		Assert.True(ahead.HasMobStatus(MobStatus.Fear));
+		Assert.All(Mobs.Where(m => Vector3.Distance(m.m_Position, tap) <= 15f), m => Assert.True(m.HasMobStatus(MobStatus.Fear)));
+		HashSet<Mob> frightened;
+		List<float> spans = RunAndTimeStatus(6f, MobStatus.Fear, out frightened);
+		Assert.Contains(far, m => frightened.Contains(m));
+		Assert.Contains(spans, t => t >= 4f && t <= 5.1f);
+	}
+
+	[Fact]
+	public void ATappedMobThatLivesIsHitUntilItsHitAnimationEnds()
+	{
+		PlayWaveOf(ECurveId.SAW_MONSTER, 5);
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+		Mob mob = Mobs.First();
+
+		Tap(mob.m_Position);
+
+		Assert.False(mob.Dying);
+		Assert.True(mob.HealthRatio < 1f);
+		Assert.True(mob.HasMobStatus(MobStatus.Hit));
+		Assert.True(RunFor(3f, () => !mob.HasMobStatus(MobStatus.Hit)));
+		Assert.False(mob.Dying);
 	}
 }
