@@ -23,8 +23,10 @@ public sealed class MetaGame : IDisposable
 		Start();
 	}
 
+	// A launch of the game reads its assets afresh, then starts as the host does
 	private void Start()
 	{
+		Resources.RootPath = Resources.RootPath;
 		m_Server = GameServerStart.Start();
 		FirstScene.Build();
 	}
@@ -65,6 +67,16 @@ public sealed class MetaGame : IDisposable
 		}
 	}
 
+	/// <summary>Runs frames for a while of real time (for what the game times with the clock).</summary>
+	public void RunFor(double aSeconds)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (watch.Elapsed < TimeSpan.FromSeconds(aSeconds) && !PlayerLoop.QuitRequested)
+		{
+			RunFrames(10);
+		}
+	}
+
 	/// <summary>Runs the start until the application managers are launched and the quests handed out.</summary>
 	public MetaGame UntilManagersReady()
 	{
@@ -77,20 +89,33 @@ public sealed class MetaGame : IDisposable
 		return this;
 	}
 
-	/// <summary>Runs the start to the main screen, closes the popups it opens with and plays: the game goes to the planet's face until its wave's first mob runs.</summary>
-	public void Play()
+	/// <summary>Runs the start to the main screen (the planet's scene and its managers are there) and closes the popups it opens with.</summary>
+	public MetaGame UntilMainScreen()
 	{
 		RunUntil(() =>
 		{
 			MainScreen main = UnityEngine.Object.FindObjectOfType<MainScreen>();
 			return main != null && main.gameObject.activeInHierarchy;
 		}, 20);
-		PlayerLoop.RunFrames(30);
+		RunFrames(30);
 		foreach (MobsPopup popup in UnityEngine.Object.FindObjectsOfType<MobsPopup>())
 		{
 			popup.ClosePopup();
 		}
+		return this;
+	}
+
+	/// <summary>Runs the start to the main screen and plays: the game goes to the planet's face until its wave's first mob runs.</summary>
+	public void Play()
+	{
+		UntilMainScreen();
 		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		UntilMobsRun();
+	}
+
+	/// <summary>Runs frames until a mob of the wave runs.</summary>
+	public void UntilMobsRun()
+	{
 		RunUntil(() => MobManager.Instance.GetAllMobs().Exists(aMob => !aMob.IsSpawningOrUnspawning()), 20);
 	}
 

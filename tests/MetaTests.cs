@@ -1,6 +1,7 @@
 // Quests, achievements, leaderboards, stillframes and game feedback, from the start of the game:
 // the managers as the Start scene's launcher creates them.
 using System.Linq;
+using System.Reflection;
 using FrimaEngine;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,129 @@ public abstract class MetaTest : EngineTest
 	}
 }
 
+public class QuestTests : EngineTest
+{
+	private readonly MetaGame m_Game;
+
+	public QuestTests()
+	{
+		m_Game = new MetaGame();
+	}
+
+	public override void Dispose()
+	{
+		m_Game.Dispose();
+		base.Dispose();
+	}
+
+	private static QuestManager Quests
+	{
+		get { return MonoSingleton<QuestManager>.Instance; }
+	}
+
+	private static Quest ReachedDaily()
+	{
+		return Quests.m_ActiveDaily.FirstOrDefault(quest => quest.ReachedObjective() && !Quests.IsDailyPermaQuest(quest));
+	}
+
+	// The player taps the wave's mobs and levels the finger up whenever the juice allows
+	private void PlayUntil(System.Func<bool> aCondition)
+	{
+		m_Game.RunUntil(() =>
+		{
+			Mob mob = MonoSingleton<MobManager>.Instance.GetAllMobs().FirstOrDefault(aMob => !aMob.IsSpawningOrUnspawning());
+			if (mob != null)
+			{
+				m_Game.Tap(mob.m_Position);
+			}
+			else
+			{
+				m_Game.RunFrames(5);
+			}
+			if (MonoSingleton<UpgradeManager>.Instance.CanUpgradeObject(ECurveId.FINGER))
+			{
+				MonoSingleton<UpgradeManager>.Instance.UpgradeObject(ECurveId.FINGER);
+			}
+			return aCondition();
+		});
+	}
+
+	[Fact]
+	public void ADailyCountsItsObjectiveCompletesAndPaysItsRewardWhenCollected()
+	{
+		m_Game.Play();
+		Assert.Equal(QuestManager.MAX_ACTIVE_QUESTS + 1, Quests.m_ActiveDaily.Count);
+		Quest daily = Quests.m_ActiveDaily.First(quest => quest.m_QuestType == EQuestType.LEVEL_UP);
+		Quest permanent = Quests.m_ActiveDaily.Single(quest => Quests.IsDailyPermaQuest(quest));
+		Assert.Equal("0/3", daily.GetProgressionString());
+
+		PlayUntil(() => ReachedDaily() != null);
+
+		Assert.Same(daily, ReachedDaily());
+		Assert.Equal("3/3", daily.GetProgressionString());
+		Assert.Equal("1/3", permanent.GetProgressionString());
+		MobUnit juice = MonoSingleton<CurrencyManager>.Instance.JuiceQuantity;
+		MobUnit reward = daily.ConvertRewardToJuice();
+		Assert.True(reward > MobUnit.ZERO);
+
+		// The quest's entry collects it as a daily
+		Quests.CollectQuest(daily, true);
+
+		Assert.Equal(juice + reward, MonoSingleton<CurrencyManager>.Instance.JuiceQuantity);
+		Assert.DoesNotContain(daily, Quests.m_ActiveDaily);
+		Assert.Equal(QuestManager.MAX_ACTIVE_QUESTS + 1, Quests.m_ActiveDaily.Count);
+		Assert.DoesNotContain(Quests.m_ActiveDaily, quest => quest.m_Template.Id == daily.m_Template.Id);
+	}
+
+	[Fact]
+	public void CancellingADailyFreesItsSlotForAnotherDaily()
+	{
+		m_Game.Play();
+		Quest cancelled = Quests.m_ActiveDaily.First(quest => quest.m_QuestType == EQuestType.BEAT_BOSS);
+		Quest levelUp = Quests.m_ActiveDaily.First(quest => quest.m_QuestType == EQuestType.LEVEL_UP);
+
+		// The quest's entry cancels it once the player confirms
+		Quests.CancelQuest(cancelled);
+
+		Assert.DoesNotContain(cancelled, Quests.m_ActiveDaily);
+		Assert.Equal(QuestManager.MAX_ACTIVE_QUESTS, Quests.m_ActiveDaily.Count);
+
+		// The dailies are topped up when the next one is collected
+		MonoSingleton<CurrencyManager>.Instance.AddJuice(new MobUnit(1, 2), CurrencyManager.JuiceSource.MOB);
+		for (int i = 0; i < 3; ++i)
+		{
+			MonoSingleton<UpgradeManager>.Instance.UpgradeObject(ECurveId.FINGER);
+		}
+		Quests.CollectQuest(levelUp, true);
+
+		Assert.Equal(QuestManager.MAX_ACTIVE_QUESTS + 1, Quests.m_ActiveDaily.Count);
+		Assert.DoesNotContain(Quests.m_ActiveDaily, quest => quest.m_Template.Id == cancelled.m_Template.Id || quest.m_Template.Id == levelUp.m_Template.Id);
+	}
+
+	[Fact]
+	public void ANewDayHandsOutNewDailiesAndKeepsTheOnesLeftToCollect()
+	{
+		m_Game.Play();
+		MonoSingleton<CurrencyManager>.Instance.AddJuice(new MobUnit(1, 2), CurrencyManager.JuiceSource.MOB);
+		for (int i = 0; i < 3; ++i)
+		{
+			MonoSingleton<UpgradeManager>.Instance.UpgradeObject(ECurveId.FINGER);
+		}
+		Quest toCollect = ReachedDaily();
+		Quest[] yesterday = Quests.m_ActiveDaily.ToArray();
+
+		// The dailies were handed out yesterday
+		typeof(QuestManager).GetField("m_LastBeginingTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Quests, System.DateTime.Now.AddDays(-1));
+		PlayerLoop.Frame();
+
+		Assert.Equal(QuestManager.MAX_ACTIVE_QUESTS + 1, Quests.m_ActiveDaily.Count);
+		Assert.Contains(toCollect, Quests.m_ActiveDaily);
+		Assert.Single(Quests.m_ActiveDaily, quest => Quests.IsDailyPermaQuest(quest));
+		Assert.Equal(2, Quests.m_ActiveDaily.Count(quest => !yesterday.Contains(quest)));
+		Assert.All(Quests.m_ActiveDaily.Where(quest => quest != toCollect), quest => Assert.Equal(0, quest.m_CurrentProgression));
+	}
+}
+
 public class AchievementTests : MetaTest
 {
 	private static AchievementManagerMobs Achievements
@@ -45,6 +169,7 @@ public class AchievementTests : MetaTest
 	[Fact]
 	public void EachAchievementAdvancesThroughItsEventAndAReachedTierIsReportedToSocial()
 	{
+		m_Game.Play();
 		QuestManager quests = MonoSingleton<QuestManager>.Instance;
 		Assert.Empty(Social.AchievementProgress);
 
@@ -83,5 +208,99 @@ public class AchievementTests : MetaTest
 		AssertFirstTierReported(EAchievement.UPGRADE_MONSTERS);
 		AssertFirstTierReported(EAchievement.DAILY_QUESTS);
 		Assert.Equal("100/1000", Achievements.GetAchievement(EAchievement.MOBS_KILLED).GetProgressionString());
+	}
+}
+public class StillframeTests : MetaTest
+{
+	[Fact]
+	public void AMonstersBubbleShowsItsTextAtTheWaveThatNamesItAndClosesOnTap()
+	{
+		MonoSingleton<CurrencyManager>.Instance.AddJuice(new MobUnit(1, 5), CurrencyManager.JuiceSource.MOB);
+		MonoSingleton<UpgradeManager>.Instance.UnlockUpgrade(ECurveId.FLAME_THROWER, true);
+		StillframeManager stillframes = MonoSingleton<StillframeManager>.Instance;
+
+		// The spawn manager asks for the stillframe of each wave that starts
+		Assert.False(stillframes.ShowStillframe(Resources.Load<WaveConfig>("Configs/Levels/Monsters/Saw_01")));
+		Assert.True(stillframes.ShowStillframe(Resources.Load<WaveConfig>("Configs/Levels/Monsters/FlameThrower_01")));
+		PlayerLoop.RunFrames(10);
+
+		BubbleTextImageScreen bubble = Object.FindObjectOfType<BubbleTextImageScreen>();
+		Assert.True(bubble.gameObject.activeInHierarchy);
+		Assert.Equal("The Flame Thrower joins the fight!", bubble.m_Text.text);
+		Assert.True(stillframes.Active);
+
+		bubble.ShowNext();
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("It roasts the mobs that walk in front of it.", bubble.m_Text.text);
+		bubble.ShowNext();
+		PlayerLoop.RunFrames(10);
+
+		Assert.False(bubble.gameObject.activeInHierarchy);
+		Assert.False(stillframes.Active);
+		Assert.True(stillframes.HasSeen(ECurveId.FLAME_THROWER));
+		Assert.False(stillframes.ShowStillframe(Resources.Load<WaveConfig>("Configs/Levels/Monsters/FlameThrower_01")));
+	}
+}
+
+public class LeaderboardTests : MetaTest
+{
+	[Fact]
+	public void TheOptionsListTheReachedAchievementsAndTheLeaderboardOfTheStarsReported()
+	{
+		m_Game.UntilMainScreen();
+		for (int i = 0; i < 100; ++i)
+		{
+			MonoSingleton<QuestManager>.Instance.OnMobDied(EQuestRestriction.FINGER_ONLY, ECurveId.FINGER);
+		}
+		MonoSingleton<StarManager>.Instance.GiveStars(3);
+		int achievementsShown = Social.AchievementsUIShown;
+
+		// The achievements and leaderboard buttons of the options
+		OptionScreen options = MonoSingleton<ScreenManagerMobs>.Instance.GetOptionScreen();
+		options.OnClickAchievements();
+		options.OnClickLeaderboard();
+
+		Assert.Equal(achievementsShown + 1, Social.AchievementsUIShown);
+		Assert.Equal(100.0, Social.AchievementProgress["achievement_mobs_killed_1"]);
+		Assert.Equal("leaderboard_total_planets", GooglePlayGames.PlayGamesPlatform.Instance.ShownLeaderboardId);
+		Assert.Equal(MonoSingleton<AnalyticsManager>.Instance.LifetimeStars, Social.Scores["leaderboard_total_planets"]);
+	}
+}
+
+public class GameFeedbackTests : EngineTest
+{
+	private readonly MetaGame m_Game;
+
+	public GameFeedbackTests()
+	{
+		m_Game = new MetaGame();
+	}
+
+	public override void Dispose()
+	{
+		m_Game.Dispose();
+		base.Dispose();
+	}
+
+	[Fact]
+	public void AWaveEndedWithEveryMobKilledShowsTheMissionCompleteFeedback()
+	{
+		m_Game.Play();
+		GameFeedbackScreen feedback = (GameFeedbackScreen)ScreenManager.Instance.GetScreen(ScreenEnumMapper.Value[EScreen.GameFeedback]);
+		Assert.False(feedback.gameObject.activeSelf);
+
+		m_Game.RunUntil(() =>
+		{
+			Mob mob = MonoSingleton<MobManager>.Instance.GetAllMobs().FirstOrDefault(aMob => !aMob.IsSpawningOrUnspawning());
+			if (mob != null)
+			{
+				m_Game.Tap(mob.m_Position);
+			}
+			return feedback.gameObject.activeSelf;
+		});
+
+		Assert.Equal("Perfect!", feedback.m_ObjectiveUi.m_TitleLabel.text);
+		Assert.Equal("You get", feedback.m_ObjectiveUi.m_YouGetLabel.text);
+		Assert.Equal(1, MonoSingleton<ObjectiveManager>.Instance.NbWavesDone);
 	}
 }
