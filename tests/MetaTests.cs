@@ -198,6 +198,8 @@ public class AchievementTests : MetaTest
 			MonoSingleton<UpgradeManager>.Instance.UpgradeObject(ECurveId.FLAME_THROWER);
 		}
 		quests.OnQuestCollectedEvent.Invoke(quests.m_ActiveDaily.First(quest => !quests.IsDailyPermaQuest(quest)));
+		MonoSingleton<SpawnManager>.Instance.m_BossKilled.Invoke();
+		MonoSingleton<PrestigeManager>.Instance.OnGameToSpaceEnd();
 
 		AssertFirstTierReported(EAchievement.MOBS_KILLED);
 		AssertFirstTierReported(EAchievement.WAVES_COMPLETED);
@@ -207,6 +209,8 @@ public class AchievementTests : MetaTest
 		AssertFirstTierReported(EAchievement.UPGRADE_FINGER);
 		AssertFirstTierReported(EAchievement.UPGRADE_MONSTERS);
 		AssertFirstTierReported(EAchievement.DAILY_QUESTS);
+		AssertFirstTierReported(EAchievement.BOSSES_KILLED);
+		AssertFirstTierReported(EAchievement.PRESTIGE_COUNT);
 		Assert.Equal("100/1000", Achievements.GetAchievement(EAchievement.MOBS_KILLED).GetProgressionString());
 	}
 }
