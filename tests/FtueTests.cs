@@ -40,6 +40,22 @@ public class FtueTests : EngineTest
 		});
 	}
 
+	private static T Shown<T>() where T : UIScreen
+	{
+		T screen = Object.FindObjectOfType<T>();
+		return screen != null && screen.gameObject.activeInHierarchy ? screen : null;
+	}
+
+	// The face selector's play: the player's progression moves to the face, the world turns to
+	// it and the game plays it
+	private void PlayFace(int aFace)
+	{
+		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(new PlayerProgression(aFace, 1));
+		MonoSingleton<WorldManager>.Instance.StartRotateFromHereToFace(aFace);
+		MonoSingleton<GameManager>.Instance.UnPauseAll();
+		MonoSingleton<GameManager>.Instance.OnClickPlay();
+	}
+
 	[Fact]
 	public void TheFirstMobTapIsTaughtAndTheStepEndsWhenThePlayerTapsThenNeverComesBack()
 	{
@@ -65,5 +81,63 @@ public class FtueTests : EngineTest
 		// The finger would show a few seconds after the first mobs run
 		m_Game.RunFor(5);
 		Assert.Null(ShownFinger());
+	}
+
+	[Fact]
+	public void TheFirstPlanetsFaceStepsStartOnTheirFaceWaitForThePlayerAndEnd()
+	{
+		FTUEManager ftue;
+
+		// Face 1: the step ends with the first mob the player kills
+		m_Game.Play();
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		Assert.False(ftue.m_Planet1Face1Wave1FTUE.IsComplete);
+		TapMobsUntil(() => ftue.m_Planet1Face1Wave1FTUE.IsComplete);
+		TapMobsUntil(() => Object.FindObjectOfType<NewObjectiveScreen>() != null);
+
+		// Face 2, first wave: a bubble greets the player, asks for a name, then thanks by name
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		Assert.True(ftue.m_Planet1Face1Wave1FTUE.IsComplete);
+		Assert.False(ftue.m_Planet1Face2Wave1FTUE.IsComplete);
+		PlayFace(2);
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.True(ftue.HasActiveFtue);
+		Assert.Equal("Here come more mobs!", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+		Assert.True(bubble.m_ContentName.gameObject.activeInHierarchy);
+		bubble.m_NameUIInput.value = "Bob";
+		m_Game.TapButton(bubble, "NameButton");
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null && Shown<BubbleTextScreen>() != bubble);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Well done, Bob!", bubble.m_Text.text);
+		Assert.True(ftue.m_Planet1Face2Wave1FTUE.IsComplete);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => !ftue.HasActiveFtue);
+		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
+
+		// Face 2, a third of the wave killed: bubbles show what monsters do and point at the upgrade
+		m_Game.UntilMobsRun();
+		Assert.False(ftue.m_Planet1Face2Wave2FTUE.IsComplete);
+		TapMobsUntil(() => Shown<BubbleTextImageScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextImageScreen imageBubble = Shown<BubbleTextImageScreen>();
+		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		// The tap that killed the mob may already have turned the bubble's first page
+		if (imageBubble.m_Text.text == "You have enough juice for a monster.")
+		{
+			m_Game.TapButton(imageBubble, "Button");
+			PlayerLoop.RunFrames(10);
+		}
+		Assert.Equal("Monsters squash mobs for you.", imageBubble.m_Text.text);
+		m_Game.TapButton(imageBubble, "Button");
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Open the upgrades and buy it.", Shown<BubbleTextScreen>().m_Text.text);
+		Assert.NotNull(ShownFinger());
 	}
 }

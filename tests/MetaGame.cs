@@ -131,6 +131,20 @@ public sealed class MetaGame : IDisposable
 		PlayerLoop.Frame();
 	}
 
+	/// <summary>Clicks a button of a screen, found by its path under the screen, through the screen's camera.</summary>
+	public void TapButton(UIScreen aScreen, string aButton)
+	{
+		Transform button = aScreen.transform.Find(aButton);
+		Vector3 position = aScreen.m_ScreenCameras[0].WorldToScreenPoint(button.position);
+		Input.SetMousePosition(position);
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frame();
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frame();
+		PlayerLoop.Frame();
+	}
+
 	/// <summary>Closes the game (the application quits) and opens it again on the same saves.</summary>
 	public void Restart()
 	{

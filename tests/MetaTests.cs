@@ -233,13 +233,13 @@ public class StillframeTests : MetaTest
 		Assert.Equal("The Flame Thrower joins the fight!", bubble.m_Text.text);
 		Assert.True(stillframes.Active);
 
-		bubble.ShowNext();
+		m_Game.TapButton(bubble, "Button");
 		PlayerLoop.RunFrames(10);
 		Assert.Equal("It roasts the mobs that walk in front of it.", bubble.m_Text.text);
-		bubble.ShowNext();
+		m_Game.TapButton(bubble, "Button");
 		PlayerLoop.RunFrames(10);
 
-		Assert.False(bubble.gameObject.activeInHierarchy);
+		Assert.True(bubble == null || !bubble.gameObject.activeInHierarchy);
 		Assert.False(stillframes.Active);
 		Assert.True(stillframes.HasSeen(ECurveId.FLAME_THROWER));
 		Assert.False(stillframes.ShowStillframe(Resources.Load<WaveConfig>("Configs/Levels/Monsters/FlameThrower_01")));

@@ -14,6 +14,9 @@ namespace FrimaEngine
 		public UIScreen m_UIScreen;
 		public RData m_RData;
 		public ScreenManager.Layer m_Layer;
+
+		/// <summary>The screen is leaving: showing it again makes a new one.</summary>
+		public bool m_Hiding;
 	}
 
 	/// <summary>
@@ -125,10 +128,17 @@ namespace FrimaEngine
 			return this.StartCoroutine<UIScreen>(Show(aScreen, null, null, GetLayerByName(LayerMask.LayerToName(aUnityLayer))));
 		}
 
-		// Makes the screen (or takes the one already shown), plays its intro, then yields it.
+		// Makes the screen (or takes the one already shown), plays its intro, then yields it. A
+		// screen shown again while it is up is taken a frame later, so that a hide asked meanwhile
+		// (a bubble that closes and opens the next one) leaves it and a new one is made.
 		private IEnumerator Show(RData aScreen, object aInfos, Action<UIScreen> aCallback, Layer aLayer)
 		{
 			ScreenInfos infos = Find(aScreen);
+			if (infos != null && infos.m_UIScreen.gameObject.activeInHierarchy)
+			{
+				yield return null;
+				infos = Find(aScreen);
+			}
 			if (infos == null)
 			{
 				GameObject prefab = aScreen.target as GameObject;
@@ -173,7 +183,7 @@ namespace FrimaEngine
 
 		private ScreenInfos Find(RData aScreen)
 		{
-			return m_Screens.Find(s => s.m_RData.Equals(aScreen) && s.m_UIScreen != null);
+			return m_Screens.Find(s => s.m_RData.Equals(aScreen) && s.m_UIScreen != null && !s.m_Hiding);
 		}
 
 		#endregion
@@ -206,10 +216,11 @@ namespace FrimaEngine
 
 		private IEnumerator Hide(ScreenInfos aInfos)
 		{
-			if (aInfos == null || aInfos.m_UIScreen == null)
+			if (aInfos == null || aInfos.m_UIScreen == null || aInfos.m_Hiding)
 			{
 				yield break;
 			}
+			aInfos.m_Hiding = true;
 			ChangeScreenInput(aInfos, false);
 			if (aInfos.m_UIScreen.gameObject.activeInHierarchy)
 			{
