@@ -1,0 +1,144 @@
+// Upgrades, artefacts, new buffs, perks and prestige, in the game run from its start: the player
+// plays the first face and buys through the upgrade screen's entries.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+public class UpgradesTests : EngineTest
+{
+	private readonly GameServer m_Server;
+
+	public UpgradesTests()
+	{
+		// The configs hold the state of a run (unlocks, cooldowns): each test reads them afresh.
+		Resources.RootPath = Resources.RootPath;
+		m_Server = GameServerStart.Start();
+		FirstScene.Build();
+		Assert.True(PlayerLoop.RunUntil(() => GameManager.IsInstantiated && GameManager.Instance.Initialized, 3000));
+	}
+
+	public override void Dispose()
+	{
+		m_Server.Dispose();
+		base.Dispose();
+	}
+
+	// Plays from the main screen until the upgrade screen of the game has started.
+	private static UpgradeScreen Play()
+	{
+		Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<MainScreen>() != null, 600));
+		PlayerLoop.RunFrames(30);
+		foreach (MobsPopup popup in UnityEngine.Object.FindObjectsOfType<MobsPopup>())
+		{
+			popup.ClosePopup();
+		}
+		PlayerLoop.RunFrames(30);
+		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		Assert.True(PlayerLoop.RunUntil(() => GameManager.Instance.m_UpgradeScreen != null, 600));
+		PlayerLoop.RunFrames(2);
+		return GameManager.Instance.m_UpgradeScreen;
+	}
+
+	// Opens the upgrade screen on a section and gives the entry of that type that aMatch picks.
+	private static T OpenEntry<T>(UpgradeScreen aScreen, UpgradeScreen.UpgradeSection aSection, Func<T, bool> aMatch) where T : ScrollableRenderer
+	{
+		if (aScreen.IsPanelOpen)
+		{
+			aScreen.ChangeSection(aSection);
+		}
+		else
+		{
+			aScreen.SetPanelOpenState(true, aSection, -1, false, true);
+		}
+		T entry = null;
+		Assert.True(PlayerLoop.RunUntil(() => (entry = aScreen.GetSectionFor(aSection).m_Scroll.Children.Select(x => x.m_Model as T).FirstOrDefault(x => x != null && aMatch(x))) != null, 30));
+		return entry;
+	}
+
+	// Runs what a click on an enabled button runs (the buttons' shared click throttle counts frames across tests).
+	private static void Click(UIButtonMob aButton)
+	{
+		if (aButton.isEnabled)
+		{
+			EventDelegate.Execute(aButton.onClick);
+		}
+		PlayerLoop.Frame();
+	}
+
+	private static void GiveJuice(MobUnit aJuice)
+	{
+		CurrencyManager.Instance.AddJuice(aJuice, CurrencyManager.JuiceSource.CHEAT);
+	}
+
+	[Fact]
+	public void AMonsterUpgradeIsRefusedWithTooLittleJuiceAndWithEnoughLevelsTheMonsterAndRaisesItsDamage()
+	{
+		UpgradeScreen screen = Play();
+		UpgradeManager upgrades = UpgradeManager.Instance;
+		upgrades.UnlockUpgrade(ECurveId.FLAME_THROWER, true);
+		MobUnit price = upgrades.GetObjectUpgradePrice(ECurveId.FLAME_THROWER);
+		MobUnit damage = FormulaManager.Instance.GetMobUnitValue(ECurveId.FLAME_THROWER, ECurveProperty.DPS, 1);
+		GiveJuice(price - (MobUnit)1.0);
+		UpgradeScreenMonsterContent flameThrower = OpenEntry<UpgradeScreenMonsterContent>(screen, UpgradeScreen.UpgradeSection.Monster, x => x.m_Title.text.Contains("FLAME_THROWER"));
+
+		Assert.False(flameThrower.m_Button.isEnabled);
+		Click(flameThrower.m_Button);
+		upgrades.UpgradeObject(ECurveId.FLAME_THROWER);
+		Assert.Equal(1, upgrades.GetObjectLevel(ECurveId.FLAME_THROWER));
+		Assert.Equal(price - (MobUnit)1.0, CurrencyManager.Instance.JuiceQuantity);
+
+		GiveJuice((MobUnit)1.0);
+		screen.RefreshUpgradeScreen();
+		Click(flameThrower.m_Button);
+
+		Assert.Equal(2, upgrades.GetObjectLevel(ECurveId.FLAME_THROWER));
+		Assert.Equal(MobUnit.ZERO, CurrencyManager.Instance.JuiceQuantity);
+		Assert.Equal("Lvl 2", flameThrower.m_LevelLabel.text);
+		Assert.True(FormulaManager.Instance.GetMobUnitValue(ECurveId.FLAME_THROWER, ECurveProperty.DPS, 2) > damage);
+	}
+
+	[Fact]
+	public void AFingerUpgradeRaisesTheTapDamage()
+	{
+		UpgradeScreen screen = Play();
+		UpgradeManager upgrades = UpgradeManager.Instance;
+		MobUnit damage = MobManager.Instance.m_TouchDamage;
+		GiveJuice(upgrades.GetObjectUpgradePrice(ECurveId.FINGER) * 10.0);
+		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text.Contains("FINGER_TITLE"));
+
+		Click(finger.m_Button);
+		Click(finger.m_Button);
+
+		Assert.Equal(2, upgrades.GetObjectLevel(ECurveId.FINGER));
+		Assert.Equal(FormulaManager.Instance.GetMobUnitValue(ECurveId.FINGER, ECurveProperty.DAMAGE, 2), MobManager.Instance.m_TouchDamage);
+		Assert.True(MobManager.Instance.m_TouchDamage > damage);
+	}
+
+	[Fact]
+	public void ANewBuffOfferedOnTheNewBuffScreenIsBoughtWithRelicsAndApplies()
+	{
+		UpgradeScreen screen = Play();
+		BuffManager buffs = BuffManager.Instance;
+		CurrencyManager.Instance.AddPrestigePoint(buffs.GetUnlockBuffPrice(), CurrencyManager.PrestigeSource.PRESTIGE);
+		UpgradeScreenNewBuffContent newBuff = OpenEntry<UpgradeScreenNewBuffContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+
+		Click(newBuff.m_Button);
+		NewBuffScreen newBuffScreen = null;
+		Assert.True(PlayerLoop.RunUntil(() => (newBuffScreen = UnityEngine.Object.FindObjectOfType<NewBuffScreen>()) != null, 60));
+		PlayerLoop.Frame();
+		List<BuffConfig> offered = buffs.GetRandomBuffsToUnlock().ToList();
+		Assert.Equal(3, offered.Count);
+		Assert.Equal(offered.Select(x => x.m_UIIconName), newBuffScreen.m_Buffs.Select(x => x.m_BuffButtonIcon.spriteName));
+		// The info box's animation tells the screen it is in.
+		newBuffScreen.m_InfoboxEventReceiver.OnAnimationEvent("infobox_in");
+		newBuffScreen.OnClickSecondBuffButton();
+		newBuffScreen.OnClickBuy();
+
+		Assert.True(buffs.IsBuffUnlocked(offered[1]));
+		Assert.Equal(0, CurrencyManager.Instance.PrestigePoint);
+		Assert.NotEqual(1f, buffs.GetCurveMultiplier(offered[1].m_Buff.m_AffectedCurveId, offered[1].m_Buff.m_AffectedCurveProperty, 1f));
+	}
+}
