@@ -9,34 +9,25 @@ using Xunit;
 
 public class UpgradesTests : EngineTest
 {
-	private readonly GameServer m_Server;
+	private readonly GameplayScene m_Scene;
 
 	public UpgradesTests()
 	{
 		// The configs hold the state of a run (unlocks, cooldowns): each test reads them afresh.
 		Resources.RootPath = Resources.RootPath;
-		m_Server = GameServerStart.Start();
-		FirstScene.Build();
-		Assert.True(PlayerLoop.RunUntil(() => GameManager.IsInstantiated && GameManager.Instance.Initialized, 3000));
+		m_Scene = new GameplayScene();
 	}
 
 	public override void Dispose()
 	{
-		m_Server.Dispose();
+		m_Scene.Dispose();
 		base.Dispose();
 	}
 
-	// Plays from the main screen until the upgrade screen of the game has started.
-	private static UpgradeScreen Play()
+	// Plays the first face until the game's upgrade screen has started.
+	private UpgradeScreen Play()
 	{
-		Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<MainScreen>() != null, 600));
-		PlayerLoop.RunFrames(30);
-		foreach (MobsPopup popup in UnityEngine.Object.FindObjectsOfType<MobsPopup>())
-		{
-			popup.ClosePopup();
-		}
-		PlayerLoop.RunFrames(30);
-		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		m_Scene.Play();
 		Assert.True(PlayerLoop.RunUntil(() => GameManager.Instance.m_UpgradeScreen != null, 600));
 		PlayerLoop.RunFrames(2);
 		return GameManager.Instance.m_UpgradeScreen;
@@ -140,5 +131,70 @@ public class UpgradesTests : EngineTest
 		Assert.True(buffs.IsBuffUnlocked(offered[1]));
 		Assert.Equal(0, CurrencyManager.Instance.PrestigePoint);
 		Assert.NotEqual(1f, buffs.GetCurveMultiplier(offered[1].m_Buff.m_AffectedCurveId, offered[1].m_Buff.m_AffectedCurveProperty, 1f));
+	}
+
+	[Fact]
+	public void PrestigeAsksForConfirmationThenTheChoiceScreenBuysAPlanetWithTheStarsAndResetsTheRun()
+	{
+		UpgradeScreen screen = Play();
+		UpgradeManager upgrades = UpgradeManager.Instance;
+		StarManager.Instance.GiveStars(PrestigeManager.Instance.PrestigeStarRequirement);
+		GiveJuice(upgrades.GetObjectUpgradePrice(ECurveId.FINGER) * 10.0);
+		upgrades.UpgradeObject(ECurveId.FINGER);
+		upgrades.UpgradeObject(ECurveId.FINGER);
+		int relics = PrestigeManager.Instance.CalculatePrestigePointRewardByStar();
+		UpgradeScreenPrestigeContent prestige = OpenEntry<UpgradeScreenPrestigeContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+
+		Click(prestige.m_Button);
+		PrestigeConfirmPopup popup = null;
+		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PrestigeConfirmPopup>()) != null && popup.m_PrestigeLabel.text == relics.ToString(), 60));
+		Assert.True(relics > 0);
+		Assert.False(PrestigeManager.Instance.isDoingPrestige);
+		popup.OnClickYes();
+
+		PrestigeChoiceScreen choice = null;
+		Assert.True(PlayerLoop.RunUntil(() => (choice = UnityEngine.Object.FindObjectOfType<PrestigeChoiceScreen>()) != null, 60));
+		PlayerLoop.Frame();
+		choice.m_Slider.SetIndex(1, false);
+		Assert.Equal("0", choice.m_JuiceLabel.text);
+		choice.OnBuyBtnClicked();
+		Assert.True(PlayerLoop.RunUntil(() => !PrestigeManager.Instance.isDoingPrestige, 1200));
+
+		Assert.Equal(1, StarManager.Instance.PlanetsBought);
+		Assert.Equal(0, StarManager.Instance.CurrentStars);
+		Assert.Equal(MobUnit.ZERO, CurrencyManager.Instance.JuiceQuantity);
+		Assert.Equal(1, upgrades.GetObjectLevel(ECurveId.FINGER));
+	}
+
+	[Fact]
+	public void APerkAndAnArtefactAreBoughtThroughTheirEntriesAndAct()
+	{
+		UpgradeScreen screen = Play();
+		BuffManager buffs = BuffManager.Instance;
+		PowerUpsManager powerUps = PowerUpsManager.Instance;
+		BuffConfig frenzyFill = buffs.GetBuff(ECurveId.BUFF_FRENZY_FILL_MULT);
+		buffs.UnlockBuff(frenzyFill, true);
+		float maxRage = FrenzyManager.Instance.MaxRage;
+		CurrencyManager.Instance.AddPrestigePoint(buffs.GetUpgradeBuffPrice(frenzyFill), CurrencyManager.PrestigeSource.PRESTIGE);
+		UpgradeScreenBuffContent artefact = OpenEntry<UpgradeScreenBuffContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+
+		Click(artefact.m_Button);
+
+		Assert.Equal(2, buffs.GetBuffLevel(frenzyFill));
+		Assert.Equal(0, CurrencyManager.Instance.PrestigePoint);
+		Assert.True(FrenzyManager.Instance.MaxRage < maxRage);
+
+		UpgradeManager.Instance.UnlockUpgrade(ECurveId.ARMAGEDDON_POWERUP, true);
+		powerUps.ActivatePowerUP(EPowerUp.ARMAGEDDON);
+		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
+		CurrencyManager.Instance.AddHardCurrency(100);
+		UpgradeScreenPerkContent cooldownReset = OpenEntry<UpgradeScreenPerkContent>(screen, UpgradeScreen.UpgradeSection.Shop, x => x.m_Title.text == LocManager.Instance.GetString(LocData.SECTION_SHOP, "SHOP_COOLDOWN_NAME"));
+
+		Click(cooldownReset.m_Button);
+
+		Assert.True(CurrencyManager.Instance.HardCurrency < 100);
+		Assert.False(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
+		// The frenzy bar is refilled (the frenzy tutorial, waiting for the game to resume, holds it one short of full).
+		Assert.True(FrenzyManager.Instance.CurrentRage >= FrenzyManager.Instance.MaxRage - 1);
 	}
 }
