@@ -197,4 +197,57 @@ public class UpgradesTests : EngineTest
 		// The frenzy bar is refilled (the frenzy tutorial, waiting for the game to resume, holds it one short of full).
 		Assert.True(FrenzyManager.Instance.CurrentRage >= FrenzyManager.Instance.MaxRage - 1);
 	}
+
+	[Fact]
+	public void EachPowerUpUnlocksThroughItsEntryActivatesFromTheHudActsOnTheMobsAndCoolsDown()
+	{
+		UpgradeScreen screen = Play();
+		UpgradeManager upgrades = UpgradeManager.Instance;
+		PowerUpsManager powerUps = PowerUpsManager.Instance;
+		// The player has played the faces that the power-ups ask for.
+		StarManager.Instance.SetStars(new PlayerProgression(18), 1);
+		GiveJuice(new MobUnit(1, 3));
+		foreach (EPowerUp powerUp in new[] { EPowerUp.FINGER, EPowerUp.MONSTER, EPowerUp.ARMAGEDDON })
+		{
+			UpgradableConfig config = upgrades.GetUpgradeConfig(powerUps.GetCurve(powerUp));
+			string title = LocManager.Instance.GetString(config.m_LocSection.ToString(), config.m_NameId);
+			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text == title);
+			Assert.False(powerUps.IsPowerUpUnlocked(powerUp));
+			Click(entry.m_Button);
+			Assert.True(powerUps.IsPowerUpUnlocked(powerUp));
+		}
+		screen.ClosePanel();
+		PlayerLoop.RunFrames(2);
+		int armageddonKills = 0;
+		MobManager.Instance.MobKilled.Register((aSource, aWhat) => armageddonKills += aWhat == ECurveId.ARMAGEDDON_POWERUP ? 1 : 0, screen);
+		MobUnit monsterDamage = (MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FLAME_THROWER, ECurveProperty.DAMAGE);
+		MobUnit fingerDamage = (MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FINGER, ECurveProperty.DAMAGE);
+
+		List<PowerupWidget> widgets = GameManager.Instance.m_GameUI.GetComponent<PowerupHUD>().m_PowerupWidgets;
+		PowerupWidget finger = widgets.Single(x => x.m_PowerUpType == EPowerUp.FINGER);
+		PowerupWidget monster = widgets.Single(x => x.m_PowerUpType == EPowerUp.MONSTER);
+		PowerupWidget armageddon = widgets.Single(x => x.m_PowerUpType == EPowerUp.ARMAGEDDON);
+
+		// The finger and monster power-ups multiply the damage of the taps and the monsters while they last, then cool down.
+		Click(finger.m_Button);
+		Click(monster.m_Button);
+		Assert.True(powerUps.IsPowerUpActive(EPowerUp.FINGER) && powerUps.IsPowerUpActive(EPowerUp.MONSTER));
+		Assert.True((MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FLAME_THROWER, ECurveProperty.DAMAGE) > monsterDamage);
+		Assert.True((MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FINGER, ECurveProperty.DAMAGE) > fingerDamage);
+		Assert.True(PlayerLoop.RunUntil(() => !powerUps.IsAnyPowerUpActive(), 900));
+		Assert.Equal(monsterDamage, (MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FLAME_THROWER, ECurveProperty.DAMAGE));
+		Assert.Equal(fingerDamage, (MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FINGER, ECurveProperty.DAMAGE));
+		float fingerCooldown = powerUps.GetPowerUp(EPowerUp.FINGER).Cooldown;
+		Click(finger.m_Button);
+		Assert.False(powerUps.IsPowerUpActive(EPowerUp.FINGER));
+		Assert.True(powerUps.GetPowerUp(EPowerUp.FINGER).Cooldown < fingerCooldown);
+		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.MONSTER));
+
+		// Armageddon's meteors kill the mobs, and it cools down from its use.
+		Click(armageddon.m_Button);
+		Assert.True(powerUps.IsPowerUpActive(EPowerUp.ARMAGEDDON));
+		Assert.True(PlayerLoop.RunUntil(() => armageddonKills > 0, 150));
+		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
+		Assert.False(powerUps.CanActivatePowerUp(EPowerUp.ARMAGEDDON));
+	}
 }
