@@ -32,5 +32,8 @@ public abstract class EngineTest : IDisposable
 	public virtual void Dispose()
 	{
 		PlayerLoop.Reset();
+		// The assets that the test loaded keep what the run did to them (unlocks, cooldowns, perks):
+		// the next test reads them afresh, as a new run of the program would.
+		Resources.RootPath = Resources.RootPath;
 	}
 }

@@ -13,8 +13,6 @@ public class UpgradesTests : EngineTest
 
 	public UpgradesTests()
 	{
-		// The configs hold the state of a run (unlocks, cooldowns): each test reads them afresh.
-		Resources.RootPath = Resources.RootPath;
 		m_Scene = new GameplayScene();
 	}
 
