@@ -11,7 +11,6 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest()
 	{
 		PlayerLoop.Reset();
-		UnityEngine.Random.InitState(0);
 		Debug.WriteToConsole = false;
 		Application.RunFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mobs-tests-" + Guid.NewGuid().ToString("N"));
 		ForgetProcessState();
