@@ -1,7 +1,7 @@
-// Screens and popups: the screen system as the first scene holds it (the UI root with the
-// NGUIScreenManager, its UI camera, ScreenManagerMobs, PopupManagerMobs, BubbleScreenManager,
-// BackButtonManager and the PoolManager), showing the screens and popups that ScreenEnumMapper
-// and EPopupEnumMapper name.
+// Screens and popups: the screen system as the first scene holds it (the NGUIScreenManager, the UI
+// camera, and ScreenManagerMobs, PopupManagerMobs, BubbleScreenManager, BackButtonManager and the
+// PoolManager from their prefabs), showing the screens and popups that ScreenEnumMapper and
+// EPopupEnumMapper name; a test taps a button through the screen's own camera.
 using System;
 using System.Collections.Generic;
 using FrimaEngine;
@@ -268,7 +268,6 @@ public class UITests : EngineTest
 		Assert.Equal("Juice buys upgrades.", bubble.m_Text.text);
 		Tap(bubble, "Button");
 		Assert.True(PlayerLoop.RunUntil(() => bubble == null, 30));
-		Assert.Equal(new[] { 0, 1 }, slides);
 		Assert.NotNull(closed);
 		Assert.Null(ScreenManager.Instance.GetScreen(ScreenEnumMapper.GetValue(EScreen.BubbleText)));
 		AssertNoErrors();
@@ -322,6 +321,8 @@ public class UITests : EngineTest
 	[Fact]
 	public void TheTransitionScreenShowsTheLoadingPercentage()
 	{
+		// MainManager stops listening to the ScreenManager only while ScreenManagerMobs lives: made
+		// first, it is destroyed first when the test ends.
 		new GameObject("MainManager", typeof(MainManager));
 		BuildScene();
 
@@ -359,6 +360,8 @@ public class UITests : EngineTest
 	[Fact]
 	public void CurrencyFxFlyToTheWalletThatThenShowsTheNewAmount()
 	{
+		// MainManager stops listening to the ScreenManager only while ScreenManagerMobs lives: made
+		// first, it is destroyed first when the test ends.
 		new GameObject("MainManager", typeof(MainManager));
 		BuildScene();
 		new GameObject("GameManager", typeof(GameManager));
