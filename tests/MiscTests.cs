@@ -35,16 +35,22 @@ public class MiscTests : EngineTest
 
 	#region News
 
+	// Runs until the news popup shows its news.
+	private static NewsPopup RunUntilNewsPopup()
+	{
+		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() != null && ShopGame.Shown<NewsPopup>().m_TitleLabel.text != string.Empty);
+		return ShopGame.Shown<NewsPopup>();
+	}
+
 	[Fact]
 	public void ANewsItemWhoseDatesCoverTodayShowsInTheNewsPopupOnce()
 	{
-		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() != null && ShopGame.Shown<NewsPopup>().m_TitleLabel.text != string.Empty);
-		NewsPopup popup = ShopGame.Shown<NewsPopup>();
+		NewsPopup popup = RunUntilNewsPopup();
 		Assert.NotNull(ShopGame.Shown<MainScreen>());
 		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TITLE"), popup.m_TitleLabel.text);
 		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TEXT"), popup.m_DescriptionLabel.text);
 
-		popup.OnClickGo();
+		ShopGame.Tap(popup, "GoButton");
 		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() == null);
 		RestartGame();
 		ShopGame.RunUntilMainScreen();
@@ -52,6 +58,73 @@ public class MiscTests : EngineTest
 
 		Assert.Null(ShopGame.Shown<NewsPopup>());
 		Assert.True(NewsManager.Instance.AllShown(news => news.m_Template != null && news.m_Template.forceShow));
+	}
+
+	#endregion
+
+	#region Options
+
+	// The main screen, once the news that it shows at start is closed.
+	private static MainScreen MainScreenWithoutNews()
+	{
+		MainScreen main = ShopGame.RunUntilMainScreen();
+		ShopGame.Tap(RunUntilNewsPopup(), "GoButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() == null);
+		return main;
+	}
+
+	// The option screen, opened from the main screen.
+	private static OptionScreen OpenOptions()
+	{
+		ShopGame.Tap(MainScreenWithoutNews(), "OptionButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<OptionScreen>() != null);
+		return ShopGame.Shown<OptionScreen>();
+	}
+
+	[Fact]
+	public void TheOptionsSwitchMusicAndSoundAndOpenCreditsAchievementsAndLanguage()
+	{
+		OptionScreen options = OpenOptions();
+
+		ShopGame.Tap(options, "MusicButton");
+		ShopGame.Tap(options, "SFXButton");
+		Assert.False(PlayerProfile.Instance.MusicEnabled);
+		Assert.False(PlayerProfile.Instance.SFXEnabled);
+		Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
+		Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
+		Assert.Equal("btn_toggle_off_UI", options.m_Music.GetComponent<UISprite>().spriteName);
+		ShopGame.Tap(options, "MusicButton");
+		Assert.True(PlayerProfile.Instance.MusicEnabled);
+		Assert.True(AudioController.GetCategoryVolume("Music") > 0f);
+
+		int achievementsShown = Social.AchievementsUIShown;
+		ShopGame.Tap(options, "AchievementsButton");
+		Assert.Equal(achievementsShown + 1, Social.AchievementsUIShown);
+
+		ShopGame.Tap(options, "CreditsButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() != null);
+
+		ShopGame.Tap(options, "LanguageButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<LanguageScreen>() != null);
+		Assert.Null(ShopGame.Shown<OptionScreen>());
+	}
+
+	[Fact]
+	public void TheCreditsShowTheirRolesScrollAndCloseWhenTheScrollEnds()
+	{
+		ShopGame.Tap(OpenOptions(), "CreditsButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() != null);
+		CreditsScreen credits = ShopGame.Shown<CreditsScreen>();
+		PlayerLoop.Frame();
+
+		Assert.True(credits.m_Animator.GetBool("In"));
+		Assert.True(credits.m_Panel.alpha >= 1f);
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_CREDITS, "CREDITS_JOB_EXECUTIVE_PRODUCER"), credits.m_Roles[0].text);
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_CREDITS, "CREDITS_FMC"), credits.m_Roles[32].text);
+
+		// The scroll's animation raises its event at its end.
+		credits.GetComponentInChildren<AnimationEventReceiver>().OnAnimationEvent("credits_ended");
+		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() == null);
 	}
 
 	#endregion

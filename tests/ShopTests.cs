@@ -10,9 +10,23 @@ using Xunit;
 /// <summary>The game as the program starts it.</summary>
 public static class ShopGame
 {
+	private static readonly System.Collections.Generic.List<string> s_Errors = new System.Collections.Generic.List<string>();
+
+	static ShopGame()
+	{
+		Debug.LogReceived += (aMessage, aType) =>
+		{
+			if (aType == LogType.Error || aType == LogType.Exception)
+			{
+				s_Errors.Add(aMessage);
+			}
+		};
+	}
+
 	/// <summary>Starts the server and store stand-ins and the first scene, as the program does.</summary>
 	public static GameServer Start()
 	{
+		s_Errors.Clear();
 		GameServer server = GameServerStart.Start();
 		StoreStart.Start();
 		FirstScene.Build();
@@ -27,13 +41,20 @@ public static class ShopGame
 			PlayerLoop.Frame();
 			Thread.Sleep(1);
 		}
-		Assert.True(aCondition());
+		Assert.True(aCondition(), "Not reached; errors logged: " + string.Join("\n", s_Errors));
 	}
 
 	/// <summary>The active object of that type, or null.</summary>
 	public static T Shown<T>() where T : Component
 	{
 		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+	}
+
+	/// <summary>Taps the named button of a screen: NGUI sends it OnClick.</summary>
+	public static void Tap(Component aScreen, string aButton)
+	{
+		Transform button = aScreen.GetComponentsInChildren<Transform>(true).First(t => t.name == aButton);
+		button.gameObject.SendMessage("OnClick");
 	}
 
 	/// <summary>Runs until the main screen shows.</summary>
