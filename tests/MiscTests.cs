@@ -1,6 +1,7 @@
 // News, events, idle juice, version upgrades, rating, cloud save, options and cheats, as the program
 // starts them (ShopGame: the server and store stand-ins, then the first scene).
 using System;
+using System.IO;
 using com.garrarel.mobs.module.availability.template;
 using com.garrarel.snowstorm.template;
 using FrimaEngine;
@@ -125,6 +126,68 @@ public class MiscTests : EngineTest
 		// The scroll's animation raises its event at its end.
 		credits.GetComponentInChildren<AnimationEventReceiver>().OnAnimationEvent("credits_ended");
 		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() == null);
+	}
+
+	#endregion
+
+	#region Cloud save
+
+	private static string CloudFile
+	{
+		get { return Path.Combine(Application.RunFolder, "cloud", NativeApiManager.CLOUD_FILE_NAME); }
+	}
+
+	// The cloud save popup, opened from the option screen.
+	private static CloudSavePopup OpenCloudSave(OptionScreen aOptions)
+	{
+		ShopGame.Tap(aOptions, "CloudButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<CloudSavePopup>() != null);
+		PlayerLoop.Frame();
+		return ShopGame.Shown<CloudSavePopup>();
+	}
+
+	[Fact]
+	public void ACloudSaveIsWrittenItsTimeShownAndReadBackFromTheCloudSavePopup()
+	{
+		OptionScreen options = OpenOptions();
+		CloudSavePopup cloud = OpenCloudSave(options);
+		Assert.Equal(string.Empty, cloud.m_DateLabel.text);
+		Assert.False(cloud.m_DownloadButton.isEnabled);
+		int hardCurrency = CurrencyManager.Instance.HardCurrency;
+
+		ShopGame.Tap(cloud, "UploadButton");
+		ShopGame.RunUntil(() => File.Exists(CloudFile) && ShopGame.Shown<CloudSavePopup>() == null);
+		CurrencyManager.Instance.AddHardCurrency(10, false);
+		SaveManager.Instance.SaveAll();
+
+		cloud = OpenCloudSave(options);
+		Assert.Equal(File.GetLastWriteTime(CloudFile).ToString("g"), cloud.m_DateLabel.text);
+		Assert.True(cloud.m_DownloadButton.isEnabled);
+		ShopGame.Tap(cloud, "DownloadButton");
+
+		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && !MainManager.Instance.m_IsRestoringCloudSave, 2000);
+		Assert.Equal(hardCurrency, CurrencyManager.Instance.HardCurrency);
+		ShopGame.RunUntilMainScreen();
+	}
+
+	[Fact]
+	public void ACloudSaveDatedLaterThanNowIsDeletedBeforeTheNewOneIsWritten()
+	{
+		// A device whose clock runs a day ahead saved to the cloud.
+		Directory.CreateDirectory(Path.GetDirectoryName(CloudFile));
+		File.WriteAllBytes(CloudFile, new byte[] { 1, 2, 3 });
+		DateTime ahead = DateTime.Now.AddDays(1);
+		File.SetLastWriteTime(CloudFile, ahead);
+		CloudSavePopup cloud = OpenCloudSave(OpenOptions());
+		Assert.Equal(ahead.ToString("g"), cloud.m_DateLabel.text);
+
+		ShopGame.Tap(cloud, "UploadButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<YesNoPopup>() != null && ShopGame.Shown<YesNoPopup>().m_MessageLabel.text != string.Empty);
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_CLOUD_FUTURE_ERROR_DESC"), ShopGame.Shown<YesNoPopup>().m_MessageLabel.text);
+		ShopGame.Tap(ShopGame.Shown<YesNoPopup>(), "YesButton");
+
+		ShopGame.RunUntil(() => File.Exists(CloudFile) && File.GetLastWriteTime(CloudFile) <= DateTime.Now);
+		Assert.True(new FileInfo(CloudFile).Length > 3);
 	}
 
 	#endregion

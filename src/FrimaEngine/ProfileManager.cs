@@ -7,12 +7,12 @@ namespace FrimaEngine
 {
 	/// <summary>
 	/// The player's profile on disk: each registered entry has its own file under
-	/// Application.persistentDataPath/Profile, holding the entry's save version then what its
+	/// Application.persistentDataPath/User (the folder that the cloud save zips), holding the entry's save version then what its
 	/// save function writes.
 	/// </summary>
 	public class ProfileManager : MonoSingleton<ProfileManager>
 	{
-		private const string FOLDER = "Profile";
+		private const string FOLDER = "User";
 		private const string EXTENSION = ".sav";
 
 		private class Entry
