@@ -11,14 +11,14 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest()
 	{
 		PlayerLoop.Reset();
-		UnityEngine.Random.InitState(0);
 		Debug.WriteToConsole = false;
 		Application.RunFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mobs-tests-" + Guid.NewGuid().ToString("N"));
 		ForgetProcessState();
 	}
 
-	// Ends the scene and forgets what the game keeps for the whole process (the routing answer and
-	// the transaction caller), as when the program is started again; the run folder stays.
+	// Ends the scene and forgets what the game keeps for the whole process (the routing answer, the
+	// transaction caller, the buttons' shared click delay), as when the program is started again;
+	// the run folder stays.
 	protected static void Restart()
 	{
 		PlayerLoop.Reset();
@@ -29,10 +29,15 @@ public abstract class EngineTest : IDisposable
 	{
 		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(UIButtonMob).GetField("m_FrameDelay", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new FrameDelay { m_FrameDelay = 2 });
+		UIButtonMob.m_OnlyClickableButton = null;
 	}
 
 	public virtual void Dispose()
 	{
 		PlayerLoop.Reset();
+		// The assets that the test loaded keep what the run did to them (unlocks, cooldowns, perks):
+		// the next test reads them afresh, as a new run of the program would.
+		Resources.RootPath = Resources.RootPath;
 	}
 }
