@@ -139,5 +139,33 @@ public class FtueTests : EngineTest
 		PlayerLoop.RunFrames(10);
 		Assert.Equal("Open the upgrades and buy it.", Shown<BubbleTextScreen>().m_Text.text);
 		Assert.NotNull(ShownFinger());
+
+		// Face 3: the step ends as its wave starts
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		Assert.False(ftue.m_Planet1Face3FTUE.IsComplete);
+		PlayFace(3);
+		m_Game.UntilMobsRun();
+		Assert.True(ftue.m_Planet1Face3FTUE.IsComplete);
+		Assert.True(ftue.m_Planet1Face2Wave2FTUE.IsComplete);
+
+		// Face 4: four pages of advice, then the step ends
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		Assert.False(ftue.m_Planet1Face4FTUE.IsComplete);
+		PlayFace(4);
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Your finger grows stronger with upgrades.", bubble.m_Text.text);
+		for (int page = 0; page < 4; ++page)
+		{
+			Assert.False(ftue.m_Planet1Face4FTUE.IsComplete);
+			m_Game.TapButton(bubble, "Button");
+			PlayerLoop.RunFrames(10);
+		}
+		m_Game.RunUntil(() => ftue.m_Planet1Face4FTUE.IsComplete && !ftue.HasActiveFtue);
 	}
 }
