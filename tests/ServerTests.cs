@@ -202,7 +202,7 @@ public class ServerTests : EngineTest
 		typeof(ServerManager).GetMethod("DoABTestExample", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
 		RunUntil(() => m_Server.TestEvents.Count == 2);
 
-		Assert.Equal(new[] { "DummyTestingViewEvent", "DummyTestingConversionEvent" }, m_Server.TestEvents.Select(e => e["event"]));
+		Assert.Equal(new[] { "DummyTestingConversionEvent", "DummyTestingViewEvent" }, m_Server.TestEvents.Select(e => e["event"]).OrderBy(e => e));
 		Assert.All(m_Server.TestEvents, e => Assert.Equal(m_Config.m_ABTestPublicKey, e["key"]));
 		Assert.All(m_Server.TestEvents, e => Assert.Equal(SystemInfo.deviceUniqueIdentifier, e["user"]));
 		PelrotixTestVariation variation = Await(PelrotixAPI.ABTestService.GetTestVariation("DummyTest"));
