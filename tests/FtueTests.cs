@@ -168,4 +168,48 @@ public class FtueTests : EngineTest
 		}
 		m_Game.RunUntil(() => ftue.m_Planet1Face4FTUE.IsComplete && !ftue.HasActiveFtue);
 	}
+
+	[Fact]
+	public void TheBossStepShowsTheBossThenPointsAtItUntilThePlayerHurtsIt()
+	{
+		m_Game.UntilMainScreen();
+		FTUEPlanet1Boss step = MonoSingleton<FTUEManager>.Instance.m_BossFTUE;
+		MonoSingleton<PlayerProfile>.Instance.ChangePlayerName("Bob", true);
+
+		// The face selector's boss button plays the planet's boss
+		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(new PlayerProgression(6, 1, true));
+		MonoSingleton<WorldManager>.Instance.StartRotateFromHereToFace(6);
+		MonoSingleton<GameManager>.Instance.UnPauseAll();
+		MonoSingleton<GameManager>.Instance.OnClickPlay();
+		m_Game.RunUntil(() => Shown<BubbleTextImageScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextImageScreen imageBubble = Shown<BubbleTextImageScreen>();
+		Assert.Equal("Tap it as fast as you can.", imageBubble.m_Text.text);
+		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		m_Game.TapButton(imageBubble, "Button");
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Here comes the boss!", imageBubble.m_Text.text);
+		m_Game.TapButton(imageBubble, "Button");
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Beat it before the time runs out!", Shown<BubbleTextScreen>().m_Text.text);
+		m_Game.TapButton(Shown<BubbleTextScreen>(), "Button");
+		m_Game.RunUntil(() => ShownFinger() != null);
+		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		Assert.False(step.IsComplete);
+
+		// The player taps the boss
+		m_Game.RunUntil(() =>
+		{
+			BossMonster boss = MonoSingleton<InterractiveObjectManager>.Instance.GetActiveBossMonster();
+			if (boss != null)
+			{
+				m_Game.Tap(boss.transform.position);
+			}
+			return step.IsComplete;
+		});
+		PlayerLoop.RunFrames(5);
+		Assert.Null(ShownFinger());
+		Assert.True(MonoSingleton<InterractiveObjectManager>.Instance.GetActiveBossMonster().GetNormalizedHP() <= 0.75f);
+	}
 }
