@@ -1,0 +1,215 @@
+// The tutorial (FTUE), from the start of a new player: the FTUE manager and its steps as the
+// Start scene's launcher creates them, the game played from the main screen.
+using System.Linq;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+public class FtueTests : EngineTest
+{
+	private readonly MetaGame m_Game;
+
+	public FtueTests()
+	{
+		m_Game = new MetaGame();
+	}
+
+	public override void Dispose()
+	{
+		m_Game.Dispose();
+		base.Dispose();
+	}
+
+	private static FingerScreen ShownFinger()
+	{
+		FingerScreen finger = Object.FindObjectOfType<FingerScreen>();
+		return finger != null && finger.gameObject.activeInHierarchy ? finger : null;
+	}
+
+	// The player taps the mobs that run, one after the other, until the condition holds
+	private void TapMobsUntil(System.Func<bool> aCondition)
+	{
+		m_Game.RunUntil(() =>
+		{
+			Mob mob = MonoSingleton<MobManager>.Instance.GetAllMobs().FirstOrDefault(aMob => !aMob.IsSpawningOrUnspawning());
+			if (mob != null)
+			{
+				m_Game.Tap(mob.m_Position);
+			}
+			return aCondition();
+		});
+	}
+
+	private static T Shown<T>() where T : UIScreen
+	{
+		T screen = Object.FindObjectOfType<T>();
+		return screen != null && screen.gameObject.activeInHierarchy ? screen : null;
+	}
+
+	// The face selector's play: the player's progression moves to the face, the world turns to
+	// it and the game plays it
+	private void PlayFace(int aFace)
+	{
+		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(new PlayerProgression(aFace, 1));
+		MonoSingleton<WorldManager>.Instance.StartRotateFromHereToFace(aFace);
+		MonoSingleton<GameManager>.Instance.UnPauseAll();
+		MonoSingleton<GameManager>.Instance.OnClickPlay();
+	}
+
+	[Fact]
+	public void TheFirstMobTapIsTaughtAndTheStepEndsWhenThePlayerTapsThenNeverComesBack()
+	{
+		m_Game.Play();
+		FTUETapFirstMob step = MonoSingleton<FTUEManager>.Instance.m_TapFirstMob;
+		Assert.False(step.IsComplete);
+
+		// A few seconds after the first mobs run, a finger shows how to tap one
+		m_Game.RunUntil(() => ShownFinger() != null);
+		Assert.False(step.IsComplete);
+
+		TapMobsUntil(() => step.IsComplete);
+		PlayerLoop.RunFrames(5);
+		Assert.Null(ShownFinger());
+
+		// The player comes back and plays the first face again
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		step = MonoSingleton<FTUEManager>.Instance.m_TapFirstMob;
+		Assert.True(step.IsComplete);
+		MonoSingleton<GameManager>.Instance.OnClickPlay();
+		m_Game.UntilMobsRun();
+		// The finger would show a few seconds after the first mobs run
+		m_Game.RunFor(5);
+		Assert.Null(ShownFinger());
+	}
+
+	[Fact]
+	public void TheFirstPlanetsFaceStepsStartOnTheirFaceWaitForThePlayerAndEnd()
+	{
+		FTUEManager ftue;
+
+		// Face 1: the step ends with the first mob the player kills
+		m_Game.Play();
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		Assert.False(ftue.m_Planet1Face1Wave1FTUE.IsComplete);
+		TapMobsUntil(() => ftue.m_Planet1Face1Wave1FTUE.IsComplete);
+		TapMobsUntil(() => Object.FindObjectOfType<NewObjectiveScreen>() != null);
+
+		// Face 2, first wave: a bubble greets the player, asks for a name, then thanks by name
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		Assert.True(ftue.m_Planet1Face1Wave1FTUE.IsComplete);
+		Assert.False(ftue.m_Planet1Face2Wave1FTUE.IsComplete);
+		PlayFace(2);
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.True(ftue.HasActiveFtue);
+		Assert.Equal("Here come more mobs!", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+		Assert.True(bubble.m_ContentName.gameObject.activeInHierarchy);
+		bubble.m_NameUIInput.value = "Bob";
+		m_Game.TapButton(bubble, "NameButton");
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null && Shown<BubbleTextScreen>() != bubble);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Well done, Bob!", bubble.m_Text.text);
+		Assert.True(ftue.m_Planet1Face2Wave1FTUE.IsComplete);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => !ftue.HasActiveFtue);
+		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
+
+		// Face 2, a third of the wave killed: bubbles show what monsters do and point at the upgrade
+		m_Game.UntilMobsRun();
+		Assert.False(ftue.m_Planet1Face2Wave2FTUE.IsComplete);
+		TapMobsUntil(() => Shown<BubbleTextImageScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextImageScreen imageBubble = Shown<BubbleTextImageScreen>();
+		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		// The tap that killed the mob may already have turned the bubble's first page
+		if (imageBubble.m_Text.text == "You have enough juice for a monster.")
+		{
+			m_Game.TapButton(imageBubble, "Button");
+			PlayerLoop.RunFrames(10);
+		}
+		Assert.Equal("Monsters squash mobs for you.", imageBubble.m_Text.text);
+		m_Game.TapButton(imageBubble, "Button");
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Open the upgrades and buy it.", Shown<BubbleTextScreen>().m_Text.text);
+		Assert.NotNull(ShownFinger());
+
+		// Face 3: the step ends as its wave starts
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		Assert.False(ftue.m_Planet1Face3FTUE.IsComplete);
+		PlayFace(3);
+		m_Game.UntilMobsRun();
+		Assert.True(ftue.m_Planet1Face3FTUE.IsComplete);
+		Assert.True(ftue.m_Planet1Face2Wave2FTUE.IsComplete);
+
+		// Face 4: four pages of advice, then the step ends
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		Assert.False(ftue.m_Planet1Face4FTUE.IsComplete);
+		PlayFace(4);
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Your finger grows stronger with upgrades.", bubble.m_Text.text);
+		for (int page = 0; page < 4; ++page)
+		{
+			Assert.False(ftue.m_Planet1Face4FTUE.IsComplete);
+			m_Game.TapButton(bubble, "Button");
+			PlayerLoop.RunFrames(10);
+		}
+		m_Game.RunUntil(() => ftue.m_Planet1Face4FTUE.IsComplete && !ftue.HasActiveFtue);
+	}
+
+	[Fact]
+	public void TheBossStepShowsTheBossThenPointsAtItUntilThePlayerHurtsIt()
+	{
+		m_Game.UntilMainScreen();
+		FTUEPlanet1Boss step = MonoSingleton<FTUEManager>.Instance.m_BossFTUE;
+		MonoSingleton<PlayerProfile>.Instance.ChangePlayerName("Bob", true);
+
+		// The face selector's boss button plays the planet's boss
+		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(new PlayerProgression(6, 1, true));
+		MonoSingleton<WorldManager>.Instance.StartRotateFromHereToFace(6);
+		MonoSingleton<GameManager>.Instance.UnPauseAll();
+		MonoSingleton<GameManager>.Instance.OnClickPlay();
+		m_Game.RunUntil(() => Shown<BubbleTextImageScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextImageScreen imageBubble = Shown<BubbleTextImageScreen>();
+		Assert.Equal("Tap it as fast as you can.", imageBubble.m_Text.text);
+		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		m_Game.TapButton(imageBubble, "Button");
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Here comes the boss!", imageBubble.m_Text.text);
+		m_Game.TapButton(imageBubble, "Button");
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Beat it before the time runs out!", Shown<BubbleTextScreen>().m_Text.text);
+		m_Game.TapButton(Shown<BubbleTextScreen>(), "Button");
+		m_Game.RunUntil(() => ShownFinger() != null);
+		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		Assert.False(step.IsComplete);
+
+		// The player taps the boss
+		m_Game.RunUntil(() =>
+		{
+			BossMonster boss = MonoSingleton<InterractiveObjectManager>.Instance.GetActiveBossMonster();
+			if (boss != null)
+			{
+				m_Game.Tap(boss.transform.position);
+			}
+			return step.IsComplete;
+		});
+		PlayerLoop.RunFrames(5);
+		Assert.Null(ShownFinger());
+		Assert.True(MonoSingleton<InterractiveObjectManager>.Instance.GetActiveBossMonster().GetNormalizedHP() <= 0.75f);
+	}
+}
