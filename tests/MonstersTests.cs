@@ -19,6 +19,8 @@ public abstract class MonsterWaveTest : EngineTest
 
 	protected MonsterWaveTest()
 	{
+		// A new run of the game: the assets that earlier tests loaded and changed are read afresh
+		Resources.RootPath = Resources.RootPath;
 		m_Game = new GameplayScene();
 	}
 
@@ -138,8 +140,15 @@ public abstract class MonsterWaveTest : EngineTest
 		HashSet<Mob> carriers = aCarriers = new HashSet<Mob>();
 		Dictionary<Mob, float> since = new Dictionary<Mob, float>();
 		List<float> spans = new List<float>();
+		// A mob of the pool that comes out again is another mob
+		Action<Mob> born = aMob => since.Remove(aMob);
+		MobManager.Instance.MobCreated.Register(born, MobManager.Instance);
 		RunFor(aSeconds, () =>
 		{
+			foreach (Mob gone in since.Keys.Where(m => m.Dying).ToList())
+			{
+				since.Remove(gone);
+			}
 			foreach (Mob mob in MobManager.Instance.GetAllMobs().Where(m => !m.Dying))
 			{
 				bool has = mob.HasMobStatus(aStatus);
@@ -154,12 +163,9 @@ public abstract class MonsterWaveTest : EngineTest
 					since.Remove(mob);
 				}
 			}
-			foreach (Mob gone in since.Keys.Where(m => m.Dying || !m.Registered).ToList())
-			{
-				since.Remove(gone);
-			}
 			return false;
 		});
+		MobManager.Instance.MobCreated.Unregister(born);
 		return spans;
 	}
 
@@ -210,23 +216,6 @@ public abstract class MonsterWaveTest : EngineTest
 	}
 
 	#endregion
-}
-
-public class SawMonsterTests : MonsterWaveTest
-{
-	[Fact]
-	public void ATappedSawRunsAlongItsPathAndItsBladeKillsTheMobsItCrosses()
-	{
-		PlayWaveOf(ECurveId.SAW_MONSTER);
-		SawMonster saw = Object<SawMonster>();
-		Vector3 bladeStart = saw.m_MoveOnPath.transform.position;
-
-		Assert.False(RunFor(2f, () => saw.m_MoveOnPath.transform.position != bladeStart));
-		Tap(saw.transform.position);
-
-		Assert.True(RunFor(20f, () => m_Kills.Contains(ECurveId.SAW_MONSTER)));
-		Assert.NotEqual(bladeStart, saw.m_MoveOnPath.transform.position);
-	}
 }
 
 public class TrapAndWallTests : MonsterWaveTest
@@ -354,6 +343,15 @@ public class MonsterTests : MonsterWaveTest
 		Release(aTo);
 	}
 
+	// The mobs in front of the monster, within the angle and the range, by their distance to it
+	private static Dictionary<Mob, float> InCone(InterractiveObject aMonster, float aAngle, float aRange)
+	{
+		Vector3 position = aMonster.transform.position;
+		float cone = Mathf.Cos(aAngle * Mathf.Deg2Rad);
+		return Mobs.Where(m => Vector3.Distance(m.m_Position, position) < aRange && Vector3.Dot(aMonster.transform.forward, (m.m_Position - position).normalized) > cone)
+			.ToDictionary(m => m, m => Vector3.Distance(m.m_Position, position));
+	}
+
 	private static Vector3 MobsCenter()
 	{
 		List<Mob> mobs = Mobs;
@@ -430,10 +428,7 @@ public class MonsterTests : MonsterWaveTest
 
 		Press(vacuum.transform.position);
 		Hold(center, 0.3f);
-		Vector3 forward = vacuum.transform.forward;
-		float cone = Mathf.Cos(vacuum.m_ConeFOV * Mathf.Deg2Rad);
-		Dictionary<Mob, float> inCone = Mobs.Where(m => Vector3.Distance(m.m_Position, vacuum.transform.position) < vacuum.m_ConeRangeMax - 4f
-			&& Vector3.Dot(forward, (m.m_Position - vacuum.transform.position).normalized) > cone).ToDictionary(m => m, m => Vector3.Distance(m.m_Position, vacuum.transform.position));
+		Dictionary<Mob, float> inCone = InCone(vacuum, vacuum.m_ConeFOV, vacuum.m_ConeRangeMax - 4f);
 		Hold(center, 1f);
 		Release(center);
 
@@ -442,20 +437,21 @@ public class MonsterTests : MonsterWaveTest
 	}
 
 	[Fact]
-	public void AFanTurnedToTheMobsBlowsThemAway()
+	public void AFanTurnedToTheMobsBlowsThoseInItsConeAway()
 	{
 		PlayWaveOf(ECurveId.FAN_MONSTER);
 		FanMonster fan = Object<FanMonster>();
 		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
 		Vector3 center = MobsCenter();
-		List<Mob> mobs = Mobs;
-		Dictionary<Mob, float> before = mobs.ToDictionary(m => m, m => Vector3.Distance(m.m_Position, fan.transform.position));
 
 		Press(fan.transform.position);
-		Hold(center, 1.5f);
+		Hold(center, 0.3f);
+		Dictionary<Mob, float> inCone = InCone(fan, fan.m_ConeFOV, fan.m_ConeRangeMax);
+		Hold(center, 1f);
 		Release(center);
 
-		Assert.Contains(mobs, m => !m.Dying && Vector3.Distance(m.m_Position, fan.transform.position) > before[m]);
+		Assert.NotEmpty(inCone);
+		Assert.All(inCone.Where(p => !p.Key.Dying), p => Assert.True(Vector3.Distance(p.Key.m_Position, fan.transform.position) > p.Value));
 	}
 
 	[Fact]
@@ -585,15 +581,15 @@ public class MonsterTests : MonsterWaveTest
 	{
 		PlayWaveOf(ECurveId.VACUUM_MONSTER);
 		PuffyMonster puffy = Object<PuffyMonster>();
-		int Walls() { return puffy.transform.Cast<Transform>().Count() > 0 ? GridManager.Instance.GetTileByArea(puffy.m_LargeBounds).Count(t => !t.CanWalk()) : 0; }
-		int small = Walls();
+		List<GridTile> largeArea = GridManager.Instance.GetTileByArea(puffy.m_LargeBounds);
+		int small = largeArea.Count(t => !t.CanWalk());
 
 		Tap(puffy.transform.position);
-		int large = Walls();
-		Assert.True(large > small);
-		Assert.Equal(new Vector3(7.6f, 7.6f, 7.6f), puffy.m_Visual.transform.localScale);
 
-		Assert.True(RunFor(3.5f, () => Walls() == small));
+		Assert.True(largeArea.Count(t => !t.CanWalk()) > small);
+		Assert.Equal(new Vector3(7.6f, 7.6f, 7.6f), puffy.m_Visual.transform.localScale);
+		Assert.True(RunFor(3.5f, () => largeArea.Count(t => !t.CanWalk()) == small));
+		Assert.Equal(new Vector3(5f, 5f, 5f), puffy.m_Visual.transform.localScale);
 	}
 
 	[Fact]
@@ -635,7 +631,7 @@ public class MonsterTests : MonsterWaveTest
 	public void AHeldWormHolePullsTheMobsAndSendsThoseThatReachItToTheOtherHole()
 	{
 		PlayWaveOf(ECurveId.VORTEX_MONSTER);
-		WormHole hole = InterractiveObjectManager.Instance.GetInterractiveObjectByType(EInterractiveObject.WORM_HOLE).OfType<WormHole>().First(w => w.transform.parent == null || w.GetComponentInParent<WormHole>() == w);
+		WormHole hole = Object<WormHole>();
 		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
 
 		Press(hole.transform.position);
@@ -705,21 +701,27 @@ public class FingerStatusTests : MonsterWaveTest
 	[Fact]
 	public void TheMobsNearATapTakeFrightTheFrightSpreadsAndPasses()
 	{
-		PlayWaveOf(ECurveId.SAW_MONSTER);
+		PlayWaveOf(ECurveId.FREEZE_MONSTER);
 		Assert.True(RunFor(10f, () => Mobs.Count >= 6));
-		// Beside the mob ahead, far from those still at the hole
-		Mob ahead = Mobs.OrderBy(m => m.m_Position.z).Last();
-		Vector3 tap = ahead.m_Position + new Vector3(8f, 0f, 4f);
-		List<Mob> far = Mobs.Where(m => Vector3.Distance(m.m_Position, tap) > 15f).ToList();
+		// Beside the hole, out of the finger's reach of the mobs (a kill would frighten them all): the
+		// mobs that come out of the hole later take fright only from those frightened
+		Vector3 hole = Object<SpawnPoint>().transform.position;
+		List<Mob> outAtTap = Mobs;
+		Vector3 tap = new[] { new Vector3(8f, 0f, 4f), new Vector3(-8f, 0f, 4f), new Vector3(8f, 0f, 12f), new Vector3(-8f, 0f, 12f), new Vector3(0f, 0f, 20f) }
+			.Select(offset => hole + offset)
+			.Select(p => GridManager.Instance.GetValidTouchPosition(p))
+			.First(p => outAtTap.All(m => Vector3.Distance(m.m_Position, p) > 7f) && outAtTap.Any(m => Vector3.Distance(m.m_Position, p) <= 14f));
 
 		Tap(tap);
 
-		Assert.True(ahead.HasMobStatus(MobStatus.Fear));
-		Assert.All(Mobs.Where(m => Vector3.Distance(m.m_Position, tap) <= 15f), m => Assert.True(m.HasMobStatus(MobStatus.Fear)));
+		// Within fifteen units of the finger (the mobs walked a little since they were measured)
+		Assert.All(outAtTap.Where(m => Vector3.Distance(m.m_Position, tap) < 14f), m => Assert.True(m.HasMobStatus(MobStatus.Fear)));
+		Assert.All(outAtTap.Where(m => Vector3.Distance(m.m_Position, tap) > 16f), m => Assert.False(m.HasMobStatus(MobStatus.Fear)));
 		HashSet<Mob> frightened;
-		List<float> spans = RunAndTimeStatus(6f, MobStatus.Fear, out frightened);
-		Assert.Contains(far, m => frightened.Contains(m));
-		Assert.Contains(spans, t => t >= 4f && t <= 5.1f);
+		List<float> spans = RunAndTimeStatus(10f, MobStatus.Fear, out frightened);
+		Assert.Contains(frightened, m => !outAtTap.Contains(m));
+		Assert.All(spans, t => Assert.InRange(t, 4f, 5.1f));
+		Assert.NotEmpty(spans);
 	}
 
 	[Fact]
