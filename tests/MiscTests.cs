@@ -36,17 +36,10 @@ public class MiscTests : EngineTest
 
 	#region News
 
-	// Runs until the news popup shows its news.
-	private static NewsPopup RunUntilNewsPopup()
-	{
-		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() != null && ShopGame.Shown<NewsPopup>().m_TitleLabel.text != string.Empty);
-		return ShopGame.Shown<NewsPopup>();
-	}
-
 	[Fact]
 	public void ANewsItemWhoseDatesCoverTodayShowsInTheNewsPopupOnce()
 	{
-		NewsPopup popup = RunUntilNewsPopup();
+		NewsPopup popup = ShopGame.RunUntilNewsPopup();
 		Assert.NotNull(ShopGame.Shown<MainScreen>());
 		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TITLE"), popup.m_TitleLabel.text);
 		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TEXT"), popup.m_DescriptionLabel.text);
@@ -65,19 +58,10 @@ public class MiscTests : EngineTest
 
 	#region Options
 
-	// The main screen, once the news that it shows at start is closed.
-	private static MainScreen MainScreenWithoutNews()
-	{
-		MainScreen main = ShopGame.RunUntilMainScreen();
-		ShopGame.Tap(RunUntilNewsPopup(), "GoButton");
-		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() == null);
-		return main;
-	}
-
 	// The option screen, opened from the main screen.
 	private static OptionScreen OpenOptions()
 	{
-		ShopGame.Tap(MainScreenWithoutNews(), "OptionButton");
+		ShopGame.Tap(ShopGame.MainScreenWithoutNews(), "OptionButton");
 		ShopGame.RunUntil(() => ShopGame.Shown<OptionScreen>() != null);
 		return ShopGame.Shown<OptionScreen>();
 	}

@@ -1,6 +1,7 @@
 // The shop, purchases, currency rates, fairies and ads, as the program starts them: the server and
 // store stand-ins, then the first scene and the managers it launches.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using FrimaEngine;
@@ -64,6 +65,53 @@ public static class ShopGame
 		return Shown<MainScreen>();
 	}
 
+	/// <summary>Runs until the news popup shows its news.</summary>
+	public static NewsPopup RunUntilNewsPopup()
+	{
+		RunUntil(() => Shown<NewsPopup>() != null && Shown<NewsPopup>().m_TitleLabel.text != string.Empty);
+		return Shown<NewsPopup>();
+	}
+
+	/// <summary>The main screen, once the news that it shows at start is closed.</summary>
+	public static MainScreen MainScreenWithoutNews()
+	{
+		MainScreen main = RunUntilMainScreen();
+		Tap(RunUntilNewsPopup(), "GoButton");
+		RunUntil(() => Shown<NewsPopup>() == null);
+		return main;
+	}
+
+	/// <summary>Plays from the main screen until the face's first wave runs.</summary>
+	public static void Play()
+	{
+		Tap(MainScreenWithoutNews(), "PlayButton");
+		RunUntil(() => GameManager.Instance.GetMobGameState() == GameManager.GameState.INGAME && SpawnManager.Instance.CanShowUpgradeScreen, 2000);
+	}
+
+	/// <summary>Plays, then opens the shop section of the upgrade screen.</summary>
+	public static UpgradeScreenShopSection OpenShop()
+	{
+		Play();
+		UpgradeScreen upgrade = GameManager.Instance.m_UpgradeScreen;
+		upgrade.OnOpenButton();
+		PlayerLoop.RunFrames(5);
+		Tap(upgrade, "ShopButtonButton");
+		PlayerLoop.RunFrames(5);
+		return upgrade.GetComponent<UpgradeScreenShopSection>();
+	}
+
+	/// <summary>The shown entries of that type.</summary>
+	public static List<T> ShownEntries<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToList();
+	}
+
+	/// <summary>The one shown entry of that type that matches.</summary>
+	public static T Entry<T>(Func<T, bool> aMatch) where T : Component
+	{
+		return Assert.Single(ShownEntries<T>(), c => aMatch(c));
+	}
+
 	/// <summary>Runs until the shop and the store are ready.</summary>
 	public static void RunUntilShopReady()
 	{
@@ -85,6 +133,60 @@ public class ShopTests : EngineTest
 		m_Server.Dispose();
 		base.Dispose();
 	}
+
+	#region Shop
+
+	[Fact]
+	public void TheShopListsTheArticlesWithTheirPricesTagsAndPromotions()
+	{
+		UpgradeScreenShopSection shop = ShopGame.OpenShop();
+
+		UpgradeScreenShopContent doubleJuice = Assert.Single(ShopGame.ShownEntries<UpgradeScreenShopContent>());
+		Assert.Equal("Double juice", doubleJuice.m_CurrencyLabel.text);
+		Assert.Equal("$4.99", doubleJuice.m_ButtonLabel.text);
+		UpgradeScreenPerkContent cooldown = ShopGame.Entry<UpgradeScreenPerkContent>(c => c.m_Title.text == LocManager.Instance.GetString("SHOP", "SHOP_COOLDOWN_NAME"));
+		Assert.Equal("50", cooldown.m_CurrencyLabel.text);
+		Assert.Equal("20", cooldown.m_CurrencyPromoLabel.text);
+		Assert.True(cooldown.m_LimitedOfferLabel.enabled);
+
+		// The crystal bundles come last: the list is dragged to them.
+		shop.m_Scroll.ScrollToFirst(10);
+		PlayerLoop.Frame();
+		List<UpgradeScreenShopContent> bundles = ShopGame.ShownEntries<UpgradeScreenShopContent>().OrderBy(b => b.m_ButtonLabel.text.Length).ThenBy(b => b.m_ButtonLabel.text).ToList();
+		Assert.Equal(new[] { "Handful of crystals", "Bag of crystals", "Chest of crystals", "Cart of crystals", "Mountain of crystals" }, bundles.Select(b => b.m_CurrencyLabel.text));
+		Assert.Equal(new[] { "$1.99", "$9.99", "$19.99", "$39.99", "$99.99" }, bundles.Select(b => b.m_ButtonLabel.text));
+		Assert.Equal(new[] { null, "Most popular", null, "+20%", "Best value" }, bundles.Select(b => b.m_PromoTag.enabled ? b.m_PromoTagLabel.text : null));
+		Assert.Contains("[b]3000[/b]", bundles[3].m_Description.text);
+		Assert.True(bundles[3].m_LimitedOfferLabel.enabled);
+	}
+
+	[Fact]
+	public void BuyingAPerkWithEnoughCrystalsGivesItAndTakesItsPriceWithTooFewOpensNotEnoughHC()
+	{
+		ShopGame.OpenShop();
+		UpgradeScreenPerkContent makeItJuice = ShopGame.Entry<UpgradeScreenPerkContent>(c => c.m_Title.text == LocManager.Instance.GetString("SHOP", "SHOP_MAKE_IT_JUICE_NAME"));
+		Assert.Equal("50", makeItJuice.m_CurrencyLabel.text);
+
+		ShopGame.Tap(makeItJuice, makeItJuice.m_Button.name);
+		ShopGame.RunUntil(() => ShopGame.Shown<NotEnoughHCPopup>() != null && ShopGame.Shown<NotEnoughHCPopup>().m_QuantityLabel.text != string.Empty);
+		NotEnoughHCPopup notEnough = ShopGame.Shown<NotEnoughHCPopup>();
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_CURRENCY_TO_CRYSTALS", 100), notEnough.m_QuantityLabel.text);
+		ShopGame.Tap(notEnough, "NoButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<NotEnoughHCPopup>() == null);
+		Assert.Equal(0, CurrencyManager.Instance.HardCurrency);
+
+		CurrencyManager.Instance.AddHardCurrency(60, false);
+		MobUnit juice = CurrencyManager.Instance.JuiceQuantity;
+		MobUnit given = ((MakeItJuicePerk)PerkManager.Instance.GetPerk("55b25d1d00c1b19d0000000e")).JuiceGivenNow();
+		ShopGame.Tap(makeItJuice, makeItJuice.m_Button.name);
+
+		Assert.Equal(10, CurrencyManager.Instance.HardCurrency);
+		Assert.Equal(juice + given, CurrencyManager.Instance.JuiceQuantity);
+		Assert.True(PerkManager.Instance.GetPerk("55b25d1d00c1b19d0000000e").IsActive());
+		Assert.Null(ShopGame.Shown<NotEnoughHCPopup>());
+	}
+
+	#endregion
 
 	#region Currency rates
 

@@ -41,8 +41,8 @@ public class UpgradeScreenPerkContent : UpgradeScreenBaseContent
 
     public override void OnUnPool(object aDataModel)
     {
-        base.OnUnPool(aDataModel);
         m_Perk = MonoSingleton<PerkManager>.Instance.m_NullPerk;
+        base.OnUnPool(aDataModel);
     }
 
     public override void Show(UpgradeScreen.ScrollData aScrollData)
