@@ -186,6 +186,56 @@ public class ShopTests : EngineTest
 		Assert.Null(ShopGame.Shown<NotEnoughHCPopup>());
 	}
 
+	// The shop's crystal bundle of that name, the list dragged to the bundles.
+	private static UpgradeScreenShopContent Bundle(UpgradeScreenShopSection aShop, string aName)
+	{
+		aShop.m_Scroll.ScrollToFirst(10);
+		PlayerLoop.Frame();
+		return ShopGame.Entry<UpgradeScreenShopContent>(c => c.m_CurrencyLabel.text == aName);
+	}
+
+	// Runs until the popup that tells how a purchase ended shows; returns its message.
+	private static string PurchaseEnd()
+	{
+		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
+		GenericOkPopup popup = ShopGame.Shown<GenericOkPopup>();
+		string message = popup.m_MessageLabel.text;
+		ShopGame.Tap(popup, "OkButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() == null);
+		return message;
+	}
+
+	[Fact]
+	public void ARealMoneyPurchaseIsRefusedUnpaidAndGivesItsCrystalsOncePaidAndValidatedByTheServer()
+	{
+		UpgradeScreenShopContent bag = Bundle(ShopGame.OpenShop(), "Bag of crystals");
+
+		ShopGame.Tap(bag, bag.m_Button.name);
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), PurchaseEnd());
+		Assert.Equal(0, CurrencyManager.Instance.HardCurrency);
+		Assert.Equal(0f, AnalyticsManager.Instance.AmountSpent);
+
+		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_2");
+		ShopGame.Tap(bag, bag.m_Button.name);
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_SUCCESS"), PurchaseEnd());
+		Assert.Equal(550, CurrencyManager.Instance.HardCurrency);
+		Assert.Equal(9.99f, AnalyticsManager.Instance.AmountSpent, 3);
+		Assert.True(IAPManager.Instance.HasMadeTransaction);
+	}
+
+	[Fact]
+	public void APaidPurchaseThatTheServerCannotValidateGivesNothing()
+	{
+		UpgradeScreenShopContent bag = Bundle(ShopGame.OpenShop(), "Bag of crystals");
+		m_Server.Dispose();
+
+		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_2");
+		ShopGame.Tap(bag, bag.m_Button.name);
+
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), PurchaseEnd());
+		Assert.Equal(0, CurrencyManager.Instance.HardCurrency);
+	}
+
 	#endregion
 
 	#region Currency rates
