@@ -11,7 +11,6 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest()
 	{
 		PlayerLoop.Reset();
-		UnityEngine.Random.InitState(0);
 		Debug.WriteToConsole = false;
 		Application.RunFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mobs-tests-" + Guid.NewGuid().ToString("N"));
 		ForgetProcessState();
@@ -37,5 +36,8 @@ public abstract class EngineTest : IDisposable
 	public virtual void Dispose()
 	{
 		PlayerLoop.Reset();
+		// The assets that the test loaded keep what the run did to them (unlocks, cooldowns, perks):
+		// the next test reads them afresh, as a new run of the program would.
+		Resources.RootPath = Resources.RootPath;
 	}
 }

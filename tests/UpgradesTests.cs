@@ -1,0 +1,251 @@
+// Upgrades, artefacts, new buffs, perks and prestige, in the game run from its start: the player
+// plays the first face and buys through the upgrade screen's entries.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+public class UpgradesTests : EngineTest
+{
+	private readonly GameplayScene m_Scene;
+
+	public UpgradesTests()
+	{
+		m_Scene = new GameplayScene();
+	}
+
+	public override void Dispose()
+	{
+		m_Scene.Dispose();
+		base.Dispose();
+	}
+
+	// Plays the first face until the game's upgrade screen has started.
+	private UpgradeScreen Play()
+	{
+		m_Scene.Play();
+		Assert.True(PlayerLoop.RunUntil(() => GameManager.Instance.m_UpgradeScreen != null, 600));
+		PlayerLoop.RunFrames(2);
+		return GameManager.Instance.m_UpgradeScreen;
+	}
+
+	// Opens the upgrade screen on a section and gives the entry of that type that aMatch picks.
+	private static T OpenEntry<T>(UpgradeScreen aScreen, UpgradeScreen.UpgradeSection aSection, Func<T, bool> aMatch) where T : ScrollableRenderer
+	{
+		if (aScreen.IsPanelOpen)
+		{
+			aScreen.ChangeSection(aSection);
+		}
+		else
+		{
+			aScreen.SetPanelOpenState(true, aSection, -1, false, true);
+		}
+		T entry = null;
+		Assert.True(PlayerLoop.RunUntil(() => (entry = aScreen.GetSectionFor(aSection).m_Scroll.Children.Select(x => x.m_Model as T).FirstOrDefault(x => x != null && aMatch(x))) != null, 30));
+		return entry;
+	}
+
+	// Runs what a click on an enabled button runs (the buttons' shared click throttle counts frames across tests).
+	private static void Click(UIButtonMob aButton)
+	{
+		if (aButton.isEnabled)
+		{
+			EventDelegate.Execute(aButton.onClick);
+		}
+		PlayerLoop.Frame();
+	}
+
+	private static void GiveJuice(MobUnit aJuice)
+	{
+		CurrencyManager.Instance.AddJuice(aJuice, CurrencyManager.JuiceSource.CHEAT);
+	}
+
+	[Fact]
+	public void AMonsterUpgradeIsRefusedWithTooLittleJuiceAndWithEnoughLevelsTheMonsterAndRaisesItsDamage()
+	{
+		UpgradeScreen screen = Play();
+		UpgradeManager upgrades = UpgradeManager.Instance;
+		upgrades.UnlockUpgrade(ECurveId.FLAME_THROWER, true);
+		MobUnit price = upgrades.GetObjectUpgradePrice(ECurveId.FLAME_THROWER);
+		MobUnit damage = FormulaManager.Instance.GetMobUnitValue(ECurveId.FLAME_THROWER, ECurveProperty.DPS, 1);
+		GiveJuice(price - (MobUnit)1.0);
+		UpgradeScreenMonsterContent flameThrower = OpenEntry<UpgradeScreenMonsterContent>(screen, UpgradeScreen.UpgradeSection.Monster, x => x.m_Title.text.Contains("FLAME_THROWER"));
+
+		Assert.False(flameThrower.m_Button.isEnabled);
+		Click(flameThrower.m_Button);
+		upgrades.UpgradeObject(ECurveId.FLAME_THROWER);
+		Assert.Equal(1, upgrades.GetObjectLevel(ECurveId.FLAME_THROWER));
+		Assert.Equal(price - (MobUnit)1.0, CurrencyManager.Instance.JuiceQuantity);
+
+		GiveJuice((MobUnit)1.0);
+		screen.RefreshUpgradeScreen();
+		Click(flameThrower.m_Button);
+
+		Assert.Equal(2, upgrades.GetObjectLevel(ECurveId.FLAME_THROWER));
+		Assert.Equal(MobUnit.ZERO, CurrencyManager.Instance.JuiceQuantity);
+		Assert.Equal("Lvl 2", flameThrower.m_LevelLabel.text);
+		Assert.True(FormulaManager.Instance.GetMobUnitValue(ECurveId.FLAME_THROWER, ECurveProperty.DPS, 2) > damage);
+	}
+
+	[Fact]
+	public void AFingerUpgradeRaisesTheTapDamage()
+	{
+		UpgradeScreen screen = Play();
+		UpgradeManager upgrades = UpgradeManager.Instance;
+		MobUnit damage = MobManager.Instance.m_TouchDamage;
+		GiveJuice(upgrades.GetObjectUpgradePrice(ECurveId.FINGER) * 10.0);
+		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text.Contains("FINGER_TITLE"));
+
+		Click(finger.m_Button);
+		Click(finger.m_Button);
+
+		Assert.Equal(2, upgrades.GetObjectLevel(ECurveId.FINGER));
+		Assert.Equal(FormulaManager.Instance.GetMobUnitValue(ECurveId.FINGER, ECurveProperty.DAMAGE, 2), MobManager.Instance.m_TouchDamage);
+		Assert.True(MobManager.Instance.m_TouchDamage > damage);
+	}
+
+	[Fact]
+	public void ANewBuffOfferedOnTheNewBuffScreenIsBoughtWithRelicsAndApplies()
+	{
+		UpgradeScreen screen = Play();
+		BuffManager buffs = BuffManager.Instance;
+		CurrencyManager.Instance.AddPrestigePoint(buffs.GetUnlockBuffPrice(), CurrencyManager.PrestigeSource.PRESTIGE);
+		UpgradeScreenNewBuffContent newBuff = OpenEntry<UpgradeScreenNewBuffContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+
+		Click(newBuff.m_Button);
+		NewBuffScreen newBuffScreen = null;
+		Assert.True(PlayerLoop.RunUntil(() => (newBuffScreen = UnityEngine.Object.FindObjectOfType<NewBuffScreen>()) != null, 60));
+		PlayerLoop.Frame();
+		List<BuffConfig> offered = buffs.GetRandomBuffsToUnlock().ToList();
+		Assert.Equal(3, offered.Count);
+		Assert.Equal(offered.Select(x => x.m_UIIconName), newBuffScreen.m_Buffs.Select(x => x.m_BuffButtonIcon.spriteName));
+		// The info box's animation tells the screen it is in.
+		newBuffScreen.m_InfoboxEventReceiver.OnAnimationEvent("infobox_in");
+		newBuffScreen.OnClickSecondBuffButton();
+		newBuffScreen.OnClickBuy();
+
+		Assert.True(buffs.IsBuffUnlocked(offered[1]));
+		Assert.Equal(0, CurrencyManager.Instance.PrestigePoint);
+		Assert.NotEqual(1f, buffs.GetCurveMultiplier(offered[1].m_Buff.m_AffectedCurveId, offered[1].m_Buff.m_AffectedCurveProperty, 1f));
+	}
+
+	[Fact]
+	public void PrestigeAsksForConfirmationThenTheChoiceScreenBuysAPlanetWithTheStarsAndResetsTheRun()
+	{
+		UpgradeScreen screen = Play();
+		UpgradeManager upgrades = UpgradeManager.Instance;
+		StarManager.Instance.GiveStars(PrestigeManager.Instance.PrestigeStarRequirement);
+		GiveJuice(upgrades.GetObjectUpgradePrice(ECurveId.FINGER) * 10.0);
+		upgrades.UpgradeObject(ECurveId.FINGER);
+		upgrades.UpgradeObject(ECurveId.FINGER);
+		int relics = PrestigeManager.Instance.CalculatePrestigePointRewardByStar();
+		UpgradeScreenPrestigeContent prestige = OpenEntry<UpgradeScreenPrestigeContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+
+		Click(prestige.m_Button);
+		PrestigeConfirmPopup popup = null;
+		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PrestigeConfirmPopup>()) != null && popup.m_PrestigeLabel.text == relics.ToString(), 60));
+		Assert.True(relics > 0);
+		Assert.False(PrestigeManager.Instance.isDoingPrestige);
+		popup.OnClickYes();
+
+		PrestigeChoiceScreen choice = null;
+		Assert.True(PlayerLoop.RunUntil(() => (choice = UnityEngine.Object.FindObjectOfType<PrestigeChoiceScreen>()) != null, 60));
+		PlayerLoop.Frame();
+		choice.m_Slider.SetIndex(1, false);
+		Assert.Equal("0", choice.m_JuiceLabel.text);
+		choice.OnBuyBtnClicked();
+		Assert.True(PlayerLoop.RunUntil(() => !PrestigeManager.Instance.isDoingPrestige, 1200));
+
+		Assert.Equal(1, StarManager.Instance.PlanetsBought);
+		Assert.Equal(0, StarManager.Instance.CurrentStars);
+		Assert.Equal(MobUnit.ZERO, CurrencyManager.Instance.JuiceQuantity);
+		Assert.Equal(1, upgrades.GetObjectLevel(ECurveId.FINGER));
+	}
+
+	[Fact]
+	public void APerkAndAnArtefactAreBoughtThroughTheirEntriesAndAct()
+	{
+		UpgradeScreen screen = Play();
+		BuffManager buffs = BuffManager.Instance;
+		PowerUpsManager powerUps = PowerUpsManager.Instance;
+		BuffConfig frenzyFill = buffs.GetBuff(ECurveId.BUFF_FRENZY_FILL_MULT);
+		buffs.UnlockBuff(frenzyFill, true);
+		float maxRage = FrenzyManager.Instance.MaxRage;
+		CurrencyManager.Instance.AddPrestigePoint(buffs.GetUpgradeBuffPrice(frenzyFill), CurrencyManager.PrestigeSource.PRESTIGE);
+		UpgradeScreenBuffContent artefact = OpenEntry<UpgradeScreenBuffContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+
+		Click(artefact.m_Button);
+
+		Assert.Equal(2, buffs.GetBuffLevel(frenzyFill));
+		Assert.Equal(0, CurrencyManager.Instance.PrestigePoint);
+		Assert.True(FrenzyManager.Instance.MaxRage < maxRage);
+
+		UpgradeManager.Instance.UnlockUpgrade(ECurveId.ARMAGEDDON_POWERUP, true);
+		powerUps.ActivatePowerUP(EPowerUp.ARMAGEDDON);
+		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
+		CurrencyManager.Instance.AddHardCurrency(100);
+		UpgradeScreenPerkContent cooldownReset = OpenEntry<UpgradeScreenPerkContent>(screen, UpgradeScreen.UpgradeSection.Shop, x => x.m_Title.text == LocManager.Instance.GetString(LocData.SECTION_SHOP, "SHOP_COOLDOWN_NAME"));
+
+		Click(cooldownReset.m_Button);
+
+		Assert.True(CurrencyManager.Instance.HardCurrency < 100);
+		Assert.False(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
+		// The frenzy bar is refilled (the frenzy tutorial, waiting for the game to resume, holds it one short of full).
+		Assert.True(FrenzyManager.Instance.CurrentRage >= FrenzyManager.Instance.MaxRage - 1);
+	}
+
+	[Fact]
+	public void EachPowerUpUnlocksThroughItsEntryActivatesFromTheHudActsOnTheMobsAndCoolsDown()
+	{
+		UpgradeScreen screen = Play();
+		UpgradeManager upgrades = UpgradeManager.Instance;
+		PowerUpsManager powerUps = PowerUpsManager.Instance;
+		// The player has played the faces that the power-ups ask for.
+		StarManager.Instance.SetStars(new PlayerProgression(18), 1);
+		GiveJuice(new MobUnit(1, 3));
+		foreach (EPowerUp powerUp in new[] { EPowerUp.FINGER, EPowerUp.MONSTER, EPowerUp.ARMAGEDDON })
+		{
+			UpgradableConfig config = upgrades.GetUpgradeConfig(powerUps.GetCurve(powerUp));
+			string title = LocManager.Instance.GetString(config.m_LocSection.ToString(), config.m_NameId);
+			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text == title);
+			Assert.False(powerUps.IsPowerUpUnlocked(powerUp));
+			Click(entry.m_Button);
+			Assert.True(powerUps.IsPowerUpUnlocked(powerUp));
+		}
+		screen.ClosePanel();
+		PlayerLoop.RunFrames(2);
+		int armageddonKills = 0;
+		MobManager.Instance.MobKilled.Register((aSource, aWhat) => armageddonKills += aWhat == ECurveId.ARMAGEDDON_POWERUP ? 1 : 0, screen);
+		MobUnit monsterDamage = (MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FLAME_THROWER, ECurveProperty.DAMAGE);
+		MobUnit fingerDamage = (MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FINGER, ECurveProperty.DAMAGE);
+
+		List<PowerupWidget> widgets = GameManager.Instance.m_GameUI.GetComponent<PowerupHUD>().m_PowerupWidgets;
+		PowerupWidget finger = widgets.Single(x => x.m_PowerUpType == EPowerUp.FINGER);
+		PowerupWidget monster = widgets.Single(x => x.m_PowerUpType == EPowerUp.MONSTER);
+		PowerupWidget armageddon = widgets.Single(x => x.m_PowerUpType == EPowerUp.ARMAGEDDON);
+
+		// The finger and monster power-ups multiply the damage of the taps and the monsters while they last, then cool down.
+		Click(finger.m_Button);
+		Click(monster.m_Button);
+		Assert.True(powerUps.IsPowerUpActive(EPowerUp.FINGER) && powerUps.IsPowerUpActive(EPowerUp.MONSTER));
+		Assert.True((MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FLAME_THROWER, ECurveProperty.DAMAGE) > monsterDamage);
+		Assert.True((MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FINGER, ECurveProperty.DAMAGE) > fingerDamage);
+		Assert.True(PlayerLoop.RunUntil(() => !powerUps.IsAnyPowerUpActive(), 900));
+		Assert.Equal(monsterDamage, (MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FLAME_THROWER, ECurveProperty.DAMAGE));
+		Assert.Equal(fingerDamage, (MobUnit)100.0 * BuffManager.Instance.GetCurveMultiplier(ECurveId.FINGER, ECurveProperty.DAMAGE));
+		float fingerCooldown = powerUps.GetPowerUp(EPowerUp.FINGER).Cooldown;
+		Click(finger.m_Button);
+		Assert.False(powerUps.IsPowerUpActive(EPowerUp.FINGER));
+		Assert.True(powerUps.GetPowerUp(EPowerUp.FINGER).Cooldown < fingerCooldown);
+		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.MONSTER));
+
+		// Armageddon's meteors kill the mobs, and it cools down from its use.
+		Click(armageddon.m_Button);
+		Assert.True(powerUps.IsPowerUpActive(EPowerUp.ARMAGEDDON));
+		Assert.True(PlayerLoop.RunUntil(() => armageddonKills > 0, 150));
+		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
+		Assert.False(powerUps.CanActivatePowerUp(EPowerUp.ARMAGEDDON));
+	}
+}
