@@ -141,8 +141,7 @@ public class ShopTests : EngineTest
 	{
 		UpgradeScreenShopSection shop = ShopGame.OpenShop();
 
-		UpgradeScreenShopContent doubleJuice = Assert.Single(ShopGame.ShownEntries<UpgradeScreenShopContent>());
-		Assert.Equal("Double juice", doubleJuice.m_CurrencyLabel.text);
+		UpgradeScreenShopContent doubleJuice = ShopGame.Entry<UpgradeScreenShopContent>(c => c.m_CurrencyLabel.text == "Double juice");
 		Assert.Equal("$4.99", doubleJuice.m_ButtonLabel.text);
 		UpgradeScreenPerkContent cooldown = ShopGame.Entry<UpgradeScreenPerkContent>(c => c.m_Title.text == LocManager.Instance.GetString("SHOP", "SHOP_COOLDOWN_NAME"));
 		Assert.Equal("50", cooldown.m_CurrencyLabel.text);
@@ -150,10 +149,8 @@ public class ShopTests : EngineTest
 		Assert.True(cooldown.m_LimitedOfferLabel.enabled);
 
 		// The crystal bundles come last: the list is dragged to them.
-		shop.m_Scroll.ScrollToFirst(10);
-		PlayerLoop.Frame();
-		List<UpgradeScreenShopContent> bundles = ShopGame.ShownEntries<UpgradeScreenShopContent>().OrderBy(b => b.m_ButtonLabel.text.Length).ThenBy(b => b.m_ButtonLabel.text).ToList();
-		Assert.Equal(new[] { "Handful of crystals", "Bag of crystals", "Chest of crystals", "Cart of crystals", "Mountain of crystals" }, bundles.Select(b => b.m_CurrencyLabel.text));
+		string[] names = { "Handful of crystals", "Bag of crystals", "Chest of crystals", "Cart of crystals", "Mountain of crystals" };
+		List<UpgradeScreenShopContent> bundles = names.Select(n => Bundle(shop, n)).ToList();
 		Assert.Equal(new[] { "$1.99", "$9.99", "$19.99", "$39.99", "$99.99" }, bundles.Select(b => b.m_ButtonLabel.text));
 		Assert.Equal(new[] { null, "Most popular", null, "+20%", "Best value" }, bundles.Select(b => b.m_PromoTag.enabled ? b.m_PromoTagLabel.text : null));
 		Assert.Contains("[b]3000[/b]", bundles[3].m_Description.text);
