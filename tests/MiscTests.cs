@@ -26,11 +26,12 @@ public class MiscTests : EngineTest
 		base.Dispose();
 	}
 
-	// The player closes the game and starts it again.
+	// The player closes the game and starts it again: a new run reads the assets afresh.
 	private void RestartGame()
 	{
 		m_Server.Dispose();
 		Restart();
+		Resources.RootPath = Resources.RootPath;
 		m_Server = ShopGame.Start();
 	}
 
@@ -110,6 +111,50 @@ public class MiscTests : EngineTest
 		// The scroll's animation raises its event at its end.
 		credits.GetComponentInChildren<AnimationEventReceiver>().OnAnimationEvent("credits_ended");
 		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() == null);
+	}
+
+	#endregion
+
+	#region Idle juice
+
+	// The player closes the game (it saves on quitting), then stays away aAway: the idle game's
+	// save tells when the game was left.
+	private void QuitAndStayAway(TimeSpan aAway)
+	{
+		Application.Quit();
+		string idleSave = Path.Combine(FrimaEngine.ProfileManager.ProfileFolder, ApplicationConfig.ManagerId.IdleGameManager + ".sav");
+		byte[] save = File.ReadAllBytes(idleSave);
+		// The save's version, the pending juice's unit and value, then the time the game was left.
+		long left = BitConverter.ToInt64(save, 16);
+		BitConverter.GetBytes(DateTime.FromBinary(left).Subtract(aAway).ToBinary()).CopyTo(save, 16);
+		File.WriteAllBytes(idleSave, save);
+		RestartGame();
+	}
+
+	[Fact]
+	public void ComingBackAfterTimeAwayOffersTheIdleJuiceAndPaysIt()
+	{
+		ShopGame.Play();
+		CurrencyManager.Instance.AddJuice(new MobUnit(50), CurrencyManager.JuiceSource.MOB);
+		MobUnit mobJuice = FormulaManager.Instance.GetMobUnitValue(ECurveId.MOB, ECurveProperty.JUICE, LevelManager.Instance.FaceLevel);
+		QuitAndStayAway(TimeSpan.FromHours(2));
+
+		ShopGame.Tap(ShopGame.MainScreenWithoutNews(), "PlayButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<IdleJuicePopup>() != null && ShopGame.Shown<IdleJuicePopup>().m_QuantityLabel.text != string.Empty);
+		IdleJuicePopup popup = ShopGame.Shown<IdleJuicePopup>();
+		MobUnit juice = CurrencyManager.Instance.JuiceQuantity;
+
+		ShopGame.Tap(popup, "NoButton");
+		ShopGame.RunUntil(() => !IdleGameManager.Instance.IsJuicePending());
+		// Two hours of mobs at the face's juice, and the seconds that the restart took.
+		MobUnit paid = CurrencyManager.Instance.JuiceQuantity - juice;
+		Assert.Equal(popup.m_QuantityLabel.text, paid.ToString());
+		Assert.True(paid >= Earned(mobJuice, 2 * 3600) && paid <= Earned(mobJuice, 2 * 3600 + 60));
+	}
+
+	private static MobUnit Earned(MobUnit aMobJuice, float aSeconds)
+	{
+		return IdleGameManager.Instance.getIdleJuice(aMobJuice, IdleGameManager.Instance.m_MobKillPerMinute, aSeconds, IdleGameManager.Instance.m_JuiceMultiplier);
 	}
 
 	#endregion

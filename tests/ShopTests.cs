@@ -72,12 +72,16 @@ public static class ShopGame
 		return Shown<NewsPopup>();
 	}
 
-	/// <summary>The main screen, once the news that it shows at start is closed.</summary>
+	/// <summary>The main screen, once the news that it shows at the first start is closed.</summary>
 	public static MainScreen MainScreenWithoutNews()
 	{
 		MainScreen main = RunUntilMainScreen();
-		Tap(RunUntilNewsPopup(), "GoButton");
-		RunUntil(() => Shown<NewsPopup>() == null);
+		PlayerLoop.RunFrames(30);
+		if (Shown<NewsPopup>() != null)
+		{
+			Tap(RunUntilNewsPopup(), "GoButton");
+			RunUntil(() => Shown<NewsPopup>() == null);
+		}
 		return main;
 	}
 
