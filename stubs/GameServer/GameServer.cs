@@ -128,20 +128,28 @@ public class GameServer : IDisposable
 			{
 				return;
 			}
-			HttpListenerRequest request = context.Request;
-			string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-			int status = 200;
-			string answer;
-			lock (m_Lock)
+			try
 			{
-				answer = Answer(request.Url.AbsolutePath.TrimEnd('/'), request.QueryString, request.Headers["Authorization"], body, ref status);
+				HttpListenerRequest request = context.Request;
+				string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
+				int status = 200;
+				string answer;
+				lock (m_Lock)
+				{
+					answer = Answer(request.Url.AbsolutePath.TrimEnd('/'), request.QueryString, request.Headers["Authorization"], body, ref status);
+				}
+				byte[] bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
+				context.Response.StatusCode = status;
+				context.Response.ContentType = "application/json";
+				context.Response.ContentLength64 = bytes.Length;
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
 			}
-			byte[] bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
-			context.Response.StatusCode = status;
-			context.Response.ContentType = "application/json";
-			context.Response.ContentLength64 = bytes.Length;
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			context.Response.Close();
+			catch (Exception) when (!m_Listener.IsListening)
+			{
+				// The server stopped while it answered: the request goes unanswered.
+				return;
+			}
 		}
 	}
 
