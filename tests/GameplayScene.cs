@@ -8,7 +8,11 @@ using UnityEngine;
 
 public sealed class GameplayScene : IDisposable
 {
+	private const int READING_FRAMES = 15;
+	private const string PLAYER_NAME = "Tapper";
+
 	private readonly GameServer m_Server;
+	private readonly Dictionary<MobsPopup, int> m_PopupsShownSince = new Dictionary<MobsPopup, int>();
 
 	/// <summary>The errors and exceptions logged since the start.</summary>
 	public readonly List<string> Errors = new List<string>();
@@ -32,13 +36,72 @@ public sealed class GameplayScene : IDisposable
 	/// <summary>Closes the popups that the main screen shows, presses Play and runs until the face's first mobs walk.</summary>
 	public void Play()
 	{
-		PlayerLoop.RunFrames(30);
+		PlayerLoop.RunUntil(() =>
+		{
+			ClosePopups();
+			return UnityEngine.Object.FindObjectOfType<MobsPopup>() == null;
+		}, 300);
+		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		UntilMobsWalk();
+	}
+
+	/// <summary>
+	/// Closes the popups that have shown for a while (the player reads them first): a tutorial bubble
+	/// is tapped through (the player types a name when it asks), another popup is closed as the back
+	/// button does.
+	/// </summary>
+	public void ClosePopups()
+	{
 		foreach (MobsPopup popup in UnityEngine.Object.FindObjectsOfType<MobsPopup>())
 		{
-			popup.ClosePopup();
+			int shownSince;
+			if (!m_PopupsShownSince.TryGetValue(popup, out shownSince))
+			{
+				m_PopupsShownSince[popup] = Time.frameCount;
+			}
+			else if (Time.frameCount - shownSince >= READING_FRAMES)
+			{
+				m_PopupsShownSince[popup] = Time.frameCount;
+				BubbleTextScreen bubble = popup as BubbleTextScreen;
+				if (bubble != null && bubble.m_ContentName.gameObject.activeSelf)
+				{
+					bubble.m_NameUIInput.value = PLAYER_NAME;
+				}
+				if (popup is BaseBubbleScreen)
+				{
+					((BaseBubbleScreen)popup).ShowNext();
+				}
+				else
+				{
+					popup.ClosePopup();
+				}
+			}
 		}
-		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
-		PlayerLoop.RunUntil(() => MobManager.Instance.GetAllMobs().Exists(aMob => !aMob.IsSpawningOrUnspawning()), 1200);
+	}
+
+	/// <summary>Runs, closing what pops up, until a mob walks on the face.</summary>
+	public void UntilMobsWalk()
+	{
+		PlayerLoop.RunUntil(() =>
+		{
+			ClosePopups();
+			return MobManager.Instance.GetAllMobs().Exists(aMob => !aMob.IsSpawningOrUnspawning());
+		}, 1200);
+	}
+
+	/// <summary>Taps the walking mobs, closing what pops up, until the condition holds.</summary>
+	public void TapMobsUntil(Func<bool> aCondition)
+	{
+		PlayerLoop.RunUntil(() =>
+		{
+			ClosePopups();
+			Mob mob = MobManager.Instance.GetAllMobs().Find(aMob => !aMob.IsSpawningOrUnspawning());
+			if (mob != null)
+			{
+				Tap(mob.m_Position);
+			}
+			return aCondition();
+		}, 1200);
 	}
 
 	/// <summary>Touches the screen where the game camera shows the position, for one frame, then lifts the finger.</summary>

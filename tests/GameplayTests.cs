@@ -52,7 +52,7 @@ public class GameplayLoopTests : EngineTest
 
 		Assert.Equal("FingerWave1", SpawnManager.Instance.CurrentWaveConfig.name);
 		List<Mob> mobs = MobManager.Instance.GetAllMobs();
-		Assert.Equal(5, mobs.Count);
+		Assert.Equal(SpawnManager.Instance.CurrentWaveConfig.m_Waves[0].m_WavePacket[0].m_SpawnXMobPerTick, mobs.Count);
 		Vector3 spawn = InterractiveObjectManager.Instance.GetInterractiveObjectByType(EInterractiveObject.SPAWN_OBJ).Single().transform.position;
 		foreach (Mob mob in mobs)
 		{
@@ -60,7 +60,7 @@ public class GameplayLoopTests : EngineTest
 			Assert.True(Vector3.Distance(spawn, mob.m_Position) < 20.0f);
 			Assert.Equal(MobJuiceOnThisFace, mob.TotalJuice);
 		}
-		Assert.Equal(5, ObjectiveManager.Instance.TotalMobsInCurrentWave);
+		Assert.Equal(SpawnManager.Instance.MobsInWave(), ObjectiveManager.Instance.TotalMobsInCurrentWave);
 	}
 
 	[Fact]
@@ -85,20 +85,47 @@ public class GameplayLoopTests : EngineTest
 	{
 		m_Scene.Play();
 
-		PlayerLoop.RunUntil(() =>
-		{
-			Mob mob = MobManager.Instance.GetAllMobs().FirstOrDefault(aMob => !aMob.IsSpawningOrUnspawning());
-			if (mob != null)
-			{
-				m_Scene.Tap(mob.m_Position);
-			}
-			return ObjectiveManager.Instance.Completed;
-		}, 1200);
+		m_Scene.TapMobsUntil(() => ObjectiveManager.Instance.Completed);
 
 		Assert.Equal(1, ObjectiveManager.Instance.NbWavesDone);
 		Assert.Equal(3, StarManager.Instance.GetStarsAt(1));
 		PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null, 600);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>());
+	}
+
+	[Fact]
+	public void NextOnTheObjectiveScreenTurnsTheWorldToTheNextFaceAndItsWaves()
+	{
+		m_Scene.Play();
+		m_Scene.TapMobsUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null);
+
+		UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>().OnNextClic();
+		PlayerLoop.RunUntil(() => WorldManager.Instance.IsRotating, 60);
+		PlayerLoop.RunUntil(() => !WorldManager.Instance.IsRotating, 600);
+
+		Assert.Equal(2, WorldManager.Instance.CurrentWorldFaceId);
+		Assert.Equal(new PlayerProgression(2, 1, false), LevelManager.Instance.PlayerProgression);
+		Assert.True(Quaternion.Angle(WorldManager.Instance.GetWorldFaceById(2).m_Rotation, WorldManager.Instance.m_WorldCube.transform.rotation) < 0.1f);
+		m_Scene.UntilMobsWalk();
+		Assert.Equal("FingerWave2", SpawnManager.Instance.CurrentWaveConfig.name);
+	}
+
+	[Fact]
+	public void AWaveWhoseMobsAreAllDeadEndsAndTheNextOneSpawns()
+	{
+		m_Scene.Play();
+		List<WaveDef> waves = SpawnManager.Instance.CurrentWaveConfig.m_Waves;
+		int firstWaveMobs = waves[0].m_WavePacket.Sum(aPacket => aPacket.m_SpawnXMobPerTick * aPacket.m_DoTickXTime);
+		int killed = 0;
+		MobManager.Instance.MobKilled.Register((aSource, aCurve) => ++killed, MobManager.Instance);
+
+		m_Scene.TapMobsUntil(() => killed >= firstWaveMobs);
+		Assert.Equal(0, MobManager.Instance.GetMobCount());
+		m_Scene.UntilMobsWalk();
+
+		Assert.Equal(firstWaveMobs, killed);
+		Assert.False(ObjectiveManager.Instance.Completed);
+		Assert.Equal(waves[1].m_WavePacket.Sum(aPacket => aPacket.m_SpawnXMobPerTick * aPacket.m_DoTickXTime), MobManager.Instance.GetMobCount());
 	}
 }
 
