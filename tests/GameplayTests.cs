@@ -94,6 +94,21 @@ public class GameplayLoopTests : EngineTest
 	}
 
 	[Fact]
+	public void MobsLeftAloneWalkIntoTheHoleAndFleeSoTheFaceEndsWithoutStars()
+	{
+		m_Scene.Play();
+		int fled = 0;
+		MobManager.Instance.MobFinished.Register(aMob => ++fled, MobManager.Instance);
+
+		PlayerLoop.RunUntil(() => ObjectiveManager.Instance.Completed, 3600);
+
+		Assert.Equal(SpawnManager.Instance.MobsInWave(), fled);
+		Assert.Equal(0, ObjectiveManager.Instance.NbOfStars);
+		Assert.Equal(0, StarManager.Instance.GetStarsAt(1));
+		Assert.Equal(0.0, (double)CurrencyManager.Instance.JuiceQuantity);
+	}
+
+	[Fact]
 	public void NextOnTheObjectiveScreenTurnsTheWorldToTheNextFaceAndItsWaves()
 	{
 		m_Scene.Play();
@@ -183,5 +198,34 @@ public class FormulaTests : EngineTest
 		Assert.True(m_Formulas.HasProperty(ECurveId.PROXIMITY_MINE_MONSTER, ECurveProperty.COOLDOWN));
 		Assert.False(m_Formulas.HasProperty(ECurveId.FINGER, ECurveProperty.COOLDOWN));
 		Assert.Equal(MobUnit.ZERO, m_Formulas.GetMobUnitValue(ECurveId.FINGER, ECurveProperty.COOLDOWN, 3));
+	}
+}
+
+// The state machine that the mobs' AI, the waves and the game run on: asked for the state it is in,
+// it stays there (a mob that thinks it should idle keeps counting its idle time).
+public class StateMachineTests
+{
+	private enum State
+	{
+		IDLE,
+		WALK
+	}
+
+	[Fact]
+	public void AskedForItsCurrentStateItStaysThereAndAskedForAnotherItLeavesThenEnters()
+	{
+		List<string> calls = new List<string>();
+		FrimaEngine.StateMachine machine = new FrimaEngine.StateMachine();
+		machine.AddState(State.IDLE, FrimaEngine.StateMachine.TypeActionState.OnEnter, () => calls.Add("enter idle"));
+		machine.AddState(State.IDLE, FrimaEngine.StateMachine.TypeActionState.OnExit, () => calls.Add("exit idle"));
+		machine.AddState(State.WALK, FrimaEngine.StateMachine.TypeActionState.OnEnter, () => calls.Add("enter walk"));
+
+		machine.SetState(State.IDLE);
+		machine.SetState(State.IDLE);
+		machine.SetState(State.WALK);
+
+		Assert.Equal(new[] { "enter idle", "exit idle", "enter walk" }, calls);
+		Assert.Equal((int)State.IDLE, machine.PreviousState);
+		Assert.True(machine.CompareState(State.WALK));
 	}
 }

@@ -5,8 +5,8 @@ namespace FrimaEngine
 {
 	/// <summary>
 	/// States named by enum values, each with optional enter, update and exit actions. SetState
-	/// leaves the current state (its exit action) and enters the new one (its enter action);
-	/// SMUpdate runs the current state's update action.
+	/// leaves the current state (its exit action) and enters the new one (its enter action); asked
+	/// for the state it is in, it stays there. SMUpdate runs the current state's update action.
 	/// </summary>
 	public class StateMachine
 	{
@@ -43,6 +43,10 @@ namespace FrimaEngine
 
 		public void SetState(int aState)
 		{
+			if (aState == CurrentState)
+			{
+				return;
+			}
 			Run(CurrentState, TypeActionState.OnExit);
 			PreviousState = CurrentState;
 			CurrentState = aState;
