@@ -21,6 +21,7 @@ public static class Program
 		}
 		bool play = Array.IndexOf(aArgs, "--play") >= 0;
 		GameServer server = GameServerStart.Start();
+		StoreStart.Start();
 		FirstScene.Build();
 		string loading = null;
 		UIScreen mainScreen = null;

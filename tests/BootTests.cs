@@ -1,7 +1,10 @@
 // The boot: the first scene's Starter starts the persistent managers, the templates, the strings,
-// the server and the sound banks, then launches the application managers. The tests start the
-// game as the program does (FirstScene.Build) against the server stand-in.
+// the server and the sound banks, launches the application managers, then MainManager loads the
+// level and shows the main screen. The tests start the game as the program does
+// (FirstScene.Build) against the server stand-in.
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using com.garrarel.mobs.module.clientenum.template;
 using com.garrarel.snowstorm.template;
 using FrimaEngine;
@@ -20,6 +23,8 @@ public class BootTests : EngineTest
 		base.Dispose();
 	}
 
+	#region Helpers
+
 	// Builds the first scene and runs frames until the launched managers are up (the quests have
 	// read their templates).
 	private static void StartToLaunchedManagers()
@@ -27,6 +32,101 @@ public class BootTests : EngineTest
 		FirstScene.Build();
 		Assert.True(PlayerLoop.RunUntil(() => QuestManager.IsInstantiated && QuestManager.Instance.Initialized, MAX_BOOT_FRAMES));
 	}
+
+	// Builds the first scene and runs frames until the main screen shows with the gameplay managers
+	// started and the transition gone; returns the loading percentages that the transition showed.
+	private static List<string> StartToMainScreen()
+	{
+		List<string> shown = new List<string>();
+		FirstScene.Build();
+		bool reached = PlayerLoop.RunUntil(() =>
+		{
+			FadeTransition transition = Object.FindObjectOfType<FadeTransition>();
+			string label = transition != null ? transition.m_CompletionLabel.text : null;
+			if (!string.IsNullOrEmpty(label) && (shown.Count == 0 || shown[shown.Count - 1] != label))
+			{
+				shown.Add(label);
+			}
+			return transition == null && MainScreen() != null && GameManager.IsInstantiated && GameManager.Instance.Initialized;
+		}, MAX_BOOT_FRAMES);
+		Assert.True(reached, "The main screen did not show");
+		return shown;
+	}
+
+	private static UIScreen MainScreen()
+	{
+		UIScreen screen = ScreenManager.IsInstantiated ? ScreenManager.Instance.GetScreen(ScreenEnumMapper.Value[EScreen.MainScreen]) : null;
+		return screen != null && screen.gameObject.activeInHierarchy ? screen : null;
+	}
+
+	// Quits as the host does (the game saves), then starts anew with the same run folder.
+	private static void QuitAndRestart()
+	{
+		Application.Quit();
+		Restart();
+	}
+
+	#endregion
+
+	#region Jobs
+
+	[Fact]
+	public void TheGameStartsAndReachesTheMainScreen()
+	{
+		List<string> shown = StartToMainScreen();
+
+		Assert.Equal("MainScreen", MainScreen().name);
+		List<int> percentages = shown.ConvertAll(s => int.Parse(s.Split(' ')[0]));
+		Assert.Equal(0, percentages.First());
+		Assert.Contains(50, percentages);
+		Assert.Equal(100, percentages.Last());
+		Assert.Equal(percentages.OrderBy(p => p), percentages);
+	}
+
+	[Fact]
+	public void ASecondStartLoadsWhatTheFirstSaved()
+	{
+		StartToMainScreen();
+		PlayerProfile.Instance.ChangePlayerName("Zorglub", true);
+		PlayerProfile.Instance.MusicEnabled = false;
+		PlayerProgression firstBoss = new PlayerProgression(LevelManager.FACES_PER_PLANET, 1, true);
+		LevelManager.Instance.SeeBoss(firstBoss);
+		QuitAndRestart();
+
+		StartToMainScreen();
+
+		Assert.Equal("Zorglub", PlayerProfile.Instance.PlayerName);
+		Assert.True(PlayerProfile.Instance.IsNameValid);
+		Assert.False(PlayerProfile.Instance.MusicEnabled);
+		Assert.True(PlayerProfile.Instance.SFXEnabled);
+		Assert.True(LevelManager.Instance.HasBossBeenSeen(firstBoss));
+	}
+
+	[Fact]
+	public void MusicAndSoundSwitchOffAndOnFromTheProfile()
+	{
+		StartToMainScreen();
+		AudioObject music = AudioController.GetCurrentMusic();
+		Assert.Equal(EMusic.SFX_GUI_Ambiance_Preloading.ToString(), music.audioID);
+		Assert.True(music.volume > 0f);
+
+		PlayerProfile.Instance.MusicEnabled = false;
+		PlayerProfile.Instance.SFXEnabled = false;
+		AudioObject sound = AudioManager.Instance.PlaySound(ESFXs.SFX_GUI_Select_Generic.ToString());
+
+		Assert.Equal(0f, music.volume);
+		Assert.Equal(0f, sound.volume);
+
+		PlayerProfile.Instance.MusicEnabled = true;
+		PlayerProfile.Instance.SFXEnabled = true;
+
+		Assert.True(music.volume > 0f);
+		Assert.True(sound.volume > 0f);
+	}
+
+	#endregion
+
+	#region Rules
 
 	[Fact]
 	public void WithoutTheServerTheGameStartsFromTheInBuildTemplatesAndStrings()
@@ -41,6 +141,33 @@ public class BootTests : EngineTest
 		Assert.Equal(12, languages.enumFields.Count);
 		Assert.True(LocManager.Instance.Initialized);
 		Assert.Equal("Waking up the mobs", LocManager.Instance.GetString(LocData.SECTION_HOME, "HOME_LOADING_MESSAGE_1"));
+	}
+
+	[Fact]
+	public void ANewerTemplatesVersionThatTheRoutingNamesIsLoadedFromTheCdn()
+	{
+		// The CDN holds the game's templates and a newer census whose language list is English and French only.
+		string cdn = Path.Combine(Application.RunFolder, "cdn");
+		string inBuild = Path.Combine(Application.streamingAssetsPath, "Templates", "versioning", "V117");
+		foreach (string file in Directory.GetFiles(inBuild, "*.json", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(cdn, "versioning", "V117", Path.GetRelativePath(inBuild, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		Directory.CreateDirectory(Path.Combine(cdn, "versioning", "V118", "templates"));
+		File.WriteAllText(Path.Combine(cdn, "versioning", "V118", "census.json"), File.ReadAllText(Path.Combine(inBuild, "census.json")).Replace("V117/templates/ClientEnumTemplate", "V118/templates/ClientEnumTemplate"));
+		File.WriteAllText(Path.Combine(cdn, "versioning", "V118", "templates", "ClientEnumTemplate.json"),
+			"[{ \"Id\": \"" + LocData.ENUM_TEMPLATE_ID + "\", \"enumName\": \"Language\", \"enumFields\": [\"58a000000000000000000001\", \"58a000000000000000000002\"] }]");
+		m_Server.CdnFolder = cdn;
+		m_Server.TemplatesVersion = 118;
+
+		StartToLaunchedManagers();
+
+		ClientEnumTemplate languages = TemplateManager.Instance.GetTemplate<ClientEnumTemplate>(LocData.ENUM_TEMPLATE_ID);
+		Assert.Equal(2, languages.enumFields.Count);
+		Assert.NotNull(TemplateManager.Instance.GetTemplate<ClientEnumFieldTemplate>("58a000000000000000000002"));
+		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "caching", "versioning", "V118", "census.json")));
 	}
 
 	[Fact]
@@ -72,4 +199,6 @@ public class BootTests : EngineTest
 		Assert.False(PlayerProfile.Instance.IsNameValid);
 		Assert.Equal(LocData.LANG_EN, PlayerProfile.Instance.Lang);
 	}
+
+	#endregion
 }

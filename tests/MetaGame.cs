@@ -23,8 +23,10 @@ public sealed class MetaGame : IDisposable
 		Start();
 	}
 
+	// A launch of the game reads its assets afresh, then starts as the host does
 	private void Start()
 	{
+		Resources.RootPath = Resources.RootPath;
 		m_Server = GameServerStart.Start();
 		FirstScene.Build();
 	}
@@ -52,6 +54,29 @@ public sealed class MetaGame : IDisposable
 		Assert.True(aCondition(), "Not reached in " + aSeconds + " s; errors: " + string.Join("\n", Errors));
 	}
 
+	/// <summary>Runs frames in step with the server's answers.</summary>
+	public void RunFrames(int aCount)
+	{
+		for (int i = 0; i < aCount && !PlayerLoop.QuitRequested; ++i)
+		{
+			PlayerLoop.Frame();
+			if (Time.frameCount % 20 == 0)
+			{
+				Thread.Sleep(1);
+			}
+		}
+	}
+
+	/// <summary>Runs frames for a while of real time (for what the game times with the clock).</summary>
+	public void RunFor(double aSeconds)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (watch.Elapsed < TimeSpan.FromSeconds(aSeconds) && !PlayerLoop.QuitRequested)
+		{
+			RunFrames(10);
+		}
+	}
+
 	/// <summary>Runs the start until the application managers are launched and the quests handed out.</summary>
 	public MetaGame UntilManagersReady()
 	{
@@ -62,6 +87,48 @@ public sealed class MetaGame : IDisposable
 				&& QuestManager.IsInstantiated && QuestManager.Instance.Initialized;
 		});
 		return this;
+	}
+
+	/// <summary>Runs the start to the main screen (the planet's scene and its managers are there) and closes the popups it opens with.</summary>
+	public MetaGame UntilMainScreen()
+	{
+		RunUntil(() =>
+		{
+			MainScreen main = UnityEngine.Object.FindObjectOfType<MainScreen>();
+			return main != null && main.gameObject.activeInHierarchy;
+		}, 20);
+		RunFrames(30);
+		foreach (MobsPopup popup in UnityEngine.Object.FindObjectsOfType<MobsPopup>())
+		{
+			popup.ClosePopup();
+		}
+		return this;
+	}
+
+	/// <summary>Runs the start to the main screen and plays: the game goes to the planet's face until its wave's first mob runs.</summary>
+	public void Play()
+	{
+		UntilMainScreen();
+		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		UntilMobsRun();
+	}
+
+	/// <summary>Runs frames until a mob of the wave runs.</summary>
+	public void UntilMobsRun()
+	{
+		RunUntil(() => MobManager.Instance.GetAllMobs().Exists(aMob => !aMob.IsSpawningOrUnspawning()), 20);
+	}
+
+	/// <summary>Touches the screen where the game camera shows the position, for one frame, then lifts the finger.</summary>
+	public void Tap(Vector3 aWorldPosition)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(aWorldPosition);
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
+		PlayerLoop.Frame();
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
+		PlayerLoop.Frame();
+		Input.SetTouches();
+		PlayerLoop.Frame();
 	}
 
 	/// <summary>Closes the game (the application quits) and opens it again on the same saves.</summary>

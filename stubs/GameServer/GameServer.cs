@@ -55,6 +55,10 @@ public class GameServer : IDisposable
 
 	public string Url { get; private set; }
 
+	// The folder whose files the CDN (Url/cdn/) serves: the versioning files of a templates version
+	// newer than the game's own. None by default.
+	public string CdnFolder { get; set; }
+
 	public static GameServer Start()
 	{
 		GameServer server = new GameServer();
@@ -128,26 +132,26 @@ public class GameServer : IDisposable
 			{
 				return;
 			}
+			HttpListenerRequest request = context.Request;
+			string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
+			int status = 200;
+			string answer;
+			lock (m_Lock)
+			{
+				answer = Answer(request.Url.AbsolutePath.TrimEnd('/'), request.QueryString, request.Headers["Authorization"], body, ref status);
+			}
+			byte[] bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
 			try
 			{
-				HttpListenerRequest request = context.Request;
-				string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-				int status = 200;
-				string answer;
-				lock (m_Lock)
-				{
-					answer = Answer(request.Url.AbsolutePath.TrimEnd('/'), request.QueryString, request.Headers["Authorization"], body, ref status);
-				}
-				byte[] bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
 				context.Response.StatusCode = status;
 				context.Response.ContentType = "application/json";
 				context.Response.ContentLength64 = bytes.Length;
 				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 				context.Response.Close();
 			}
-			catch (Exception) when (!m_Listener.IsListening)
+			catch (Exception)
 			{
-				// The server stopped while it answered: the request goes unanswered.
+				// The server was closed while it answered: it stops listening.
 				return;
 			}
 		}
@@ -193,6 +197,10 @@ public class GameServer : IDisposable
 				return "{}";
 			case "/api/transaction/android/validate":
 				return ValidateTransaction(Fields(aBody), ref aStatus);
+		}
+		if (aPath.StartsWith("/cdn/") && CdnFolder != null && File.Exists(Path.Combine(CdnFolder, aPath.Substring("/cdn/".Length))))
+		{
+			return File.ReadAllText(Path.Combine(CdnFolder, aPath.Substring("/cdn/".Length)));
 		}
 		if (aPath.StartsWith("/api/messages/"))
 		{
