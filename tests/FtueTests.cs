@@ -47,8 +47,13 @@ public class FtueTests : EngineTest
 		FTUETapFirstMob step = MonoSingleton<FTUEManager>.Instance.m_TapFirstMob;
 		Assert.False(step.IsComplete);
 
-		// A few seconds after the first mobs run, a finger shows how to tap one
-		m_Game.RunUntil(() => ShownFinger() != null);
+		// A few seconds after the first mobs run, a finger shows how to tap one (the step times its
+		// delay with the clock: the frames run at the game's pace meanwhile, the mobs still on the face)
+		m_Game.RunUntil(() =>
+		{
+			System.Threading.Thread.Sleep((int)(PlayerLoop.FrameTime * 1000));
+			return ShownFinger() != null;
+		});
 		Assert.False(step.IsComplete);
 
 		TapMobsUntil(() => step.IsComplete);

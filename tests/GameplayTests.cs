@@ -203,7 +203,7 @@ public class FormulaTests : EngineTest
 
 // The state machine that the mobs' AI, the waves and the game run on: asked for the state it is in,
 // it stays there (a mob that thinks it should idle keeps counting its idle time).
-public class StateMachineTests
+public class StateMachineStateTests
 {
 	private enum State
 	{
