@@ -198,6 +198,8 @@ public class AchievementTests : MetaTest
 			MonoSingleton<UpgradeManager>.Instance.UpgradeObject(ECurveId.FLAME_THROWER);
 		}
 		quests.OnQuestCollectedEvent.Invoke(quests.m_ActiveDaily.First(quest => !quests.IsDailyPermaQuest(quest)));
+		MonoSingleton<SpawnManager>.Instance.m_BossKilled.Invoke();
+		MonoSingleton<PrestigeManager>.Instance.OnGameToSpaceEnd();
 
 		AssertFirstTierReported(EAchievement.MOBS_KILLED);
 		AssertFirstTierReported(EAchievement.WAVES_COMPLETED);
@@ -207,6 +209,8 @@ public class AchievementTests : MetaTest
 		AssertFirstTierReported(EAchievement.UPGRADE_FINGER);
 		AssertFirstTierReported(EAchievement.UPGRADE_MONSTERS);
 		AssertFirstTierReported(EAchievement.DAILY_QUESTS);
+		AssertFirstTierReported(EAchievement.BOSSES_KILLED);
+		AssertFirstTierReported(EAchievement.PRESTIGE_COUNT);
 		Assert.Equal("100/1000", Achievements.GetAchievement(EAchievement.MOBS_KILLED).GetProgressionString());
 	}
 }
@@ -229,13 +233,13 @@ public class StillframeTests : MetaTest
 		Assert.Equal("The Flame Thrower joins the fight!", bubble.m_Text.text);
 		Assert.True(stillframes.Active);
 
-		bubble.ShowNext();
+		m_Game.TapButton(bubble, "Button");
 		PlayerLoop.RunFrames(10);
 		Assert.Equal("It roasts the mobs that walk in front of it.", bubble.m_Text.text);
-		bubble.ShowNext();
+		m_Game.TapButton(bubble, "Button");
 		PlayerLoop.RunFrames(10);
 
-		Assert.False(bubble.gameObject.activeInHierarchy);
+		Assert.True(bubble == null || !bubble.gameObject.activeInHierarchy);
 		Assert.False(stillframes.Active);
 		Assert.True(stillframes.HasSeen(ECurveId.FLAME_THROWER));
 		Assert.False(stillframes.ShowStillframe(Resources.Load<WaveConfig>("Configs/Levels/Monsters/FlameThrower_01")));
