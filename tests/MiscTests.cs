@@ -26,27 +26,21 @@ public class MiscTests : EngineTest
 		base.Dispose();
 	}
 
-	// The player closes the game and starts it again.
+	// The player closes the game and starts it again: a new run reads the assets afresh.
 	private void RestartGame()
 	{
 		m_Server.Dispose();
 		Restart();
+		Resources.RootPath = Resources.RootPath;
 		m_Server = ShopGame.Start();
 	}
 
 	#region News
 
-	// Runs until the news popup shows its news.
-	private static NewsPopup RunUntilNewsPopup()
-	{
-		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() != null && ShopGame.Shown<NewsPopup>().m_TitleLabel.text != string.Empty);
-		return ShopGame.Shown<NewsPopup>();
-	}
-
 	[Fact]
 	public void ANewsItemWhoseDatesCoverTodayShowsInTheNewsPopupOnce()
 	{
-		NewsPopup popup = RunUntilNewsPopup();
+		NewsPopup popup = ShopGame.RunUntilNewsPopup();
 		Assert.NotNull(ShopGame.Shown<MainScreen>());
 		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TITLE"), popup.m_TitleLabel.text);
 		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TEXT"), popup.m_DescriptionLabel.text);
@@ -65,19 +59,10 @@ public class MiscTests : EngineTest
 
 	#region Options
 
-	// The main screen, once the news that it shows at start is closed.
-	private static MainScreen MainScreenWithoutNews()
-	{
-		MainScreen main = ShopGame.RunUntilMainScreen();
-		ShopGame.Tap(RunUntilNewsPopup(), "GoButton");
-		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() == null);
-		return main;
-	}
-
 	// The option screen, opened from the main screen.
 	private static OptionScreen OpenOptions()
 	{
-		ShopGame.Tap(MainScreenWithoutNews(), "OptionButton");
+		ShopGame.Tap(ShopGame.MainScreenWithoutNews(), "OptionButton");
 		ShopGame.RunUntil(() => ShopGame.Shown<OptionScreen>() != null);
 		return ShopGame.Shown<OptionScreen>();
 	}
@@ -126,6 +111,50 @@ public class MiscTests : EngineTest
 		// The scroll's animation raises its event at its end.
 		credits.GetComponentInChildren<AnimationEventReceiver>().OnAnimationEvent("credits_ended");
 		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() == null);
+	}
+
+	#endregion
+
+	#region Idle juice
+
+	// The player closes the game (it saves on quitting), then stays away aAway: the idle game's
+	// save tells when the game was left.
+	private void QuitAndStayAway(TimeSpan aAway)
+	{
+		Application.Quit();
+		string idleSave = Path.Combine(FrimaEngine.ProfileManager.ProfileFolder, ApplicationConfig.ManagerId.IdleGameManager + ".sav");
+		byte[] save = File.ReadAllBytes(idleSave);
+		// The save's version, the pending juice's unit and value, then the time the game was left.
+		long left = BitConverter.ToInt64(save, 16);
+		BitConverter.GetBytes(DateTime.FromBinary(left).Subtract(aAway).ToBinary()).CopyTo(save, 16);
+		File.WriteAllBytes(idleSave, save);
+		RestartGame();
+	}
+
+	[Fact]
+	public void ComingBackAfterTimeAwayOffersTheIdleJuiceAndPaysIt()
+	{
+		ShopGame.Play();
+		CurrencyManager.Instance.AddJuice(new MobUnit(50), CurrencyManager.JuiceSource.MOB);
+		MobUnit mobJuice = FormulaManager.Instance.GetMobUnitValue(ECurveId.MOB, ECurveProperty.JUICE, LevelManager.Instance.FaceLevel);
+		QuitAndStayAway(TimeSpan.FromHours(2));
+
+		ShopGame.Tap(ShopGame.MainScreenWithoutNews(), "PlayButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<IdleJuicePopup>() != null && ShopGame.Shown<IdleJuicePopup>().m_QuantityLabel.text != string.Empty);
+		IdleJuicePopup popup = ShopGame.Shown<IdleJuicePopup>();
+		MobUnit juice = CurrencyManager.Instance.JuiceQuantity;
+
+		ShopGame.Tap(popup, "NoButton");
+		ShopGame.RunUntil(() => !IdleGameManager.Instance.IsJuicePending());
+		// Two hours of mobs at the face's juice, and the seconds that the restart took.
+		MobUnit paid = CurrencyManager.Instance.JuiceQuantity - juice;
+		Assert.Equal(popup.m_QuantityLabel.text, paid.ToString());
+		Assert.True(paid >= Earned(mobJuice, 2 * 3600) && paid <= Earned(mobJuice, 2 * 3600 + 60));
+	}
+
+	private static MobUnit Earned(MobUnit aMobJuice, float aSeconds)
+	{
+		return IdleGameManager.Instance.getIdleJuice(aMobJuice, IdleGameManager.Instance.m_MobKillPerMinute, aSeconds, IdleGameManager.Instance.m_JuiceMultiplier);
 	}
 
 	#endregion
