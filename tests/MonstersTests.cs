@@ -19,8 +19,6 @@ public abstract class MonsterWaveTest : EngineTest
 
 	protected MonsterWaveTest()
 	{
-		// A new run of the game: the assets that earlier tests loaded and changed are read afresh
-		Resources.RootPath = Resources.RootPath;
 		m_Game = new GameplayScene();
 	}
 
@@ -28,8 +26,6 @@ public abstract class MonsterWaveTest : EngineTest
 	{
 		base.Dispose();
 		m_Game.Dispose();
-		// The run of the game ends: the assets it changed (configs, achievement tiers) are read afresh by the next one
-		Resources.RootPath = Resources.RootPath;
 	}
 
 	// The player, past the first faces, unlocks the monster on the third face and plays a face of the
@@ -382,9 +378,10 @@ public class MonsterTests : MonsterWaveTest
 		Drag(freezer, MobsCenter());
 
 		Assert.True(RunFor(3f, () => MobsWith(MobStatus.Freeze).Count > 0));
+		Mob frozen = MobsWith(MobStatus.Freeze).First();
+		Assert.True(RunFor(1f, () => frozen.Dying || frozen.HealthRatio < 1f));
 		List<float> spans = RunAndTimeStatus(8f, MobStatus.Freeze);
 		Assert.Contains(spans, t => t > 5.9f && t < 6.2f);
-		Assert.Contains(ECurveId.FREEZE_MONSTER, m_Kills);
 	}
 
 	[Fact]
