@@ -159,6 +159,36 @@ public class MiscTests : EngineTest
 
 	#endregion
 
+	#region Version upgrades
+
+	[Fact]
+	public void ASaveFromAnOlderVersionIsUpgradedWithItsReward()
+	{
+		ShopGame.MainScreenWithoutNews();
+		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(3, 1));
+		Application.Quit();
+		// The game was last run as version 1.1.2, without pending rewards.
+		using (BinaryWriter save = new BinaryWriter(File.Create(Path.Combine(FrimaEngine.ProfileManager.ProfileFolder, ApplicationConfig.ManagerId.AppVersionUpgradeManager + ".sav"))))
+		{
+			save.Write(0);
+			save.Write("1.1.2.0");
+			save.Write(0);
+		}
+		RestartGame();
+
+		ShopGame.RunUntilMainScreen();
+		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
+		GenericOkPopup popup = ShopGame.Shown<GenericOkPopup>();
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_APP_UPGRADE_DESC"), popup.m_MessageLabel.text);
+		ShopGame.Tap(popup, "OkButton");
+
+		// The gifts of the upgrades from 1.1.2 to 1.1.3 and from 1.1.3 to 1.2.
+		Assert.Equal(100, CurrencyManager.Instance.HardCurrency);
+		Assert.False(ApplicationVersionUpgradeManager.Instance.GetHasPendingReward());
+	}
+
+	#endregion
+
 	#region Cloud save
 
 	private static string CloudFile
