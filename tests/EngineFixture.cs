@@ -17,8 +17,8 @@ public abstract class EngineTest : IDisposable
 	}
 
 	// Ends the scene and forgets what the game keeps for the whole process (the routing answer, the
-	// transaction caller, the buttons' shared click delay), as when the program is started again;
-	// the run folder stays.
+	// transaction caller, the buttons' shared click delay, the ads SDK's listeners, the session's
+	// wave count), as when the program is started again; the run folder stays.
 	protected static void Restart()
 	{
 		PlayerLoop.Reset();
@@ -31,6 +31,11 @@ public abstract class EngineTest : IDisposable
 		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(UIButtonMob).GetField("m_FrameDelay", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new FrameDelay { m_FrameDelay = 2 });
 		UIButtonMob.m_OnlyClickableButton = null;
+		typeof(SpawnManager).GetField("m_WavesThisSession", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+		foreach (FieldInfo listeners in typeof(FyberPlugin.FyberCallback).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+		{
+			listeners.SetValue(null, null);
+		}
 	}
 
 	public virtual void Dispose()

@@ -104,6 +104,25 @@ public static class ShopGame
 		return upgrade.GetComponent<UpgradeScreenShopSection>();
 	}
 
+	/// <summary>The shop's crystal bundle of that name, the list dragged to the bundles.</summary>
+	public static UpgradeScreenShopContent Bundle(UpgradeScreenShopSection aShop, string aName)
+	{
+		aShop.m_Scroll.ScrollToFirst(10);
+		PlayerLoop.Frame();
+		return Entry<UpgradeScreenShopContent>(c => c.m_CurrencyLabel.text == aName);
+	}
+
+	/// <summary>Runs until the popup that tells how a purchase ended shows, closes it and returns its message.</summary>
+	public static string PurchaseEnd()
+	{
+		RunUntil(() => Shown<GenericOkPopup>() != null && Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
+		GenericOkPopup popup = Shown<GenericOkPopup>();
+		string message = popup.m_MessageLabel.text;
+		Tap(popup, "OkButton");
+		RunUntil(() => Shown<GenericOkPopup>() == null);
+		return message;
+	}
+
 	/// <summary>The shown entries of that type.</summary>
 	public static List<T> ShownEntries<T>() where T : Component
 	{
@@ -154,7 +173,7 @@ public class ShopTests : EngineTest
 
 		// The crystal bundles come last: the list is dragged to them.
 		string[] names = { "Handful of crystals", "Bag of crystals", "Chest of crystals", "Cart of crystals", "Mountain of crystals" };
-		List<UpgradeScreenShopContent> bundles = names.Select(n => Bundle(shop, n)).ToList();
+		List<UpgradeScreenShopContent> bundles = names.Select(n => ShopGame.Bundle(shop, n)).ToList();
 		Assert.Equal(new[] { "$1.99", "$9.99", "$19.99", "$39.99", "$99.99" }, bundles.Select(b => b.m_ButtonLabel.text));
 		Assert.Equal(new[] { null, "Most popular", null, "+20%", "Best value" }, bundles.Select(b => b.m_PromoTag.enabled ? b.m_PromoTagLabel.text : null));
 		Assert.Contains("[b]3000[/b]", bundles[3].m_Description.text);
@@ -187,38 +206,19 @@ public class ShopTests : EngineTest
 		Assert.Null(ShopGame.Shown<NotEnoughHCPopup>());
 	}
 
-	// The shop's crystal bundle of that name, the list dragged to the bundles.
-	private static UpgradeScreenShopContent Bundle(UpgradeScreenShopSection aShop, string aName)
-	{
-		aShop.m_Scroll.ScrollToFirst(10);
-		PlayerLoop.Frame();
-		return ShopGame.Entry<UpgradeScreenShopContent>(c => c.m_CurrencyLabel.text == aName);
-	}
-
-	// Runs until the popup that tells how a purchase ended shows; returns its message.
-	private static string PurchaseEnd()
-	{
-		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
-		GenericOkPopup popup = ShopGame.Shown<GenericOkPopup>();
-		string message = popup.m_MessageLabel.text;
-		ShopGame.Tap(popup, "OkButton");
-		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() == null);
-		return message;
-	}
-
 	[Fact]
 	public void ARealMoneyPurchaseIsRefusedUnpaidAndGivesItsCrystalsOncePaidAndValidatedByTheServer()
 	{
-		UpgradeScreenShopContent bag = Bundle(ShopGame.OpenShop(), "Bag of crystals");
+		UpgradeScreenShopContent bag = ShopGame.Bundle(ShopGame.OpenShop(), "Bag of crystals");
 
 		ShopGame.Tap(bag, bag.m_Button.name);
-		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), PurchaseEnd());
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), ShopGame.PurchaseEnd());
 		Assert.Equal(0, CurrencyManager.Instance.HardCurrency);
 		Assert.Equal(0f, AnalyticsManager.Instance.AmountSpent);
 
 		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_2");
 		ShopGame.Tap(bag, bag.m_Button.name);
-		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_SUCCESS"), PurchaseEnd());
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_SUCCESS"), ShopGame.PurchaseEnd());
 		Assert.Equal(550, CurrencyManager.Instance.HardCurrency);
 		Assert.Equal(9.99f, AnalyticsManager.Instance.AmountSpent, 3);
 		Assert.True(IAPManager.Instance.HasMadeTransaction);
@@ -227,13 +227,13 @@ public class ShopTests : EngineTest
 	[Fact]
 	public void APaidPurchaseThatTheServerCannotValidateGivesNothing()
 	{
-		UpgradeScreenShopContent bag = Bundle(ShopGame.OpenShop(), "Bag of crystals");
+		UpgradeScreenShopContent bag = ShopGame.Bundle(ShopGame.OpenShop(), "Bag of crystals");
 		m_Server.Dispose();
 
 		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_2");
 		ShopGame.Tap(bag, bag.m_Button.name);
 
-		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), PurchaseEnd());
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), ShopGame.PurchaseEnd());
 		Assert.Equal(0, CurrencyManager.Instance.HardCurrency);
 	}
 
@@ -254,4 +254,65 @@ public class ShopTests : EngineTest
 	}
 
 	#endregion
+}
+
+// Interstitial ads between faces, played as GameplayScene plays (the store set up as the start does).
+public class InterstitialTests : EngineTest
+{
+	private readonly GameplayScene m_Scene;
+
+	public InterstitialTests()
+	{
+		StoreStart.Start();
+		m_Scene = new GameplayScene();
+	}
+
+	public override void Dispose()
+	{
+		m_Scene.Dispose();
+		base.Dispose();
+	}
+
+	// Plays the face until its objective screen, then goes on to the next face.
+	private void PlayFaceAndGoOn()
+	{
+		m_Scene.TapMobsUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null);
+		UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>().OnNextClic();
+	}
+
+	[Fact]
+	public void AnInterstitialShowsBetweenFacesForAPlayerWhoNeverPaid()
+	{
+		// A player who has been beyond the twelfth face.
+		AnalyticsManager.Instance.MaxFaceLevel = 13;
+		m_Scene.Play();
+		PlayFaceAndGoOn();
+
+		ShopGame.RunUntil(() => AnalyticsManager.Instance.InterstialAdsSeen == 1, 1200);
+		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
+		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_AFTER_ADD_MESSAGE"), ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text);
+		m_Scene.UntilMobsWalk();
+	}
+
+	[Fact]
+	public void APlayerWhoPaidSeesNoInterstitial()
+	{
+		AnalyticsManager.Instance.MaxFaceLevel = 13;
+		m_Scene.Play();
+		UpgradeScreen upgrade = GameManager.Instance.m_UpgradeScreen;
+		upgrade.OnOpenButton();
+		ShopGame.Tap(upgrade, "ShopButtonButton");
+		PlayerLoop.RunFrames(5);
+		UpgradeScreenShopContent handful = ShopGame.Bundle(upgrade.GetComponent<UpgradeScreenShopSection>(), "Handful of crystals");
+		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_1");
+		ShopGame.Tap(handful, handful.m_Button.name);
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_SUCCESS"), ShopGame.PurchaseEnd());
+		upgrade.ClosePanel();
+
+		PlayFaceAndGoOn();
+		m_Scene.UntilMobsWalk();
+
+		Assert.Equal(2, LevelManager.Instance.FaceLevel);
+		Assert.Equal(0, AnalyticsManager.Instance.InterstialAdsSeen);
+	}
 }
