@@ -2,6 +2,7 @@
 // store stand-ins, then the first scene and the managers it launches.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using FrimaEngine;
@@ -314,5 +315,197 @@ public class InterstitialTests : EngineTest
 
 		Assert.Equal(2, LevelManager.Instance.FaceLevel);
 		Assert.Equal(0, AnalyticsManager.Instance.InterstialAdsSeen);
+	}
+}
+
+// The fairy, played as GameplayScene plays: a player who has been beyond the sixth face plays from
+// the third face, whose waves and the next two faces' (the Crossing, whose mobs are many enough for
+// the fairy) the player's save already planned.
+public class FairyTests : EngineTest
+{
+	private readonly GameplayScene m_Scene;
+	private BaseFairyBonus m_Given;
+	private bool m_GivenAfterAd;
+
+	public FairyTests()
+	{
+		Directory.CreateDirectory(FrimaEngine.ProfileManager.ProfileFolder);
+		using (BinaryWriter save = new BinaryWriter(File.Create(Path.Combine(FrimaEngine.ProfileManager.ProfileFolder, ApplicationConfig.ManagerId.WaveSelectionManager + ".sav"))))
+		{
+			// The save's version; the waves of the first five faces, the third to the fifth planned; no boss waves.
+			save.Write(0);
+			save.Write(5);
+			save.Write(0);
+			save.Write(0);
+			for (int face = 3; face <= 5; ++face)
+			{
+				save.Write(5);
+				for (int i = 0; i < 5; ++i)
+				{
+					save.Write(Animator.StringToHash("Crossing") % int.MaxValue);
+				}
+			}
+			save.Write(0);
+		}
+		StoreStart.Start();
+		m_Scene = new GameplayScene();
+		PlayerProfile.Instance.ChangePlayerName("Bob", true);
+		AnalyticsManager.Instance.MaxFaceLevel = 7;
+	}
+
+	public override void Dispose()
+	{
+		m_Scene.Dispose();
+		base.Dispose();
+	}
+
+	// Plays the third face until the fairy flies in.
+	private FairyHud UntilFairy()
+	{
+		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(3, 1));
+		WorldManager.Instance.StartRotateFromHereToFace(3);
+		GameManager.Instance.UnPauseAll();
+		GameManager.Instance.OnClickPlay();
+		m_Scene.UntilMobsWalk();
+		FairyManager.Instance.OnDisplayFairyText += (aBonus, aIsAds) =>
+		{
+			m_Given = aBonus;
+			m_GivenAfterAd = aIsAds;
+		};
+		return NextFairy();
+	}
+
+	// Runs until the fairy flies in and the animation of its coming makes it touchable.
+	private FairyHud NextFairy()
+	{
+		ShopGame.RunUntil(() =>
+		{
+			m_Scene.ClosePopups();
+			return FairyManager.Instance.IsNextFairyAvailable;
+		}, 3600);
+		FairyHud hud = GameManager.Instance.m_GameUI.m_FairyHud;
+		hud.m_FairyContainer.GetComponentInChildren<AnimationEventReceiver>().OnAnimationEvent("activateTrigger");
+		return hud;
+	}
+
+	// What the player has that a fairy bonus can change.
+	private struct Belongings
+	{
+		public MobUnit m_Juice;
+		public int m_HardCurrency;
+
+		public static Belongings Now
+		{
+			get { return new Belongings { m_Juice = CurrencyManager.Instance.JuiceQuantity, m_HardCurrency = CurrencyManager.Instance.HardCurrency }; }
+		}
+	}
+
+	// The bonus gave what its asset says, doubled after an ad.
+	private static void AssertGiven(BaseFairyBonus aBonus, bool aAfterAd, Belongings aBefore)
+	{
+		float times = aAfterAd ? aBonus.m_AdsMultiplier : 1f;
+		if (aBonus is JuiceFairyBonus)
+		{
+			Assert.Equal((aBefore.m_Juice + ((JuiceFairyBonus)aBonus).m_Reward * times).ToString(), CurrencyManager.Instance.JuiceQuantity.ToString());
+		}
+		else if (aBonus is HardCurrencyFairyBonus)
+		{
+			Assert.Equal(aBefore.m_HardCurrency + Mathf.RoundToInt(((HardCurrencyFairyBonus)aBonus).m_Amount * times), CurrencyManager.Instance.HardCurrency);
+		}
+		else if (aBonus is ResetCDFairyBonus)
+		{
+			Assert.False(PowerUpsManager.Instance.GetPowerUp(((ResetCDFairyBonus)aBonus).m_PowerUpType).IsCooldown);
+		}
+		else
+		{
+			Assert.Fail("The fairy gave " + aBonus);
+		}
+	}
+
+	[Fact]
+	public void OfflineAFairyFliesInAndATapGivesItsBonusAtOnce()
+	{
+		m_Scene.Dispose();
+		ShopGame.RunUntil(() => !ServerManager.Instance.InternetAvailable);
+		FairyHud hud = UntilFairy();
+		Belongings before = Belongings.Now;
+
+		ShopGame.Tap(hud, "TriggerButton");
+
+		Assert.NotNull(m_Given);
+		Assert.False(m_GivenAfterAd);
+		AssertGiven(m_Given, false, before);
+		Assert.Equal(m_Given.GetBonusLabel(false), hud.m_InstantFeedbackLabel.text);
+		Assert.False(FairyManager.Instance.IsNextFairyAvailable);
+	}
+
+	[Fact]
+	public void AVideoFairyGivesItsBonusDoubledAfterTheAd()
+	{
+		FairyHud hud = UntilFairy();
+		Belongings before = Belongings.Now;
+		// The dice that the fairy rolls for its bonus and for a video: this roll asks for a video.
+		UnityEngine.Random.InitState(1);
+		ShopGame.Tap(hud, "TriggerButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<FairyVideoCurrency>() != null || ShopGame.Shown<FairyVideoPowerup>() != null);
+		PlayerLoop.RunFrames(5);
+		Assert.Null(m_Given);
+		MobsPopup proposal = (MobsPopup)ShopGame.Shown<FairyVideoCurrency>() ?? ShopGame.Shown<FairyVideoPowerup>();
+		ShopGame.Tap(proposal, "YesButton");
+
+		// The ad plays to its end, then the reward popup shows.
+		ShopGame.RunUntil(() => ShopGame.Shown<FairyRewardCurrencyPopup>() != null || ShopGame.Shown<FairyRewardPowerupPopup>() != null);
+		Assert.Null(m_Given);
+		PlayerLoop.RunFrames(5);
+		MobsPopup reward = (MobsPopup)ShopGame.Shown<FairyRewardCurrencyPopup>() ?? ShopGame.Shown<FairyRewardPowerupPopup>();
+		ShopGame.Tap(reward, "YesButton");
+
+		Assert.True(m_GivenAfterAd);
+		AssertGiven(m_Given, true, before);
+	}
+
+	[Fact]
+	public void APromotionFairyShowsThePromotionAndOpensTheShop()
+	{
+		FairyHud hud = UntilFairy();
+		// A player who met the fairy before; this roll of the fairy's dice brings the promotion.
+		FTUEManager.Instance.m_FairyFTUE.Complete();
+		UnityEngine.Random.InitState(2);
+		ShopGame.Tap(hud, "TriggerButton");
+
+		NewsPopup promotion = ShopGame.RunUntilNewsPopup();
+		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_FUGLY_PROMO_TITLE"), promotion.m_TitleLabel.text);
+		Assert.Equal(FairyManager.Instance.FuglyPromoMessage, promotion.m_DescriptionLabel.text);
+		ShopGame.Tap(promotion, "GoButton");
+
+		UpgradeScreen upgrade = GameManager.Instance.m_UpgradeScreen;
+		Assert.True(upgrade.IsPanelOpen);
+		Assert.Equal(UpgradeScreen.UpgradeSection.Shop, upgrade.CurrentUpgradeSectionEnum);
+		Assert.Null(m_Given);
+		Assert.False(FairyManager.Instance.IsNextFairyAvailable);
+	}
+
+	[Fact]
+	public void EachFairyBonusGivesWhatItNames()
+	{
+		m_Scene.Play();
+		BaseFairyBonus[] bonuses = Resources.LoadAll<BaseFairyBonus>("Configs/Fairies");
+		Belongings before = Belongings.Now;
+
+		bonuses.OfType<JuiceFairyBonus>().Single().ActivateBonus(true);
+		bonuses.OfType<HardCurrencyFairyBonus>().Single().ActivateBonus(false);
+		Assert.Equal((before.m_Juice + new MobUnit(1000)).ToString(), CurrencyManager.Instance.JuiceQuantity.ToString());
+		Assert.Equal(before.m_HardCurrency + 5, CurrencyManager.Instance.HardCurrency);
+
+		BasePowerUp finger = PowerUpsManager.Instance.GetPowerUp(EPowerUp.FINGER);
+		bonuses.OfType<PowerUpFairyBonus>().Single(b => b.m_PowerUpType == EPowerUp.FINGER).ActivateBonus(true);
+		Assert.True(finger.IsActive && finger.IsFairyPowerUp && !finger.IsCooldown);
+		Assert.Equal(20f, finger.Duration);
+
+		BasePowerUp monster = PowerUpsManager.Instance.GetPowerUp(EPowerUp.MONSTER);
+		monster.Activate();
+		Assert.True(monster.IsCooldown);
+		bonuses.OfType<ResetCDFairyBonus>().Single(b => b.m_PowerUpType == EPowerUp.MONSTER).ActivateBonus(false);
+		Assert.False(monster.IsCooldown);
 	}
 }
