@@ -2,6 +2,8 @@
 // starts them (ShopGame: the server and store stand-ins, then the first scene).
 using System;
 using System.IO;
+using System.Linq;
+using System.Collections.Generic;
 using com.garrarel.mobs.module.availability.template;
 using com.garrarel.snowstorm.template;
 using FrimaEngine;
@@ -247,6 +249,76 @@ public class MiscTests : EngineTest
 
 		ShopGame.RunUntil(() => File.Exists(CloudFile) && File.GetLastWriteTime(CloudFile) <= DateTime.Now);
 		Assert.True(new FileInfo(CloudFile).Length > 3);
+	}
+
+	#endregion
+
+	#region Rating
+
+	// The moment the first planet's boss is beaten: the spawn manager tells the game manager so.
+	private static void BeatTheBoss()
+	{
+		PlayerProgression boss = new PlayerProgression(LevelManager.FACES_PER_PLANET, 1, true);
+		GameManager.Instance.OnSpawnManagerDone(new FaceEnd { m_WaveType = WaveType.BossWave, m_BossWasKilled = true, m_PlayerProgression = boss }, boss);
+	}
+
+	private static T RunUntilPopup<T>() where T : MobsPopup
+	{
+		ShopGame.RunUntil(() => ShopGame.Shown<T>() != null);
+		PlayerLoop.RunFrames(2);
+		return ShopGame.Shown<T>();
+	}
+
+	[Fact]
+	public void AfterABossWinTheRatingPromptOpensTheStoreOnRateNowAndThanks()
+	{
+		ShopGame.Play();
+		PlayerProfile.Instance.ChangePlayerName("Bob", true);
+		BeatTheBoss();
+
+		PromptToRateChoicePopup choice = RunUntilPopup<PromptToRateChoicePopup>();
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PTR_PLAYER_NAME", "Bob"), choice.m_TitleLabel.text);
+		ShopGame.Tap(choice, "RateNowButton");
+
+		PromptToRateThanksPopup thanks = RunUntilPopup<PromptToRateThanksPopup>();
+		Assert.Equal(PromptToRateManager.Instance.m_StoreUrl, Application.OpenedUrls.Last());
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PTR_THANKS_RATE"), thanks.m_DescriptionLabel.text);
+		Assert.True(AnalyticsManager.Instance.HasEverRated);
+		ShopGame.Tap(thanks, "BackButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<PromptToRateThanksPopup>() == null);
+	}
+
+	[Fact]
+	public void ACommentFromTheRatingPromptIsThanked()
+	{
+		ShopGame.Play();
+		BeatTheBoss();
+
+		ShopGame.Tap(RunUntilPopup<PromptToRateChoicePopup>(), "SendFeedbackButton");
+		PromptToRateCommentPopup comment = RunUntilPopup<PromptToRateCommentPopup>();
+		comment.m_TextField.text = "More planets, please";
+		ShopGame.Tap(comment, "SubmitButton");
+
+		PromptToRateThanksPopup thanks = RunUntilPopup<PromptToRateThanksPopup>();
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PTR_THANKS_COMMENT"), thanks.m_DescriptionLabel.text);
+		Assert.False(AnalyticsManager.Instance.HasEverRated);
+		ShopGame.Tap(thanks, "BackButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<PromptToRateThanksPopup>() == null);
+	}
+
+	[Fact]
+	public void RemindMeLaterAsksAgainOnlyInAnotherSession()
+	{
+		ShopGame.Play();
+		BeatTheBoss();
+		ShopGame.Tap(RunUntilPopup<PromptToRateChoicePopup>(), "RemindMeButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<PromptToRateChoicePopup>() == null);
+
+		BeatTheBoss();
+		PlayerLoop.RunFrames(30);
+
+		Assert.Null(ShopGame.Shown<PromptToRateChoicePopup>());
+		Assert.Null(ShopGame.Shown<PromptToRateThanksPopup>());
 	}
 
 	#endregion
