@@ -12,7 +12,7 @@ using Xunit;
 /// <summary>The game as the program starts it.</summary>
 public static class ShopGame
 {
-	private static readonly System.Collections.Generic.List<string> s_Errors = new System.Collections.Generic.List<string>();
+	private static readonly List<string> s_Errors = new List<string>();
 
 	static ShopGame()
 	{
@@ -93,7 +93,7 @@ public static class ShopGame
 		RunUntil(() => GameManager.Instance.GetMobGameState() == GameManager.GameState.INGAME && SpawnManager.Instance.CanShowUpgradeScreen, 2000);
 	}
 
-	/// <summary>Plays, then opens the shop section of the upgrade screen.</summary>
+	/// <summary>Plays, then opens the upgrade screen (as its open button does) on its shop section.</summary>
 	public static UpgradeScreenShopSection OpenShop()
 	{
 		Play();
@@ -250,7 +250,7 @@ public class ShopTests : EngineTest
 
 		Assert.Equal(1d, CurrencyRateManager.CurrencyRate);
 		Assert.Equal("USD", IAPManager.Instance.GetPriceCurrencyCode());
-		Assert.Equal(9.99, double.Parse(IAPManager.Instance.GetPriceInUSD("com.frima.mobs.hc_bundle_2"), System.Globalization.CultureInfo.InvariantCulture));
+		Assert.Equal(9.99, double.Parse(IAPManager.Instance.GetPriceInUSD("com.frima.mobs.hc_bundle_2")));
 		Assert.Equal("-", IAPManager.Instance.GetPriceInUSD("com.frima.mobs.unknown"));
 	}
 
