@@ -2,6 +2,8 @@
 // starts them (ShopGame: the server and store stand-ins, then the first scene).
 using System;
 using System.IO;
+using System.Linq;
+using System.Collections.Generic;
 using com.garrarel.mobs.module.availability.template;
 using com.garrarel.snowstorm.template;
 using FrimaEngine;
@@ -159,6 +161,36 @@ public class MiscTests : EngineTest
 
 	#endregion
 
+	#region Version upgrades
+
+	[Fact]
+	public void ASaveFromAnOlderVersionIsUpgradedWithItsReward()
+	{
+		ShopGame.MainScreenWithoutNews();
+		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(3, 1));
+		Application.Quit();
+		// The game was last run as version 1.1.2, without pending rewards.
+		using (BinaryWriter save = new BinaryWriter(File.Create(Path.Combine(FrimaEngine.ProfileManager.ProfileFolder, ApplicationConfig.ManagerId.AppVersionUpgradeManager + ".sav"))))
+		{
+			save.Write(0);
+			save.Write("1.1.2.0");
+			save.Write(0);
+		}
+		RestartGame();
+
+		ShopGame.RunUntilMainScreen();
+		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
+		GenericOkPopup popup = ShopGame.Shown<GenericOkPopup>();
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_APP_UPGRADE_DESC"), popup.m_MessageLabel.text);
+		ShopGame.Tap(popup, "OkButton");
+
+		// The gifts of the upgrades from 1.1.2 to 1.1.3 and from 1.1.3 to 1.2.
+		Assert.Equal(100, CurrencyManager.Instance.HardCurrency);
+		Assert.False(ApplicationVersionUpgradeManager.Instance.GetHasPendingReward());
+	}
+
+	#endregion
+
 	#region Cloud save
 
 	private static string CloudFile
@@ -217,6 +249,96 @@ public class MiscTests : EngineTest
 
 		ShopGame.RunUntil(() => File.Exists(CloudFile) && File.GetLastWriteTime(CloudFile) <= DateTime.Now);
 		Assert.True(new FileInfo(CloudFile).Length > 3);
+	}
+
+	#endregion
+
+	#region Rating
+
+	// The moment the first planet's boss is beaten: the spawn manager tells the game manager so.
+	private static void BeatTheBoss()
+	{
+		PlayerProgression boss = new PlayerProgression(LevelManager.FACES_PER_PLANET, 1, true);
+		GameManager.Instance.OnSpawnManagerDone(new FaceEnd { m_WaveType = WaveType.BossWave, m_BossWasKilled = true, m_PlayerProgression = boss }, boss);
+	}
+
+	private static T RunUntilPopup<T>() where T : MobsPopup
+	{
+		ShopGame.RunUntil(() => ShopGame.Shown<T>() != null);
+		PlayerLoop.RunFrames(2);
+		return ShopGame.Shown<T>();
+	}
+
+	[Fact]
+	public void AfterABossWinTheRatingPromptOpensTheStoreOnRateNowAndThanks()
+	{
+		ShopGame.Play();
+		PlayerProfile.Instance.ChangePlayerName("Bob", true);
+		BeatTheBoss();
+
+		PromptToRateChoicePopup choice = RunUntilPopup<PromptToRateChoicePopup>();
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PTR_PLAYER_NAME", "Bob"), choice.m_TitleLabel.text);
+		ShopGame.Tap(choice, "RateNowButton");
+
+		PromptToRateThanksPopup thanks = RunUntilPopup<PromptToRateThanksPopup>();
+		Assert.Equal(PromptToRateManager.Instance.m_StoreUrl, Application.OpenedUrls.Last());
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PTR_THANKS_RATE"), thanks.m_DescriptionLabel.text);
+		Assert.True(AnalyticsManager.Instance.HasEverRated);
+		ShopGame.Tap(thanks, "BackButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<PromptToRateThanksPopup>() == null);
+	}
+
+	[Fact]
+	public void ACommentFromTheRatingPromptIsThanked()
+	{
+		ShopGame.Play();
+		BeatTheBoss();
+
+		ShopGame.Tap(RunUntilPopup<PromptToRateChoicePopup>(), "SendFeedbackButton");
+		PromptToRateCommentPopup comment = RunUntilPopup<PromptToRateCommentPopup>();
+		comment.m_TextField.text = "More planets, please";
+		ShopGame.Tap(comment, "SubmitButton");
+
+		PromptToRateThanksPopup thanks = RunUntilPopup<PromptToRateThanksPopup>();
+		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PTR_THANKS_COMMENT"), thanks.m_DescriptionLabel.text);
+		Assert.False(AnalyticsManager.Instance.HasEverRated);
+		ShopGame.Tap(thanks, "BackButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<PromptToRateThanksPopup>() == null);
+	}
+
+	[Fact]
+	public void RemindMeLaterAsksAgainOnlyInAnotherSession()
+	{
+		ShopGame.Play();
+		BeatTheBoss();
+		ShopGame.Tap(RunUntilPopup<PromptToRateChoicePopup>(), "RemindMeButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<PromptToRateChoicePopup>() == null);
+
+		BeatTheBoss();
+		PlayerLoop.RunFrames(30);
+
+		Assert.Null(ShopGame.Shown<PromptToRateChoicePopup>());
+		Assert.Null(ShopGame.Shown<PromptToRateThanksPopup>());
+	}
+
+	#endregion
+
+	#region Cheats
+
+	[Fact]
+	public void ACheatOfTheCheatMenuChangesWhatItNames()
+	{
+		ShopGame.Play();
+		// The cheat menu, as a development build's scene holds it.
+		CheatManagerMobs cheats = new GameObject("CheatManager").AddComponent<CheatManagerMobs>();
+		Assert.Contains(cheats.Cheats, c => c.m_Attribute.m_Category == "GridManager" && c.m_Attribute.m_Name == "UseSmoother");
+
+		cheats.Run("GridManager", "UseSmoother", 4f);
+		Assert.Equal(4f, GridManager.Instance.m_NewSmoothPositionFactor);
+
+		// Without a value, the cheat's default: false, which the smoothing factor reads as zero.
+		cheats.Run("GridManager", "UseSmoother");
+		Assert.Equal(0f, GridManager.Instance.m_NewSmoothPositionFactor);
 	}
 
 	#endregion

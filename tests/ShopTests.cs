@@ -2,6 +2,7 @@
 // store stand-ins, then the first scene and the managers it launches.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using FrimaEngine;
@@ -11,7 +12,7 @@ using Xunit;
 /// <summary>The game as the program starts it.</summary>
 public static class ShopGame
 {
-	private static readonly System.Collections.Generic.List<string> s_Errors = new System.Collections.Generic.List<string>();
+	private static readonly List<string> s_Errors = new List<string>();
 
 	static ShopGame()
 	{
@@ -92,7 +93,7 @@ public static class ShopGame
 		RunUntil(() => GameManager.Instance.GetMobGameState() == GameManager.GameState.INGAME && SpawnManager.Instance.CanShowUpgradeScreen, 2000);
 	}
 
-	/// <summary>Plays, then opens the shop section of the upgrade screen.</summary>
+	/// <summary>Plays, then opens the upgrade screen (as its open button does) on its shop section.</summary>
 	public static UpgradeScreenShopSection OpenShop()
 	{
 		Play();
@@ -102,6 +103,25 @@ public static class ShopGame
 		Tap(upgrade, "ShopButtonButton");
 		PlayerLoop.RunFrames(5);
 		return upgrade.GetComponent<UpgradeScreenShopSection>();
+	}
+
+	/// <summary>The shop's crystal bundle of that name, the list dragged to the bundles.</summary>
+	public static UpgradeScreenShopContent Bundle(UpgradeScreenShopSection aShop, string aName)
+	{
+		aShop.m_Scroll.ScrollToFirst(10);
+		PlayerLoop.Frame();
+		return Entry<UpgradeScreenShopContent>(c => c.m_CurrencyLabel.text == aName);
+	}
+
+	/// <summary>Runs until the popup that tells how a purchase ended shows, closes it and returns its message.</summary>
+	public static string PurchaseEnd()
+	{
+		RunUntil(() => Shown<GenericOkPopup>() != null && Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
+		GenericOkPopup popup = Shown<GenericOkPopup>();
+		string message = popup.m_MessageLabel.text;
+		Tap(popup, "OkButton");
+		RunUntil(() => Shown<GenericOkPopup>() == null);
+		return message;
 	}
 
 	/// <summary>The shown entries of that type.</summary>
@@ -154,7 +174,7 @@ public class ShopTests : EngineTest
 
 		// The crystal bundles come last: the list is dragged to them.
 		string[] names = { "Handful of crystals", "Bag of crystals", "Chest of crystals", "Cart of crystals", "Mountain of crystals" };
-		List<UpgradeScreenShopContent> bundles = names.Select(n => Bundle(shop, n)).ToList();
+		List<UpgradeScreenShopContent> bundles = names.Select(n => ShopGame.Bundle(shop, n)).ToList();
 		Assert.Equal(new[] { "$1.99", "$9.99", "$19.99", "$39.99", "$99.99" }, bundles.Select(b => b.m_ButtonLabel.text));
 		Assert.Equal(new[] { null, "Most popular", null, "+20%", "Best value" }, bundles.Select(b => b.m_PromoTag.enabled ? b.m_PromoTagLabel.text : null));
 		Assert.Contains("[b]3000[/b]", bundles[3].m_Description.text);
@@ -187,38 +207,19 @@ public class ShopTests : EngineTest
 		Assert.Null(ShopGame.Shown<NotEnoughHCPopup>());
 	}
 
-	// The shop's crystal bundle of that name, the list dragged to the bundles.
-	private static UpgradeScreenShopContent Bundle(UpgradeScreenShopSection aShop, string aName)
-	{
-		aShop.m_Scroll.ScrollToFirst(10);
-		PlayerLoop.Frame();
-		return ShopGame.Entry<UpgradeScreenShopContent>(c => c.m_CurrencyLabel.text == aName);
-	}
-
-	// Runs until the popup that tells how a purchase ended shows; returns its message.
-	private static string PurchaseEnd()
-	{
-		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
-		GenericOkPopup popup = ShopGame.Shown<GenericOkPopup>();
-		string message = popup.m_MessageLabel.text;
-		ShopGame.Tap(popup, "OkButton");
-		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() == null);
-		return message;
-	}
-
 	[Fact]
 	public void ARealMoneyPurchaseIsRefusedUnpaidAndGivesItsCrystalsOncePaidAndValidatedByTheServer()
 	{
-		UpgradeScreenShopContent bag = Bundle(ShopGame.OpenShop(), "Bag of crystals");
+		UpgradeScreenShopContent bag = ShopGame.Bundle(ShopGame.OpenShop(), "Bag of crystals");
 
 		ShopGame.Tap(bag, bag.m_Button.name);
-		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), PurchaseEnd());
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), ShopGame.PurchaseEnd());
 		Assert.Equal(0, CurrencyManager.Instance.HardCurrency);
 		Assert.Equal(0f, AnalyticsManager.Instance.AmountSpent);
 
 		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_2");
 		ShopGame.Tap(bag, bag.m_Button.name);
-		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_SUCCESS"), PurchaseEnd());
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_SUCCESS"), ShopGame.PurchaseEnd());
 		Assert.Equal(550, CurrencyManager.Instance.HardCurrency);
 		Assert.Equal(9.99f, AnalyticsManager.Instance.AmountSpent, 3);
 		Assert.True(IAPManager.Instance.HasMadeTransaction);
@@ -227,13 +228,13 @@ public class ShopTests : EngineTest
 	[Fact]
 	public void APaidPurchaseThatTheServerCannotValidateGivesNothing()
 	{
-		UpgradeScreenShopContent bag = Bundle(ShopGame.OpenShop(), "Bag of crystals");
+		UpgradeScreenShopContent bag = ShopGame.Bundle(ShopGame.OpenShop(), "Bag of crystals");
 		m_Server.Dispose();
 
 		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_2");
 		ShopGame.Tap(bag, bag.m_Button.name);
 
-		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), PurchaseEnd());
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), ShopGame.PurchaseEnd());
 		Assert.Equal(0, CurrencyManager.Instance.HardCurrency);
 	}
 
@@ -249,9 +250,262 @@ public class ShopTests : EngineTest
 
 		Assert.Equal(1d, CurrencyRateManager.CurrencyRate);
 		Assert.Equal("USD", IAPManager.Instance.GetPriceCurrencyCode());
-		Assert.Equal(9.99, double.Parse(IAPManager.Instance.GetPriceInUSD("com.frima.mobs.hc_bundle_2"), System.Globalization.CultureInfo.InvariantCulture));
+		Assert.Equal(9.99, double.Parse(IAPManager.Instance.GetPriceInUSD("com.frima.mobs.hc_bundle_2")));
 		Assert.Equal("-", IAPManager.Instance.GetPriceInUSD("com.frima.mobs.unknown"));
 	}
 
 	#endregion
+}
+
+// Interstitial ads between faces, played as GameplayScene plays (the store set up as the start does).
+public class InterstitialTests : EngineTest
+{
+	private readonly GameplayScene m_Scene;
+
+	public InterstitialTests()
+	{
+		StoreStart.Start();
+		m_Scene = new GameplayScene();
+	}
+
+	public override void Dispose()
+	{
+		m_Scene.Dispose();
+		base.Dispose();
+	}
+
+	// Plays the face until its objective screen, then goes on to the next face.
+	private void PlayFaceAndGoOn()
+	{
+		m_Scene.TapMobsUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null);
+		UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>().OnNextClic();
+	}
+
+	[Fact]
+	public void AnInterstitialShowsBetweenFacesForAPlayerWhoNeverPaid()
+	{
+		// A player who has been beyond the twelfth face.
+		AnalyticsManager.Instance.MaxFaceLevel = 13;
+		m_Scene.Play();
+		PlayFaceAndGoOn();
+
+		ShopGame.RunUntil(() => AnalyticsManager.Instance.InterstialAdsSeen == 1, 1200);
+		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
+		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_AFTER_ADD_MESSAGE"), ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text);
+		m_Scene.UntilMobsWalk();
+	}
+
+	[Fact]
+	public void APlayerWhoPaidSeesNoInterstitial()
+	{
+		AnalyticsManager.Instance.MaxFaceLevel = 13;
+		m_Scene.Play();
+		UpgradeScreen upgrade = GameManager.Instance.m_UpgradeScreen;
+		upgrade.OnOpenButton();
+		ShopGame.Tap(upgrade, "ShopButtonButton");
+		PlayerLoop.RunFrames(5);
+		UpgradeScreenShopContent handful = ShopGame.Bundle(upgrade.GetComponent<UpgradeScreenShopSection>(), "Handful of crystals");
+		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_1");
+		ShopGame.Tap(handful, handful.m_Button.name);
+		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_SUCCESS"), ShopGame.PurchaseEnd());
+		upgrade.ClosePanel();
+
+		PlayFaceAndGoOn();
+		m_Scene.UntilMobsWalk();
+
+		Assert.Equal(2, LevelManager.Instance.FaceLevel);
+		Assert.Equal(0, AnalyticsManager.Instance.InterstialAdsSeen);
+	}
+}
+
+// The fairy, played as GameplayScene plays: a player who has been beyond the sixth face plays from
+// the third face, whose waves and the next two faces' (the Crossing, whose mobs are many enough for
+// the fairy) the player's save already planned.
+public class FairyTests : EngineTest
+{
+	private readonly GameplayScene m_Scene;
+	private BaseFairyBonus m_Given;
+	private bool m_GivenAfterAd;
+
+	public FairyTests()
+	{
+		Directory.CreateDirectory(FrimaEngine.ProfileManager.ProfileFolder);
+		using (BinaryWriter save = new BinaryWriter(File.Create(Path.Combine(FrimaEngine.ProfileManager.ProfileFolder, ApplicationConfig.ManagerId.WaveSelectionManager + ".sav"))))
+		{
+			// The save's version; the waves of the first five faces, the third to the fifth planned; no boss waves.
+			save.Write(0);
+			save.Write(5);
+			save.Write(0);
+			save.Write(0);
+			for (int face = 3; face <= 5; ++face)
+			{
+				save.Write(5);
+				for (int i = 0; i < 5; ++i)
+				{
+					save.Write(Animator.StringToHash("Crossing") % int.MaxValue);
+				}
+			}
+			save.Write(0);
+		}
+		StoreStart.Start();
+		m_Scene = new GameplayScene();
+		PlayerProfile.Instance.ChangePlayerName("Bob", true);
+		AnalyticsManager.Instance.MaxFaceLevel = 7;
+	}
+
+	public override void Dispose()
+	{
+		m_Scene.Dispose();
+		base.Dispose();
+	}
+
+	// Plays the third face until the fairy flies in.
+	private FairyHud UntilFairy()
+	{
+		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(3, 1));
+		WorldManager.Instance.StartRotateFromHereToFace(3);
+		GameManager.Instance.UnPauseAll();
+		GameManager.Instance.OnClickPlay();
+		m_Scene.UntilMobsWalk();
+		FairyManager.Instance.OnDisplayFairyText += (aBonus, aIsAds) =>
+		{
+			m_Given = aBonus;
+			m_GivenAfterAd = aIsAds;
+		};
+		return NextFairy();
+	}
+
+	// Runs until the fairy flies in and the animation of its coming makes it touchable.
+	private FairyHud NextFairy()
+	{
+		ShopGame.RunUntil(() =>
+		{
+			m_Scene.ClosePopups();
+			return FairyManager.Instance.IsNextFairyAvailable;
+		}, 3600);
+		FairyHud hud = GameManager.Instance.m_GameUI.m_FairyHud;
+		hud.m_FairyContainer.GetComponentInChildren<AnimationEventReceiver>().OnAnimationEvent("activateTrigger");
+		return hud;
+	}
+
+	// What the player has that a fairy bonus can change.
+	private struct Belongings
+	{
+		public MobUnit m_Juice;
+		public int m_HardCurrency;
+
+		public static Belongings Now
+		{
+			get { return new Belongings { m_Juice = CurrencyManager.Instance.JuiceQuantity, m_HardCurrency = CurrencyManager.Instance.HardCurrency }; }
+		}
+	}
+
+	// The bonus gave what its asset says, doubled after an ad.
+	private static void AssertGiven(BaseFairyBonus aBonus, bool aAfterAd, Belongings aBefore)
+	{
+		float times = aAfterAd ? aBonus.m_AdsMultiplier : 1f;
+		if (aBonus is JuiceFairyBonus)
+		{
+			Assert.Equal((aBefore.m_Juice + ((JuiceFairyBonus)aBonus).m_Reward * times).ToString(), CurrencyManager.Instance.JuiceQuantity.ToString());
+		}
+		else if (aBonus is HardCurrencyFairyBonus)
+		{
+			Assert.Equal(aBefore.m_HardCurrency + Mathf.RoundToInt(((HardCurrencyFairyBonus)aBonus).m_Amount * times), CurrencyManager.Instance.HardCurrency);
+		}
+		else if (aBonus is ResetCDFairyBonus)
+		{
+			Assert.False(PowerUpsManager.Instance.GetPowerUp(((ResetCDFairyBonus)aBonus).m_PowerUpType).IsCooldown);
+		}
+		else
+		{
+			Assert.Fail("The fairy gave " + aBonus);
+		}
+	}
+
+	[Fact]
+	public void OfflineAFairyFliesInAndATapGivesItsBonusAtOnce()
+	{
+		m_Scene.Dispose();
+		ShopGame.RunUntil(() => !ServerManager.Instance.InternetAvailable);
+		FairyHud hud = UntilFairy();
+		Belongings before = Belongings.Now;
+
+		ShopGame.Tap(hud, "TriggerButton");
+
+		Assert.NotNull(m_Given);
+		Assert.False(m_GivenAfterAd);
+		AssertGiven(m_Given, false, before);
+		Assert.Equal(m_Given.GetBonusLabel(false), hud.m_InstantFeedbackLabel.text);
+		Assert.False(FairyManager.Instance.IsNextFairyAvailable);
+	}
+
+	[Fact]
+	public void AVideoFairyGivesItsBonusDoubledAfterTheAd()
+	{
+		FairyHud hud = UntilFairy();
+		Belongings before = Belongings.Now;
+		// The dice that the fairy rolls for its bonus and for a video: this roll asks for a video.
+		UnityEngine.Random.InitState(1);
+		ShopGame.Tap(hud, "TriggerButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<FairyVideoCurrency>() != null || ShopGame.Shown<FairyVideoPowerup>() != null);
+		PlayerLoop.RunFrames(5);
+		Assert.Null(m_Given);
+		MobsPopup proposal = (MobsPopup)ShopGame.Shown<FairyVideoCurrency>() ?? ShopGame.Shown<FairyVideoPowerup>();
+		ShopGame.Tap(proposal, "YesButton");
+
+		// The ad plays to its end, then the reward popup shows.
+		ShopGame.RunUntil(() => ShopGame.Shown<FairyRewardCurrencyPopup>() != null || ShopGame.Shown<FairyRewardPowerupPopup>() != null);
+		Assert.Null(m_Given);
+		PlayerLoop.RunFrames(5);
+		MobsPopup reward = (MobsPopup)ShopGame.Shown<FairyRewardCurrencyPopup>() ?? ShopGame.Shown<FairyRewardPowerupPopup>();
+		ShopGame.Tap(reward, "YesButton");
+
+		Assert.True(m_GivenAfterAd);
+		AssertGiven(m_Given, true, before);
+	}
+
+	[Fact]
+	public void APromotionFairyShowsThePromotionAndOpensTheShop()
+	{
+		FairyHud hud = UntilFairy();
+		// A player who met the fairy before; this roll of the fairy's dice brings the promotion.
+		FTUEManager.Instance.m_FairyFTUE.Complete();
+		UnityEngine.Random.InitState(2);
+		ShopGame.Tap(hud, "TriggerButton");
+
+		NewsPopup promotion = ShopGame.RunUntilNewsPopup();
+		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_FUGLY_PROMO_TITLE"), promotion.m_TitleLabel.text);
+		Assert.Equal(FairyManager.Instance.FuglyPromoMessage, promotion.m_DescriptionLabel.text);
+		ShopGame.Tap(promotion, "GoButton");
+
+		UpgradeScreen upgrade = GameManager.Instance.m_UpgradeScreen;
+		Assert.True(upgrade.IsPanelOpen);
+		Assert.Equal(UpgradeScreen.UpgradeSection.Shop, upgrade.CurrentUpgradeSectionEnum);
+		Assert.Null(m_Given);
+		Assert.False(FairyManager.Instance.IsNextFairyAvailable);
+	}
+
+	[Fact]
+	public void EachFairyBonusGivesWhatItNames()
+	{
+		m_Scene.Play();
+		BaseFairyBonus[] bonuses = Resources.LoadAll<BaseFairyBonus>("Configs/Fairies");
+		Belongings before = Belongings.Now;
+
+		bonuses.OfType<JuiceFairyBonus>().Single().ActivateBonus(true);
+		bonuses.OfType<HardCurrencyFairyBonus>().Single().ActivateBonus(false);
+		Assert.Equal((before.m_Juice + new MobUnit(1000)).ToString(), CurrencyManager.Instance.JuiceQuantity.ToString());
+		Assert.Equal(before.m_HardCurrency + 5, CurrencyManager.Instance.HardCurrency);
+
+		BasePowerUp finger = PowerUpsManager.Instance.GetPowerUp(EPowerUp.FINGER);
+		bonuses.OfType<PowerUpFairyBonus>().Single(b => b.m_PowerUpType == EPowerUp.FINGER).ActivateBonus(true);
+		Assert.True(finger.IsActive && finger.IsFairyPowerUp && !finger.IsCooldown);
+		Assert.Equal(20f, finger.Duration);
+
+		BasePowerUp monster = PowerUpsManager.Instance.GetPowerUp(EPowerUp.MONSTER);
+		monster.Activate();
+		Assert.True(monster.IsCooldown);
+		bonuses.OfType<ResetCDFairyBonus>().Single(b => b.m_PowerUpType == EPowerUp.MONSTER).ActivateBonus(false);
+		Assert.False(monster.IsCooldown);
+	}
 }
