@@ -144,6 +144,16 @@ public class FtueTests : EngineTest
 		PlayerLoop.RunFrames(10);
 		Assert.Equal("Open the upgrades and buy it.", Shown<BubbleTextScreen>().m_Text.text);
 		Assert.NotNull(ShownFinger());
+		// The finger points at the quick upgrade of the finger: the player opens it and buys
+		GameUI gameUI = MonoSingleton<GameManager>.Instance.m_GameUI;
+		int fingerLevel = MonoSingleton<UpgradeManager>.Instance.GetObjectLevel(ECurveId.FINGER);
+		m_Game.TapButton(gameUI, "QuickUpgrade/FingerWidget/ShowButton");
+		m_Game.TapButton(gameUI, "QuickUpgrade/FingerWidget/Panel/UpgradeButton");
+		Assert.Equal(fingerLevel + 1, MonoSingleton<UpgradeManager>.Instance.GetObjectLevel(ECurveId.FINGER));
+		Assert.True(ftue.m_Planet1Face2Wave2FTUE.IsComplete);
+		PlayerLoop.RunFrames(5);
+		Assert.Null(ShownFinger());
+		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
 
 		// Face 3: the step ends as its wave starts
 		m_Game.Restart();
