@@ -227,4 +227,57 @@ public class FtueTests : EngineTest
 		Assert.Null(ShownFinger());
 		Assert.True(MonoSingleton<InterractiveObjectManager>.Instance.GetActiveBossMonster().GetNormalizedHP() <= 0.75f);
 	}
+
+	// The player reads the still frame that shows a new monster, page after page
+	private void ReadStillframe()
+	{
+		m_Game.RunUntil(() => Shown<BubbleTextImageScreen>() != null);
+		while (Shown<BubbleTextImageScreen>() != null)
+		{
+			PlayerLoop.RunFrames(10);
+			m_Game.TapButton(Shown<BubbleTextImageScreen>(), "Button");
+		}
+	}
+
+	// The player (named on face 2) has the progression saved at the face, then the game opens
+	// there and plays
+	private void PlayFromSave(PlayerProgression aProgression)
+	{
+		m_Game.UntilMainScreen();
+		MonoSingleton<PlayerProfile>.Instance.ChangePlayerName("Bob", true);
+		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(aProgression);
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		MonoSingleton<GameManager>.Instance.OnClickPlay();
+	}
+
+	[Fact]
+	public void TheFingerPowerupStepStartsOnceItsFaceIsReachedThenOpensThePowerupsAndEnds()
+	{
+		// The stars of planet 1's last face open face 7, where the finger power-up unlocks
+		m_Game.UntilMainScreen();
+		MonoSingleton<StarManager>.Instance.SetStars(new PlayerProgression(6, 1), 1);
+		PlayFromSave(new PlayerProgression(5, 1));
+		FTUEIntroFingerPowerup step = MonoSingleton<FTUEManager>.Instance.m_IntroFingerPowerupFTUE;
+		// The face's new monster is shown first: the player reads its pages
+		ReadStillframe();
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("A new power-up is ready!", bubble.m_Text.text);
+		Assert.NotNull(ShownFinger());
+		Assert.False(step.IsComplete);
+		m_Game.TapButton(bubble, "Button");
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Tap it to make your finger stronger for a while.", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => step.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+		// The upgrade screen opens on the power-ups, a finger on the finger power-up's unlock,
+		// which the juice given pays for
+		UpgradeScreen screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
+		m_Game.RunUntil(() => screen.IsPanelOpen && screen.CurrentScrollList.Children.Any(aChild => aChild.m_Model is UpgradeScreenPowerupContent entry && entry.m_Title.text == "Finger Frenzy"));
+		Assert.Equal(UpgradeScreen.UpgradeSection.PowerUps, screen.CurrentUpgradeSectionEnum);
+		Assert.NotNull(ShownFinger());
+		Assert.True(MonoSingleton<UpgradeManager>.Instance.CanUnlockUpgrade(ECurveId.FINGER_POWERUP));
+	}
 }
