@@ -251,33 +251,55 @@ public class FtueTests : EngineTest
 		MonoSingleton<GameManager>.Instance.OnClickPlay();
 	}
 
-	[Fact]
-	public void TheFingerPowerupStepStartsOnceItsFaceIsReachedThenOpensThePowerupsAndEnds()
+	// A power-up's step at the wave's start: its bubble's pages (a finger on the power-up in the
+	// HUD), then the upgrade screen opens on the power-ups, a finger on the power-up's unlock,
+	// which the juice given pays for
+	private void ReadPowerupStep(FTUEShopTuto aStep, ECurveId aPowerup, string aTitle, params string[] aPages)
 	{
-		// The stars of planet 1's last face open face 7, where the finger power-up unlocks
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.NotNull(ShownFinger());
+		foreach (string page in aPages)
+		{
+			PlayerLoop.RunFrames(10);
+			Assert.Equal(page, bubble.m_Text.text);
+			Assert.False(aStep.IsComplete);
+			m_Game.TapButton(bubble, "Button");
+		}
+		m_Game.RunUntil(() => aStep.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+		UpgradeScreen screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
+		m_Game.RunUntil(() => screen.IsPanelOpen && screen.CurrentScrollList.Children.Any(aChild => aChild.m_Model is UpgradeScreenPowerupContent entry && entry.m_Title.text == aTitle));
+		Assert.Equal(UpgradeScreen.UpgradeSection.PowerUps, screen.CurrentUpgradeSectionEnum);
+		Assert.NotNull(ShownFinger());
+		Assert.True(MonoSingleton<UpgradeManager>.Instance.CanUnlockUpgrade(aPowerup));
+	}
+
+	[Fact]
+	public void ThePowerupStepsStartAtTheWaveOnceTheirFaceIsOpenThenOpenThePowerupsAndEnd()
+	{
+		FTUEManager ftue;
+
+		// The stars of planet 1's last face open face 7, where the finger power-up unlocks; the
+		// face's new monster is shown first
 		m_Game.UntilMainScreen();
 		MonoSingleton<StarManager>.Instance.SetStars(new PlayerProgression(6, 1), 1);
 		PlayFromSave(new PlayerProgression(5, 1));
-		FTUEIntroFingerPowerup step = MonoSingleton<FTUEManager>.Instance.m_IntroFingerPowerupFTUE;
-		// The face's new monster is shown first: the player reads its pages
 		ReadStillframe();
-		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
-		PlayerLoop.RunFrames(10);
-		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
-		Assert.Equal("A new power-up is ready!", bubble.m_Text.text);
-		Assert.NotNull(ShownFinger());
-		Assert.False(step.IsComplete);
-		m_Game.TapButton(bubble, "Button");
-		PlayerLoop.RunFrames(10);
-		Assert.Equal("Tap it to make your finger stronger for a while.", bubble.m_Text.text);
-		m_Game.TapButton(bubble, "Button");
-		m_Game.RunUntil(() => step.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
-		// The upgrade screen opens on the power-ups, a finger on the finger power-up's unlock,
-		// which the juice given pays for
-		UpgradeScreen screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
-		m_Game.RunUntil(() => screen.IsPanelOpen && screen.CurrentScrollList.Children.Any(aChild => aChild.m_Model is UpgradeScreenPowerupContent entry && entry.m_Title.text == "Finger Frenzy"));
-		Assert.Equal(UpgradeScreen.UpgradeSection.PowerUps, screen.CurrentUpgradeSectionEnum);
-		Assert.NotNull(ShownFinger());
-		Assert.True(MonoSingleton<UpgradeManager>.Instance.CanUnlockUpgrade(ECurveId.FINGER_POWERUP));
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		ReadPowerupStep(ftue.m_IntroFingerPowerupFTUE, ECurveId.FINGER_POWERUP, "Finger Frenzy", "A new power-up is ready!", "Tap it to make your finger stronger for a while.");
+		Assert.False(ftue.m_IntroMonsterPowerupFTUE.IsComplete);
+
+		// Face 13 opens the monster power-up
+		MonoSingleton<StarManager>.Instance.SetStars(new PlayerProgression(12), 1);
+		PlayFromSave(new PlayerProgression(5, 1));
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		ReadPowerupStep(ftue.m_IntroMonsterPowerupFTUE, ECurveId.MONSTER_POWERUP, "Monster Rage", "Monster Rage is ready: your monsters hit harder for a while!");
+		Assert.False(ftue.m_IntroArmageddonPowerupFTUE.IsComplete);
+
+		// Face 19 opens Armageddon
+		MonoSingleton<StarManager>.Instance.SetStars(new PlayerProgression(18), 1);
+		PlayFromSave(new PlayerProgression(5, 1));
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		ReadPowerupStep(ftue.m_IntroArmageddonPowerupFTUE, ECurveId.ARMAGEDDON_POWERUP, "Armageddon", "Armageddon is ready: meteors for every mob!");
 	}
 }
