@@ -59,6 +59,17 @@ public class BootTests : EngineTest
 		return screen != null && screen.gameObject.activeInHierarchy ? screen : null;
 	}
 
+	// Closes with the back key, as a player does, the popups that the main screen shows once they are up.
+	private static void CloseThePopupsWithTheBackKey()
+	{
+		for (int i = 0; i < 10 && PlayerLoop.RunUntil(() => PopupManagerMobs.Instance.CurrentPopupCount > 0, 30); ++i)
+		{
+			PlayerLoop.RunFrames(15);
+			UITests.PressBack();
+		}
+		Assert.Equal(0, PopupManagerMobs.Instance.CurrentPopupCount);
+	}
+
 	// Quits as the host does (the game saves), then starts anew with the same run folder.
 	private static void QuitAndRestart()
 	{
@@ -122,6 +133,33 @@ public class BootTests : EngineTest
 
 		Assert.True(music.volume > 0f);
 		Assert.True(sound.volume > 0f);
+	}
+
+	[Fact]
+	public void TheLanguageChosenOnTheLanguageScreenShowsItsStrings()
+	{
+		StartToMainScreen();
+		CloseThePopupsWithTheBackKey();
+		ShopGame.Tap(MainScreen(), "OptionButton");
+		OptionScreen options = ScreenManagerMobs.Instance.GetOptionScreen();
+		Assert.True(options.gameObject.activeInHierarchy);
+		ShopGame.Tap(options, "LanguageButton");
+		LanguageScreen languages = Object.FindObjectOfType<LanguageScreen>();
+		Assert.NotNull(languages);
+		Assert.False(options.gameObject.activeInHierarchy);
+
+		// The player looks at the flags, then presses the French one.
+		PlayerLoop.RunFrames(5);
+		string french = LocData.CodesAndIcon[LocData.LANG_FR];
+		UIButtonMob flag = languages.m_AllFlags.First(f => f.m_Icon.spriteName == french).m_Btn;
+		ShopGame.Tap(languages, flag.name);
+
+		Assert.Equal(LocData.LANG_FR, PlayerProfile.Instance.Lang);
+		Assert.Equal("On réveille les mobs", LocManager.Instance.GetString(LocData.SECTION_HOME, "HOME_LOADING_MESSAGE_1"));
+		Assert.False(flag.isEnabled);
+		ShopGame.Tap(languages, "BackButton");
+		Assert.True(options.gameObject.activeInHierarchy);
+		Assert.Equal(french, options.m_LangFlag.spriteName);
 	}
 
 	#endregion

@@ -87,7 +87,7 @@ public class UITests : EngineTest
 		PlayerLoop.Frame();
 	}
 
-	private static void PressBack()
+	internal static void PressBack()
 	{
 		Input.SetKey(KeyCode.Escape, true);
 		PlayerLoop.Frame();

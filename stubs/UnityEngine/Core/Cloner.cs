@@ -192,8 +192,17 @@ namespace UnityEngine
 				return aMap.TryGetValue(unityObject, out mapped) ? mapped : aValue;
 			}
 			Type type = aValue.GetType();
-			if (type.IsValueType || type == typeof(string) || aDepth > MAX_DEPTH)
+			if (type.IsPrimitive || type.IsEnum || type == typeof(string) || aDepth > MAX_DEPTH)
 			{
+				return aValue;
+			}
+			if (type.IsValueType)
+			{
+				// A script's serializable struct: its references are remapped like a class's (aValue is a box of its own).
+				if (type.IsSerializable && !IsEngineType(type))
+				{
+					CopyFields(aValue, aValue, aMap, aDepth + 1);
+				}
 				return aValue;
 			}
 			if (aValue is Array array)
