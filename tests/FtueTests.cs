@@ -302,4 +302,43 @@ public class FtueTests : EngineTest
 		ftue = MonoSingleton<FTUEManager>.Instance;
 		ReadPowerupStep(ftue.m_IntroArmageddonPowerupFTUE, ECurveId.ARMAGEDDON_POWERUP, "Armageddon", "Armageddon is ready: meteors for every mob!");
 	}
+
+	[Fact]
+	public void TheDailyQuestsStepStartsWhenADailyIsFulfilledShowsTheQuestsAndEndsAfterItsPages()
+	{
+		PlayFromSave(new PlayerProgression(5, 1));
+		m_Game.UntilMobsRun();
+		FTUEDailyQuests step = MonoSingleton<FTUEManager>.Instance.m_DailyQuestFTUE;
+		Assert.False(step.IsComplete);
+
+		// The player levels the finger up three times: the daily quest of level ups is fulfilled
+		QuestManager quests = MonoSingleton<QuestManager>.Instance;
+		Quest levelUps = quests.m_ActiveDaily.First(aQuest => aQuest.m_QuestType == EQuestType.LEVEL_UP);
+		MonoSingleton<CurrencyManager>.Instance.AddJuice(new MobUnit(1, 3), CurrencyManager.JuiceSource.CHEAT);
+		while (!levelUps.ReachedObjective())
+		{
+			MonoSingleton<UpgradeManager>.Instance.UpgradeObject(ECurveId.FINGER);
+		}
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Bob, daily quests are open!", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+
+		// The upgrade screen opens on the quests while the bubble tells more
+		UpgradeScreen screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
+		m_Game.RunUntil(() => screen.IsPanelOpen && Shown<BubbleTextScreen>() != null);
+		Assert.Equal(UpgradeScreen.UpgradeSection.Quest, screen.CurrentUpgradeSectionEnum);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Finish them for crystals and juice.", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("New quests come every day.", bubble.m_Text.text);
+		Assert.False(step.IsComplete);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => step.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+	}
 }
