@@ -341,4 +341,72 @@ public class FtueTests : EngineTest
 		m_Game.TapButton(bubble, "Button");
 		m_Game.RunUntil(() => step.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
 	}
+
+	[Fact]
+	public void ThePrestigeStepsTellOfThePrestigeThenTheKingTeachesTheChoiceOfThePlanet()
+	{
+		// The stars that the prestige asks for: the step starts with the next face
+		m_Game.UntilMainScreen();
+		MonoSingleton<StarManager>.Instance.GiveStars(MonoSingleton<PrestigeManager>.Instance.PrestigeStarRequirement);
+		PlayFromSave(new PlayerProgression(5, 1));
+		FTUEManager ftue = MonoSingleton<FTUEManager>.Instance;
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Prestige is open: start over stronger!", bubble.m_Text.text);
+		Assert.True(ftue.HasActiveFtue);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => !ftue.HasActiveFtue);
+		Assert.True(ftue.m_IntroPrestige.IsComplete);
+
+		// The upgrade screen opens on the artefacts, where the prestige's entry is
+		UpgradeScreen screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
+		UpgradeScreenPrestigeContent prestige = null;
+		m_Game.RunUntil(() => screen.IsPanelOpen && (prestige = screen.CurrentScrollList.Children.Select(aChild => aChild.m_Model as UpgradeScreenPrestigeContent).FirstOrDefault(aEntry => aEntry != null)) != null);
+		Assert.Equal(UpgradeScreen.UpgradeSection.Buff, screen.CurrentUpgradeSectionEnum);
+
+		// The player prestiges (the entry's click, as the upgrade tests run it) and confirms
+		Assert.False(ftue.m_PrestigeChoiceFTUE.IsComplete);
+		EventDelegate.Execute(prestige.m_Button.onClick);
+		m_Game.RunUntil(() => Shown<PrestigeConfirmPopup>() != null);
+		PlayerLoop.RunFrames(10);
+		m_Game.TapButton(Shown<PrestigeConfirmPopup>(), "YesButton");
+
+		// The choice screen's title is in: the king greets the player, then teaches the planet
+		// and the juice as their animations come in
+		PrestigeChoiceScreen choice = null;
+		m_Game.RunUntil(() => (choice = Shown<PrestigeChoiceScreen>()) != null);
+		PlayerLoop.RunFrames(10);
+		choice.m_TitleAnimListener.OnAnimationEvent("Title_In_Over");
+		ReadKingBubble("Welcome, Bob!");
+		choice.m_PlanetAnimListener.OnAnimationEvent("In_Over");
+		choice.m_PlanetAnimListener.OnAnimationEvent("Active_In_Over");
+		ReadKingBubble("I am the King of this planet, " + MonoSingleton<PrestigeManager>.Instance.GetPlanetCostInStar(1) + ".", "The mobs are everywhere!");
+		choice.m_PlanetAnimListener.OnAnimationEvent("Active_Out_Over");
+		choice.m_JuiceAnimListener.OnAnimationEvent("In_Over");
+		choice.m_JuiceAnimListener.OnAnimationEvent("Active_In_Over");
+		Assert.False(ftue.m_PrestigeChoiceFTUE.IsComplete);
+		ReadKingBubble("Tap them to squeeze their juice.", "Save my planet!");
+		Assert.True(ftue.m_PrestigeChoiceFTUE.IsComplete);
+	}
+
+	// The king's bubble shows its pages one after the other, the player taps through them (the
+	// bubble's button covers the screen: the tap lands above the middle, off the choice screen's
+	// slider and the game UI's buttons)
+	private void ReadKingBubble(params string[] aPages)
+	{
+		m_Game.RunUntil(() => Shown<BubbleKingTextScreen>() != null);
+		BubbleKingTextScreen bubble = Shown<BubbleKingTextScreen>();
+		foreach (string page in aPages)
+		{
+			PlayerLoop.RunFrames(10);
+			Assert.Equal(page, bubble.m_Text.text);
+			Input.SetMousePosition(new Vector3(450, 1360, 0));
+			Input.SetMouseButton(0, true);
+			PlayerLoop.RunFrames(2);
+			Input.SetMouseButton(0, false);
+			PlayerLoop.RunFrames(2);
+		}
+		m_Game.RunUntil(() => Shown<BubbleKingTextScreen>() == null);
+	}
 }
