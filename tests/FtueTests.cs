@@ -343,19 +343,19 @@ public class FtueTests : EngineTest
 	}
 
 	[Fact]
-	public void ThePrestigeStepsTellOfThePrestigeThenTheKingTeachesTheChoiceOfThePlanet()
+	public void ThePrestigeStepsTellOfThePrestigeTeachTheChoiceOfThePlanetThenTheArtifactsFollow()
 	{
-		// The stars that the prestige asks for: the step starts with the next face
+		// Three times the stars that the prestige asks for: the step starts with the next face
 		m_Game.UntilMainScreen();
-		MonoSingleton<StarManager>.Instance.GiveStars(MonoSingleton<PrestigeManager>.Instance.PrestigeStarRequirement);
+		MonoSingleton<StarManager>.Instance.GiveStars(3 * MonoSingleton<PrestigeManager>.Instance.PrestigeStarRequirement);
 		PlayFromSave(new PlayerProgression(5, 1));
 		FTUEManager ftue = MonoSingleton<FTUEManager>.Instance;
 		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
 		PlayerLoop.RunFrames(10);
-		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
-		Assert.Equal("Prestige is open: start over stronger!", bubble.m_Text.text);
+		BubbleTextScreen prestigeBubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Prestige is open: start over stronger!", prestigeBubble.m_Text.text);
 		Assert.True(ftue.HasActiveFtue);
-		m_Game.TapButton(bubble, "Button");
+		m_Game.TapButton(prestigeBubble, "Button");
 		m_Game.RunUntil(() => !ftue.HasActiveFtue);
 		Assert.True(ftue.m_IntroPrestige.IsComplete);
 
@@ -388,6 +388,33 @@ public class FtueTests : EngineTest
 		Assert.False(ftue.m_PrestigeChoiceFTUE.IsComplete);
 		ReadKingBubble("Tap them to squeeze their juice.", "Save my planet!");
 		Assert.True(ftue.m_PrestigeChoiceFTUE.IsComplete);
+
+		// The player keeps the stars for relics and prestiges, then plays again: as the waves
+		// start the artifacts step shows the artefacts between its pages and ends
+		choice.m_Slider.SetIndex(0, false);
+		choice.OnBuyBtnClicked();
+		m_Game.RunUntil(() => !MonoSingleton<PrestigeManager>.Instance.isDoingPrestige, 30);
+		Assert.True(MonoSingleton<CurrencyManager>.Instance.PrestigePoint >= MonoSingleton<BuffManager>.Instance.GetUnlockBuffPrice());
+		PlayFromSave(new PlayerProgression(1, 1));
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Open the upgrades to see your artifacts.", bubble.m_Text.text);
+		Assert.True(ftue.HasActiveFtue);
+		m_Game.TapButton(bubble, "Button");
+		screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
+		m_Game.RunUntil(() => screen.IsPanelOpen && Shown<BubbleTextScreen>() != null);
+		Assert.Equal(UpgradeScreen.UpgradeSection.Buff, screen.CurrentUpgradeSectionEnum);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Artifacts make you stronger for good, even after a prestige.", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Spend your prestige points on artifacts.", bubble.m_Text.text);
+		Assert.True(ftue.HasActiveFtue);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => !ftue.HasActiveFtue);
 	}
 
 	// The king's bubble shows its pages one after the other, the player taps through them (the
