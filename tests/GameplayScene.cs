@@ -13,6 +13,7 @@ public sealed class GameplayScene : IDisposable
 
 	private readonly GameServer m_Server;
 	private readonly Dictionary<MobsPopup, int> m_PopupsShownSince = new Dictionary<MobsPopup, int>();
+	private int m_PanelOpenSince = -1;
 
 	/// <summary>The errors and exceptions logged since the start.</summary>
 	public readonly List<string> Errors = new List<string>();
@@ -48,10 +49,23 @@ public sealed class GameplayScene : IDisposable
 	/// <summary>
 	/// Closes the popups that have shown for a while (the player reads them first): a tutorial bubble
 	/// is tapped through (the player types a name when it asks), another popup is closed as the back
-	/// button does.
+	/// button does; the upgrade panel that a tutorial step opened is closed by its play button.
 	/// </summary>
 	public void ClosePopups()
 	{
+		UpgradeScreen upgrades = GameManager.IsInstantiated ? GameManager.Instance.m_UpgradeScreen : null;
+		if (upgrades != null && upgrades.IsPanelOpen && UnityEngine.Object.FindObjectOfType<MobsPopup>() == null)
+		{
+			if (m_PanelOpenSince < 0)
+			{
+				m_PanelOpenSince = Time.frameCount;
+			}
+			else if (Time.frameCount - m_PanelOpenSince >= READING_FRAMES)
+			{
+				m_PanelOpenSince = -1;
+				upgrades.OnOpenButton();
+			}
+		}
 		foreach (MobsPopup popup in UnityEngine.Object.FindObjectsOfType<MobsPopup>())
 		{
 			int shownSince;
@@ -113,6 +127,25 @@ public sealed class GameplayScene : IDisposable
 		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
 		PlayerLoop.Frame();
 		Input.SetTouches();
+		PlayerLoop.Frame();
+	}
+
+	/// <summary>Clicks a button of a screen, found by its path under the screen, through the screen's camera.</summary>
+	public void TapButton(UIScreen aScreen, string aButton)
+	{
+		TapButton(aScreen, aScreen.transform.Find(aButton));
+	}
+
+	/// <summary>Clicks a button of a screen through the screen's camera.</summary>
+	public void TapButton(UIScreen aScreen, Transform aButton)
+	{
+		Vector3 position = aScreen.m_ScreenCameras[0].WorldToScreenPoint(aButton.position);
+		Input.SetMousePosition(position);
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frame();
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frame();
 		PlayerLoop.Frame();
 	}
 

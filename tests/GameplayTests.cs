@@ -114,7 +114,10 @@ public class GameplayLoopTests : EngineTest
 		m_Scene.Play();
 		m_Scene.TapMobsUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null);
 
-		UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>().OnNextClic();
+		NewObjectiveScreen objective = UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>();
+		PlayerLoop.RunFrames(30);
+		Assert.True(objective.m_NextBtn.gameObject.activeSelf);
+		m_Scene.TapButton(objective, "NextBtn");
 		PlayerLoop.RunUntil(() => WorldManager.Instance.IsRotating, 60);
 		PlayerLoop.RunUntil(() => !WorldManager.Instance.IsRotating, 600);
 
@@ -141,6 +144,147 @@ public class GameplayLoopTests : EngineTest
 		Assert.Equal(firstWaveMobs, killed);
 		Assert.False(ObjectiveManager.Instance.Completed);
 		Assert.Equal(waves[1].m_WavePacket.Sum(aPacket => aPacket.m_SpawnXMobPerTick * aPacket.m_DoTickXTime), MobManager.Instance.GetMobCount());
+	}
+}
+
+// The way through the planets, as a returning player goes: the game starts on the saved progression,
+// the player presses Play, picks a face or a planet in the selectors, plays it, and goes from a
+// planet's last face to its boss and from the boss to the next planet.
+public class PlanetProgressionTests : EngineTest
+{
+	private GameplayScene m_Scene;
+
+	public PlanetProgressionTests()
+	{
+		m_Scene = new GameplayScene();
+	}
+
+	public override void Dispose()
+	{
+		m_Scene.Dispose();
+		base.Dispose();
+	}
+
+	// A player who has done the first planet's faces before this one with three stars and stands on
+	// this face closes the game and opens it again
+	private void ComeBackOnFace(int aFace)
+	{
+		PlayerProfile.Instance.ChangePlayerName("Player", true);
+		for (int face = 1; face < aFace; ++face)
+		{
+			StarManager.Instance.SetStars(new PlayerProgression(face, 1), 3);
+		}
+		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(aFace, 1));
+		Application.Quit();
+		m_Scene.Dispose();
+		Restart();
+		Resources.RootPath = Resources.RootPath;
+		m_Scene = new GameplayScene();
+	}
+
+	// The level selector once it has faded in over the main screen and its popups are closed
+	private MainLevelSelector ShownSelector()
+	{
+		MainLevelSelector selector = UnityEngine.Object.FindObjectOfType<MainLevelSelector>();
+		Assert.True(PlayerLoop.RunUntil(() =>
+		{
+			m_Scene.ClosePopups();
+			selector = UnityEngine.Object.FindObjectOfType<MainLevelSelector>();
+			return selector != null && selector.gameObject.activeInHierarchy && UnityEngine.Object.FindObjectOfType<MainScreen>() != null
+				&& UnityEngine.Object.FindObjectOfType<MobsPopup>() == null && !WorldManager.Instance.IsRotating && FadedIn(selector);
+		}, 900));
+		return selector;
+	}
+
+	private static bool FadedIn(MainLevelSelector aSelector)
+	{
+		return typeof(MainLevelSelector).GetField("m_Animating", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(aSelector) == null;
+	}
+
+	// The player presses Play on the main screen: a player past the first face goes to the level selector
+	private MainLevelSelector PressPlay()
+	{
+		PlayerLoop.RunUntil(() =>
+		{
+			m_Scene.ClosePopups();
+			return UnityEngine.Object.FindObjectOfType<MobsPopup>() == null;
+		}, 300);
+		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		return ShownSelector();
+	}
+
+	[Fact]
+	public void TheFaceSelectorShowsTheFacesReachedAndPlaysTheOneTapped()
+	{
+		ComeBackOnFace(3);
+		MainLevelSelector selector = PressPlay();
+		Assert.Equal(3, WorldManager.Instance.CurrentWorldFaceId);
+		Assert.Equal(new[] { true, true, true, false, false, false }, selector.m_FacesProgression.Select(aFace => aFace.m_UnlockedContainer.activeSelf));
+		Assert.Equal(new[] { 1f, 1f, 1f }, selector.m_FacesProgression[0].m_Stars.Select(aStar => aStar.alpha));
+
+		// A face not reached shakes the planet; a face reached turns the planet to it
+		m_Scene.TapButton(selector, "FacesProgression5");
+		Assert.Equal(new PlayerProgression(3, 1), LevelManager.Instance.PlayerProgression);
+		m_Scene.TapButton(selector, "FacesProgression1");
+		Assert.Equal(new PlayerProgression(1, 1), LevelManager.Instance.PlayerProgression);
+		PlayerLoop.RunUntil(() => !WorldManager.Instance.IsRotating, 300);
+		Assert.Equal(1, WorldManager.Instance.CurrentWorldFaceId);
+
+		m_Scene.TapButton(selector, "Play2Button");
+		m_Scene.UntilMobsWalk();
+		Assert.Equal("FingerWave1", SpawnManager.Instance.CurrentWaveConfig.name);
+		Assert.Equal(new PlayerProgression(1, 1), LevelManager.Instance.PlayerProgression);
+	}
+
+	[Fact]
+	public void ThePlanetsLastFaceLeadsToItsBossAndBeatingItOpensTheNextPlanetInThePlanetSelector()
+	{
+		ComeBackOnFace(6);
+		m_Scene.TapButton(PressPlay(), "Play2Button");
+		m_Scene.UntilMobsWalk();
+		m_Scene.TapMobsUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null);
+		NewObjectiveScreen objective = UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>();
+		PlayerLoop.RunFrames(30);
+		Assert.False(objective.m_NextBtn.gameObject.activeSelf);
+		Assert.True(objective.m_NextBossBtn.gameObject.activeSelf);
+
+		// The boss wave brings the boss; the player taps it to death
+		m_Scene.TapButton(objective, "NextBossBtn");
+		BossMonster boss = null;
+		Assert.True(PlayerLoop.RunUntil(() =>
+		{
+			m_Scene.ClosePopups();
+			boss = InterractiveObjectManager.Instance.GetActiveBossMonster();
+			return boss != null;
+		}, 600));
+		Assert.Equal(new PlayerProgression(6, 1, true), LevelManager.Instance.PlayerProgression);
+		Assert.True(PlayerLoop.RunUntil(() =>
+		{
+			m_Scene.ClosePopups();
+			if (!boss.IsDead && !GameManager.Instance.IsGamePaused)
+			{
+				m_Scene.Tap(boss.transform.position);
+			}
+			return LevelManager.Instance.PlanetNumber == 2;
+		}, 3000));
+		Assert.True(StarManager.Instance.IsBossKilled(1));
+
+		// The next planet's level loads; its level selector plays its first face
+		MainLevelSelector selector = ShownSelector();
+		Assert.Equal("Planet2", GameManager.Instance.transform.root.name);
+		Assert.Equal(new PlayerProgression(1, 2), LevelManager.Instance.PlayerProgression);
+
+		// The planet selector shows both planets open and the third locked; the first one is chosen
+		m_Scene.TapButton(selector, "PlanetSelectorButton");
+		PlanetSelector planets = null;
+		Assert.True(PlayerLoop.RunUntil(() => (planets = UnityEngine.Object.FindObjectOfType<PlanetSelector>()) != null && planets.m_ActivePlanets != null, 300));
+		PlanetSelectorButton[] buttons = planets.m_ActivePlanets.OrderBy(aButton => aButton.m_PlanetNo).Take(3).ToArray();
+		Assert.Equal(new[] { 1, 2, 3 }, buttons.Select(aButton => aButton.m_PlanetNo));
+		Assert.Equal(new[] { 0f, 0f, 1f }, buttons.Select(aButton => aButton.m_LockedSprite.alpha));
+		m_Scene.TapButton(planets, buttons[0].transform);
+		ShownSelector();
+		Assert.Equal("Planet1", GameManager.Instance.transform.root.name);
+		Assert.Equal(new PlayerProgression(1, 1), LevelManager.Instance.PlayerProgression);
 	}
 }
 

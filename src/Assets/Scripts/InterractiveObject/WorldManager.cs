@@ -34,7 +34,6 @@ public class WorldManager : MonoSingleton<WorldManager>, IManager
 	private Quaternion m_FromRotation;
 	private Quaternion m_Rotation = Quaternion.identity;
 	private float m_ShakeTime = -1.0f;
-	private bool m_AnimateUI;
 	private bool m_Initialized;
 
 	#region IManager
@@ -86,18 +85,13 @@ public class WorldManager : MonoSingleton<WorldManager>, IManager
 			m_WorldCube.transform.rotation = shake * m_Rotation;
 		}
 
-		if (m_AnimateUI)
-		{
-			NotifyPlanetMoved();
-			m_AnimateUI = m_IsRotating;
-		}
+		NotifyPlanetMoved();
 	}
 
 	public void CleanupBeforeSceneClosure()
 	{
 		m_IsRotating = false;
 		m_ShakeTime = -1.0f;
-		m_AnimateUI = false;
 	}
 
 	#endregion
@@ -205,7 +199,6 @@ public class WorldManager : MonoSingleton<WorldManager>, IManager
 		m_FromRotation = m_Rotation;
 		m_RotationTime = 0.0f;
 		m_IsRotating = true;
-		m_AnimateUI = true;
 
 		if (OnRotationStartedEvent != null)
 		{
@@ -213,9 +206,16 @@ public class WorldManager : MonoSingleton<WorldManager>, IManager
 		}
 	}
 
-	/// <summary>The level selector's tap on a face.</summary>
+	/// <summary>The level selector's tap on a face: a face the player may play becomes the one to play and the cube turns to it; another one shakes the cube.</summary>
 	public void OnClickFace(int aWorldFaceId)
 	{
+		PlayerProgression face = new PlayerProgression(aWorldFaceId, MonoSingleton<LevelManager>.Instance.PlanetNumber, false);
+		if (!MonoSingleton<LevelManager>.Instance.IsFaceAvailable(face))
+		{
+			ShakeIt();
+			return;
+		}
+		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(face);
 		StartRotateFromHereToFace(aWorldFaceId);
 	}
 
@@ -226,7 +226,6 @@ public class WorldManager : MonoSingleton<WorldManager>, IManager
 		Vector3 right = Camera.main != null ? Camera.main.transform.right : Vector3.right;
 		m_Rotation = Quaternion.AngleAxis(-aDelta.x * m_DragDegreesPerScreen, Vector3.up) *
 			Quaternion.AngleAxis(aDelta.y * m_DragDegreesPerScreen, right) * m_Rotation;
-		m_AnimateUI = true;
 	}
 
 	/// <summary>The drag ended: the cube settles on the face nearest the camera.</summary>
@@ -245,10 +244,10 @@ public class WorldManager : MonoSingleton<WorldManager>, IManager
 		m_ShakeTime = 0.0f;
 	}
 
-	/// <summary>Has the level selector follow the planet until it rests.</summary>
+	/// <summary>Tells the level selector where the planet and its faces are now (it hears it each frame too).</summary>
 	public void AnimateUI()
 	{
-		m_AnimateUI = true;
+		NotifyPlanetMoved();
 	}
 
 	private int GetFaceNearestCamera()
