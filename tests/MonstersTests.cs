@@ -17,6 +17,12 @@ public abstract class MonsterWaveTest : EngineTest
 	protected readonly List<ECurveId> m_Kills = new List<ECurveId>();
 	protected int m_Fled;
 
+	// The errors and exceptions logged since the start
+	protected List<string> Errors
+	{
+		get { return m_Game.Errors; }
+	}
+
 	protected MonsterWaveTest()
 	{
 		m_Game = new GameplayScene();
@@ -72,7 +78,7 @@ public abstract class MonsterWaveTest : EngineTest
 	private readonly Dictionary<MobsPopup, int> m_ShownPopups = new Dictionary<MobsPopup, int>();
 
 	// The player taps through the bubbles and closes the popups, once they have shown a few frames
-	private bool CloseTheShownPopups()
+	protected bool CloseTheShownPopups()
 	{
 		MobsPopup[] shown = UnityEngine.Object.FindObjectsOfType<MobsPopup>();
 		foreach (MobsPopup gone in m_ShownPopups.Keys.Except(shown).ToList())
@@ -311,7 +317,8 @@ public class HoleAndBurrowTests : MonsterWaveTest
 		List<SpawnPoint> holes = InterractiveObjectManager.Instance.GetInterractiveObjectCopy().OfType<SpawnPoint>().ToList();
 		Assert.Equal(new[] { EInterractiveObject.SPAWN_POINT, EInterractiveObject.SPAWN_OBJ }, holes.Select(h => h.m_ObjectType).OrderBy(t => t));
 		EndPoint burrow = Object<EndPoint>();
-		bool idled = false;
+		HashSet<Mob> idlers = new HashSet<Mob>();
+		bool idleEnded = false;
 		HashSet<SpawnPoint> used = new HashSet<SpawnPoint>();
 
 		Assert.True(RunFor(30f, () =>
@@ -320,10 +327,10 @@ public class HoleAndBurrowTests : MonsterWaveTest
 			{
 				used.UnionWith(holes.Where(h => Vector3.Distance(mob.m_Position, h.transform.position) <= h.m_RadiusSpawn + 2f));
 			}
-			idled |= MobsWith(MobStatus.Normal).Count > 0;
-			return m_Fled > 0 && used.Count == 2;
+			idleEnded |= idlers.Any(m => !m.Dying && !m.HasMobStatus(MobStatus.Normal) && m.HasMobStatus(MobStatus.SeekGoal));
+			idlers.UnionWith(MobsWith(MobStatus.Normal));
+			return m_Fled > 0 && used.Count == 2 && idleEnded;
 		}));
-		Assert.True(idled);
 		Assert.NotEmpty(MobsWith(MobStatus.SeekGoal));
 		Assert.Equal(burrow, InterractiveObjectManager.Instance.GetNearestEndPoint(Mobs.First()));
 	}
@@ -476,12 +483,19 @@ public class MonsterTests : MonsterWaveTest
 		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
 
 		Tap(statue.transform.position);
+		PlayerLoop.Frame();
 
 		List<Mob> charmed = MobsWith(MobStatus.Charmed);
 		Assert.NotEmpty(charmed);
+		Assert.All(charmed, m => Assert.True(m.GetComponent<CharmedStatusEffect>().HasControl && !m.m_SeekGoalStatusEffect.HasControl));
 		Assert.True(RunFor(15f, () => charmed.Any(m => !m.Dying && !m.HasMobStatus(MobStatus.Charmed))));
 		Mob freed = charmed.First(m => !m.Dying && !m.HasMobStatus(MobStatus.Charmed));
 		Assert.True(Vector3.Distance(freed.m_Position, statue.m_SafePosition.position) <= statue.m_RemoveEffectRange + 2f);
+		// The status under the charm that the mob still carries (the walk to the burrow, or the idling) takes its walk back
+		PlayerLoop.Frame();
+		ActiveStatusEffect below = freed.HasMobStatus(MobStatus.SeekGoal) ? (ActiveStatusEffect)freed.m_SeekGoalStatusEffect : freed.m_NormalStatusEffect;
+		Assert.True(below.HasControl);
+		Assert.False(freed.GetComponent<CharmedStatusEffect>().HasControl);
 	}
 
 	[Fact]
@@ -520,6 +534,26 @@ public class MonsterTests : MonsterWaveTest
 		List<float> spans = RunAndTimeStatus(8f, MobStatus.Electric, out carriers);
 		Assert.Contains(carriers, m => !shocked.Contains(m));
 		Assert.Contains(spans, t => t > 2.9f && t < 3.2f);
+	}
+
+	[Fact]
+	public void ThePoisonOfAPoisonerTappedAfterTheElectricBombEndsTheShockOfTheMobsItPoisons()
+	{
+		PlayWaveOf(ECurveId.ELECTRIC_BOMB_MONSTER, 5);
+		ElectricBombMonster bomb = Object<ElectricBombMonster>();
+		PoisonerMonster poisoner = Object<PoisonerMonster>();
+		RunFor(5f, () => false);
+		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
+		Tap(bomb.transform.position);
+		PlayerLoop.RunFrames(3);
+		List<Mob> shocked = MobsWith(MobStatus.Electric);
+		Assert.NotEmpty(shocked);
+
+		Tap(poisoner.transform.position);
+
+		List<Mob> poisoned = MobsWith(MobStatus.Poisoned);
+		Assert.Contains(poisoned, m => shocked.Contains(m));
+		Assert.All(poisoned, m => Assert.False(m.HasMobStatus(MobStatus.Electric)));
 	}
 
 	[Fact]
@@ -675,20 +709,28 @@ public class BossTests : MonsterWaveTest
 	}
 
 	[Fact]
-	public void TheMegaBossLosesAtLeastItsShareOfHealthToEachTapAndDies()
+	public void TheLastPlanetsBossWaveIsTheMegaBossWaveItsBarShowsTheMegaBossThatLosesItsShareToEachTapAndDies()
 	{
 		PlayBossOf(5);
 		MegaBossMonster megaBoss = InterractiveObjectManager.Instance.GetActiveMegaBossMonster();
+		BossBarContainer bar = GameManager.Instance.m_GameUI.m_BossContainer;
+		Assert.True(SpawnManager.Instance.IsInMegaBossWave);
 		Assert.True(RunFor(3f, () => megaBoss.IsActive() && megaBoss.IsMegaBossActive));
+		Assert.True(bar.m_BossContainer.activeInHierarchy);
+		Assert.Equal(megaBoss.BossName, bar.m_BossNameLabel.text);
 		MobUnit hp = megaBoss.HP;
 
 		Tap(megaBoss.transform.position);
 		Assert.True(megaBoss.HP <= hp * 0.991);
+		Assert.Equal(megaBoss.HP.ToString(), bar.m_BossLifeLabel.text);
 		UpgradeFinger(120);
 		TapUntilDead(megaBoss, () => megaBoss.IsDead);
 
 		Assert.True(megaBoss.IsDead);
 		Assert.True(RunFor(5f, () => megaBoss.CanBeRemoved));
+		// The player taps through the mega boss tutorial's closing bubble; the wave ends once
+		Assert.True(RunFor(10f, () => CloseTheShownPopups() && SpawnManager.Instance.IsDoingNothing()));
+		Assert.Equal(2, SpawnManager.Instance.MegaBossLevel);
 	}
 }
 

@@ -637,6 +637,7 @@ public class SpawnManager : AbstractManager<SpawnManager>
             {
                 m_MegaBossBeaten = tMegaBossBeaten;
                 MonoSingleton<GameManager>.Instance.OnMegaBossEnded(tMegaBossBeaten);
+                m_SM.SetState(State.DESTROY_OBJECTS);
             }
         }
     }

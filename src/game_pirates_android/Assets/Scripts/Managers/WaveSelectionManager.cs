@@ -331,7 +331,8 @@ public class WaveSelectionManager : MonoSingleton<WaveSelectionManager>, ISavabl
     {        
         if (aWaveSelection.m_FaceStart.m_PlayerProgression.m_IsBoss == true)
         {
-			aWaveSelection.m_CurrentWaveConfig = m_BossWaveConfigs[UnityEngine.Random.Range(0, m_BossWaveConfigs.Count)] as WaveConfig;
+			List<WaveConfig> bossWaves = MonoSingleton<LevelManager>.Instance.GetDefinitionForPlanetAndFace(aWaveSelection.m_FaceStart.m_PlayerProgression).m_Boss == EInterractiveObject.MEGA_BOSS_MONSTER ? m_MegaBossWaveConfigs : m_BossWaveConfigs;
+			aWaveSelection.m_CurrentWaveConfig = bossWaves[UnityEngine.Random.Range(0, bossWaves.Count)] as WaveConfig;
         }
         else
         {
