@@ -734,6 +734,24 @@ public class BossTests : MonsterWaveTest
 	}
 }
 
+public class BossTimeOverTests : MonsterWaveTest
+{
+	[Theory]
+	[InlineData(1)]
+	[InlineData(5)]
+	public void ABossNotBeatenInTimeLeavesAndItsWaveEndsUnbeaten(int aPlanet)
+	{
+		PlayBossOf(aPlanet);
+
+		// The player taps through the bubbles and closes the popups, and never the boss
+		Assert.True(RunFor(60f, () => CloseTheShownPopups() && SpawnManager.Instance.IsDoingNothing()));
+
+		Assert.False(SpawnManager.Instance.BossBeaten || SpawnManager.Instance.MegaBossBeaten);
+		Assert.False(StarManager.Instance.IsBossKilled(aPlanet));
+		Assert.Equal(1, SpawnManager.Instance.MegaBossLevel);
+	}
+}
+
 // The statuses that the finger gives: the mobs near a tap take fright, a tapped mob that lives is hit
 public class FingerStatusTests : MonsterWaveTest
 {
