@@ -706,6 +706,7 @@ public class BossTests : MonsterWaveTest
 		Assert.True(boss.IsDead);
 		Assert.True(RunFor(5f, () => beaten > 0));
 		Assert.True(boss.CanBeRemoved);
+		Assert.Empty(Errors);
 	}
 
 	[Fact]
@@ -731,6 +732,7 @@ public class BossTests : MonsterWaveTest
 		// The player taps through the mega boss tutorial's closing bubble; the wave ends once
 		Assert.True(RunFor(10f, () => CloseTheShownPopups() && SpawnManager.Instance.IsDoingNothing()));
 		Assert.Equal(2, SpawnManager.Instance.MegaBossLevel);
+		Assert.Empty(Errors);
 	}
 }
 
@@ -749,6 +751,7 @@ public class BossTimeOverTests : MonsterWaveTest
 		Assert.False(SpawnManager.Instance.BossBeaten || SpawnManager.Instance.MegaBossBeaten);
 		Assert.False(StarManager.Instance.IsBossKilled(aPlanet));
 		Assert.Equal(1, SpawnManager.Instance.MegaBossLevel);
+		Assert.Empty(Errors);
 	}
 }
 
