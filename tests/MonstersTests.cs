@@ -734,10 +734,7 @@ public class BossTests : MonsterWaveTest
 		Assert.Equal(2, SpawnManager.Instance.MegaBossLevel);
 		Assert.Empty(Errors);
 	}
-}
 
-public class BossTimeOverTests : MonsterWaveTest
-{
 	[Theory]
 	[InlineData(1)]
 	[InlineData(5)]
