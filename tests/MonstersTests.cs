@@ -717,7 +717,8 @@ public class FingerStatusTests : MonsterWaveTest
 		HashSet<Mob> frightened;
 		List<float> spans = RunAndTimeStatus(10f, MobStatus.Fear, out frightened);
 		Assert.Contains(frightened, m => !outAtTap.Contains(m));
-		Assert.All(spans, t => Assert.InRange(t, 4f, 5.1f));
+		// A fright lasts four to five seconds, read at the frames (within a frame's rounding)
+		Assert.All(spans, t => Assert.InRange(t, 4f - PlayerLoop.FrameTime, 5.1f));
 		Assert.NotEmpty(spans);
 	}
 

@@ -165,6 +165,37 @@ public class UpgradesTests : EngineTest
 	}
 
 	[Fact]
+	public void APrestigeThatBuysNoPlanetPaysTheStarsAsRelicsAndResetsTheRun()
+	{
+		UpgradeScreen screen = Play();
+		StarManager.Instance.GiveStars(PrestigeManager.Instance.PrestigeStarRequirement);
+		GiveJuice(UpgradeManager.Instance.GetObjectUpgradePrice(ECurveId.FINGER) * 10.0);
+		UpgradeManager.Instance.UpgradeObject(ECurveId.FINGER);
+		int relics = PrestigeManager.Instance.CalculatePrestigePointRewardByStar();
+		UpgradeScreenPrestigeContent prestige = OpenEntry<UpgradeScreenPrestigeContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+		Click(prestige.m_Button);
+		PrestigeConfirmPopup popup = null;
+		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PrestigeConfirmPopup>()) != null, 60));
+		popup.OnClickYes();
+		PrestigeChoiceScreen choice = null;
+		Assert.True(PlayerLoop.RunUntil(() => (choice = UnityEngine.Object.FindObjectOfType<PrestigeChoiceScreen>()) != null, 60));
+		PlayerLoop.Frame();
+
+		choice.m_Slider.SetIndex(0, false);
+		choice.OnBuyBtnClicked();
+		Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<PrestigeScreen>() != null, 60));
+		Assert.True(PlayerLoop.RunUntil(() => !PrestigeManager.Instance.isDoingPrestige, 3000));
+
+		Assert.True(relics > 0);
+		Assert.Equal(relics, CurrencyManager.Instance.PrestigePoint);
+		Assert.Equal(0, StarManager.Instance.PlanetsBought);
+		Assert.Equal(0, StarManager.Instance.CurrentStars);
+		Assert.Equal(MobUnit.ZERO, CurrencyManager.Instance.JuiceQuantity);
+		Assert.Equal(1, UpgradeManager.Instance.GetObjectLevel(ECurveId.FINGER));
+		Assert.Empty(m_Scene.Errors);
+	}
+
+	[Fact]
 	public void APerkAndAnArtefactAreBoughtThroughTheirEntriesAndAct()
 	{
 		UpgradeScreen screen = Play();
@@ -282,5 +313,56 @@ public class UpgradesTests : EngineTest
 		Assert.True(PlayerLoop.RunUntil(() => armageddonKills > 0, 150));
 		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
 		Assert.False(powerUps.CanActivatePowerUp(EPowerUp.ARMAGEDDON));
+	}
+
+	[Fact]
+	public void TheJuicyFlyAndFrenzyPowerUpsUnlockThroughTheirEntriesActivateAndCoolDownAndTheFliesPullTheMobs()
+	{
+		UpgradeScreen screen = Play();
+		PowerUpsManager powerUps = PowerUpsManager.Instance;
+		// The player has played the faces that the power-ups ask for.
+		StarManager.Instance.SetStars(new PlayerProgression(36), 1);
+		GiveJuice(new MobUnit(1, 3));
+		foreach (EPowerUp powerUp in new[] { EPowerUp.JUICY, EPowerUp.FLY, EPowerUp.FRENZY })
+		{
+			UpgradableConfig config = UpgradeManager.Instance.GetUpgradeConfig(powerUps.GetCurve(powerUp));
+			string title = LocManager.Instance.GetString(config.m_LocSection.ToString(), config.m_NameId);
+			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text == title);
+			Assert.False(powerUps.IsPowerUpUnlocked(powerUp));
+			Click(entry.m_Button);
+			Assert.True(powerUps.IsPowerUpUnlocked(powerUp));
+		}
+		screen.ClosePanel();
+		PlayerLoop.RunFrames(2);
+
+		// The juicy power-up's multiplier is its curve's at its level.
+		powerUps.ActivatePowerUP(EPowerUp.JUICY);
+		Assert.True(powerUps.IsPowerUpActive(EPowerUp.JUICY));
+		Assert.Equal(2f, ((JuicyPowerUp)powerUps.GetPowerUp(EPowerUp.JUICY)).GetMultiplier());
+
+		// The flies fly over the face while the power-up lasts and pull the mobs near them.
+		powerUps.ActivatePowerUP(EPowerUp.FLY);
+		List<InterractiveObject> flies = InterractiveObjectManager.Instance.GetInterractiveObjectByType(EInterractiveObject.POWERUP_FLIES);
+		Assert.Equal(2, flies.Count);
+		Assert.True(PlayerLoop.RunUntil(() => MobManager.Instance.GetAllMobs().Exists(aMob => flies.Exists(aFly =>
+		{
+			Vector3 toFly = aFly.transform.position - aMob.m_Position;
+			toFly.y = 0;
+			return toFly.magnitude < aFly.GetComponent<StaticMagnet>().m_EffectRange && Vector3.Dot(aMob.m_MovementModifier, toFly) > 0;
+		})), 300));
+
+		powerUps.ActivatePowerUP(EPowerUp.FRENZY);
+		Assert.True(powerUps.IsPowerUpActive(EPowerUp.FRENZY));
+
+		// Each one ends after its duration, the flies leave, and each cools down.
+		Assert.True(PlayerLoop.RunUntil(() => !powerUps.IsAnyPowerUpActive(), 900));
+		Assert.Empty(InterractiveObjectManager.Instance.GetInterractiveObjectByType(EInterractiveObject.POWERUP_FLIES));
+		foreach (EPowerUp powerUp in new[] { EPowerUp.JUICY, EPowerUp.FLY, EPowerUp.FRENZY })
+		{
+			Assert.True(powerUps.IsPowerUpOnCooldown(powerUp));
+			powerUps.ActivatePowerUP(powerUp);
+			Assert.False(powerUps.IsPowerUpActive(powerUp));
+		}
+		Assert.Empty(m_Scene.Errors);
 	}
 }

@@ -8,7 +8,8 @@ namespace FrimaEngine
 	/// <summary>
 	/// A named group of pools, each keyed by the asset (RData) of its prefab or by an id of the
 	/// caller's. A pool of an asset is made when the group loads; GetInstance takes an instance
-	/// out of a pool (active, its IPoolableObject components told), ReleaseInstance puts it back.
+	/// out of a pool (active, its IPoolableObject components told, then sent OnObjectActivated once
+	/// placed), ReleaseInstance puts it back.
 	/// </summary>
 	public class PoolGroup : UnityBehaviour
 	{
@@ -176,6 +177,7 @@ namespace FrimaEngine
 			{
 				poolable.OnExitPool();
 			}
+			aInstance.SendMessage("OnObjectActivated", SendMessageOptions.DontRequireReceiver);
 		}
 
 		/// <summary>Puts the instance back in the pool that gave it.</summary>

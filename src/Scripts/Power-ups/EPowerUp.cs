@@ -7,4 +7,7 @@ public enum EPowerUp
 	ARMAGEDDON = 0,
 	FINGER = 1,
 	MONSTER = 2,
+	JUICY = 3,
+	FLY = 4,
+	FRENZY = 5,
 }
