@@ -1,4 +1,4 @@
-// Upgrades, artefacts, new buffs, perks and prestige, in the game run from its start: the player
+// Upgrades, power-ups, the frenzy, artefacts, new buffs, perks and prestige, in the game run from its start: the player
 // plays the first face and buys through the upgrade screen's entries.
 using System;
 using System.Collections.Generic;
