@@ -274,6 +274,38 @@ public class FtueTests : EngineTest
 		Assert.True(MonoSingleton<UpgradeManager>.Instance.CanUnlockUpgrade(aPowerup));
 	}
 
+	// The face selector's button during the wave: the selector opens with a step's bubble, whose
+	// pages the player reads, then the step ends and the selector stays for the player's choice
+	private void ReadFaceSelectorStep(FTUE aStep, params string[] aPages)
+	{
+		Assert.False(aStep.IsComplete);
+		MonoSingleton<GameManager>.Instance.OnFaceSelectorButton();
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.NotNull(Shown<FaceSelectorPopup>());
+		foreach (string page in aPages)
+		{
+			PlayerLoop.RunFrames(10);
+			Assert.Equal(page, bubble.m_Text.text);
+			Assert.False(aStep.IsComplete);
+			m_Game.TapButton(bubble, "Button");
+		}
+		m_Game.RunUntil(() => aStep.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+		Assert.NotNull(Shown<FaceSelectorPopup>());
+	}
+
+	[Fact]
+	public void TheFaceSelectorStepsTellOfTheFacesFromPlanet2sFifthFaceAndOfTheBlockedBossOnItsLast()
+	{
+		PlayFromSave(new PlayerProgression(FTUEFaceSelector.FACE_NUMBER, FTUEFaceSelector.PLANET_NUMBER));
+		m_Game.UntilMobsRun();
+		ReadFaceSelectorStep(MonoSingleton<FTUEManager>.Instance.m_FaceSelectorFTUE, "Pick a face of the planet to play.", "Play a face again to earn more stars.");
+
+		PlayFromSave(new PlayerProgression(FTUEPlanetBossBlocked.FACE_NUMBER, FTUEPlanetBossBlocked.PLANET_NUMBER));
+		m_Game.UntilMobsRun();
+		ReadFaceSelectorStep(MonoSingleton<FTUEManager>.Instance.m_BossBlockedFTUE, "The boss of this planet guards the way.", "Earn stars on every face to face the boss.");
+	}
+
 	[Fact]
 	public void ThePowerupStepsStartAtTheWaveOnceTheirFaceIsOpenThenOpenThePowerupsAndEnd()
 	{
