@@ -468,4 +468,43 @@ public class FtueTests : EngineTest
 		}
 		m_Game.RunUntil(() => Shown<BubbleKingTextScreen>() == null);
 	}
+
+	[Fact]
+	public void TheFrenzyBarStepStartsWhenTheBarIsFullThenPointsAtItsButtonUntilThePlayerStartsTheFrenzy()
+	{
+		// Planet 2's second face, where the frenzy bar fills
+		PlayFromSave(new PlayerProgression(2, 2));
+		m_Game.UntilMobsRun();
+		FTUEFrenzyBar step = MonoSingleton<FTUEManager>.Instance.m_FrenzyBar;
+		FrenzyManager frenzy = MonoSingleton<FrenzyManager>.Instance;
+		TapMobsUntil(() => frenzy.CanActivateFrenzy());
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		// The tap that filled the bar may already have turned the bubble's first page
+		if (bubble.m_Text.text == "Every mob you squash fills the frenzy bar.")
+		{
+			m_Game.TapButton(bubble, "Button");
+			PlayerLoop.RunFrames(10);
+		}
+		Assert.Equal("When it is full, the frenzy makes the mobs give more juice.", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+
+		// A finger points at the frenzy button, the only one that answers
+		FrenzyHUD hud = MonoSingleton<GameManager>.Instance.m_GameUI.m_FrenzyHUD;
+		m_Game.RunUntil(() => ShownFinger() != null && Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("The frenzy bar is full! Tap it!", Shown<BubbleTextScreen>().m_Text.text);
+		Assert.Same(hud.m_FrenzyButton, UIButtonMob.m_OnlyClickableButton);
+		Assert.False(step.IsComplete);
+
+		// The button's click (as the upgrade tests run it): the frenzy starts and the step ends
+		EventDelegate.Execute(hud.m_FrenzyButton.onClick);
+		Assert.True(frenzy.IsFrenzyActive);
+		Assert.True(step.IsComplete);
+		m_Game.RunUntil(() => ShownFinger() == null && Shown<BubbleTextScreen>() == null && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		Assert.Null(UIButtonMob.m_OnlyClickableButton);
+	}
 }
