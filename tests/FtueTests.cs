@@ -507,4 +507,20 @@ public class FtueTests : EngineTest
 		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
 		Assert.Null(UIButtonMob.m_OnlyClickableButton);
 	}
+
+	[Fact]
+	public void TheShopHelpStartsWhenAPlanetBossAfterTheFirstFleesThenTheGameGoesOn()
+	{
+		// Planet 2's boss, which the player lets flee
+		PlayFromSave(new PlayerProgression(6, 2, true));
+		FTUEManager ftue = MonoSingleton<FTUEManager>.Instance;
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null, 60);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Get crystals and boosts in the shop.", bubble.m_Text.text);
+		Assert.True(ftue.HasActiveFtue);
+		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => !ftue.HasActiveFtue && !MonoSingleton<GameManager>.Instance.IsGamePaused);
+	}
 }
