@@ -375,7 +375,7 @@ public class FtueTests : EngineTest
 	}
 
 	[Fact]
-	public void ThePrestigeStepsTellOfThePrestigeTeachTheChoiceOfThePlanetThenTheArtifactsFollow()
+	public void ThePrestigeStepsTellOfThePrestigeTeachTheChoiceOfThePlanetThenTheArtifactsFollowOnce()
 	{
 		// Three times the stars that the prestige asks for: the step starts with the next face
 		m_Game.UntilMainScreen();
@@ -447,6 +447,12 @@ public class FtueTests : EngineTest
 		Assert.True(ftue.HasActiveFtue);
 		m_Game.TapButton(bubble, "Button");
 		m_Game.RunUntil(() => !ftue.HasActiveFtue);
+
+		// The player comes back: the waves start without the step
+		PlayFromSave(new PlayerProgression(1, 1));
+		m_Game.UntilMobsRun();
+		m_Game.RunFrames(30);
+		Assert.Null(Shown<BubbleTextScreen>());
 	}
 
 	// The king's bubble shows its pages one after the other, the player taps through them (the
