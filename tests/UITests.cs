@@ -4,12 +4,15 @@
 // EPopupEnumMapper name; a test taps a button through the screen's own camera.
 using System;
 using System.Collections.Generic;
+using com.garrarel.mobs.module.availability.template;
+using com.garrarel.snowstorm.template;
 using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
 public class UITests : EngineTest
 {
+	private const string CHRISTMAS_WINDOW = "58a000000000000000000034";
 	private readonly List<string> m_Errors = new List<string>();
 
 	public UITests()
@@ -99,7 +102,8 @@ public class UITests : EngineTest
 	#endregion
 
 	// The screens of the game scene: their scripts read the gameplay managers (GameManager, LevelManager,
-	// StarManager, UpgradeManager, QuestManager...) that only the running game has.
+	// StarManager, UpgradeManager, QuestManager...) that only the running game has. The pierced
+	// blocker opens and closes over the running game in its own test.
 	private static readonly EScreen[] GAME_SCREENS =
 	{
 		EScreen.AdsScreen, EScreen.CurrencyFX, EScreen.GameUI, EScreen.MainScreen, EScreen.MainSelector, EScreen.NewBuffScreen,
@@ -141,7 +145,8 @@ public class UITests : EngineTest
 	// The popups that need what only the running game or the server gives: the face selector pauses
 	// the GameManager, the fairy promo reads the news of the templates, the game info asks the
 	// routing, the Pelrotix message asks the server to delete it, the prestige confirmation reads the
-	// GameUI, and the Christmas news shows only under the Christmas theme of the templates.
+	// GameUI, and the Christmas news shows only under the Christmas theme of the templates (its own
+	// test starts the game for them).
 	private static readonly EPopup[] GAME_POPUPS =
 	{
 		EPopup.FaceSelector, EPopup.FairyPromo, EPopup.GameInfo, EPopup.PelrotixMessagePopup, EPopup.PrestigeConfirm, EPopup.ChristmasNewsPopup
@@ -197,6 +202,63 @@ public class UITests : EngineTest
 			Assert.True(PlayerLoop.RunUntil(() => manager.CurrentPopupCount == 0, 60), show.Key + " did not close\n" + string.Join("\n", m_Errors));
 		}
 		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ThePiercedBlockerOpensOverTheGameWithItsHoleOnWhatItPiercesAndCloses()
+	{
+		GameplayScene scene = new GameplayScene();
+		try
+		{
+			scene.Play();
+			GameUI gameUI = GameManager.Instance.m_GameUI;
+			Transform pierced = gameUI.m_FrenzyHUD.m_FrenzyButton.transform;
+			RData data = ScreenEnumMapper.GetValue(EScreen.PiercedBlocker);
+			UIScreen shown = null;
+
+			MonoSingleton<ScreenManagerMobs>.Instance.ShowScreen(data, new PiercedBlockerInfo { m_Transform = pierced }, aScreen => shown = aScreen, null);
+			Assert.True(PlayerLoop.RunUntil(() => shown != null, 60));
+			PlayerLoop.Frame();
+			PiercedBlockerScreen blocker = (PiercedBlockerScreen)shown;
+			Vector3 target = gameUI.m_ScreenCameras[0].WorldToScreenPoint(pierced.position);
+			Vector3 hole = blocker.m_ScreenCameras[0].WorldToScreenPoint(blocker.m_Hole.position);
+			Assert.Equal(target.x, hole.x, 1);
+			Assert.Equal(target.y, hole.y, 1);
+
+			MonoSingleton<ScreenManagerMobs>.Instance.HideScreen(data);
+			Assert.True(PlayerLoop.RunUntil(() => shown == null, 60));
+			Assert.Empty(scene.Errors);
+		}
+		finally
+		{
+			scene.Dispose();
+		}
+	}
+
+	[Fact]
+	public void UnderTheChristmasEventTheNewsShowInTheChristmasNewsPopupThatTheBackButtonCloses()
+	{
+		using (GameServer server = GameServerStart.Start())
+		{
+			FirstScene.Build();
+			Assert.True(PlayerLoop.RunUntil(() => QuestManager.IsInstantiated && QuestManager.Instance.Initialized, 900));
+			// The Christmas event's window opens now.
+			AvailabilityTemplate window = TemplateManager.Instance.GetTemplate<AvailabilityTemplate>(CHRISTMAS_WINDOW);
+			window.start = DateTimeUtil.DateToMillisec(DateTime.UtcNow.AddDays(-1), false);
+			window.end = DateTimeUtil.DateToMillisec(DateTime.UtcNow.AddDays(30), false);
+			MonoSingleton<AvailabilityManager>.Instance.RecomputeAvailabilities();
+			Assert.True(MonoSingleton<MarketingEventManager>.Instance.IsChristmas);
+
+			NewsPopup popup = null;
+			Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<NewsPopup>()) != null, 900));
+			Assert.Equal("ChristmasNewsPopup", popup.name);
+			PlayerLoop.RunFrames(15);
+			Assert.NotEqual(string.Empty, popup.m_TitleLabel.text);
+			Assert.True(MonoSingleton<SnowCamera>.Instance.gameObject.activeSelf);
+			PressBack();
+			Assert.True(PlayerLoop.RunUntil(() => popup == null, 30));
+			AssertNoErrors();
+		}
 	}
 
 	[Theory]
