@@ -4,6 +4,7 @@
 // EPopupEnumMapper name; a test taps a button through the screen's own camera.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using com.garrarel.mobs.module.availability.template;
 using com.garrarel.snowstorm.template;
 using FrimaEngine;
@@ -417,6 +418,50 @@ public class UITests : EngineTest
 		Assert.Equal("EmptyScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.NotNull(ScreenManager.Instance);
 		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ThePrestigeScreensRelicsFlyToTheSlidingWalletThatCountsThemUp()
+	{
+		GameplayScene scene = new GameplayScene();
+		try
+		{
+			scene.Play();
+			StarManager.Instance.GiveStars(PrestigeManager.Instance.PrestigeStarRequirement * 3);
+			PrestigeManager.Instance.DoPrestige();
+			PrestigeChoiceScreen choice = null;
+			Assert.True(PlayerLoop.RunUntil(() => (choice = UnityEngine.Object.FindObjectOfType<PrestigeChoiceScreen>()) != null, 60));
+			PlayerLoop.Frame();
+			choice.m_Slider.SetIndex(1, false);
+			int leftover = StarManager.Instance.CurrentStars - PrestigeManager.Instance.GetPlanetCostInStar(1);
+			int relics = PrestigeManager.Instance.CalculatePrestigePointRewardByStar(leftover, true).AmountGained;
+			choice.OnBuyBtnClicked();
+
+			CurrencyFX fx = (CurrencyFX)ScreenManager.Instance.GetScreen(ScreenEnumMapper.Value[EScreen.CurrencyFX]);
+			UILabel walletLabel = fx.m_SlidingWalletUi.transform.Find("WalletLabel").GetComponent<UILabel>();
+			List<string> shown = new List<string>();
+			Assert.True(PlayerLoop.RunUntil(() =>
+			{
+				if (fx.IsBusy && (shown.Count == 0 || shown[shown.Count - 1] != walletLabel.text))
+				{
+					shown.Add(walletLabel.text);
+				}
+				return !PrestigeManager.Instance.isDoingPrestige;
+			}, 1800));
+
+			Assert.True(relics > 0);
+			Assert.Equal(relics, CurrencyManager.Instance.PrestigePoint);
+			// The wallet counts from no relic up to the relics paid.
+			List<int> counted = shown.SkipWhile(t => t != "0").Select(int.Parse).ToList();
+			Assert.True(counted.Count > 2);
+			Assert.Equal(relics, counted.Last());
+			Assert.Equal(counted.OrderBy(x => x), counted);
+			Assert.Empty(scene.Errors);
+		}
+		finally
+		{
+			scene.Dispose();
+		}
 	}
 
 	[Fact]
