@@ -273,6 +273,8 @@ public class PlanetProgressionTests : EngineTest
 		MainLevelSelector selector = ShownSelector();
 		Assert.Equal("Planet2", GameManager.Instance.transform.root.name);
 		Assert.Equal(new PlayerProgression(1, 2), LevelManager.Instance.PlayerProgression);
+		Assert.True(selector.m_LeftPlanetButton.activeSelf);
+		Assert.False(selector.m_RightPlanetButton.activeSelf);
 
 		// The planet selector shows both planets open and the third locked; the first one is chosen
 		m_Scene.TapButton(selector, "PlanetSelectorButton");
