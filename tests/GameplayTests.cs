@@ -81,7 +81,7 @@ public class GameplayLoopTests : EngineTest
 	}
 
 	[Fact]
-	public void KillingAllTheWaveMobsCompletesTheFaceWithThreeStars()
+	public void KillingAllTheWaveMobsCompletesTheFaceWithThreeStarsThatTheObjectiveScreenShows()
 	{
 		m_Scene.Play();
 
@@ -90,7 +90,17 @@ public class GameplayLoopTests : EngineTest
 		Assert.Equal(1, ObjectiveManager.Instance.NbWavesDone);
 		Assert.Equal(3, StarManager.Instance.GetStarsAt(1));
 		PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null, 600);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>());
+		NewObjectiveScreen objective = UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>();
+		PlayerLoop.RunFrames(90);
+
+		// The objective screen shows the face completed with its three stars won, and the planet's stars
+		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_OBJECTIVE_FACE_NO", "1"), objective.m_FaceNo.text);
+		Assert.Equal("3 / 18", objective.m_PlanetCompletionLabel.text);
+		Assert.True(objective.m_CompletedLabel.gameObject.activeInHierarchy);
+		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_FEEDBACK_PERFECT"), objective.m_CompletedLabel.text);
+		Assert.All(objective.m_StarsAnimators, aStar => Assert.Equal(Animator.StringToHash("UI_anim_Star_Active"), aStar.CurrentStateHash));
+		Assert.True(objective.m_NextBtn.gameObject.activeSelf);
+		Assert.False(objective.m_ResumeBtn.gameObject.activeSelf);
 	}
 
 	[Fact]
