@@ -247,6 +247,31 @@ public class PlanetProgressionTests : EngineTest
 	}
 
 	[Fact]
+	public void TheInGameFaceSelectorShowsTheFacesReachedAndSelectsTheOneTapped()
+	{
+		ComeBackOnFace(3);
+		m_Scene.TapButton(PressPlay(), "Play2Button");
+		m_Scene.UntilMobsWalk();
+
+		GameManager.Instance.OnFaceSelectorButton();
+		FaceSelectorPopup popup = null;
+		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<FaceSelectorPopup>()) != null, 300));
+		PlayerLoop.RunFrames(10);
+		string faceLabel = LocManager.Instance.GetString(LocSection.POPUP.ToString(), "FACE_SELECTOR_CURRENT_FACE", "3");
+		Assert.Equal(faceLabel, popup.m_FaceLabel.text);
+		Assert.Equal(new[] { true, true, false, false, false, false }, popup.m_PlanetIcons.Select(aIcon => aIcon.m_PlanetCompletedSprite.gameObject.activeSelf));
+		Assert.True(popup.m_PlanetIcons[2].m_PlanetNextSprite.gameObject.activeSelf);
+		Assert.Equal(new[] { true, true, true }, popup.m_PlanetIcons[0].m_CompletedStarSprites.Select(aStar => aStar.gameObject.activeSelf));
+
+		// A face not reached stays unselected; a face reached is selected
+		m_Scene.TapButton(popup, "PlanetIcons5");
+		Assert.Equal(faceLabel, popup.m_FaceLabel.text);
+		m_Scene.TapButton(popup, "PlanetIcons1");
+		Assert.Equal(LocManager.Instance.GetString(LocSection.POPUP.ToString(), "FACE_SELECTOR_CURRENT_FACE", "1"), popup.m_FaceLabel.text);
+		Assert.True(popup.m_PlanetIcons[0].m_PlanetNextSprite.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void ThePlanetsLastFaceLeadsToItsBossAndBeatingItOpensTheNextPlanetInThePlanetSelector()
 	{
 		ComeBackOnFace(6);
