@@ -283,7 +283,8 @@ public class PlanetProgressionTests : EngineTest
 		Assert.False(objective.m_NextBtn.gameObject.activeSelf);
 		Assert.True(objective.m_NextBossBtn.gameObject.activeSelf);
 
-		// The boss wave brings the boss; the player taps it to death
+		// The boss wave brings the boss and its tutorial, whose bubbles pause the game while the player
+		// reads them; then the player taps the boss to death
 		m_Scene.TapButton(objective, "NextBossBtn");
 		BossMonster boss = null;
 		Assert.True(PlayerLoop.RunUntil(() =>
@@ -303,6 +304,7 @@ public class PlanetProgressionTests : EngineTest
 			return LevelManager.Instance.PlanetNumber == 2;
 		}, 3000));
 		Assert.True(StarManager.Instance.IsBossKilled(1));
+		Assert.True(FTUEManager.Instance.m_BossFTUE.IsComplete);
 
 		// The next planet's level loads; its level selector plays its first face
 		MainLevelSelector selector = ShownSelector();
