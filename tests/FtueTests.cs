@@ -144,6 +144,16 @@ public class FtueTests : EngineTest
 		PlayerLoop.RunFrames(10);
 		Assert.Equal("Open the upgrades and buy it.", Shown<BubbleTextScreen>().m_Text.text);
 		Assert.NotNull(ShownFinger());
+		// The finger points at the quick upgrade of the finger: the player opens it and buys
+		GameUI gameUI = MonoSingleton<GameManager>.Instance.m_GameUI;
+		int fingerLevel = MonoSingleton<UpgradeManager>.Instance.GetObjectLevel(ECurveId.FINGER);
+		m_Game.TapButton(gameUI, "QuickUpgrade/FingerWidget/ShowButton");
+		m_Game.TapButton(gameUI, "QuickUpgrade/FingerWidget/Panel/UpgradeButton");
+		Assert.Equal(fingerLevel + 1, MonoSingleton<UpgradeManager>.Instance.GetObjectLevel(ECurveId.FINGER));
+		Assert.True(ftue.m_Planet1Face2Wave2FTUE.IsComplete);
+		PlayerLoop.RunFrames(5);
+		Assert.Null(ShownFinger());
+		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
 
 		// Face 3: the step ends as its wave starts
 		m_Game.Restart();
@@ -216,5 +226,119 @@ public class FtueTests : EngineTest
 		PlayerLoop.RunFrames(5);
 		Assert.Null(ShownFinger());
 		Assert.True(MonoSingleton<InterractiveObjectManager>.Instance.GetActiveBossMonster().GetNormalizedHP() <= 0.75f);
+	}
+
+	// The player reads the still frame that shows a new monster, page after page
+	private void ReadStillframe()
+	{
+		m_Game.RunUntil(() => Shown<BubbleTextImageScreen>() != null);
+		while (Shown<BubbleTextImageScreen>() != null)
+		{
+			PlayerLoop.RunFrames(10);
+			m_Game.TapButton(Shown<BubbleTextImageScreen>(), "Button");
+		}
+	}
+
+	// The player (named on face 2) has the progression saved at the face, then the game opens
+	// there and plays
+	private void PlayFromSave(PlayerProgression aProgression)
+	{
+		m_Game.UntilMainScreen();
+		MonoSingleton<PlayerProfile>.Instance.ChangePlayerName("Bob", true);
+		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(aProgression);
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		MonoSingleton<GameManager>.Instance.OnClickPlay();
+	}
+
+	// A power-up's step at the wave's start: its bubble's pages (a finger on the power-up in the
+	// HUD), then the upgrade screen opens on the power-ups, a finger on the power-up's unlock,
+	// which the juice given pays for
+	private void ReadPowerupStep(FTUEShopTuto aStep, ECurveId aPowerup, string aTitle, params string[] aPages)
+	{
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.NotNull(ShownFinger());
+		foreach (string page in aPages)
+		{
+			PlayerLoop.RunFrames(10);
+			Assert.Equal(page, bubble.m_Text.text);
+			Assert.False(aStep.IsComplete);
+			m_Game.TapButton(bubble, "Button");
+		}
+		m_Game.RunUntil(() => aStep.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+		UpgradeScreen screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
+		m_Game.RunUntil(() => screen.IsPanelOpen && screen.CurrentScrollList.Children.Any(aChild => aChild.m_Model is UpgradeScreenPowerupContent entry && entry.m_Title.text == aTitle));
+		Assert.Equal(UpgradeScreen.UpgradeSection.PowerUps, screen.CurrentUpgradeSectionEnum);
+		Assert.NotNull(ShownFinger());
+		Assert.True(MonoSingleton<UpgradeManager>.Instance.CanUnlockUpgrade(aPowerup));
+	}
+
+	[Fact]
+	public void ThePowerupStepsStartAtTheWaveOnceTheirFaceIsOpenThenOpenThePowerupsAndEnd()
+	{
+		FTUEManager ftue;
+
+		// The stars of planet 1's last face open face 7, where the finger power-up unlocks; the
+		// face's new monster is shown first
+		m_Game.UntilMainScreen();
+		MonoSingleton<StarManager>.Instance.SetStars(new PlayerProgression(6, 1), 1);
+		PlayFromSave(new PlayerProgression(5, 1));
+		ReadStillframe();
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		ReadPowerupStep(ftue.m_IntroFingerPowerupFTUE, ECurveId.FINGER_POWERUP, "Finger Frenzy", "A new power-up is ready!", "Tap it to make your finger stronger for a while.");
+		Assert.False(ftue.m_IntroMonsterPowerupFTUE.IsComplete);
+
+		// Face 13 opens the monster power-up
+		MonoSingleton<StarManager>.Instance.SetStars(new PlayerProgression(12), 1);
+		PlayFromSave(new PlayerProgression(5, 1));
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		ReadPowerupStep(ftue.m_IntroMonsterPowerupFTUE, ECurveId.MONSTER_POWERUP, "Monster Rage", "Monster Rage is ready: your monsters hit harder for a while!");
+		Assert.False(ftue.m_IntroArmageddonPowerupFTUE.IsComplete);
+
+		// Face 19 opens Armageddon
+		MonoSingleton<StarManager>.Instance.SetStars(new PlayerProgression(18), 1);
+		PlayFromSave(new PlayerProgression(5, 1));
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		ReadPowerupStep(ftue.m_IntroArmageddonPowerupFTUE, ECurveId.ARMAGEDDON_POWERUP, "Armageddon", "Armageddon is ready: meteors for every mob!");
+	}
+
+	[Fact]
+	public void TheDailyQuestsStepStartsWhenADailyIsFulfilledShowsTheQuestsAndEndsAfterItsPages()
+	{
+		PlayFromSave(new PlayerProgression(5, 1));
+		m_Game.UntilMobsRun();
+		FTUEDailyQuests step = MonoSingleton<FTUEManager>.Instance.m_DailyQuestFTUE;
+		Assert.False(step.IsComplete);
+
+		// The player levels the finger up three times: the daily quest of level ups is fulfilled
+		QuestManager quests = MonoSingleton<QuestManager>.Instance;
+		Quest levelUps = quests.m_ActiveDaily.First(aQuest => aQuest.m_QuestType == EQuestType.LEVEL_UP);
+		MonoSingleton<CurrencyManager>.Instance.AddJuice(new MobUnit(1, 3), CurrencyManager.JuiceSource.CHEAT);
+		while (!levelUps.ReachedObjective())
+		{
+			MonoSingleton<UpgradeManager>.Instance.UpgradeObject(ECurveId.FINGER);
+		}
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Bob, daily quests are open!", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+
+		// The upgrade screen opens on the quests while the bubble tells more
+		UpgradeScreen screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
+		m_Game.RunUntil(() => screen.IsPanelOpen && Shown<BubbleTextScreen>() != null);
+		Assert.Equal(UpgradeScreen.UpgradeSection.Quest, screen.CurrentUpgradeSectionEnum);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Finish them for crystals and juice.", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("New quests come every day.", bubble.m_Text.text);
+		Assert.False(step.IsComplete);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => step.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
 	}
 }
