@@ -81,7 +81,7 @@ public class GameplayLoopTests : EngineTest
 	}
 
 	[Fact]
-	public void KillingAllTheWaveMobsCompletesTheFaceWithThreeStars()
+	public void KillingAllTheWaveMobsCompletesTheFaceWithThreeStarsThatTheObjectiveScreenShows()
 	{
 		m_Scene.Play();
 
@@ -90,7 +90,17 @@ public class GameplayLoopTests : EngineTest
 		Assert.Equal(1, ObjectiveManager.Instance.NbWavesDone);
 		Assert.Equal(3, StarManager.Instance.GetStarsAt(1));
 		PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null, 600);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>());
+		NewObjectiveScreen objective = UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>();
+		PlayerLoop.RunFrames(90);
+
+		// The objective screen shows the face completed with its three stars won, and the planet's stars
+		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_OBJECTIVE_FACE_NO", "1"), objective.m_FaceNo.text);
+		Assert.Equal("3 / 18", objective.m_PlanetCompletionLabel.text);
+		Assert.True(objective.m_CompletedLabel.gameObject.activeInHierarchy);
+		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_FEEDBACK_PERFECT"), objective.m_CompletedLabel.text);
+		Assert.All(objective.m_StarsAnimators, aStar => Assert.Equal(Animator.StringToHash("UI_anim_Star_Active"), aStar.CurrentStateHash));
+		Assert.True(objective.m_NextBtn.gameObject.activeSelf);
+		Assert.False(objective.m_ResumeBtn.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -237,6 +247,31 @@ public class PlanetProgressionTests : EngineTest
 	}
 
 	[Fact]
+	public void TheInGameFaceSelectorShowsTheFacesReachedAndSelectsTheOneTapped()
+	{
+		ComeBackOnFace(3);
+		m_Scene.TapButton(PressPlay(), "Play2Button");
+		m_Scene.UntilMobsWalk();
+
+		GameManager.Instance.OnFaceSelectorButton();
+		FaceSelectorPopup popup = null;
+		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<FaceSelectorPopup>()) != null, 300));
+		PlayerLoop.RunFrames(10);
+		string faceLabel = LocManager.Instance.GetString(LocSection.POPUP.ToString(), "FACE_SELECTOR_CURRENT_FACE", "3");
+		Assert.Equal(faceLabel, popup.m_FaceLabel.text);
+		Assert.Equal(new[] { true, true, false, false, false, false }, popup.m_PlanetIcons.Select(aIcon => aIcon.m_PlanetCompletedSprite.gameObject.activeSelf));
+		Assert.True(popup.m_PlanetIcons[2].m_PlanetNextSprite.gameObject.activeSelf);
+		Assert.Equal(new[] { true, true, true }, popup.m_PlanetIcons[0].m_CompletedStarSprites.Select(aStar => aStar.gameObject.activeSelf));
+
+		// A face not reached stays unselected; a face reached is selected
+		m_Scene.TapButton(popup, "PlanetIcons5");
+		Assert.Equal(faceLabel, popup.m_FaceLabel.text);
+		m_Scene.TapButton(popup, "PlanetIcons1");
+		Assert.Equal(LocManager.Instance.GetString(LocSection.POPUP.ToString(), "FACE_SELECTOR_CURRENT_FACE", "1"), popup.m_FaceLabel.text);
+		Assert.True(popup.m_PlanetIcons[0].m_PlanetNextSprite.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void ThePlanetsLastFaceLeadsToItsBossAndBeatingItOpensTheNextPlanetInThePlanetSelector()
 	{
 		ComeBackOnFace(6);
@@ -248,7 +283,8 @@ public class PlanetProgressionTests : EngineTest
 		Assert.False(objective.m_NextBtn.gameObject.activeSelf);
 		Assert.True(objective.m_NextBossBtn.gameObject.activeSelf);
 
-		// The boss wave brings the boss; the player taps it to death
+		// The boss wave brings the boss and its tutorial, whose bubbles pause the game while the player
+		// reads them; then the player taps the boss to death
 		m_Scene.TapButton(objective, "NextBossBtn");
 		BossMonster boss = null;
 		Assert.True(PlayerLoop.RunUntil(() =>
@@ -268,11 +304,14 @@ public class PlanetProgressionTests : EngineTest
 			return LevelManager.Instance.PlanetNumber == 2;
 		}, 3000));
 		Assert.True(StarManager.Instance.IsBossKilled(1));
+		Assert.True(FTUEManager.Instance.m_BossFTUE.IsComplete);
 
 		// The next planet's level loads; its level selector plays its first face
 		MainLevelSelector selector = ShownSelector();
 		Assert.Equal("Planet2", GameManager.Instance.transform.root.name);
 		Assert.Equal(new PlayerProgression(1, 2), LevelManager.Instance.PlayerProgression);
+		Assert.True(selector.m_LeftPlanetButton.activeSelf);
+		Assert.False(selector.m_RightPlanetButton.activeSelf);
 
 		// The planet selector shows both planets open and the third locked; the first one is chosen
 		m_Scene.TapButton(selector, "PlanetSelectorButton");
