@@ -274,6 +274,38 @@ public class FtueTests : EngineTest
 		Assert.True(MonoSingleton<UpgradeManager>.Instance.CanUnlockUpgrade(aPowerup));
 	}
 
+	// The face selector's button during the wave: the selector opens with a step's bubble, whose
+	// pages the player reads, then the step ends and the selector stays for the player's choice
+	private void ReadFaceSelectorStep(FTUE aStep, params string[] aPages)
+	{
+		Assert.False(aStep.IsComplete);
+		MonoSingleton<GameManager>.Instance.OnFaceSelectorButton();
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.NotNull(Shown<FaceSelectorPopup>());
+		foreach (string page in aPages)
+		{
+			PlayerLoop.RunFrames(10);
+			Assert.Equal(page, bubble.m_Text.text);
+			Assert.False(aStep.IsComplete);
+			m_Game.TapButton(bubble, "Button");
+		}
+		m_Game.RunUntil(() => aStep.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+		Assert.NotNull(Shown<FaceSelectorPopup>());
+	}
+
+	[Fact]
+	public void TheFaceSelectorStepsTellOfTheFacesFromPlanet2sFifthFaceAndOfTheBlockedBossOnItsLast()
+	{
+		PlayFromSave(new PlayerProgression(FTUEFaceSelector.FACE_NUMBER, FTUEFaceSelector.PLANET_NUMBER));
+		m_Game.UntilMobsRun();
+		ReadFaceSelectorStep(MonoSingleton<FTUEManager>.Instance.m_FaceSelectorFTUE, "Pick a face of the planet to play.", "Play a face again to earn more stars.");
+
+		PlayFromSave(new PlayerProgression(FTUEPlanetBossBlocked.FACE_NUMBER, FTUEPlanetBossBlocked.PLANET_NUMBER));
+		m_Game.UntilMobsRun();
+		ReadFaceSelectorStep(MonoSingleton<FTUEManager>.Instance.m_BossBlockedFTUE, "The boss of this planet guards the way.", "Earn stars on every face to face the boss.");
+	}
+
 	[Fact]
 	public void ThePowerupStepsStartAtTheWaveOnceTheirFaceIsOpenThenOpenThePowerupsAndEnd()
 	{
@@ -340,5 +372,100 @@ public class FtueTests : EngineTest
 		Assert.False(step.IsComplete);
 		m_Game.TapButton(bubble, "Button");
 		m_Game.RunUntil(() => step.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+	}
+
+	[Fact]
+	public void ThePrestigeStepsTellOfThePrestigeTeachTheChoiceOfThePlanetThenTheArtifactsFollow()
+	{
+		// Three times the stars that the prestige asks for: the step starts with the next face
+		m_Game.UntilMainScreen();
+		MonoSingleton<StarManager>.Instance.GiveStars(3 * MonoSingleton<PrestigeManager>.Instance.PrestigeStarRequirement);
+		PlayFromSave(new PlayerProgression(5, 1));
+		FTUEManager ftue = MonoSingleton<FTUEManager>.Instance;
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen prestigeBubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Prestige is open: start over stronger!", prestigeBubble.m_Text.text);
+		Assert.True(ftue.HasActiveFtue);
+		m_Game.TapButton(prestigeBubble, "Button");
+		m_Game.RunUntil(() => !ftue.HasActiveFtue);
+		Assert.True(ftue.m_IntroPrestige.IsComplete);
+
+		// The upgrade screen opens on the artefacts, where the prestige's entry is
+		UpgradeScreen screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
+		UpgradeScreenPrestigeContent prestige = null;
+		m_Game.RunUntil(() => screen.IsPanelOpen && (prestige = screen.CurrentScrollList.Children.Select(aChild => aChild.m_Model as UpgradeScreenPrestigeContent).FirstOrDefault(aEntry => aEntry != null)) != null);
+		Assert.Equal(UpgradeScreen.UpgradeSection.Buff, screen.CurrentUpgradeSectionEnum);
+
+		// The player prestiges (the entry's click, as the upgrade tests run it) and confirms
+		Assert.False(ftue.m_PrestigeChoiceFTUE.IsComplete);
+		EventDelegate.Execute(prestige.m_Button.onClick);
+		m_Game.RunUntil(() => Shown<PrestigeConfirmPopup>() != null);
+		PlayerLoop.RunFrames(10);
+		m_Game.TapButton(Shown<PrestigeConfirmPopup>(), "YesButton");
+
+		// The choice screen's title is in: the king greets the player, then teaches the planet
+		// and the juice as their animations come in
+		PrestigeChoiceScreen choice = null;
+		m_Game.RunUntil(() => (choice = Shown<PrestigeChoiceScreen>()) != null);
+		PlayerLoop.RunFrames(10);
+		choice.m_TitleAnimListener.OnAnimationEvent("Title_In_Over");
+		ReadKingBubble("Welcome, Bob!");
+		choice.m_PlanetAnimListener.OnAnimationEvent("In_Over");
+		choice.m_PlanetAnimListener.OnAnimationEvent("Active_In_Over");
+		ReadKingBubble("I am the King of this planet, " + MonoSingleton<PrestigeManager>.Instance.GetPlanetCostInStar(1) + ".", "The mobs are everywhere!");
+		choice.m_PlanetAnimListener.OnAnimationEvent("Active_Out_Over");
+		choice.m_JuiceAnimListener.OnAnimationEvent("In_Over");
+		choice.m_JuiceAnimListener.OnAnimationEvent("Active_In_Over");
+		Assert.False(ftue.m_PrestigeChoiceFTUE.IsComplete);
+		ReadKingBubble("Tap them to squeeze their juice.", "Save my planet!");
+		Assert.True(ftue.m_PrestigeChoiceFTUE.IsComplete);
+
+		// The player keeps the stars for relics and prestiges, then plays again: as the waves
+		// start the artifacts step shows the artefacts between its pages and ends
+		choice.m_Slider.SetIndex(0, false);
+		choice.OnBuyBtnClicked();
+		m_Game.RunUntil(() => !MonoSingleton<PrestigeManager>.Instance.isDoingPrestige, 30);
+		Assert.True(MonoSingleton<CurrencyManager>.Instance.PrestigePoint >= MonoSingleton<BuffManager>.Instance.GetUnlockBuffPrice());
+		PlayFromSave(new PlayerProgression(1, 1));
+		ftue = MonoSingleton<FTUEManager>.Instance;
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Open the upgrades to see your artifacts.", bubble.m_Text.text);
+		Assert.True(ftue.HasActiveFtue);
+		m_Game.TapButton(bubble, "Button");
+		screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
+		m_Game.RunUntil(() => screen.IsPanelOpen && Shown<BubbleTextScreen>() != null);
+		Assert.Equal(UpgradeScreen.UpgradeSection.Buff, screen.CurrentUpgradeSectionEnum);
+		PlayerLoop.RunFrames(10);
+		bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Artifacts make you stronger for good, even after a prestige.", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("Spend your prestige points on artifacts.", bubble.m_Text.text);
+		Assert.True(ftue.HasActiveFtue);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => !ftue.HasActiveFtue);
+	}
+
+	// The king's bubble shows its pages one after the other, the player taps through them (the
+	// bubble's button covers the screen: the tap lands above the middle, off the choice screen's
+	// slider and the game UI's buttons)
+	private void ReadKingBubble(params string[] aPages)
+	{
+		m_Game.RunUntil(() => Shown<BubbleKingTextScreen>() != null);
+		BubbleKingTextScreen bubble = Shown<BubbleKingTextScreen>();
+		foreach (string page in aPages)
+		{
+			PlayerLoop.RunFrames(10);
+			Assert.Equal(page, bubble.m_Text.text);
+			Input.SetMousePosition(new Vector3(450, 1360, 0));
+			Input.SetMouseButton(0, true);
+			PlayerLoop.RunFrames(2);
+			Input.SetMouseButton(0, false);
+			PlayerLoop.RunFrames(2);
+		}
+		m_Game.RunUntil(() => Shown<BubbleKingTextScreen>() == null);
 	}
 }
