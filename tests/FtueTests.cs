@@ -505,8 +505,8 @@ public class FtueTests : EngineTest
 		Assert.Same(hud.m_FrenzyButton, UIButtonMob.m_OnlyClickableButton);
 		Assert.False(step.IsComplete);
 
-		// The button's click (as the upgrade tests run it): the frenzy starts and the step ends
-		EventDelegate.Execute(hud.m_FrenzyButton.onClick);
+		// The player taps the frenzy button: the frenzy starts and the step ends
+		m_Game.TapButton(MonoSingleton<GameManager>.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
 		Assert.True(frenzy.IsFrenzyActive);
 		Assert.True(step.IsComplete);
 		m_Game.RunUntil(() => ShownFinger() == null && Shown<BubbleTextScreen>() == null && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);

@@ -241,7 +241,7 @@ public class UpgradesTests : EngineTest
 		PlayerLoop.Frame();
 		Assert.Equal(0.25f, hud.m_FrenzyBar.value);
 		Assert.False(frenzy.CanActivateFrenzy());
-		Click(hud.m_FrenzyButton);
+		m_Scene.TapButton(GameManager.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
 		Assert.False(frenzy.IsFrenzyActive);
 
 		// Full, the bar is taught: the tutorial points at the frenzy button, which starts the frenzy.
@@ -251,7 +251,9 @@ public class UpgradesTests : EngineTest
 			m_Scene.ClosePopups();
 			return UIButtonMob.m_OnlyClickableButton == hud.m_FrenzyButton;
 		}, 300));
-		Click(hud.m_FrenzyButton);
+		// The player reads the tutorial's bubble, then taps the button.
+		PlayerLoop.RunFrames(10);
+		m_Scene.TapButton(GameManager.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
 
 		Assert.True(frenzy.IsFrenzyActive);
 		Assert.False(GameManager.Instance.IsGamePaused);
