@@ -40,6 +40,17 @@ public class FtueTests : EngineTest
 		});
 	}
 
+	// The player taps a button where the camera that shows it puts it (an entry of a list through the list's camera)
+	private void TapListed(Transform aButton)
+	{
+		Vector3 position = GameplayScene.CameraOf(aButton).WorldToScreenPoint(aButton.position);
+		Input.SetMousePosition(position);
+		Input.SetMouseButton(0, true);
+		m_Game.RunFrames(2);
+		Input.SetMouseButton(0, false);
+		m_Game.RunFrames(2);
+	}
+
 	private static T Shown<T>() where T : UIScreen
 	{
 		T screen = Object.FindObjectOfType<T>();
@@ -397,9 +408,9 @@ public class FtueTests : EngineTest
 		m_Game.RunUntil(() => screen.IsPanelOpen && (prestige = screen.CurrentScrollList.Children.Select(aChild => aChild.m_Model as UpgradeScreenPrestigeContent).FirstOrDefault(aEntry => aEntry != null)) != null);
 		Assert.Equal(UpgradeScreen.UpgradeSection.Buff, screen.CurrentUpgradeSectionEnum);
 
-		// The player prestiges (the entry's click, as the upgrade tests run it) and confirms
+		// The player taps the entry's prestige button where the list shows it, and confirms
 		Assert.False(ftue.m_PrestigeChoiceFTUE.IsComplete);
-		EventDelegate.Execute(prestige.m_Button.onClick);
+		TapListed(prestige.m_Button.transform);
 		m_Game.RunUntil(() => Shown<PrestigeConfirmPopup>() != null);
 		PlayerLoop.RunFrames(10);
 		m_Game.TapButton(Shown<PrestigeConfirmPopup>(), "YesButton");

@@ -149,6 +149,33 @@ public sealed class GameplayScene : IDisposable
 		PlayerLoop.Frame();
 	}
 
+	/// <summary>
+	/// The camera that shows a button: for an entry of a scrolled list, the list's camera, else the
+	/// first camera of the screen that holds it.
+	/// </summary>
+	public static Camera CameraOf(Transform aButton)
+	{
+		UIScrollList list = aButton.GetComponentInParent<UIScrollList>();
+		if (list != null)
+		{
+			return list.m_Cam;
+		}
+		return aButton.GetComponentInParent<UIScreen>().m_ScreenCameras[0];
+	}
+
+	/// <summary>Taps a button where the camera that shows it puts it, then lets the frame after the tap run.</summary>
+	public void TapButton(Transform aButton)
+	{
+		Vector3 screen = CameraOf(aButton).WorldToScreenPoint(aButton.position);
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
+		PlayerLoop.Frame();
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
+		PlayerLoop.Frame();
+		Input.SetTouches();
+		PlayerLoop.Frame();
+		PlayerLoop.Frame();
+	}
+
 	public void Dispose()
 	{
 		Debug.LogReceived -= OnLog;

@@ -42,19 +42,19 @@ public class UpgradesTests : EngineTest
 		{
 			aScreen.SetPanelOpenState(true, aSection, -1, false, true);
 		}
-		T entry = null;
-		Assert.True(PlayerLoop.RunUntil(() => (entry = aScreen.GetSectionFor(aSection).m_Scroll.Children.Select(x => x.m_Model as T).FirstOrDefault(x => x != null && aMatch(x))) != null, 30));
-		return entry;
+		UIScrollListMob list = aScreen.GetSectionFor(aSection).m_Scroll;
+		int index = -1;
+		Assert.True(PlayerLoop.RunUntil(() => (index = list.Children.FindIndex(x => x.m_Model is T && aMatch((T)x.m_Model))) >= 0, 30));
+		// The player scrolls the list to the entry
+		list.ScrollToFirst(index);
+		PlayerLoop.Frame();
+		return (T)list.Children[index].m_Model;
 	}
 
-	// Runs what a click on an enabled button runs (the buttons' shared click throttle counts frames across tests).
-	private static void Click(UIButtonMob aButton)
+	// Taps the button where its camera shows it.
+	private void Click(UIButtonMob aButton)
 	{
-		if (aButton.isEnabled)
-		{
-			EventDelegate.Execute(aButton.onClick);
-		}
-		PlayerLoop.Frame();
+		m_Scene.TapButton(aButton.transform);
 	}
 
 	private static void GiveJuice(MobUnit aJuice)

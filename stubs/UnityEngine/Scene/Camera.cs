@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Camera: a perspective or orthographic camera whose conversions
-// between screen, viewport and world follow its transform; Render draws nothing.
+// between screen, viewport and world follow its transform, its viewport covering the part of the
+// screen that its rect gives; Render draws nothing.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -103,12 +104,17 @@ namespace UnityEngine
 
 		public Vector3 ScreenToViewportPoint(Vector3 aPosition)
 		{
-			return new Vector3(aPosition.x / pixelWidth, aPosition.y / pixelHeight, aPosition.z);
+			// A camera drawing to a part of the screen (rect) has its viewport over that part
+			float left = targetTexture != null ? 0f : Screen.width * rect.x;
+			float bottom = targetTexture != null ? 0f : Screen.height * rect.y;
+			return new Vector3((aPosition.x - left) / pixelWidth, (aPosition.y - bottom) / pixelHeight, aPosition.z);
 		}
 
 		public Vector3 ViewportToScreenPoint(Vector3 aPosition)
 		{
-			return new Vector3(aPosition.x * pixelWidth, aPosition.y * pixelHeight, aPosition.z);
+			float left = targetTexture != null ? 0f : Screen.width * rect.x;
+			float bottom = targetTexture != null ? 0f : Screen.height * rect.y;
+			return new Vector3(left + aPosition.x * pixelWidth, bottom + aPosition.y * pixelHeight, aPosition.z);
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 aPosition)
