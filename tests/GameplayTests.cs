@@ -247,6 +247,26 @@ public class PlanetProgressionTests : EngineTest
 	}
 
 	[Fact]
+	public void TheStageButtonDuringAWaveShowsTheFacesObjectiveAndItsResumeGoesBackToTheWave()
+	{
+		ComeBackOnFace(3);
+		m_Scene.TapButton(PressPlay(), "Play2Button");
+		m_Scene.UntilMobsWalk();
+
+		m_Scene.TapButton(GameManager.Instance.m_GameUI, "StageSprite");
+		NewObjectiveScreen objective = null;
+		Assert.True(PlayerLoop.RunUntil(() => (objective = UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>()) != null && objective.gameObject.activeInHierarchy, 300));
+		PlayerLoop.RunFrames(30);
+		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_OBJECTIVE_FACE_NO", "3"), objective.m_FaceNo.text);
+		Assert.True(objective.m_ResumeBtn.gameObject.activeSelf);
+
+		m_Scene.TapButton(objective, objective.m_ResumeBtn.transform);
+		Assert.True(PlayerLoop.RunUntil(() => !objective.gameObject.activeInHierarchy, 300));
+		Assert.Equal(new PlayerProgression(3, 1), LevelManager.Instance.PlayerProgression);
+		Assert.Empty(m_Scene.Errors);
+	}
+
+	[Fact]
 	public void TheInGameFaceSelectorShowsTheFacesReachedAndSelectsTheOneTapped()
 	{
 		ComeBackOnFace(3);
