@@ -289,6 +289,13 @@ public class PlanetProgressionTests : EngineTest
 		m_Scene.TapButton(popup, "PlanetIcons1");
 		Assert.Equal(LocManager.Instance.GetString(LocSection.POPUP.ToString(), "FACE_SELECTOR_CURRENT_FACE", "1"), popup.m_FaceLabel.text);
 		Assert.True(popup.m_PlanetIcons[0].m_PlanetNextSprite.gameObject.activeSelf);
+
+		// The close button's closing animation ends the popup, and the player stays on the face
+		m_Scene.TapButton(popup, "CloseButton");
+		Assert.True(PlayerLoop.RunUntil(() => !popup.gameObject.activeInHierarchy, 300));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<FaceSelectorPopup>());
+		Assert.Equal(new PlayerProgression(3, 1), LevelManager.Instance.PlayerProgression);
+		Assert.Empty(m_Scene.Errors);
 	}
 
 	[Fact]

@@ -1,11 +1,26 @@
 // Stand-in for Unity's animation types: Animator keeps its parameters (a trigger reads as a bool
 // until reset) and the state it was told to play, Animation its playing clip; no animation runs.
+// The animation events of a controller's clips are listed on the controller: an Animator sends
+// them to its GameObject as soon as the state that plays the clip is played or triggered.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class RuntimeAnimatorController : Object
 	{
+		// The events that the clips of the controller's states send
+		public List<AnimatorStateEvent> m_Events = new List<AnimatorStateEvent>();
+	}
+
+	// An animation event of a state's clip: the state (played by its name, or entered by the trigger
+	// that leads to it) and the message, with its string parameter, sent to the animator's GameObject
+	[System.Serializable]
+	public class AnimatorStateEvent
+	{
+		public string m_State;
+		public string m_Trigger;
+		public string m_Function;
+		public string m_Parameter;
 	}
 
 	public struct AnimatorStateInfo
@@ -75,7 +90,11 @@ namespace UnityEngine
 		public float GetFloat(string aName) { return GetFloat(StringToHash(aName)); }
 		public float GetFloat(int aId) { return Get<float>(aId); }
 		public void SetTrigger(string aName) { SetTrigger(StringToHash(aName)); }
-		public void SetTrigger(int aId) { m_Parameters[aId] = true; }
+		public void SetTrigger(int aId)
+		{
+			m_Parameters[aId] = true;
+			SendStateEvents(aId, true);
+		}
 		public void ResetTrigger(string aName) { ResetTrigger(StringToHash(aName)); }
 		public void ResetTrigger(int aId) { m_Parameters[aId] = false; }
 
@@ -87,6 +106,29 @@ namespace UnityEngine
 		public void Play(int aStateHash, int aLayer = -1, float aNormalizedTime = 0f)
 		{
 			CurrentStateHash = aStateHash;
+			SendStateEvents(aStateHash, false);
+		}
+
+		// Plays the states that the trigger (or the state's name) starts and sends their clips' events
+		private void SendStateEvents(int aHash, bool aTrigger)
+		{
+			if (runtimeAnimatorController == null || !isActiveAndEnabled)
+			{
+				return;
+			}
+			foreach (AnimatorStateEvent stateEvent in runtimeAnimatorController.m_Events.ToArray())
+			{
+				string name = aTrigger ? stateEvent.m_Trigger : stateEvent.m_State;
+				if (string.IsNullOrEmpty(name) || StringToHash(name) != aHash)
+				{
+					continue;
+				}
+				if (aTrigger && !string.IsNullOrEmpty(stateEvent.m_State))
+				{
+					CurrentStateHash = StringToHash(stateEvent.m_State);
+				}
+				gameObject.SendMessage(stateEvent.m_Function, stateEvent.m_Parameter, SendMessageOptions.DontRequireReceiver);
+			}
 		}
 
 		public void CrossFade(string aStateName, float aDuration, int aLayer = -1, float aNormalizedTime = 0f)
