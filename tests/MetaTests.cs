@@ -81,6 +81,11 @@ public class QuestTests : EngineTest
 		Quest daily = Quests.m_ActiveDaily.First(quest => quest.m_QuestType == EQuestType.LEVEL_UP);
 		Quest permanent = Quests.m_ActiveDaily.Single(quest => Quests.IsDailyPermaQuest(quest));
 		Assert.Equal("0/3", daily.GetProgressionString());
+		// The player has kept the juice that three finger upgrades cost
+		UpgradeManager upgrades = MonoSingleton<UpgradeManager>.Instance;
+		int level = upgrades.GetObjectLevel(ECurveId.FINGER);
+		MonoSingleton<CurrencyManager>.Instance.AddJuice(upgrades.GetObjectUpgradePrice(ECurveId.FINGER) + FormulaManager.Instance.GetMobUnitValue(ECurveId.FINGER, ECurveProperty.PRICE_JUICE, level + 1)
+			+ FormulaManager.Instance.GetMobUnitValue(ECurveId.FINGER, ECurveProperty.PRICE_JUICE, level + 2), CurrencyManager.JuiceSource.CHEAT);
 
 		PlayUntil(() => ReachedDaily() != null);
 

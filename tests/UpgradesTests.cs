@@ -95,13 +95,19 @@ public class UpgradesTests : EngineTest
 		UpgradeScreen screen = Play();
 		UpgradeManager upgrades = UpgradeManager.Instance;
 		MobUnit damage = MobManager.Instance.m_TouchDamage;
-		GiveJuice(upgrades.GetObjectUpgradePrice(ECurveId.FINGER) * 10.0);
+		// A new player's finger: each of its first two upgrades costs juice
+		MobUnit firstPrice = upgrades.GetObjectUpgradePrice(ECurveId.FINGER);
+		MobUnit secondPrice = FormulaManager.Instance.GetMobUnitValue(ECurveId.FINGER, ECurveProperty.PRICE_JUICE, upgrades.GetObjectLevel(ECurveId.FINGER) + 1);
+		Assert.True(firstPrice > MobUnit.ZERO);
+		Assert.True(secondPrice > MobUnit.ZERO);
+		GiveJuice(firstPrice + secondPrice);
 		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text.Contains("FINGER_TITLE"));
 
 		Click(finger.m_Button);
 		Click(finger.m_Button);
 
 		Assert.Equal(2, upgrades.GetObjectLevel(ECurveId.FINGER));
+		Assert.Equal(MobUnit.ZERO, CurrencyManager.Instance.JuiceQuantity);
 		Assert.Equal(FormulaManager.Instance.GetMobUnitValue(ECurveId.FINGER, ECurveProperty.DAMAGE, 2), MobManager.Instance.m_TouchDamage);
 		Assert.True(MobManager.Instance.m_TouchDamage > damage);
 	}
