@@ -18,11 +18,12 @@ public abstract class EngineTest : IDisposable
 
 	// Ends the scene and forgets what the game keeps for the whole process (the routing answer, the
 	// transaction caller, the buttons' shared click delay, the ads SDK's listeners, the session's
-	// wave count), as when the program is started again; the run folder stays.
+	// wave count, the loaded assets), as when the program is started again; the run folder stays.
 	protected static void Restart()
 	{
 		PlayerLoop.Reset();
 		ForgetProcessState();
+		Resources.RootPath = Resources.RootPath;
 	}
 
 	private static void ForgetProcessState()

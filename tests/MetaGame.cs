@@ -131,16 +131,15 @@ public sealed class MetaGame : IDisposable
 		PlayerLoop.Frame();
 	}
 
-	/// <summary>Clicks a button of a screen, found by its path under the screen, through the screen's camera.</summary>
+	/// <summary>Taps a button of a screen, found by its path under the screen, where the screen's camera shows it, then lets the frame after the tap run.</summary>
 	public void TapButton(UIScreen aScreen, string aButton)
 	{
-		Transform button = aScreen.transform.Find(aButton);
-		Vector3 position = aScreen.m_ScreenCameras[0].WorldToScreenPoint(button.position);
-		Input.SetMousePosition(position);
-		Input.SetMouseButton(0, true);
+		Vector3 screen = aScreen.m_ScreenCameras[0].WorldToScreenPoint(aScreen.transform.Find(aButton).position);
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
 		PlayerLoop.Frame();
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
 		PlayerLoop.Frame();
-		Input.SetMouseButton(0, false);
+		Input.SetTouches();
 		PlayerLoop.Frame();
 		PlayerLoop.Frame();
 	}

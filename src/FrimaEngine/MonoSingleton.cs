@@ -4,20 +4,26 @@ namespace FrimaEngine
 {
 	/// <summary>
 	/// A script of which the scene holds one instance. The instance registers itself when it
-	/// awakes (then runs Init) and forgets itself when destroyed.
+	/// awakes (then runs Init). Once destroyed it stays registered as Unity keeps it: a destroyed
+	/// object that compares equal to null, whose own fields and methods still answer (the managers
+	/// that the application's end destroys later unregister from it), until another one awakes.
 	/// </summary>
 	public abstract class MonoSingleton<T> : UnityBehaviour where T : MonoSingleton<T>
 	{
 		private static T s_Instance;
 
-		/// <summary>The registered instance, or the one found in the scene.</summary>
+		/// <summary>The registered instance, or the one found in the scene when the registered one is destroyed or there is none.</summary>
 		public static T Instance
 		{
 			get
 			{
 				if (s_Instance == null)
 				{
-					s_Instance = FindObjectOfType<T>();
+					T found = FindObjectOfType<T>();
+					if (found != null)
+					{
+						s_Instance = found;
+					}
 				}
 				return s_Instance;
 			}
@@ -42,6 +48,7 @@ namespace FrimaEngine
 			}
 		}
 
+		/// <summary>True while the registered instance is alive.</summary>
 		public static bool IsInstantiated
 		{
 			get { return s_Instance != null; }
@@ -61,15 +68,6 @@ namespace FrimaEngine
 
 		protected virtual void Init()
 		{
-		}
-
-		protected override void OnDestroy()
-		{
-			if (s_Instance == this)
-			{
-				s_Instance = null;
-			}
-			base.OnDestroy();
 		}
 	}
 }
