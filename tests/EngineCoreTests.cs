@@ -22,6 +22,23 @@ public class EngineCoreTests : EngineTest
 	}
 
 	[Fact]
+	public void ASingletonDestroyedFirstAtTheEndStillAnswersTheManagersThatUnregisterFromItAfter()
+	{
+		using (MetaGame game = new MetaGame())
+		{
+			game.UntilManagersReady();
+			Object.Destroy(ProfileManager.Instance.gameObject);
+			PlayerLoop.Frame();
+			Assert.False(ProfileManager.IsInstantiated);
+
+			// The end destroys the SaveManager, which unregisters its handlers from the ProfileManager.
+			PlayerLoop.Reset();
+
+			Assert.True(game.Errors.Count == 0, string.Join("\n", game.Errors));
+		}
+	}
+
+	[Fact]
 	public void PlayingOutBeforeTheDelayedInStopsTheIn()
 	{
 		GameObject screen = new GameObject("NewBuffScreen", typeof(Animator));

@@ -1,6 +1,7 @@
 // The engine stand-in is one global state: the tests run one at a time, each from an empty scene.
 using System;
 using System.Reflection;
+using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
@@ -16,9 +17,10 @@ public abstract class EngineTest : IDisposable
 		ForgetProcessState();
 	}
 
-	// Ends the scene and forgets what the game keeps for the whole process (the routing answer, the
-	// transaction caller, the buttons' shared click delay, the ads SDK's listeners, the session's
-	// wave count, the loaded assets), as when the program is started again; the run folder stays.
+	// Ends the scene and forgets what the game keeps for the whole process (the singletons' destroyed
+	// instances, the routing answer, the transaction caller, the buttons' shared click delay, the ads
+	// SDK's listeners, the session's wave count, the loaded assets), as when the program is started
+	// again; the run folder stays.
 	protected static void Restart()
 	{
 		PlayerLoop.Reset();
@@ -28,6 +30,18 @@ public abstract class EngineTest : IDisposable
 
 	private static void ForgetProcessState()
 	{
+		foreach (Type type in typeof(MonoSingleton<>).Assembly.GetTypes())
+		{
+			Type singleton = type.BaseType;
+			while (singleton != null && !(singleton.IsGenericType && singleton.GetGenericTypeDefinition() == typeof(MonoSingleton<>)))
+			{
+				singleton = singleton.BaseType;
+			}
+			if (singleton != null && !singleton.ContainsGenericParameters)
+			{
+				singleton.GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			}
+		}
 		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(UIButtonMob).GetField("m_FrameDelay", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new FrameDelay { m_FrameDelay = 2 });

@@ -365,4 +365,26 @@ public class UpgradesTests : EngineTest
 		}
 		Assert.Empty(m_Scene.Errors);
 	}
+
+	[Fact]
+	public void TheQuestTabShowsTheQuestEntriesWithTheirTimeLeftAndTheClaimButtonOnlyForADoneQuest()
+	{
+		UpgradeScreen screen = Play();
+
+		m_Scene.TapButton(screen, "AchievementButtonButton");
+		PlayerLoop.RunFrames(2);
+
+		Assert.Equal(UpgradeScreen.UpgradeSection.Quest, screen.CurrentUpgradeSectionEnum);
+		List<UIScrollList.ChildData> entries = screen.GetSectionFor(UpgradeScreen.UpgradeSection.Quest).m_Scroll.Children.FindAll(x => x.m_Model is UpgradeScreenTimedQuest);
+		Assert.NotEmpty(entries);
+		foreach (UIScrollList.ChildData entry in entries)
+		{
+			UpgradeScreenTimedQuest content = (UpgradeScreenTimedQuest)entry.m_Model;
+			Quest quest = ((UpgradeScreen.QuestScrollData)entry.m_Data.m_InfoModel).m_Quest;
+			Assert.True(content.gameObject.activeInHierarchy);
+			Assert.NotEqual(string.Empty, content.m_RemainingTime.text);
+			Assert.Equal(quest.m_CurrentProgression >= quest.m_Objective, content.m_Button.gameObject.activeInHierarchy);
+		}
+		Assert.Empty(m_Scene.Errors);
+	}
 }
