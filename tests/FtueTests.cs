@@ -40,6 +40,17 @@ public class FtueTests : EngineTest
 		});
 	}
 
+	// The player taps a button where the camera that shows it puts it (an entry of a list through the list's camera)
+	private void TapListed(Transform aButton)
+	{
+		Vector3 position = GameplayScene.CameraOf(aButton).WorldToScreenPoint(aButton.position);
+		Input.SetMousePosition(position);
+		Input.SetMouseButton(0, true);
+		m_Game.RunFrames(2);
+		Input.SetMouseButton(0, false);
+		m_Game.RunFrames(2);
+	}
+
 	private static T Shown<T>() where T : UIScreen
 	{
 		T screen = Object.FindObjectOfType<T>();
@@ -375,7 +386,7 @@ public class FtueTests : EngineTest
 	}
 
 	[Fact]
-	public void ThePrestigeStepsTellOfThePrestigeTeachTheChoiceOfThePlanetThenTheArtifactsFollow()
+	public void ThePrestigeStepsTellOfThePrestigeTeachTheChoiceOfThePlanetThenTheArtifactsFollowOnce()
 	{
 		// Three times the stars that the prestige asks for: the step starts with the next face
 		m_Game.UntilMainScreen();
@@ -397,9 +408,9 @@ public class FtueTests : EngineTest
 		m_Game.RunUntil(() => screen.IsPanelOpen && (prestige = screen.CurrentScrollList.Children.Select(aChild => aChild.m_Model as UpgradeScreenPrestigeContent).FirstOrDefault(aEntry => aEntry != null)) != null);
 		Assert.Equal(UpgradeScreen.UpgradeSection.Buff, screen.CurrentUpgradeSectionEnum);
 
-		// The player prestiges (the entry's click, as the upgrade tests run it) and confirms
+		// The player taps the entry's prestige button where the list shows it, and confirms
 		Assert.False(ftue.m_PrestigeChoiceFTUE.IsComplete);
-		EventDelegate.Execute(prestige.m_Button.onClick);
+		TapListed(prestige.m_Button.transform);
 		m_Game.RunUntil(() => Shown<PrestigeConfirmPopup>() != null);
 		PlayerLoop.RunFrames(10);
 		m_Game.TapButton(Shown<PrestigeConfirmPopup>(), "YesButton");
@@ -447,6 +458,12 @@ public class FtueTests : EngineTest
 		Assert.True(ftue.HasActiveFtue);
 		m_Game.TapButton(bubble, "Button");
 		m_Game.RunUntil(() => !ftue.HasActiveFtue);
+
+		// The player comes back: the waves start without the step
+		PlayFromSave(new PlayerProgression(1, 1));
+		m_Game.UntilMobsRun();
+		m_Game.RunFrames(30);
+		Assert.Null(Shown<BubbleTextScreen>());
 	}
 
 	// The king's bubble shows its pages one after the other, the player taps through them (the
@@ -467,5 +484,60 @@ public class FtueTests : EngineTest
 			PlayerLoop.RunFrames(2);
 		}
 		m_Game.RunUntil(() => Shown<BubbleKingTextScreen>() == null);
+	}
+
+	[Fact]
+	public void TheFrenzyBarStepStartsWhenTheBarIsFullThenPointsAtItsButtonUntilThePlayerStartsTheFrenzy()
+	{
+		// Planet 2's second face, where the frenzy bar fills
+		PlayFromSave(new PlayerProgression(2, 2));
+		m_Game.UntilMobsRun();
+		FTUEFrenzyBar step = MonoSingleton<FTUEManager>.Instance.m_FrenzyBar;
+		FrenzyManager frenzy = MonoSingleton<FrenzyManager>.Instance;
+		TapMobsUntil(() => frenzy.CanActivateFrenzy());
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		// The tap that filled the bar may already have turned the bubble's first page
+		if (bubble.m_Text.text == "Every mob you squash fills the frenzy bar.")
+		{
+			m_Game.TapButton(bubble, "Button");
+			PlayerLoop.RunFrames(10);
+		}
+		Assert.Equal("When it is full, the frenzy makes the mobs give more juice.", bubble.m_Text.text);
+		m_Game.TapButton(bubble, "Button");
+
+		// A finger points at the frenzy button, the only one that answers
+		FrenzyHUD hud = MonoSingleton<GameManager>.Instance.m_GameUI.m_FrenzyHUD;
+		m_Game.RunUntil(() => ShownFinger() != null && Shown<BubbleTextScreen>() != null);
+		PlayerLoop.RunFrames(10);
+		Assert.Equal("The frenzy bar is full! Tap it!", Shown<BubbleTextScreen>().m_Text.text);
+		Assert.Same(hud.m_FrenzyButton, UIButtonMob.m_OnlyClickableButton);
+		Assert.False(step.IsComplete);
+
+		// The player taps the frenzy button: the frenzy starts and the step ends
+		m_Game.TapButton(MonoSingleton<GameManager>.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
+		Assert.True(frenzy.IsFrenzyActive);
+		Assert.True(step.IsComplete);
+		m_Game.RunUntil(() => ShownFinger() == null && Shown<BubbleTextScreen>() == null && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		Assert.Null(UIButtonMob.m_OnlyClickableButton);
+	}
+
+	[Fact]
+	public void TheShopHelpStartsWhenAPlanetBossAfterTheFirstFleesThenTheGameGoesOn()
+	{
+		// Planet 2's boss, which the player lets flee
+		PlayFromSave(new PlayerProgression(6, 2, true));
+		FTUEManager ftue = MonoSingleton<FTUEManager>.Instance;
+		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null, 60);
+		PlayerLoop.RunFrames(10);
+		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
+		Assert.Equal("Get crystals and boosts in the shop.", bubble.m_Text.text);
+		Assert.True(ftue.HasActiveFtue);
+		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		m_Game.TapButton(bubble, "Button");
+		m_Game.RunUntil(() => !ftue.HasActiveFtue && !MonoSingleton<GameManager>.Instance.IsGamePaused);
 	}
 }
