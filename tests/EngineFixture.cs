@@ -1,6 +1,7 @@
 // The engine stand-in is one global state: the tests run one at a time, each from an empty scene.
 using System;
 using System.Reflection;
+using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
@@ -16,17 +17,31 @@ public abstract class EngineTest : IDisposable
 		ForgetProcessState();
 	}
 
-	// Ends the scene and forgets what the game keeps for the whole process (the routing answer, the
-	// transaction caller, the buttons' shared click delay, the ads SDK's listeners, the session's
-	// wave count), as when the program is started again; the run folder stays.
+	// Ends the scene and forgets what the game keeps for the whole process (the singletons' destroyed
+	// instances, the routing answer, the transaction caller, the buttons' shared click delay, the ads
+	// SDK's listeners, the session's wave count, the loaded assets), as when the program is started
+	// again; the run folder stays.
 	protected static void Restart()
 	{
 		PlayerLoop.Reset();
 		ForgetProcessState();
+		Resources.RootPath = Resources.RootPath;
 	}
 
 	private static void ForgetProcessState()
 	{
+		foreach (Type type in typeof(MonoSingleton<>).Assembly.GetTypes())
+		{
+			Type singleton = type.BaseType;
+			while (singleton != null && !(singleton.IsGenericType && singleton.GetGenericTypeDefinition() == typeof(MonoSingleton<>)))
+			{
+				singleton = singleton.BaseType;
+			}
+			if (singleton != null && !singleton.ContainsGenericParameters)
+			{
+				singleton.GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			}
+		}
 		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(UIButtonMob).GetField("m_FrameDelay", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new FrameDelay { m_FrameDelay = 2 });
