@@ -118,16 +118,25 @@ public sealed class GameplayScene : IDisposable
 		}, 1200);
 	}
 
+	/// <summary>Touches the screen at a point for one frame, lifts the finger, then runs the frames after the tap.</summary>
+	public static void TapScreen(Vector3 aScreenPoint, int aFramesAfter)
+	{
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(aScreenPoint.x, aScreenPoint.y), phase = TouchPhase.Began });
+		PlayerLoop.Frame();
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(aScreenPoint.x, aScreenPoint.y), phase = TouchPhase.Ended });
+		PlayerLoop.Frame();
+		Input.SetTouches();
+		for (int i = 0; i < aFramesAfter; ++i)
+		{
+			PlayerLoop.Frame();
+		}
+	}
+
 	/// <summary>Touches the screen where the game camera shows the position, for one frame, then lifts the finger.</summary>
 	public void Tap(Vector3 aWorldPosition)
 	{
 		Vector3 screen = Camera.main.WorldToScreenPoint(aWorldPosition);
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
-		PlayerLoop.Frame();
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
-		PlayerLoop.Frame();
-		Input.SetTouches();
-		PlayerLoop.Frame();
+		TapScreen(screen, 1);
 	}
 
 	/// <summary>Taps a button of a screen, found by its path under the screen, where the screen's camera shows it.</summary>
@@ -140,13 +149,7 @@ public sealed class GameplayScene : IDisposable
 	public void TapButton(UIScreen aScreen, Transform aButton)
 	{
 		Vector3 screen = aScreen.m_ScreenCameras[0].WorldToScreenPoint(aButton.position);
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
-		PlayerLoop.Frame();
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
-		PlayerLoop.Frame();
-		Input.SetTouches();
-		PlayerLoop.Frame();
-		PlayerLoop.Frame();
+		TapScreen(screen, 2);
 	}
 
 	/// <summary>
@@ -167,13 +170,7 @@ public sealed class GameplayScene : IDisposable
 	public void TapButton(Transform aButton)
 	{
 		Vector3 screen = CameraOf(aButton).WorldToScreenPoint(aButton.position);
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
-		PlayerLoop.Frame();
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
-		PlayerLoop.Frame();
-		Input.SetTouches();
-		PlayerLoop.Frame();
-		PlayerLoop.Frame();
+		TapScreen(screen, 2);
 	}
 
 	public void Dispose()

@@ -123,25 +123,14 @@ public sealed class MetaGame : IDisposable
 	public void Tap(Vector3 aWorldPosition)
 	{
 		Vector3 screen = Camera.main.WorldToScreenPoint(aWorldPosition);
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
-		PlayerLoop.Frame();
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
-		PlayerLoop.Frame();
-		Input.SetTouches();
-		PlayerLoop.Frame();
+		GameplayScene.TapScreen(screen, 1);
 	}
 
 	/// <summary>Taps a button of a screen, found by its path under the screen, where the screen's camera shows it, then lets the frame after the tap run.</summary>
 	public void TapButton(UIScreen aScreen, string aButton)
 	{
 		Vector3 screen = aScreen.m_ScreenCameras[0].WorldToScreenPoint(aScreen.transform.Find(aButton).position);
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
-		PlayerLoop.Frame();
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
-		PlayerLoop.Frame();
-		Input.SetTouches();
-		PlayerLoop.Frame();
-		PlayerLoop.Frame();
+		GameplayScene.TapScreen(screen, 2);
 	}
 
 	/// <summary>Closes the game (the application quits) and opens it again on the same saves.</summary>
