@@ -59,6 +59,16 @@ public class FtueTests : EngineTest
 
 	// The face selector's play: the player's progression moves to the face, the world turns to
 	// it and the game plays it
+	// Turns the bubble's page while it still shows its first one
+	private void PassFirstPage(UIScreen aBubble, UILabel aText, string aFirstPage)
+	{
+		if (aText.text == aFirstPage)
+		{
+			m_Game.TapButton(aBubble, "Button");
+			PlayerLoop.RunFrames(10);
+		}
+	}
+
 	private void PlayFace(int aFace)
 	{
 		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(new PlayerProgression(aFace, 1));
@@ -144,11 +154,7 @@ public class FtueTests : EngineTest
 		BubbleTextImageScreen imageBubble = Shown<BubbleTextImageScreen>();
 		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
 		// The tap that killed the mob may already have turned the bubble's first page
-		if (imageBubble.m_Text.text == "You have enough juice for a monster.")
-		{
-			m_Game.TapButton(imageBubble, "Button");
-			PlayerLoop.RunFrames(10);
-		}
+		PassFirstPage(imageBubble, imageBubble.m_Text, "You have enough juice for a monster.");
 		Assert.Equal("Monsters squash mobs for you.", imageBubble.m_Text.text);
 		m_Game.TapButton(imageBubble, "Button");
 		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
@@ -500,11 +506,7 @@ public class FtueTests : EngineTest
 		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
 		Assert.True(MonoSingleton<GameManager>.Instance.IsGamePaused);
 		// The tap that filled the bar may already have turned the bubble's first page
-		if (bubble.m_Text.text == "Every mob you squash fills the frenzy bar.")
-		{
-			m_Game.TapButton(bubble, "Button");
-			PlayerLoop.RunFrames(10);
-		}
+		PassFirstPage(bubble, bubble.m_Text, "Every mob you squash fills the frenzy bar.");
 		Assert.Equal("When it is full, the frenzy makes the mobs give more juice.", bubble.m_Text.text);
 		m_Game.TapButton(bubble, "Button");
 

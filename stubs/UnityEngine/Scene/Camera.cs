@@ -104,17 +104,21 @@ namespace UnityEngine
 
 		public Vector3 ScreenToViewportPoint(Vector3 aPosition)
 		{
-			// A camera drawing to a part of the screen (rect) has its viewport over that part
-			float left = targetTexture != null ? 0f : Screen.width * rect.x;
-			float bottom = targetTexture != null ? 0f : Screen.height * rect.y;
-			return new Vector3((aPosition.x - left) / pixelWidth, (aPosition.y - bottom) / pixelHeight, aPosition.z);
+			Vector2 origin = ViewportOrigin;
+			return new Vector3((aPosition.x - origin.x) / pixelWidth, (aPosition.y - origin.y) / pixelHeight, aPosition.z);
 		}
 
 		public Vector3 ViewportToScreenPoint(Vector3 aPosition)
 		{
-			float left = targetTexture != null ? 0f : Screen.width * rect.x;
-			float bottom = targetTexture != null ? 0f : Screen.height * rect.y;
-			return new Vector3(left + aPosition.x * pixelWidth, bottom + aPosition.y * pixelHeight, aPosition.z);
+			Vector2 origin = ViewportOrigin;
+			return new Vector3(origin.x + aPosition.x * pixelWidth, origin.y + aPosition.y * pixelHeight, aPosition.z);
+		}
+
+		// A camera drawing to a part of the screen (rect) has its viewport over that part: the screen
+		// point of its viewport's bottom left corner
+		private Vector2 ViewportOrigin
+		{
+			get { return targetTexture != null ? Vector2.zero : new Vector2(Screen.width * rect.x, Screen.height * rect.y); }
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 aPosition)
