@@ -63,7 +63,7 @@ public sealed class GameplayScene : IDisposable
 			else if (Time.frameCount - m_PanelOpenSince >= READING_FRAMES)
 			{
 				m_PanelOpenSince = -1;
-				upgrades.OnOpenButton();
+				TapButton(upgrades.m_OpenButtonIcon);
 			}
 		}
 		foreach (MobsPopup popup in UnityEngine.Object.FindObjectsOfType<MobsPopup>())
@@ -167,7 +167,7 @@ public sealed class GameplayScene : IDisposable
 	}
 
 	/// <summary>Taps a button where the camera that shows it puts it, then lets the frame after the tap run.</summary>
-	public void TapButton(Transform aButton)
+	public static void TapButton(Transform aButton)
 	{
 		Vector3 screen = CameraOf(aButton).WorldToScreenPoint(aButton.position);
 		TapScreen(screen, 2);

@@ -93,23 +93,47 @@ public static class ShopGame
 		RunUntil(() => GameManager.Instance.GetMobGameState() == GameManager.GameState.INGAME && SpawnManager.Instance.CanShowUpgradeScreen, 2000);
 	}
 
-	/// <summary>Plays, then opens the upgrade screen (as its open button does) on its shop section.</summary>
+	/// <summary>Plays, then taps the upgrade screen's open button and its shop section's button.</summary>
 	public static UpgradeScreenShopSection OpenShop()
 	{
 		Play();
 		UpgradeScreen upgrade = GameManager.Instance.m_UpgradeScreen;
-		upgrade.OnOpenButton();
-		PlayerLoop.RunFrames(5);
-		Tap(upgrade, "ShopButtonButton");
+		GameplayScene.TapButton(upgrade.m_OpenButtonIcon);
+		GameplayScene.TapButton(upgrade.m_ShopButton.transform);
 		PlayerLoop.RunFrames(5);
 		return upgrade.GetComponent<UpgradeScreenShopSection>();
 	}
 
-	/// <summary>The shop's crystal bundle of that name, the list dragged to the bundles.</summary>
+	/// <summary>
+	/// The shop's crystal bundle of that name, once the player has dragged the list up (the finger
+	/// pressed on the lowest article that shows) until the bundle shows.
+	/// </summary>
 	public static UpgradeScreenShopContent Bundle(UpgradeScreenShopSection aShop, string aName)
 	{
-		aShop.m_Scroll.ScrollToFirst(10);
-		PlayerLoop.Frame();
+		Camera camera = aShop.m_Scroll.m_Cam;
+		Func<Component, bool> shows = c => Mathf.Abs(camera.WorldToViewportPoint(c.transform.position).y - 0.5f) < 0.5f;
+		RunUntil(() =>
+		{
+			if (ShownEntries<UpgradeScreenShopContent>().Exists(c => c.m_CurrencyLabel.text == aName && shows(c.m_Button)))
+			{
+				return true;
+			}
+			UIButtonMob article = aShop.m_Scroll.GetComponentsInChildren<UIButtonMob>().Where(b => b.isEnabled && b.GetComponent<UIDragScrollCamera>() != null && shows(b)).OrderBy(b => b.transform.position.y).First();
+			Vector2 finger = camera.WorldToScreenPoint(article.transform.position);
+			Input.SetTouches(new Touch { fingerId = 0, position = finger, phase = TouchPhase.Began });
+			for (int i = 0; i < 10; ++i)
+			{
+				PlayerLoop.Frame();
+				finger.y += 30f;
+				Input.SetTouches(new Touch { fingerId = 0, position = finger, phase = TouchPhase.Moved });
+			}
+			PlayerLoop.Frame();
+			Input.SetTouches(new Touch { fingerId = 0, position = finger, phase = TouchPhase.Ended });
+			PlayerLoop.Frame();
+			Input.SetTouches();
+			PlayerLoop.RunFrames(30);
+			return false;
+		}, 20);
 		return Entry<UpgradeScreenShopContent>(c => c.m_CurrencyLabel.text == aName);
 	}
 
@@ -188,7 +212,7 @@ public class ShopTests : EngineTest
 		UpgradeScreenPerkContent makeItJuice = ShopGame.Entry<UpgradeScreenPerkContent>(c => c.m_Title.text == LocManager.Instance.GetString("SHOP", "SHOP_MAKE_IT_JUICE_NAME"));
 		Assert.Equal("50", makeItJuice.m_CurrencyLabel.text);
 
-		ShopGame.Tap(makeItJuice, makeItJuice.m_Button.name);
+		GameplayScene.TapButton(makeItJuice.m_Button.transform);
 		ShopGame.RunUntil(() => ShopGame.Shown<NotEnoughHCPopup>() != null && ShopGame.Shown<NotEnoughHCPopup>().m_QuantityLabel.text != string.Empty);
 		NotEnoughHCPopup notEnough = ShopGame.Shown<NotEnoughHCPopup>();
 		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_CURRENCY_TO_CRYSTALS", 100), notEnough.m_QuantityLabel.text);
@@ -199,7 +223,7 @@ public class ShopTests : EngineTest
 		CurrencyManager.Instance.AddHardCurrency(60, false);
 		MobUnit juice = CurrencyManager.Instance.JuiceQuantity;
 		MobUnit given = ((MakeItJuicePerk)PerkManager.Instance.GetPerk("55b25d1d00c1b19d0000000e")).JuiceGivenNow();
-		ShopGame.Tap(makeItJuice, makeItJuice.m_Button.name);
+		GameplayScene.TapButton(makeItJuice.m_Button.transform);
 
 		Assert.Equal(10, CurrencyManager.Instance.HardCurrency);
 		Assert.Equal(juice + given, CurrencyManager.Instance.JuiceQuantity);
@@ -212,13 +236,13 @@ public class ShopTests : EngineTest
 	{
 		UpgradeScreenShopContent bag = ShopGame.Bundle(ShopGame.OpenShop(), "Bag of crystals");
 
-		ShopGame.Tap(bag, bag.m_Button.name);
+		GameplayScene.TapButton(bag.m_Button.transform);
 		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), ShopGame.PurchaseEnd());
 		Assert.Equal(0, CurrencyManager.Instance.HardCurrency);
 		Assert.Equal(0f, AnalyticsManager.Instance.AmountSpent);
 
 		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_2");
-		ShopGame.Tap(bag, bag.m_Button.name);
+		GameplayScene.TapButton(bag.m_Button.transform);
 		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_SUCCESS"), ShopGame.PurchaseEnd());
 		Assert.Equal(550, CurrencyManager.Instance.HardCurrency);
 		Assert.Equal(9.99f, AnalyticsManager.Instance.AmountSpent, 3);
@@ -232,7 +256,7 @@ public class ShopTests : EngineTest
 		m_Server.Dispose();
 
 		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_2");
-		ShopGame.Tap(bag, bag.m_Button.name);
+		GameplayScene.TapButton(bag.m_Button.transform);
 
 		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_FAILED"), ShopGame.PurchaseEnd());
 		Assert.Equal(0, CurrencyManager.Instance.HardCurrency);
@@ -301,14 +325,14 @@ public class InterstitialTests : EngineTest
 		AnalyticsManager.Instance.MaxFaceLevel = 13;
 		m_Scene.Play();
 		UpgradeScreen upgrade = GameManager.Instance.m_UpgradeScreen;
-		upgrade.OnOpenButton();
-		ShopGame.Tap(upgrade, "ShopButtonButton");
+		GameplayScene.TapButton(upgrade.m_OpenButtonIcon);
+		GameplayScene.TapButton(upgrade.m_ShopButton.transform);
 		PlayerLoop.RunFrames(5);
 		UpgradeScreenShopContent handful = ShopGame.Bundle(upgrade.GetComponent<UpgradeScreenShopSection>(), "Handful of crystals");
 		UnityEngine.Purchasing.UnityPurchasing.AllowNextPurchase("com.frima.mobs.hc_bundle_1");
-		ShopGame.Tap(handful, handful.m_Button.name);
+		GameplayScene.TapButton(handful.m_Button.transform);
 		Assert.Equal(LocManager.Instance.GetString("SHOP", "SHOP_IAP_POPUP_TRANSACTION_SUCCESS"), ShopGame.PurchaseEnd());
-		upgrade.ClosePanel();
+		GameplayScene.TapButton(upgrade.m_OpenButtonIcon);
 
 		PlayFaceAndGoOn();
 		m_Scene.UntilMobsWalk();
@@ -375,17 +399,16 @@ public class FairyTests : EngineTest
 		return NextFairy();
 	}
 
-	// Runs until the fairy flies in and the animation of its coming makes it touchable.
+	// Runs until the fairy flies in, the animation of its coming makes it touchable and the screen
+	// that points at it for a new player has come (the screens block the taps while one comes).
 	private FairyHud NextFairy()
 	{
 		ShopGame.RunUntil(() =>
 		{
 			m_Scene.ClosePopups();
-			return FairyManager.Instance.IsNextFairyAvailable;
+			return FairyManager.Instance.IsNextFairyAvailable && ShopGame.Shown<FullscreenBlocker>() == null;
 		}, 3600);
-		FairyHud hud = GameManager.Instance.m_GameUI.m_FairyHud;
-		hud.m_FairyContainer.GetComponentInChildren<AnimationEventReceiver>().OnAnimationEvent("activateTrigger");
-		return hud;
+		return GameManager.Instance.m_GameUI.m_FairyHud;
 	}
 
 	// What the player has that a fairy bonus can change.
@@ -430,7 +453,7 @@ public class FairyTests : EngineTest
 		FairyHud hud = UntilFairy();
 		Belongings before = Belongings.Now;
 
-		ShopGame.Tap(hud, "TriggerButton");
+		GameplayScene.TapButton(hud.m_TriggerButton.transform);
 
 		Assert.NotNull(m_Given);
 		Assert.False(m_GivenAfterAd);
@@ -446,7 +469,7 @@ public class FairyTests : EngineTest
 		Belongings before = Belongings.Now;
 		// The dice that the fairy rolls for its bonus and for a video: this roll asks for a video.
 		UnityEngine.Random.InitState(1);
-		ShopGame.Tap(hud, "TriggerButton");
+		GameplayScene.TapButton(hud.m_TriggerButton.transform);
 		ShopGame.RunUntil(() => ShopGame.Shown<FairyVideoCurrency>() != null || ShopGame.Shown<FairyVideoPowerup>() != null);
 		PlayerLoop.RunFrames(5);
 		Assert.Null(m_Given);
@@ -470,8 +493,8 @@ public class FairyTests : EngineTest
 		FairyHud hud = UntilFairy();
 		// A player who met the fairy before; this roll of the fairy's dice brings the promotion.
 		FTUEManager.Instance.m_FairyFTUE.Complete();
-		UnityEngine.Random.InitState(2);
-		ShopGame.Tap(hud, "TriggerButton");
+		UnityEngine.Random.InitState(3);
+		GameplayScene.TapButton(hud.m_TriggerButton.transform);
 
 		NewsPopup promotion = ShopGame.RunUntilNewsPopup();
 		Assert.Equal(LocManager.Instance.GetString("POPUP", "POPUP_FUGLY_PROMO_TITLE"), promotion.m_TitleLabel.text);

@@ -31,18 +31,15 @@ public class UpgradesTests : EngineTest
 		return GameManager.Instance.m_UpgradeScreen;
 	}
 
-	// Opens the upgrade screen on a section and gives the entry of that type that aMatch picks.
-	private static T OpenEntry<T>(UpgradeScreen aScreen, UpgradeScreen.UpgradeSection aSection, Func<T, bool> aMatch) where T : ScrollableRenderer
+	// Opens the upgrade screen (its open button) on a section (the section's button) and gives the entry of that type that aMatch picks.
+	private static T OpenEntry<T>(UpgradeScreen aScreen, UIButtonMob aSectionButton, Func<T, bool> aMatch) where T : ScrollableRenderer
 	{
-		if (aScreen.IsPanelOpen)
+		if (!aScreen.IsPanelOpen)
 		{
-			aScreen.ChangeSection(aSection);
+			GameplayScene.TapButton(aScreen.m_OpenButtonIcon);
 		}
-		else
-		{
-			aScreen.SetPanelOpenState(true, aSection, -1, false, true);
-		}
-		UIScrollListMob list = aScreen.GetSectionFor(aSection).m_Scroll;
+		Click(aSectionButton);
+		UIScrollListMob list = aScreen.CurrentScrollList;
 		int index = -1;
 		Assert.True(PlayerLoop.RunUntil(() => (index = list.Children.FindIndex(x => x.m_Model is T && aMatch((T)x.m_Model))) >= 0, 30));
 		// The player scrolls the list to the entry
@@ -52,9 +49,9 @@ public class UpgradesTests : EngineTest
 	}
 
 	// Taps the button where its camera shows it.
-	private void Click(UIButtonMob aButton)
+	private static void Click(UIButtonMob aButton)
 	{
-		m_Scene.TapButton(aButton.transform);
+		GameplayScene.TapButton(aButton.transform);
 	}
 
 	private static void GiveJuice(MobUnit aJuice)
@@ -71,7 +68,7 @@ public class UpgradesTests : EngineTest
 		MobUnit price = upgrades.GetObjectUpgradePrice(ECurveId.FLAME_THROWER);
 		MobUnit damage = FormulaManager.Instance.GetMobUnitValue(ECurveId.FLAME_THROWER, ECurveProperty.DPS, 1);
 		GiveJuice(price - (MobUnit)1.0);
-		UpgradeScreenMonsterContent flameThrower = OpenEntry<UpgradeScreenMonsterContent>(screen, UpgradeScreen.UpgradeSection.Monster, x => x.m_Title.text.Contains("FLAME_THROWER"));
+		UpgradeScreenMonsterContent flameThrower = OpenEntry<UpgradeScreenMonsterContent>(screen, screen.m_MonsterButton, x => x.m_Title.text.Contains("FLAME_THROWER"));
 
 		Assert.False(flameThrower.m_Button.isEnabled);
 		Click(flameThrower.m_Button);
@@ -101,7 +98,7 @@ public class UpgradesTests : EngineTest
 		Assert.True(firstPrice > MobUnit.ZERO);
 		Assert.True(secondPrice > MobUnit.ZERO);
 		GiveJuice(firstPrice + secondPrice);
-		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text.Contains("FINGER_TITLE"));
+		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, screen.m_PowerupButton, x => x.m_Title.text.Contains("FINGER_TITLE"));
 
 		Click(finger.m_Button);
 		Click(finger.m_Button);
@@ -118,7 +115,7 @@ public class UpgradesTests : EngineTest
 		UpgradeScreen screen = Play();
 		BuffManager buffs = BuffManager.Instance;
 		CurrencyManager.Instance.AddPrestigePoint(buffs.GetUnlockBuffPrice(), CurrencyManager.PrestigeSource.PRESTIGE);
-		UpgradeScreenNewBuffContent newBuff = OpenEntry<UpgradeScreenNewBuffContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+		UpgradeScreenNewBuffContent newBuff = OpenEntry<UpgradeScreenNewBuffContent>(screen, screen.m_BuffButton, x => true);
 
 		Click(newBuff.m_Button);
 		NewBuffScreen newBuffScreen = null;
@@ -147,7 +144,7 @@ public class UpgradesTests : EngineTest
 		upgrades.UpgradeObject(ECurveId.FINGER);
 		upgrades.UpgradeObject(ECurveId.FINGER);
 		int relics = PrestigeManager.Instance.CalculatePrestigePointRewardByStar();
-		UpgradeScreenPrestigeContent prestige = OpenEntry<UpgradeScreenPrestigeContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+		UpgradeScreenPrestigeContent prestige = OpenEntry<UpgradeScreenPrestigeContent>(screen, screen.m_BuffButton, x => true);
 
 		Click(prestige.m_Button);
 		PrestigeConfirmPopup popup = null;
@@ -178,7 +175,7 @@ public class UpgradesTests : EngineTest
 		GiveJuice(UpgradeManager.Instance.GetObjectUpgradePrice(ECurveId.FINGER) * 10.0);
 		UpgradeManager.Instance.UpgradeObject(ECurveId.FINGER);
 		int relics = PrestigeManager.Instance.CalculatePrestigePointRewardByStar();
-		UpgradeScreenPrestigeContent prestige = OpenEntry<UpgradeScreenPrestigeContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+		UpgradeScreenPrestigeContent prestige = OpenEntry<UpgradeScreenPrestigeContent>(screen, screen.m_BuffButton, x => true);
 		Click(prestige.m_Button);
 		PrestigeConfirmPopup popup = null;
 		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PrestigeConfirmPopup>()) != null, 60));
@@ -211,7 +208,7 @@ public class UpgradesTests : EngineTest
 		buffs.UnlockBuff(frenzyFill, true);
 		float maxRage = FrenzyManager.Instance.MaxRage;
 		CurrencyManager.Instance.AddPrestigePoint(buffs.GetUpgradeBuffPrice(frenzyFill), CurrencyManager.PrestigeSource.PRESTIGE);
-		UpgradeScreenBuffContent artefact = OpenEntry<UpgradeScreenBuffContent>(screen, UpgradeScreen.UpgradeSection.Buff, x => true);
+		UpgradeScreenBuffContent artefact = OpenEntry<UpgradeScreenBuffContent>(screen, screen.m_BuffButton, x => true);
 
 		Click(artefact.m_Button);
 
@@ -223,7 +220,7 @@ public class UpgradesTests : EngineTest
 		powerUps.ActivatePowerUP(EPowerUp.ARMAGEDDON);
 		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
 		CurrencyManager.Instance.AddHardCurrency(100);
-		UpgradeScreenPerkContent cooldownReset = OpenEntry<UpgradeScreenPerkContent>(screen, UpgradeScreen.UpgradeSection.Shop, x => x.m_Title.text == LocManager.Instance.GetString(LocData.SECTION_SHOP, "SHOP_COOLDOWN_NAME"));
+		UpgradeScreenPerkContent cooldownReset = OpenEntry<UpgradeScreenPerkContent>(screen, screen.m_ShopButton, x => x.m_Title.text == LocManager.Instance.GetString(LocData.SECTION_SHOP, "SHOP_COOLDOWN_NAME"));
 
 		Click(cooldownReset.m_Button);
 
@@ -283,12 +280,12 @@ public class UpgradesTests : EngineTest
 		{
 			UpgradableConfig config = upgrades.GetUpgradeConfig(powerUps.GetCurve(powerUp));
 			string title = LocManager.Instance.GetString(config.m_LocSection.ToString(), config.m_NameId);
-			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text == title);
+			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(screen, screen.m_PowerupButton, x => x.m_Title.text == title);
 			Assert.False(powerUps.IsPowerUpUnlocked(powerUp));
 			Click(entry.m_Button);
 			Assert.True(powerUps.IsPowerUpUnlocked(powerUp));
 		}
-		screen.ClosePanel();
+		GameplayScene.TapButton(screen.m_OpenButtonIcon);
 		PlayerLoop.RunFrames(2);
 		int armageddonKills = 0;
 		MobManager.Instance.MobKilled.Register((aSource, aWhat) => armageddonKills += aWhat == ECurveId.ARMAGEDDON_POWERUP ? 1 : 0, screen);
@@ -335,21 +332,23 @@ public class UpgradesTests : EngineTest
 		{
 			UpgradableConfig config = UpgradeManager.Instance.GetUpgradeConfig(powerUps.GetCurve(powerUp));
 			string title = LocManager.Instance.GetString(config.m_LocSection.ToString(), config.m_NameId);
-			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text == title);
+			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(screen, screen.m_PowerupButton, x => x.m_Title.text == title);
 			Assert.False(powerUps.IsPowerUpUnlocked(powerUp));
 			Click(entry.m_Button);
 			Assert.True(powerUps.IsPowerUpUnlocked(powerUp));
 		}
-		screen.ClosePanel();
+		GameplayScene.TapButton(screen.m_OpenButtonIcon);
 		PlayerLoop.RunFrames(2);
 
+		List<PowerupWidget> widgets = GameManager.Instance.m_GameUI.GetComponent<PowerupHUD>().m_PowerupWidgets;
+
 		// The juicy power-up's multiplier is its curve's at its level.
-		powerUps.ActivatePowerUP(EPowerUp.JUICY);
+		Click(widgets.Single(x => x.m_PowerUpType == EPowerUp.JUICY).m_Button);
 		Assert.True(powerUps.IsPowerUpActive(EPowerUp.JUICY));
 		Assert.Equal(2f, ((JuicyPowerUp)powerUps.GetPowerUp(EPowerUp.JUICY)).GetMultiplier());
 
 		// The flies fly over the face while the power-up lasts and pull the mobs near them.
-		powerUps.ActivatePowerUP(EPowerUp.FLY);
+		Click(widgets.Single(x => x.m_PowerUpType == EPowerUp.FLY).m_Button);
 		List<InterractiveObject> flies = InterractiveObjectManager.Instance.GetInterractiveObjectByType(EInterractiveObject.POWERUP_FLIES);
 		Assert.Equal(2, flies.Count);
 		Assert.True(PlayerLoop.RunUntil(() => MobManager.Instance.GetAllMobs().Exists(aMob => flies.Exists(aFly =>
@@ -359,7 +358,7 @@ public class UpgradesTests : EngineTest
 			return toFly.magnitude < aFly.GetComponent<StaticMagnet>().m_EffectRange && Vector3.Dot(aMob.m_MovementModifier, toFly) > 0;
 		})), 300));
 
-		powerUps.ActivatePowerUP(EPowerUp.FRENZY);
+		Click(widgets.Single(x => x.m_PowerUpType == EPowerUp.FRENZY).m_Button);
 		Assert.True(powerUps.IsPowerUpActive(EPowerUp.FRENZY));
 
 		// Each one ends after its duration, the flies leave, and each cools down.
@@ -368,7 +367,7 @@ public class UpgradesTests : EngineTest
 		foreach (EPowerUp powerUp in new[] { EPowerUp.JUICY, EPowerUp.FLY, EPowerUp.FRENZY })
 		{
 			Assert.True(powerUps.IsPowerUpOnCooldown(powerUp));
-			powerUps.ActivatePowerUP(powerUp);
+			Click(widgets.Single(x => x.m_PowerUpType == powerUp).m_Button);
 			Assert.False(powerUps.IsPowerUpActive(powerUp));
 		}
 		Assert.Empty(m_Scene.Errors);
@@ -379,7 +378,8 @@ public class UpgradesTests : EngineTest
 	{
 		UpgradeScreen screen = Play();
 
-		m_Scene.TapButton(screen, "AchievementButtonButton");
+		GameplayScene.TapButton(screen.m_OpenButtonIcon);
+		Click(screen.m_AchievementButton);
 		PlayerLoop.RunFrames(2);
 
 		Assert.Equal(UpgradeScreen.UpgradeSection.Quest, screen.CurrentUpgradeSectionEnum);
