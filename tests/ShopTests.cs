@@ -485,6 +485,7 @@ public class FairyTests : EngineTest
 
 		Assert.True(m_GivenAfterAd);
 		AssertGiven(m_Given, true, before);
+		Assert.Empty(m_Scene.Errors);
 	}
 
 	[Fact]
