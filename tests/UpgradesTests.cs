@@ -286,6 +286,7 @@ public class UpgradesTests : EngineTest
 			Assert.True(powerUps.IsPowerUpUnlocked(powerUp));
 		}
 		GameplayScene.TapButton(screen.m_OpenButtonIcon);
+		Assert.False(screen.IsPanelOpen);
 		PlayerLoop.RunFrames(2);
 		int armageddonKills = 0;
 		MobManager.Instance.MobKilled.Register((aSource, aWhat) => armageddonKills += aWhat == ECurveId.ARMAGEDDON_POWERUP ? 1 : 0, screen);
