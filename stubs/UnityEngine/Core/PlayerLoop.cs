@@ -63,6 +63,7 @@ namespace UnityEngine
 			}
 			Send(behaviours, "FixedUpdate");
 			Send(behaviours, "Update");
+			Animator.SendDueEvents();
 			foreach (MonoBehaviour behaviour in behaviours)
 			{
 				foreach (Coroutine coroutine in behaviour.m_Coroutines.ToArray())

@@ -1,7 +1,8 @@
 // Stand-in for Unity's animation types: Animator keeps its parameters (a trigger reads as a bool
 // until reset) and the state it was told to play, Animation its playing clip; no animation runs.
 // The animation events of a controller's clips are listed on the controller: an Animator sends
-// them to its GameObject as soon as the state that plays the clip is played or triggered.
+// them to its GameObject when the state that plays the clip is played or entered (by a trigger or a
+// bool set true), or as long after as the event's time in the clip.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,8 +13,9 @@ namespace UnityEngine
 		public List<AnimatorStateEvent> m_Events = new List<AnimatorStateEvent>();
 	}
 
-	// An animation event of a state's clip: the state (played by its name, or entered by the trigger
-	// that leads to it) and the message, with its string parameter, sent to the animator's GameObject
+	// An animation event of a state's clip: the state (played by its name, or entered by the trigger,
+	// or the bool set true, that leads to it) and the message, with its string parameter, sent to the
+	// animator's GameObject m_Time seconds after the state starts
 	[System.Serializable]
 	public class AnimatorStateEvent
 	{
@@ -21,6 +23,7 @@ namespace UnityEngine
 		public string m_Trigger;
 		public string m_Function;
 		public string m_Parameter;
+		public float m_Time;
 	}
 
 	public struct AnimatorStateInfo
@@ -48,7 +51,10 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
+		private static readonly List<Animator> s_Waiting = new List<Animator>();
 		private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
+		// The events still to come in the clips played, with the time each is due
+		private readonly List<KeyValuePair<float, AnimatorStateEvent>> m_Pending = new List<KeyValuePair<float, AnimatorStateEvent>>();
 
 		public float speed { get; set; } = 1f;
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -78,7 +84,14 @@ namespace UnityEngine
 		}
 
 		public void SetBool(string aName, bool aValue) { SetBool(StringToHash(aName), aValue); }
-		public void SetBool(int aId, bool aValue) { m_Parameters[aId] = aValue; }
+		public void SetBool(int aId, bool aValue)
+		{
+			m_Parameters[aId] = aValue;
+			if (aValue)
+			{
+				SendStateEvents(aId, true);
+			}
+		}
 		public bool GetBool(string aName) { return GetBool(StringToHash(aName)); }
 		public bool GetBool(int aId) { return Get<bool>(aId); }
 		public void SetInteger(string aName, int aValue) { SetInteger(StringToHash(aName), aValue); }
@@ -127,7 +140,39 @@ namespace UnityEngine
 				{
 					CurrentStateHash = StringToHash(stateEvent.m_State);
 				}
+				if (stateEvent.m_Time > 0f)
+				{
+					m_Pending.Add(new KeyValuePair<float, AnimatorStateEvent>(Time.time + stateEvent.m_Time, stateEvent));
+					if (!s_Waiting.Contains(this))
+					{
+						s_Waiting.Add(this);
+					}
+					continue;
+				}
 				gameObject.SendMessage(stateEvent.m_Function, stateEvent.m_Parameter, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
+		// Sends the events whose time has come, for the animators that are still running
+		internal static void SendDueEvents()
+		{
+			foreach (Animator animator in s_Waiting.ToArray())
+			{
+				foreach (KeyValuePair<float, AnimatorStateEvent> pending in animator.m_Pending.ToArray())
+				{
+					if (pending.Key <= Time.time)
+					{
+						animator.m_Pending.Remove(pending);
+						if (!animator.m_Destroyed && animator.isActiveAndEnabled)
+						{
+							animator.gameObject.SendMessage(pending.Value.m_Function, pending.Value.m_Parameter, SendMessageOptions.DontRequireReceiver);
+						}
+					}
+				}
+				if (animator.m_Pending.Count == 0)
+				{
+					s_Waiting.Remove(animator);
+				}
 			}
 		}
 
