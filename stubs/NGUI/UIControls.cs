@@ -31,14 +31,16 @@ public class UIProgressBar : UIWidgetContainer
 	}
 }
 
-// A text field: its value holds at most characterLimit characters (no limit at 0); Return while it
-// is selected runs onSubmit, losing the selection runs onDeselect, with UIInput.current set.
+// A text field: its value holds at most characterLimit characters (no limit at 0) and shows in its
+// label; while it is selected (tapped) it takes the characters typed (Input.inputString), Return runs
+// onSubmit, and losing the selection runs onDeselect, with UIInput.current set.
 public class UIInput : MonoBehaviour
 {
 	public static UIInput current;
 
 	[SerializeField] private string m_Value = string.Empty;
 	public int characterLimit;
+	public UILabel label;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onDeselect = new List<EventDelegate>();
 
@@ -52,12 +54,24 @@ public class UIInput : MonoBehaviour
 			{
 				m_Value = m_Value.Substring(0, characterLimit);
 			}
+			if (label != null)
+			{
+				label.text = m_Value;
+			}
 		}
 	}
 
 	private void Update()
 	{
-		if (UICamera.selectedObject == gameObject && Input.GetKeyDown(KeyCode.Return))
+		if (UICamera.selectedObject != gameObject)
+		{
+			return;
+		}
+		if (Input.inputString.Length > 0)
+		{
+			value += Input.inputString;
+		}
+		if (Input.GetKeyDown(KeyCode.Return))
 		{
 			Run(onSubmit);
 		}

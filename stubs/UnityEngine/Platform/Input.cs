@@ -90,12 +90,14 @@ namespace UnityEngine
 		private static readonly bool[] s_Mouse = new bool[3];
 		private static readonly bool[] s_PreviousMouse = new bool[3];
 		private static Vector3 s_FedMousePosition;
+		private static string s_FedInputString = string.Empty;
 
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool simulateMouseWithTouches { get; set; }
 		public static bool mousePresent { get; set; }
 		public static bool touchSupported { get { return true; } }
 		public static Vector3 mousePosition { get; private set; }
+		public static string inputString { get; private set; } = string.Empty;
 		public static Vector3 acceleration { get; set; }
 		public static LocationService location { get; } = new LocationService();
 		public static bool anyKey { get { return s_Keys.Count > 0 || s_Mouse.Any(b => b); } }
@@ -132,6 +134,12 @@ namespace UnityEngine
 			}
 		}
 
+		// Feeds the characters typed in the next frame.
+		public static void SetInputString(string aText)
+		{
+			s_FedInputString = aText;
+		}
+
 		internal static void BeginFrame()
 		{
 			s_Touches = s_FedTouches.ToArray();
@@ -159,6 +167,8 @@ namespace UnityEngine
 				s_Mouse[i] = s_FedMouse[i];
 			}
 			mousePosition = s_FedMousePosition;
+			inputString = s_FedInputString;
+			s_FedInputString = string.Empty;
 		}
 
 		internal static void Reset()
@@ -166,6 +176,7 @@ namespace UnityEngine
 			s_FedTouches.Clear();
 			s_Touches = new Touch[0];
 			s_FedKeys.Clear();
+			s_FedInputString = inputString = string.Empty;
 			s_Keys.Clear();
 			s_PreviousKeys.Clear();
 			for (int i = 0; i < 3; ++i)
