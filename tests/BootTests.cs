@@ -140,24 +140,29 @@ public class BootTests : EngineTest
 	{
 		StartToMainScreen();
 		CloseThePopupsWithTheBackKey();
-		ShopGame.Tap(MainScreen(), "OptionButton");
+		GameplayScene.TapButton(MainScreen().transform.Find("OptionButton"));
 		OptionScreen options = ScreenManagerMobs.Instance.GetOptionScreen();
 		Assert.True(options.gameObject.activeInHierarchy);
-		ShopGame.Tap(options, "LanguageButton");
+		GameplayScene.TapButton(options.transform.Find("LanguageButton"));
 		LanguageScreen languages = Object.FindObjectOfType<LanguageScreen>();
 		Assert.NotNull(languages);
 		Assert.False(options.gameObject.activeInHierarchy);
 
-		// The player looks at the flags, then presses the French one.
+		// The player looks at the flags and presses each one: it chooses its language. Then the French one.
 		PlayerLoop.RunFrames(5);
+		foreach (LanguageScreen.LangButton shown in languages.m_AllFlags.Where(f => f.m_Btn.gameObject.activeSelf))
+		{
+			GameplayScene.TapButton(shown.m_Btn.transform);
+			Assert.Equal(shown.m_Icon.spriteName, LocData.CodesAndIcon[PlayerProfile.Instance.Lang]);
+		}
 		string french = LocData.CodesAndIcon[LocData.LANG_FR];
 		UIButtonMob flag = languages.m_AllFlags.First(f => f.m_Icon.spriteName == french).m_Btn;
-		ShopGame.Tap(languages, flag.name);
+		GameplayScene.TapButton(flag.transform);
 
 		Assert.Equal(LocData.LANG_FR, PlayerProfile.Instance.Lang);
 		Assert.Equal("On réveille les mobs", LocManager.Instance.GetString(LocData.SECTION_HOME, "HOME_LOADING_MESSAGE_1"));
 		Assert.False(flag.isEnabled);
-		ShopGame.Tap(languages, "BackButton");
+		GameplayScene.TapButton(languages.transform.Find("BackButton"));
 		Assert.True(options.gameObject.activeInHierarchy);
 		Assert.Equal(french, options.m_LangFlag.spriteName);
 	}

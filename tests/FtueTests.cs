@@ -102,7 +102,7 @@ public class FtueTests : EngineTest
 		m_Game.UntilMainScreen();
 		step = MonoSingleton<FTUEManager>.Instance.m_TapFirstMob;
 		Assert.True(step.IsComplete);
-		MonoSingleton<GameManager>.Instance.OnClickPlay();
+		m_Game.TapButton(Shown<MainScreen>(), "PlayButton");
 		m_Game.UntilMobsRun();
 		// The finger would show a few seconds after the first mobs run
 		m_Game.RunFor(5);
@@ -135,7 +135,9 @@ public class FtueTests : EngineTest
 		Assert.Equal("Here come more mobs!", bubble.m_Text.text);
 		m_Game.TapButton(bubble, "Button");
 		Assert.True(bubble.m_ContentName.gameObject.activeInHierarchy);
-		bubble.m_NameUIInput.value = "Bob";
+		m_Game.TapButton(bubble, "NameUIInput");
+		Input.SetInputString("Bob");
+		PlayerLoop.Frame();
 		m_Game.TapButton(bubble, "NameButton");
 		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null && Shown<BubbleTextScreen>() != bubble);
 		PlayerLoop.RunFrames(10);
@@ -426,14 +428,8 @@ public class FtueTests : EngineTest
 		PrestigeChoiceScreen choice = null;
 		m_Game.RunUntil(() => (choice = Shown<PrestigeChoiceScreen>()) != null);
 		PlayerLoop.RunFrames(10);
-		choice.m_TitleAnimListener.OnAnimationEvent("Title_In_Over");
 		ReadKingBubble("Welcome, Bob!");
-		choice.m_PlanetAnimListener.OnAnimationEvent("In_Over");
-		choice.m_PlanetAnimListener.OnAnimationEvent("Active_In_Over");
 		ReadKingBubble("I am the King of this planet, " + MonoSingleton<PrestigeManager>.Instance.GetPlanetCostInStar(1) + ".", "The mobs are everywhere!");
-		choice.m_PlanetAnimListener.OnAnimationEvent("Active_Out_Over");
-		choice.m_JuiceAnimListener.OnAnimationEvent("In_Over");
-		choice.m_JuiceAnimListener.OnAnimationEvent("Active_In_Over");
 		Assert.False(ftue.m_PrestigeChoiceFTUE.IsComplete);
 		ReadKingBubble("Tap them to squeeze their juice.", "Save my planet!");
 		Assert.True(ftue.m_PrestigeChoiceFTUE.IsComplete);
@@ -441,7 +437,7 @@ public class FtueTests : EngineTest
 		// The player keeps the stars for relics and prestiges, then plays again: as the waves
 		// start the artifacts step shows the artefacts between its pages and ends
 		choice.m_Slider.SetIndex(0, false);
-		choice.OnBuyBtnClicked();
+		m_Game.TapButton(choice, "BuyButton");
 		m_Game.RunUntil(() => !MonoSingleton<PrestigeManager>.Instance.isDoingPrestige, 30);
 		Assert.True(MonoSingleton<CurrencyManager>.Instance.PrestigePoint >= MonoSingleton<BuffManager>.Instance.GetUnlockBuffPrice());
 		PlayFromSave(new PlayerProgression(1, 1));
@@ -489,7 +485,7 @@ public class FtueTests : EngineTest
 			Input.SetMouseButton(0, false);
 			PlayerLoop.RunFrames(2);
 		}
-		m_Game.RunUntil(() => Shown<BubbleKingTextScreen>() == null);
+		m_Game.RunUntil(() => bubble == null);
 	}
 
 	[Fact]

@@ -34,22 +34,23 @@ public sealed class GameplayScene : IDisposable
 		}
 	}
 
-	/// <summary>Closes the popups that the main screen shows, presses Play and runs until the face's first mobs walk.</summary>
+	/// <summary>Closes the popups that the main screen shows, presses Play once the screens are shown and runs until the face's first mobs walk.</summary>
 	public void Play()
 	{
 		PlayerLoop.RunUntil(() =>
 		{
 			ClosePopups();
-			return UnityEngine.Object.FindObjectOfType<MobsPopup>() == null;
+			return UnityEngine.Object.FindObjectOfType<MobsPopup>() == null && UnityEngine.Object.FindObjectOfType<FullscreenBlocker>() == null;
 		}, 300);
-		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayButton");
 		UntilMobsWalk();
 	}
 
 	/// <summary>
 	/// Closes the popups that have shown for a while (the player reads them first): a tutorial bubble
-	/// is tapped through (the player types a name when it asks), another popup is closed as the back
-	/// button does; the upgrade panel that a tutorial step opened is closed by its play button.
+	/// is tapped through (the player taps the name field and types a name when it asks), another
+	/// popup is closed as the back button does; the upgrade panel that a tutorial step opened is
+	/// closed by its play button.
 	/// </summary>
 	public void ClosePopups()
 	{
@@ -79,7 +80,9 @@ public sealed class GameplayScene : IDisposable
 				BubbleTextScreen bubble = popup as BubbleTextScreen;
 				if (bubble != null && bubble.m_ContentName.gameObject.activeSelf)
 				{
-					bubble.m_NameUIInput.value = PLAYER_NAME;
+					TapButton(bubble, bubble.m_NameUIInput.transform);
+					Input.SetInputString(PLAYER_NAME);
+					PlayerLoop.Frame();
 				}
 				if (popup is BaseBubbleScreen)
 				{
@@ -167,7 +170,7 @@ public sealed class GameplayScene : IDisposable
 	}
 
 	/// <summary>Taps a button where the camera that shows it puts it, then lets the frame after the tap run.</summary>
-	public void TapButton(Transform aButton)
+	public static void TapButton(Transform aButton)
 	{
 		Vector3 screen = CameraOf(aButton).WorldToScreenPoint(aButton.position);
 		TapScreen(screen, 2);

@@ -217,9 +217,9 @@ public class PlanetProgressionTests : EngineTest
 		PlayerLoop.RunUntil(() =>
 		{
 			m_Scene.ClosePopups();
-			return UnityEngine.Object.FindObjectOfType<MobsPopup>() == null;
+			return UnityEngine.Object.FindObjectOfType<MobsPopup>() == null && UnityEngine.Object.FindObjectOfType<FullscreenBlocker>() == null;
 		}, 300);
-		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		m_Scene.TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayButton");
 		return ShownSelector();
 	}
 
@@ -295,6 +295,27 @@ public class PlanetProgressionTests : EngineTest
 		Assert.True(PlayerLoop.RunUntil(() => !popup.gameObject.activeInHierarchy, 300));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<FaceSelectorPopup>());
 		Assert.Equal(new PlayerProgression(3, 1), LevelManager.Instance.PlayerProgression);
+		Assert.Empty(m_Scene.Errors);
+	}
+
+	[Fact]
+	public void TheInGameFaceSelectorPlaysTheBossUnlockThenSelectsTheFaceTapped()
+	{
+		// A player with the stars of the planet's six faces, enough for its boss
+		StarManager.Instance.SetStars(new PlayerProgression(6, 1), 3);
+		ComeBackOnFace(6);
+		m_Scene.TapButton(PressPlay(), "Play2Button");
+		m_Scene.UntilMobsWalk();
+		Assert.True(LevelManager.Instance.IsBossAvailable(LevelManager.Instance.PlayerProgression));
+
+		GameManager.Instance.OnFaceSelectorButton();
+		FaceSelectorPopup popup = null;
+		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<FaceSelectorPopup>()) != null, 300));
+		// The boss's unlock plays, then the faces answer the taps
+		Assert.True(PlayerLoop.RunUntil(() => popup.m_BossIcon.IsPlayingAnim, 300));
+		Assert.True(PlayerLoop.RunUntil(() => !popup.m_BossIcon.IsPlayingAnim, 300));
+		m_Scene.TapButton(popup, "PlanetIcons1");
+		Assert.Equal(LocManager.Instance.GetString(LocSection.POPUP.ToString(), "FACE_SELECTOR_CURRENT_FACE", "1"), popup.m_FaceLabel.text);
 		Assert.Empty(m_Scene.Errors);
 	}
 

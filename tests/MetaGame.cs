@@ -109,7 +109,7 @@ public sealed class MetaGame : IDisposable
 	public void Play()
 	{
 		UntilMainScreen();
-		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayButton");
 		UntilMobsRun();
 	}
 

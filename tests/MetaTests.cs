@@ -266,8 +266,10 @@ public class LeaderboardTests : MetaTest
 
 		// The achievements and leaderboard buttons of the options
 		OptionScreen options = MonoSingleton<ScreenManagerMobs>.Instance.GetOptionScreen();
-		options.OnClickAchievements();
-		options.OnClickLeaderboard();
+		m_Game.TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "OptionButton");
+		m_Game.RunUntil(() => options.gameObject.activeInHierarchy);
+		m_Game.TapButton(options, "AchievementsButton");
+		m_Game.TapButton(options, "LeaderboardButton");
 
 		Assert.Equal(achievementsShown + 1, Social.AchievementsUIShown);
 		Assert.Equal(100.0, Social.AchievementProgress["achievement_mobs_killed_1"]);

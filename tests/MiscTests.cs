@@ -47,7 +47,7 @@ public class MiscTests : EngineTest
 		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TITLE"), popup.m_TitleLabel.text);
 		Assert.Equal(LocManager.Instance.GetString("NEWS", "NEWS_WELCOME_TEXT"), popup.m_DescriptionLabel.text);
 
-		ShopGame.Tap(popup, "GoButton");
+		GameplayScene.TapButton(popup.transform.Find("GoButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<NewsPopup>() == null);
 		RestartGame();
 		ShopGame.RunUntilMainScreen();
@@ -64,7 +64,7 @@ public class MiscTests : EngineTest
 	// The option screen, opened from the main screen.
 	private static OptionScreen OpenOptions()
 	{
-		ShopGame.Tap(ShopGame.MainScreenWithoutNews(), "OptionButton");
+		GameplayScene.TapButton(ShopGame.MainScreenWithoutNews().transform.Find("OptionButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<OptionScreen>() != null);
 		return ShopGame.Shown<OptionScreen>();
 	}
@@ -74,25 +74,25 @@ public class MiscTests : EngineTest
 	{
 		OptionScreen options = OpenOptions();
 
-		ShopGame.Tap(options, "MusicButton");
-		ShopGame.Tap(options, "SFXButton");
+		GameplayScene.TapButton(options.transform.Find("MusicButton"));
+		GameplayScene.TapButton(options.transform.Find("SFXButton"));
 		Assert.False(PlayerProfile.Instance.MusicEnabled);
 		Assert.False(PlayerProfile.Instance.SFXEnabled);
 		Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
 		Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
 		Assert.Equal("btn_toggle_off_UI", options.m_Music.GetComponent<UISprite>().spriteName);
-		ShopGame.Tap(options, "MusicButton");
+		GameplayScene.TapButton(options.transform.Find("MusicButton"));
 		Assert.True(PlayerProfile.Instance.MusicEnabled);
 		Assert.True(AudioController.GetCategoryVolume("Music") > 0f);
 
 		int achievementsShown = Social.AchievementsUIShown;
-		ShopGame.Tap(options, "AchievementsButton");
+		GameplayScene.TapButton(options.transform.Find("AchievementsButton"));
 		Assert.Equal(achievementsShown + 1, Social.AchievementsUIShown);
 
-		ShopGame.Tap(options, "CreditsButton");
+		GameplayScene.TapButton(options.transform.Find("CreditsButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() != null);
 
-		ShopGame.Tap(options, "LanguageButton");
+		GameplayScene.TapButton(options.transform.Find("LanguageButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<LanguageScreen>() != null);
 		Assert.Null(ShopGame.Shown<OptionScreen>());
 	}
@@ -100,7 +100,8 @@ public class MiscTests : EngineTest
 	[Fact]
 	public void TheCreditsShowTheirRolesScrollAndCloseWhenTheScrollEnds()
 	{
-		ShopGame.Tap(OpenOptions(), "CreditsButton");
+		OptionScreen options = OpenOptions();
+		GameplayScene.TapButton(options.transform.Find("CreditsButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() != null);
 		CreditsScreen credits = ShopGame.Shown<CreditsScreen>();
 		PlayerLoop.Frame();
@@ -110,9 +111,10 @@ public class MiscTests : EngineTest
 		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_CREDITS, "CREDITS_JOB_EXECUTIVE_PRODUCER"), credits.m_Roles[0].text);
 		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_CREDITS, "CREDITS_FMC"), credits.m_Roles[32].text);
 
-		// The scroll's animation raises its event at its end.
-		credits.GetComponentInChildren<AnimationEventReceiver>().OnAnimationEvent("credits_ended");
+		// The scroll's animation raises its event at its end; the player goes home, to the main screen.
 		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() == null);
+		GameplayScene.TapButton(options.transform.Find("HomeButton"));
+		ShopGame.RunUntil(() => ShopGame.Shown<OptionScreen>() == null && ShopGame.Shown<MainScreen>() != null);
 	}
 
 	#endregion
@@ -141,12 +143,12 @@ public class MiscTests : EngineTest
 		MobUnit mobJuice = FormulaManager.Instance.GetMobUnitValue(ECurveId.MOB, ECurveProperty.JUICE, LevelManager.Instance.FaceLevel);
 		QuitAndStayAway(TimeSpan.FromHours(2));
 
-		ShopGame.Tap(ShopGame.MainScreenWithoutNews(), "PlayButton");
+		GameplayScene.TapButton(ShopGame.MainScreenWithoutNews().transform.Find("PlayButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<IdleJuicePopup>() != null && ShopGame.Shown<IdleJuicePopup>().m_QuantityLabel.text != string.Empty);
 		IdleJuicePopup popup = ShopGame.Shown<IdleJuicePopup>();
 		MobUnit juice = CurrencyManager.Instance.JuiceQuantity;
 
-		ShopGame.Tap(popup, "NoButton");
+		GameplayScene.TapButton(popup.transform.Find("NoButton"));
 		ShopGame.RunUntil(() => !IdleGameManager.Instance.IsJuicePending());
 		// Two hours of mobs at the face's juice, and the seconds that the restart took.
 		MobUnit paid = CurrencyManager.Instance.JuiceQuantity - juice;
@@ -182,7 +184,7 @@ public class MiscTests : EngineTest
 		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && ShopGame.Shown<GenericOkPopup>().m_MessageLabel.text != string.Empty);
 		GenericOkPopup popup = ShopGame.Shown<GenericOkPopup>();
 		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_APP_UPGRADE_DESC"), popup.m_MessageLabel.text);
-		ShopGame.Tap(popup, "OkButton");
+		GameplayScene.TapButton(popup.transform.Find("OkButton"));
 
 		// The gifts of the upgrades from 1.1.2 to 1.1.3 and from 1.1.3 to 1.2.
 		Assert.Equal(100, CurrencyManager.Instance.HardCurrency);
@@ -201,7 +203,7 @@ public class MiscTests : EngineTest
 	// The cloud save popup, opened from the option screen.
 	private static CloudSavePopup OpenCloudSave(OptionScreen aOptions)
 	{
-		ShopGame.Tap(aOptions, "CloudButton");
+		GameplayScene.TapButton(aOptions.transform.Find("CloudButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<CloudSavePopup>() != null);
 		PlayerLoop.Frame();
 		return ShopGame.Shown<CloudSavePopup>();
@@ -216,7 +218,7 @@ public class MiscTests : EngineTest
 		Assert.False(cloud.m_DownloadButton.isEnabled);
 		int hardCurrency = CurrencyManager.Instance.HardCurrency;
 
-		ShopGame.Tap(cloud, "UploadButton");
+		GameplayScene.TapButton(cloud.transform.Find("UploadButton"));
 		ShopGame.RunUntil(() => File.Exists(CloudFile) && ShopGame.Shown<CloudSavePopup>() == null);
 		CurrencyManager.Instance.AddHardCurrency(10, false);
 		SaveManager.Instance.SaveAll();
@@ -224,7 +226,7 @@ public class MiscTests : EngineTest
 		cloud = OpenCloudSave(options);
 		Assert.Equal(File.GetLastWriteTime(CloudFile).ToString("g"), cloud.m_DateLabel.text);
 		Assert.True(cloud.m_DownloadButton.isEnabled);
-		ShopGame.Tap(cloud, "DownloadButton");
+		GameplayScene.TapButton(cloud.transform.Find("DownloadButton"));
 
 		ShopGame.RunUntil(() => ShopGame.Shown<GenericOkPopup>() != null && !MainManager.Instance.m_IsRestoringCloudSave, 2000);
 		Assert.Equal(hardCurrency, CurrencyManager.Instance.HardCurrency);
@@ -242,10 +244,10 @@ public class MiscTests : EngineTest
 		CloudSavePopup cloud = OpenCloudSave(OpenOptions());
 		Assert.Equal(ahead.ToString("g"), cloud.m_DateLabel.text);
 
-		ShopGame.Tap(cloud, "UploadButton");
+		GameplayScene.TapButton(cloud.transform.Find("UploadButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<YesNoPopup>() != null && ShopGame.Shown<YesNoPopup>().m_MessageLabel.text != string.Empty);
 		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_CLOUD_FUTURE_ERROR_DESC"), ShopGame.Shown<YesNoPopup>().m_MessageLabel.text);
-		ShopGame.Tap(ShopGame.Shown<YesNoPopup>(), "YesButton");
+		GameplayScene.TapButton(ShopGame.Shown<YesNoPopup>().transform.Find("YesButton"));
 
 		ShopGame.RunUntil(() => File.Exists(CloudFile) && File.GetLastWriteTime(CloudFile) <= DateTime.Now);
 		Assert.True(new FileInfo(CloudFile).Length > 3);
@@ -278,13 +280,13 @@ public class MiscTests : EngineTest
 
 		PromptToRateChoicePopup choice = RunUntilPopup<PromptToRateChoicePopup>();
 		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PTR_PLAYER_NAME", "Bob"), choice.m_TitleLabel.text);
-		ShopGame.Tap(choice, "RateNowButton");
+		GameplayScene.TapButton(choice.transform.Find("RateNowButton"));
 
 		PromptToRateThanksPopup thanks = RunUntilPopup<PromptToRateThanksPopup>();
 		Assert.Equal(PromptToRateManager.Instance.m_StoreUrl, Application.OpenedUrls.Last());
 		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PTR_THANKS_RATE"), thanks.m_DescriptionLabel.text);
 		Assert.True(AnalyticsManager.Instance.HasEverRated);
-		ShopGame.Tap(thanks, "BackButton");
+		GameplayScene.TapButton(thanks.transform.Find("BackButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<PromptToRateThanksPopup>() == null);
 	}
 
@@ -294,15 +296,17 @@ public class MiscTests : EngineTest
 		ShopGame.Play();
 		BeatTheBoss();
 
-		ShopGame.Tap(RunUntilPopup<PromptToRateChoicePopup>(), "SendFeedbackButton");
+		GameplayScene.TapButton(RunUntilPopup<PromptToRateChoicePopup>().transform.Find("SendFeedbackButton"));
 		PromptToRateCommentPopup comment = RunUntilPopup<PromptToRateCommentPopup>();
-		comment.m_TextField.text = "More planets, please";
-		ShopGame.Tap(comment, "SubmitButton");
+		GameplayScene.TapButton(comment.m_TextField.transform);
+		Input.SetInputString("More planets, please");
+		PlayerLoop.Frame();
+		GameplayScene.TapButton(comment.transform.Find("SubmitButton"));
 
 		PromptToRateThanksPopup thanks = RunUntilPopup<PromptToRateThanksPopup>();
 		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PTR_THANKS_COMMENT"), thanks.m_DescriptionLabel.text);
 		Assert.False(AnalyticsManager.Instance.HasEverRated);
-		ShopGame.Tap(thanks, "BackButton");
+		GameplayScene.TapButton(thanks.transform.Find("BackButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<PromptToRateThanksPopup>() == null);
 	}
 
@@ -311,7 +315,7 @@ public class MiscTests : EngineTest
 	{
 		ShopGame.Play();
 		BeatTheBoss();
-		ShopGame.Tap(RunUntilPopup<PromptToRateChoicePopup>(), "RemindMeButton");
+		GameplayScene.TapButton(RunUntilPopup<PromptToRateChoicePopup>().transform.Find("RemindMeButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<PromptToRateChoicePopup>() == null);
 
 		BeatTheBoss();

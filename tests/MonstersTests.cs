@@ -71,7 +71,7 @@ public abstract class MonsterWaveTest : EngineTest
 		MobManager.Instance.MobKilled.Register((aSource, aKiller) => m_Kills.Add(aKiller), MobManager.Instance);
 		MobManager.Instance.MobFinished.Register(aMob => ++m_Fled, MobManager.Instance);
 		PlayerLoop.RunUntil(() => CloseTheShownPopups() && false, 30);
-		UnityEngine.Object.FindObjectOfType<MainScreen>().OnClickPlay();
+		m_Game.TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayButton");
 	}
 
 	// The popups shown, since the frame they showed or the player last tapped them

@@ -169,7 +169,7 @@ public class ServerTests : EngineTest
 	}
 
 	[Fact]
-	public void AnUnreadMessageShowsInItsPopupAndIsMarkedRead()
+	public void AnUnreadMessageShowsInItsPopupIsMarkedReadAndDeletedWhenClosed()
 	{
 		string frimaId = StartAndLogIn().GetGuestFrimaId();
 		m_Server.AddMessage(frimaId, new Dictionary<string, string> { { "txt", "MESSAGE=Welcome back&HC=5" } });
@@ -191,6 +191,11 @@ public class ServerTests : EngineTest
 		Assert.Equal("5", popup.m_QuantityLabel.text);
 		Assert.Equal("ico_currencyhard_UI", popup.m_RewardIcon.spriteName);
 		Assert.True(Assert.Single(m_Server.Messages).Read);
+
+		// The player closes it: the message is deleted
+		GameplayScene.TapButton(popup.transform.Find("CloseButton"));
+		RunUntil(() => popups.GetPopup<PelrotixMessagePopup>() == null);
+		Assert.Empty(m_Server.Messages);
 	}
 
 	[Fact]

@@ -274,11 +274,12 @@ public class InterstitialTests : EngineTest
 		base.Dispose();
 	}
 
-	// Plays the face until its objective screen, then goes on to the next face.
+	// Plays the face until its objective screen is shown (the screens block the taps while one is
+	// being shown), then goes on to the next face.
 	private void PlayFaceAndGoOn()
 	{
-		m_Scene.TapMobsUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null);
-		UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>().OnNextClic();
+		m_Scene.TapMobsUntil(() => UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null && UnityEngine.Object.FindObjectOfType<FullscreenBlocker>() == null);
+		m_Scene.TapButton(UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>(), "NextBtn");
 	}
 
 	[Fact]

@@ -435,7 +435,7 @@ public class UITests : EngineTest
 			choice.m_Slider.SetIndex(1, false);
 			int leftover = StarManager.Instance.CurrentStars - PrestigeManager.Instance.GetPlanetCostInStar(1);
 			int relics = PrestigeManager.Instance.CalculatePrestigePointRewardByStar(leftover, true).AmountGained;
-			choice.OnBuyBtnClicked();
+			scene.TapButton(choice, "BuyButton");
 
 			CurrencyFX fx = (CurrencyFX)ScreenManager.Instance.GetScreen(ScreenEnumMapper.Value[EScreen.CurrencyFX]);
 			UILabel walletLabel = fx.m_SlidingWalletUi.transform.Find("WalletLabel").GetComponent<UILabel>();

@@ -54,7 +54,7 @@ public class UpgradesTests : EngineTest
 	// Taps the button where its camera shows it.
 	private void Click(UIButtonMob aButton)
 	{
-		m_Scene.TapButton(aButton.transform);
+		GameplayScene.TapButton(aButton.transform);
 	}
 
 	private static void GiveJuice(MobUnit aJuice)
@@ -127,10 +127,9 @@ public class UpgradesTests : EngineTest
 		List<BuffConfig> offered = buffs.GetRandomBuffsToUnlock().ToList();
 		Assert.Equal(3, offered.Count);
 		Assert.Equal(offered.Select(x => x.m_UIIconName), newBuffScreen.m_Buffs.Select(x => x.m_BuffButtonIcon.spriteName));
-		// The info box's animation tells the screen it is in.
-		newBuffScreen.m_InfoboxEventReceiver.OnAnimationEvent("infobox_in");
-		newBuffScreen.OnClickSecondBuffButton();
-		newBuffScreen.OnClickBuy();
+		PlayerLoop.RunFrames(10);
+		m_Scene.TapButton(newBuffScreen, "Buff2");
+		m_Scene.TapButton(newBuffScreen, "BuyButton");
 
 		Assert.True(buffs.IsBuffUnlocked(offered[1]));
 		Assert.Equal(0, CurrencyManager.Instance.PrestigePoint);
@@ -154,14 +153,14 @@ public class UpgradesTests : EngineTest
 		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PrestigeConfirmPopup>()) != null && popup.m_PrestigeLabel.text == relics.ToString(), 60));
 		Assert.True(relics > 0);
 		Assert.False(PrestigeManager.Instance.isDoingPrestige);
-		popup.OnClickYes();
+		m_Scene.TapButton(popup, "YesButton");
 
 		PrestigeChoiceScreen choice = null;
 		Assert.True(PlayerLoop.RunUntil(() => (choice = UnityEngine.Object.FindObjectOfType<PrestigeChoiceScreen>()) != null, 60));
 		PlayerLoop.Frame();
 		choice.m_Slider.SetIndex(1, false);
 		Assert.Equal("0", choice.m_JuiceLabel.text);
-		choice.OnBuyBtnClicked();
+		m_Scene.TapButton(choice, "BuyButton");
 		Assert.True(PlayerLoop.RunUntil(() => !PrestigeManager.Instance.isDoingPrestige, 1200));
 
 		Assert.Equal(1, StarManager.Instance.PlanetsBought);
@@ -182,13 +181,13 @@ public class UpgradesTests : EngineTest
 		Click(prestige.m_Button);
 		PrestigeConfirmPopup popup = null;
 		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PrestigeConfirmPopup>()) != null, 60));
-		popup.OnClickYes();
+		m_Scene.TapButton(popup, "YesButton");
 		PrestigeChoiceScreen choice = null;
 		Assert.True(PlayerLoop.RunUntil(() => (choice = UnityEngine.Object.FindObjectOfType<PrestigeChoiceScreen>()) != null, 60));
 		PlayerLoop.Frame();
 
 		choice.m_Slider.SetIndex(0, false);
-		choice.OnBuyBtnClicked();
+		m_Scene.TapButton(choice, "BuyButton");
 		Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<PrestigeScreen>() != null, 60));
 		Assert.True(PlayerLoop.RunUntil(() => !PrestigeManager.Instance.isDoingPrestige, 3000));
 
