@@ -231,6 +231,10 @@ public class PlanetProgressionTests : EngineTest
 		Assert.Equal(3, WorldManager.Instance.CurrentWorldFaceId);
 		Assert.Equal(new[] { true, true, true, false, false, false }, selector.m_FacesProgression.Select(aFace => aFace.m_UnlockedContainer.activeSelf));
 		Assert.Equal(new[] { 1f, 1f, 1f }, selector.m_FacesProgression[0].m_Stars.Select(aStar => aStar.alpha));
+		// A tap on the planet, the finger lifted, leaves the selector on its face
+		GameplayScene.TapScreen(new Vector3(540f, 960f, 0f), 2);
+		Assert.Equal(3, WorldManager.Instance.CurrentWorldFaceId);
+		Assert.Empty(m_Scene.Errors);
 
 		// A face not reached shakes the planet; a face reached turns the planet to it
 		m_Scene.TapButton(selector, "FacesProgression5");

@@ -93,7 +93,7 @@ namespace UnityEngine
 
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool simulateMouseWithTouches { get; set; }
-		public static bool mousePresent { get; set; }
+		public static bool mousePresent { get { return false; } }
 		public static bool touchSupported { get { return true; } }
 		public static Vector3 mousePosition { get; private set; }
 		public static Vector3 acceleration { get; set; }
@@ -159,6 +159,12 @@ namespace UnityEngine
 				s_Mouse[i] = s_FedMouse[i];
 			}
 			mousePosition = s_FedMousePosition;
+			// As Unity's default simulateMouseWithTouches: the first touch moves the mouse and holds its first button
+			if (s_Touches.Length > 0)
+			{
+				s_Mouse[0] = s_Touches[0].phase != TouchPhase.Ended && s_Touches[0].phase != TouchPhase.Canceled;
+				mousePosition = s_Touches[0].position;
+			}
 		}
 
 		internal static void Reset()
