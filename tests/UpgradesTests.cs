@@ -95,15 +95,12 @@ public class UpgradesTests : EngineTest
 		UpgradeScreen screen = Play();
 		UpgradeManager upgrades = UpgradeManager.Instance;
 		MobUnit damage = MobManager.Instance.m_TouchDamage;
-		// A new player's finger: each of its first two upgrades costs juice
-		MobUnit firstPrice = upgrades.GetObjectUpgradePrice(ECurveId.FINGER);
-		MobUnit secondPrice = FormulaManager.Instance.GetMobUnitValue(ECurveId.FINGER, ECurveProperty.PRICE_JUICE, upgrades.GetObjectLevel(ECurveId.FINGER) + 1);
-		Assert.True(firstPrice > MobUnit.ZERO);
-		Assert.True(secondPrice > MobUnit.ZERO);
-		GiveJuice(firstPrice + secondPrice);
+		// A new player's finger starts at its first level: its first upgrade costs that level's price
+		Assert.Equal(1, upgrades.GetObjectLevel(ECurveId.FINGER));
+		Assert.True(upgrades.GetObjectUpgradePrice(ECurveId.FINGER) > MobUnit.ZERO);
+		GiveJuice(upgrades.GetObjectUpgradePrice(ECurveId.FINGER));
 		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text.Contains("FINGER_TITLE"));
 
-		Click(finger.m_Button);
 		Click(finger.m_Button);
 
 		Assert.Equal(2, upgrades.GetObjectLevel(ECurveId.FINGER));

@@ -98,20 +98,6 @@ public class FormulaManager : MonoSingleton<FormulaManager>
 		return formula;
 	}
 
-	/// <summary>
-	/// The level a formula is read at: a price's line is drawn from the starting level of its curve's
-	/// first formula and falls below zero under it, so a lower level takes that starting level's price.
-	/// </summary>
-	private int GetFormulaLevel(ECurveId aCurveId, ECurveProperty aProperty, int aLevel)
-	{
-		if (aProperty != ECurveProperty.PRICE_JUICE && aProperty != ECurveProperty.PRICE_HARD_CURRENCY &&
-			aProperty != ECurveProperty.PRICE_PRESTIGE && aProperty != ECurveProperty.PRICE_STAR)
-		{
-			return aLevel;
-		}
-		return Mathf.Max(aLevel, m_Formulas[aCurveId][aProperty].Keys[0]);
-	}
-
 	#endregion
 
 	#region Values
@@ -137,7 +123,7 @@ public class FormulaManager : MonoSingleton<FormulaManager>
 		MobFormula formula = GetFormula(aCurveId, aProperty, aLevel);
 		if (formula != null)
 		{
-			return formula.GetMobUnits(GetFormulaLevel(aCurveId, aProperty, aLevel));
+			return formula.GetMobUnits(aLevel);
 		}
 
 		CurveConfig.GetCurveConfigLevelResult result;
@@ -157,7 +143,7 @@ public class FormulaManager : MonoSingleton<FormulaManager>
 		MobFormula formula = GetFormula(aCurveId, aProperty, aLevel);
 		if (formula != null)
 		{
-			return formula.GetFloat(GetFormulaLevel(aCurveId, aProperty, aLevel));
+			return formula.GetFloat(aLevel);
 		}
 
 		CurveConfig.GetCurveConfigLevelResult result;
@@ -177,7 +163,7 @@ public class FormulaManager : MonoSingleton<FormulaManager>
 		MobFormula formula = GetFormula(aCurveId, aProperty, aLevel);
 		if (formula != null)
 		{
-			return formula.GetInt(GetFormulaLevel(aCurveId, aProperty, aLevel));
+			return formula.GetInt(aLevel);
 		}
 		return Mathf.RoundToInt(GetFloatValue(aCurveId, aProperty, aLevel));
 	}

@@ -174,6 +174,7 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>, ISavable
 
     public void OnResetData()
     {
+        m_UpgradeLevel[ECurveId.FINGER] = 1;
     }
     
     public int GetSaveVersion()
