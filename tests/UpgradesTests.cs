@@ -390,6 +390,9 @@ public class UpgradesTests : EngineTest
 			Assert.NotEqual(string.Empty, content.m_RemainingTime.text);
 			Assert.Equal(quest.m_CurrentProgression >= quest.m_Objective, content.m_Button.gameObject.activeInHierarchy);
 		}
+		// The timed quest that an availability opens shows with the time left until it closes
+		Assert.Contains(entries, entry => ((UpgradeScreen.QuestScrollData)entry.m_Data.m_InfoModel).m_Quest.m_Template.timeLimited
+			&& ((UpgradeScreenTimedQuest)entry.m_Model).m_RemainingTime.text.StartsWith("Time left: "));
 		Assert.Empty(m_Scene.Errors);
 	}
 }
