@@ -109,18 +109,27 @@ public class ServerTests : EngineTest
 	#region Guest login
 
 	[Fact]
-	public void AGuestLogsInAndKeepsItsIdAcrossRestarts()
+	public void AGuestLogsInAndKeepsItsIdAndReceivesAMessageLeftInTheRunFolderAcrossRestartsOfTheProgram()
 	{
 		string frimaId = StartAndLogIn().GetGuestFrimaId();
+		m_Server.Dispose();
+		// While the program is stopped, a message for the player is left in the server's file of the run folder
+		string kept = System.IO.Path.Combine(Application.RunFolder, "server.json");
+		System.IO.File.WriteAllText(kept, System.IO.File.ReadAllText(kept).Replace("\"Messages\": []",
+			"\"Messages\": [ { \"Id\": \"hello\", \"FrimaId\": \"" + frimaId + "\", \"Payload\": { \"txt\": \"MESSAGE=Welcome back&HC=5\" } } ]"));
 
 		Restart();
-		ServerManager manager = StartAndLogIn();
+		using (GameServer server = GameServerStart.Start())
+		{
+			ServerManager manager = StartAndLogIn();
 
-		Assert.Equal(frimaId, manager.AccessToken.FrimaId);
-		GameServer.Guest guest = Assert.Single(m_Server.Guests);
-		Assert.Equal(frimaId, guest.FrimaId);
-		Assert.Equal(2, guest.Logins);
-		Assert.Equal(guest.Token, manager.AccessToken.Token);
+			Assert.Equal(frimaId, manager.AccessToken.FrimaId);
+			GameServer.Guest guest = Assert.Single(server.Guests);
+			Assert.Equal(2, guest.Logins);
+			Assert.Equal(guest.Token, manager.AccessToken.Token);
+			RunUntil(() => manager.IsMessagePending());
+			Assert.True(Assert.Single(server.Messages).Read);
+		}
 	}
 
 	[Fact]
@@ -128,6 +137,7 @@ public class ServerTests : EngineTest
 	{
 		string forgotten = StartAndLogIn().GetGuestFrimaId();
 		m_Server.Dispose();
+		System.IO.File.Delete(System.IO.Path.Combine(Application.RunFolder, "server.json"));
 
 		Restart();
 		using (GameServer other = GameServerStart.Start())

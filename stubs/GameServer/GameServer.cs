@@ -1,6 +1,7 @@
 // Stand-in for the game's servers (routing, guest login, messaging, event reporting and its page view
 // pixel, A/B tests, transaction validation, the internet check page): one HTTP server on 127.0.0.1 at a free port, which keeps
-// in memory what the game sends so that the start and the tests can read it.
+// in memory what the game sends so that the start and the tests can read it. Its guests and their
+// messages are kept in the run folder's server.json, as the real server keeps them from one start to the next.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -27,9 +28,18 @@ public class GameServer : IDisposable
 	{
 		public string Id;
 		public string FrimaId;
-		public string Payload;
+		public Dictionary<string, string> Payload;
 		public bool Read;
 	}
+
+	// What server.json holds.
+	private class Kept
+	{
+		public List<Guest> Guests = new List<Guest>();
+		public List<Message> Messages = new List<Message>();
+	}
+
+	private static readonly JsonSerializerOptions s_KeptForm = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 
 	private class Variation
 	{
@@ -48,7 +58,6 @@ public class GameServer : IDisposable
 	private readonly Dictionary<string, List<Variation>> m_Tests = new Dictionary<string, List<Variation>>();
 	private readonly Dictionary<string, Variation> m_Assignments = new Dictionary<string, Variation>();
 	private readonly List<Dictionary<string, string>> m_TestEvents = new List<Dictionary<string, string>>();
-	private int m_NextMessageId = 1;
 
 	// The templates version that the routing answer names.
 	public int TemplatesVersion { get; set; } = 117;
@@ -68,6 +77,12 @@ public class GameServer : IDisposable
 		probe.Stop();
 		server.Url = "http://127.0.0.1:" + port;
 		server.m_Listener.Prefixes.Add(server.Url + "/");
+		if (File.Exists(KeptFile))
+		{
+			Kept kept = JsonSerializer.Deserialize<Kept>(File.ReadAllText(KeptFile), s_KeptForm);
+			kept.Guests.ForEach(aGuest => server.m_Guests[aGuest.FrimaId] = aGuest);
+			server.m_Messages.AddRange(kept.Messages);
+		}
 		server.m_Listener.Start();
 		new Thread(server.Listen) { IsBackground = true, Name = "GameServer" }.Start();
 		return server;
@@ -76,6 +91,17 @@ public class GameServer : IDisposable
 	public void Dispose()
 	{
 		m_Listener.Close();
+	}
+
+	private static string KeptFile
+	{
+		get { return Path.Combine(UnityEngine.Application.RunFolder, "server.json"); }
+	}
+
+	private void Keep()
+	{
+		Directory.CreateDirectory(UnityEngine.Application.RunFolder);
+		File.WriteAllText(KeptFile, JsonSerializer.Serialize(new Kept { Guests = m_Guests.Values.ToList(), Messages = m_Messages }, s_KeptForm));
 	}
 
 	#region What the game sent
@@ -98,8 +124,9 @@ public class GameServer : IDisposable
 	{
 		lock (m_Lock)
 		{
-			Message message = new Message { Id = (m_NextMessageId++).ToString(), FrimaId = aFrimaId, Payload = JsonSerializer.Serialize(aPayload) };
+			Message message = new Message { Id = Guid.NewGuid().ToString("N"), FrimaId = aFrimaId, Payload = aPayload };
 			m_Messages.Add(message);
+			Keep();
 			return message;
 		}
 	}
@@ -139,6 +166,7 @@ public class GameServer : IDisposable
 			lock (m_Lock)
 			{
 				answer = Answer(request.Url.AbsolutePath.TrimEnd('/'), request.QueryString, request.Headers["Authorization"], body, ref status);
+				Keep();
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
 			try
@@ -246,7 +274,7 @@ public class GameServer : IDisposable
 			case "read":
 				List<Message> listed = inbox.Where(m => m.Read == (aAction == "read")).ToList();
 				listed.ForEach(m => m.Read = true);
-				return "[" + string.Join(",", listed.Select(m => "{\"id\":" + JsonSerializer.Serialize(m.Id) + ",\"payload\":" + m.Payload + "}")) + "]";
+				return "[" + string.Join(",", listed.Select(m => "{\"id\":" + JsonSerializer.Serialize(m.Id) + ",\"payload\":" + JsonSerializer.Serialize(m.Payload) + "}")) + "]";
 			case "send":
 				Dictionary<string, string> sent = Fields(aBody);
 				sent["frima_id"] = aGuest.FrimaId;
