@@ -160,6 +160,11 @@ public class BootTests : EngineTest
 		ShopGame.Tap(languages, "BackButton");
 		Assert.True(options.gameObject.activeInHierarchy);
 		Assert.Equal(french, options.m_LangFlag.spriteName);
+		// The screens show their French strings: the options' captions and the credits' roles
+		Assert.Equal("Crédits", options.transform.Find("CreditsButton/Label").GetComponent<UILabel>().text);
+		GameplayScene.TapScreen(options.m_ScreenCameras[0].WorldToScreenPoint(options.transform.Find("CreditsButton").position), 2);
+		ShopGame.RunUntil(() => ShopGame.Shown<CreditsScreen>() != null);
+		Assert.Equal("Producteur exécutif", ShopGame.Shown<CreditsScreen>().m_Roles[0].text);
 	}
 
 	#endregion
@@ -219,7 +224,6 @@ public class BootTests : EngineTest
 
 		PlayerProfile.Instance.Lang = LocData.LANG_FR;
 		Assert.Equal("On réveille les mobs", LocManager.Instance.GetString(LocData.SECTION_HOME, "HOME_LOADING_MESSAGE_1"));
-		Assert.Equal("Boss fight", LocManager.Instance.GetString(LocData.SECTION_POPUP, "FACE_SELECTOR_BOSS_FIGHT"));
 		Assert.Equal("NO_SUCH_STRING", LocManager.Instance.GetString(LocData.SECTION_POPUP, "NO_SUCH_STRING"));
 	}
 

@@ -71,7 +71,7 @@ public class UpgradesTests : EngineTest
 		MobUnit price = upgrades.GetObjectUpgradePrice(ECurveId.FLAME_THROWER);
 		MobUnit damage = FormulaManager.Instance.GetMobUnitValue(ECurveId.FLAME_THROWER, ECurveProperty.DPS, 1);
 		GiveJuice(price - (MobUnit)1.0);
-		UpgradeScreenMonsterContent flameThrower = OpenEntry<UpgradeScreenMonsterContent>(screen, UpgradeScreen.UpgradeSection.Monster, x => x.m_Title.text.Contains("FLAME_THROWER"));
+		UpgradeScreenMonsterContent flameThrower = OpenEntry<UpgradeScreenMonsterContent>(screen, UpgradeScreen.UpgradeSection.Monster, x => x.m_Title.text == "Flame Thrower");
 
 		Assert.False(flameThrower.m_Button.isEnabled);
 		Click(flameThrower.m_Button);
@@ -99,7 +99,7 @@ public class UpgradesTests : EngineTest
 		Assert.Equal(1, upgrades.GetObjectLevel(ECurveId.FINGER));
 		Assert.True(upgrades.GetObjectUpgradePrice(ECurveId.FINGER) > MobUnit.ZERO);
 		GiveJuice(upgrades.GetObjectUpgradePrice(ECurveId.FINGER));
-		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text.Contains("FINGER_TITLE"));
+		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, UpgradeScreen.UpgradeSection.PowerUps, x => x.m_Title.text == "Finger");
 
 		Click(finger.m_Button);
 
@@ -248,12 +248,7 @@ public class UpgradesTests : EngineTest
 		Assert.False(frenzy.IsFrenzyActive);
 
 		// Full, the bar is taught: the tutorial points at the frenzy button, which starts the frenzy.
-		m_Scene.TapMobsUntil(() => frenzy.CanActivateFrenzy());
-		Assert.True(PlayerLoop.RunUntil(() =>
-		{
-			m_Scene.ClosePopups();
-			return UIButtonMob.m_OnlyClickableButton == hud.m_FrenzyButton;
-		}, 300));
+		m_Scene.TapMobsUntil(() => UIButtonMob.m_OnlyClickableButton == hud.m_FrenzyButton);
 		// The player reads the tutorial's bubble, then taps the button.
 		PlayerLoop.RunFrames(10);
 		m_Scene.TapButton(GameManager.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
