@@ -98,6 +98,22 @@ public class MiscTests : EngineTest
 	}
 
 	[Fact]
+	public void TheOptionsShowTheirCaptionsAndTheirBackShowsTheMainScreenAgainWhosePlayPlays()
+	{
+		MainScreen main = ShopGame.MainScreenWithoutNews();
+		GameplayScene.TapScreen(main.m_ScreenCameras[0].WorldToScreenPoint(main.transform.Find("OptionButton").position), 2);
+		ShopGame.RunUntil(() => ShopGame.Shown<OptionScreen>() != null);
+		OptionScreen options = ShopGame.Shown<OptionScreen>();
+		Assert.Equal("Options", options.transform.Find("Title").GetComponent<UILabel>().text);
+		Assert.Equal("Back", options.transform.Find("BackButton/Label").GetComponent<UILabel>().text);
+
+		GameplayScene.TapScreen(options.m_ScreenCameras[0].WorldToScreenPoint(options.transform.Find("BackButton").position), 2);
+		main = ShopGame.RunUntilMainScreen();
+		GameplayScene.TapScreen(main.m_ScreenCameras[0].WorldToScreenPoint(main.transform.Find("PlayButton").position), 2);
+		ShopGame.RunUntil(() => GameManager.Instance.GetMobGameState() == GameManager.GameState.INGAME, 2000);
+	}
+
+	[Fact]
 	public void TheCreditsShowTheirRolesScrollAndCloseWhenTheScrollEnds()
 	{
 		ShopGame.Tap(OpenOptions(), "CreditsButton");

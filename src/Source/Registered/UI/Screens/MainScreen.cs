@@ -148,7 +148,7 @@ public class MainScreen : UIScreen
 
 	public void OnClickOption()
 	{
-		MonoSingleton<ScreenManagerMobs>.Instance.SetOptionsSource(m_IsJustOverlay ? EScreen.InAppPurchaseFilter : EScreen.Invalid);
+		MonoSingleton<ScreenManagerMobs>.Instance.SetOptionsSource(m_IsJustOverlay ? EScreen.MainSelector : EScreen.MainScreen);
 		MonoSingleton<ScreenManagerMobs>.Instance.ShowOptions();
 		MonoSingleton<ScreenManagerMobs>.Instance.HideScreen(this);
 	}
