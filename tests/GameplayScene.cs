@@ -48,7 +48,8 @@ public sealed class GameplayScene : IDisposable
 
 	/// <summary>
 	/// Closes the popups that have shown for a while (the player reads them first): a tutorial bubble
-	/// is tapped through (the player types a name when it asks), another popup is closed as the back
+	/// is tapped through (the player types a name when it asks; one whose buttons the game hid waits for
+	/// what it asks), another popup is closed as the back
 	/// button does; the upgrade panel that a tutorial step opened is closed by its play button.
 	/// </summary>
 	public void ClosePopups()
@@ -80,6 +81,10 @@ public sealed class GameplayScene : IDisposable
 				if (bubble != null && bubble.m_ContentName.gameObject.activeSelf)
 				{
 					bubble.m_NameUIInput.value = PLAYER_NAME;
+				}
+				if (bubble != null && !bubble.m_Button.activeSelf && !bubble.m_NameButton.activeSelf)
+				{
+					continue;
 				}
 				if (popup is BaseBubbleScreen)
 				{
