@@ -48,9 +48,9 @@ public sealed class GameplayScene : IDisposable
 
 	/// <summary>
 	/// Closes the popups that have shown for a while (the player reads them first): a tutorial bubble
-	/// is tapped through (the player taps the name field and types a name when it asks), another
-	/// popup is closed as the back button does; the upgrade panel that a tutorial step opened is
-	/// closed by its play button.
+	/// is tapped through (the player taps the name field and types a name when it asks; one whose
+	/// buttons the game hid waits for what it asks), another popup is closed as the back button does;
+	/// the upgrade panel that a tutorial step opened is closed by its play button.
 	/// </summary>
 	public void ClosePopups()
 	{
@@ -83,6 +83,10 @@ public sealed class GameplayScene : IDisposable
 					TapButton(bubble, bubble.m_NameUIInput.transform);
 					Input.SetInputString(PLAYER_NAME);
 					PlayerLoop.Frame();
+				}
+				if (bubble != null && !bubble.m_Button.activeSelf && !bubble.m_NameButton.activeSelf)
+				{
+					continue;
 				}
 				if (popup is BaseBubbleScreen)
 				{

@@ -68,7 +68,7 @@ public class UpgradesTests : EngineTest
 		MobUnit price = upgrades.GetObjectUpgradePrice(ECurveId.FLAME_THROWER);
 		MobUnit damage = FormulaManager.Instance.GetMobUnitValue(ECurveId.FLAME_THROWER, ECurveProperty.DPS, 1);
 		GiveJuice(price - (MobUnit)1.0);
-		UpgradeScreenMonsterContent flameThrower = OpenEntry<UpgradeScreenMonsterContent>(screen, screen.m_MonsterButton, x => x.m_Title.text.Contains("FLAME_THROWER"));
+		UpgradeScreenMonsterContent flameThrower = OpenEntry<UpgradeScreenMonsterContent>(screen, screen.m_MonsterButton, x => x.m_Title.text == "Flame Thrower");
 
 		Assert.False(flameThrower.m_Button.isEnabled);
 		Click(flameThrower.m_Button);
@@ -92,15 +92,12 @@ public class UpgradesTests : EngineTest
 		UpgradeScreen screen = Play();
 		UpgradeManager upgrades = UpgradeManager.Instance;
 		MobUnit damage = MobManager.Instance.m_TouchDamage;
-		// A new player's finger: each of its first two upgrades costs juice
-		MobUnit firstPrice = upgrades.GetObjectUpgradePrice(ECurveId.FINGER);
-		MobUnit secondPrice = FormulaManager.Instance.GetMobUnitValue(ECurveId.FINGER, ECurveProperty.PRICE_JUICE, upgrades.GetObjectLevel(ECurveId.FINGER) + 1);
-		Assert.True(firstPrice > MobUnit.ZERO);
-		Assert.True(secondPrice > MobUnit.ZERO);
-		GiveJuice(firstPrice + secondPrice);
-		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, screen.m_PowerupButton, x => x.m_Title.text.Contains("FINGER_TITLE"));
+		// A new player's finger starts at its first level: its first upgrade costs that level's price
+		Assert.Equal(1, upgrades.GetObjectLevel(ECurveId.FINGER));
+		Assert.True(upgrades.GetObjectUpgradePrice(ECurveId.FINGER) > MobUnit.ZERO);
+		GiveJuice(upgrades.GetObjectUpgradePrice(ECurveId.FINGER));
+		UpgradeScreenPowerupContent finger = OpenEntry<UpgradeScreenPowerupContent>(screen, screen.m_PowerupButton, x => x.m_Title.text == "Finger");
 
-		Click(finger.m_Button);
 		Click(finger.m_Button);
 
 		Assert.Equal(2, upgrades.GetObjectLevel(ECurveId.FINGER));
@@ -247,12 +244,7 @@ public class UpgradesTests : EngineTest
 		Assert.False(frenzy.IsFrenzyActive);
 
 		// Full, the bar is taught: the tutorial points at the frenzy button, which starts the frenzy.
-		m_Scene.TapMobsUntil(() => frenzy.CanActivateFrenzy());
-		Assert.True(PlayerLoop.RunUntil(() =>
-		{
-			m_Scene.ClosePopups();
-			return UIButtonMob.m_OnlyClickableButton == hud.m_FrenzyButton;
-		}, 300));
+		m_Scene.TapMobsUntil(() => UIButtonMob.m_OnlyClickableButton == hud.m_FrenzyButton);
 		// The player reads the tutorial's bubble, then taps the button.
 		PlayerLoop.RunFrames(10);
 		m_Scene.TapButton(GameManager.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
@@ -393,6 +385,9 @@ public class UpgradesTests : EngineTest
 			Assert.NotEqual(string.Empty, content.m_RemainingTime.text);
 			Assert.Equal(quest.m_CurrentProgression >= quest.m_Objective, content.m_Button.gameObject.activeInHierarchy);
 		}
+		// The timed quest that an availability opens shows with the time left until it closes
+		Assert.Contains(entries, entry => ((UpgradeScreen.QuestScrollData)entry.m_Data.m_InfoModel).m_Quest.m_Template.timeLimited
+			&& ((UpgradeScreenTimedQuest)entry.m_Model).m_RemainingTime.text.StartsWith("Time left: "));
 		Assert.Empty(m_Scene.Errors);
 	}
 }

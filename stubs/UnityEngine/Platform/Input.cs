@@ -94,7 +94,7 @@ namespace UnityEngine
 
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool simulateMouseWithTouches { get; set; }
-		public static bool mousePresent { get; set; }
+		public static bool mousePresent { get { return false; } }
 		public static bool touchSupported { get { return true; } }
 		public static Vector3 mousePosition { get; private set; }
 		public static string inputString { get; private set; } = string.Empty;
@@ -169,6 +169,12 @@ namespace UnityEngine
 			mousePosition = s_FedMousePosition;
 			inputString = s_FedInputString;
 			s_FedInputString = string.Empty;
+			// As Unity's default simulateMouseWithTouches: the first touch moves the mouse and holds its first button
+			if (s_Touches.Length > 0)
+			{
+				s_Mouse[0] = s_Touches[0].phase != TouchPhase.Ended && s_Touches[0].phase != TouchPhase.Canceled;
+				mousePosition = s_Touches[0].position;
+			}
 		}
 
 		internal static void Reset()
