@@ -1,8 +1,7 @@
 // The program's start: it plays the host's part. It builds the first scene as the scene would hold
 // it, then runs the Unity stand-in's player loop for a number of frames (--frames N, 300 by default)
 // or until the game quits, writing what the game logs to the console. Meanwhile it prints each
-// loading percentage that the transition screen shows and, once shown, the main screen's name, then
-// what GameplayWatch shows of the gameplay (with --play, the start presses Play as a player would).
+// loading percentage that the transition screen shows and, once shown, the main screen's name.
 using System;
 using FrimaEngine;
 using UnityEngine;
@@ -19,7 +18,6 @@ public static class Program
 				frames = int.Parse(aArgs[i + 1]);
 			}
 		}
-		bool play = Array.IndexOf(aArgs, "--play") >= 0;
 		GameServer server = GameServerStart.Start();
 		StoreStart.Start();
 		FirstScene.Build();
@@ -42,7 +40,6 @@ public static class Program
 					Console.WriteLine("Main screen: " + mainScreen.name + " (frame " + Time.frameCount + ")");
 				}
 			}
-			GameplayWatch.Frame(play);
 		}
 		int ran = Time.frameCount;
 		if (!PlayerLoop.QuitRequested)

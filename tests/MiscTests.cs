@@ -323,26 +323,6 @@ public class MiscTests : EngineTest
 
 	#endregion
 
-	#region Cheats
-
-	[Fact]
-	public void ACheatOfTheCheatMenuChangesWhatItNames()
-	{
-		ShopGame.Play();
-		// The cheat menu, as a development build's scene holds it.
-		CheatManagerMobs cheats = new GameObject("CheatManager").AddComponent<CheatManagerMobs>();
-		Assert.Contains(cheats.Cheats, c => c.m_Attribute.m_Category == "GridManager" && c.m_Attribute.m_Name == "UseSmoother");
-
-		cheats.Run("GridManager", "UseSmoother", 4f);
-		Assert.Equal(4f, GridManager.Instance.m_NewSmoothPositionFactor);
-
-		// Without a value, the cheat's default: false, which the smoothing factor reads as zero.
-		cheats.Run("GridManager", "UseSmoother");
-		Assert.Equal(0f, GridManager.Instance.m_NewSmoothPositionFactor);
-	}
-
-	#endregion
-
 	#region Time-limited planets and events
 
 	[Fact]

@@ -8,11 +8,6 @@ public static class AndroidHttpsHelper
 {
 	private static readonly List<X509Certificate2> s_Certificates = new List<X509Certificate2>();
 
-	public static IList<X509Certificate2> Certificates
-	{
-		get { return s_Certificates.AsReadOnly(); }
-	}
-
 	public static void AddCertificate(string aPem)
 	{
 		s_Certificates.Add(X509Certificate2.CreateFromPem(aPem));

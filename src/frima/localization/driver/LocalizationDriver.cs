@@ -19,11 +19,6 @@ namespace frima.localization.driver
 
 		public string Language { get; private set; }
 
-		public bool HasStrings
-		{
-			get { return m_Current != null || m_Fallback != null; }
-		}
-
 		public void ChangeLanguage(string aFolder, string aArchive, string aLanguage)
 		{
 			LanguageChangeInProgress = true;
