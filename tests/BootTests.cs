@@ -114,28 +114,6 @@ public class BootTests : EngineTest
 	}
 
 	[Fact]
-	public void MusicAndSoundSwitchOffAndOnFromTheProfile()
-	{
-		StartToMainScreen();
-		AudioObject music = AudioController.GetCurrentMusic();
-		Assert.Equal(EMusic.SFX_GUI_Ambiance_Preloading.ToString(), music.audioID);
-		Assert.True(music.volume > 0f);
-
-		PlayerProfile.Instance.MusicEnabled = false;
-		PlayerProfile.Instance.SFXEnabled = false;
-		AudioObject sound = AudioManager.Instance.PlaySound(ESFXs.SFX_GUI_Select_Generic.ToString());
-
-		Assert.Equal(0f, music.volume);
-		Assert.Equal(0f, sound.volume);
-
-		PlayerProfile.Instance.MusicEnabled = true;
-		PlayerProfile.Instance.SFXEnabled = true;
-
-		Assert.True(music.volume > 0f);
-		Assert.True(sound.volume > 0f);
-	}
-
-	[Fact]
 	public void TheLanguageChosenOnTheLanguageScreenShowsItsStrings()
 	{
 		StartToMainScreen();

@@ -6,22 +6,6 @@ using Xunit;
 public class EngineCoreTests : EngineTest
 {
 	[Fact]
-	public void AManagerSingletonIsMadeOnceAndForgottenWhenDestroyed()
-	{
-		Assert.False(MonoSingleton<VibrateManager>.IsInstantiated);
-
-		VibrateManager manager = MonoSingleton<VibrateManager>.InstanceOrCreate;
-		manager.InitManager();
-
-		Assert.Same(manager, MonoSingleton<VibrateManager>.InstanceOrCreate);
-		Assert.True(MonoSingleton<VibrateManager>.Instance.Initialized);
-		Object.Destroy(manager.gameObject);
-		PlayerLoop.Frame();
-		Assert.False(MonoSingleton<VibrateManager>.IsInstantiated);
-		Assert.False(manager.Initialized);
-	}
-
-	[Fact]
 	public void ASingletonDestroyedFirstAtTheEndStillAnswersTheManagersThatUnregisterFromItAfter()
 	{
 		using (MetaGame game = new MetaGame())

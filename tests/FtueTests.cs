@@ -273,17 +273,7 @@ public class FtueTests : EngineTest
 	// which the juice given pays for
 	private void ReadPowerupStep(FTUEShopTuto aStep, ECurveId aPowerup, string aTitle, params string[] aPages)
 	{
-		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
-		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
-		Assert.NotNull(ShownFinger());
-		foreach (string page in aPages)
-		{
-			PlayerLoop.RunFrames(10);
-			Assert.Equal(page, bubble.m_Text.text);
-			Assert.False(aStep.IsComplete);
-			m_Game.TapButton(bubble, "Button");
-		}
-		m_Game.RunUntil(() => aStep.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
+		ReadStepPages(aStep, () => ShownFinger() != null, aPages);
 		UpgradeScreen screen = MonoSingleton<GameManager>.Instance.m_UpgradeScreen;
 		m_Game.RunUntil(() => screen.IsPanelOpen && screen.CurrentScrollList.Children.Any(aChild => aChild.m_Model is UpgradeScreenPowerupContent entry && entry.m_Title.text == aTitle));
 		Assert.Equal(UpgradeScreen.UpgradeSection.PowerUps, screen.CurrentUpgradeSectionEnum);
@@ -297,9 +287,17 @@ public class FtueTests : EngineTest
 	{
 		Assert.False(aStep.IsComplete);
 		MonoSingleton<GameManager>.Instance.OnFaceSelectorButton();
+		ReadStepPages(aStep, () => Shown<FaceSelectorPopup>() != null, aPages);
+		Assert.NotNull(Shown<FaceSelectorPopup>());
+	}
+
+	// A step's bubble, shown with what aShownWith tells: the player reads its pages, turning each
+	// with the bubble's button while the step goes on, and the step ends after the last
+	private void ReadStepPages(FTUE aStep, System.Func<bool> aShownWith, string[] aPages)
+	{
 		m_Game.RunUntil(() => Shown<BubbleTextScreen>() != null);
 		BubbleTextScreen bubble = Shown<BubbleTextScreen>();
-		Assert.NotNull(Shown<FaceSelectorPopup>());
+		Assert.True(aShownWith());
 		foreach (string page in aPages)
 		{
 			PlayerLoop.RunFrames(10);
@@ -308,7 +306,6 @@ public class FtueTests : EngineTest
 			m_Game.TapButton(bubble, "Button");
 		}
 		m_Game.RunUntil(() => aStep.IsComplete && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
-		Assert.NotNull(Shown<FaceSelectorPopup>());
 	}
 
 	[Fact]
@@ -522,9 +519,12 @@ public class FtueTests : EngineTest
 		m_Game.TapButton(MonoSingleton<GameManager>.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
 		Assert.True(frenzy.IsFrenzyActive);
 		Assert.True(step.IsComplete);
+		Assert.Equal(2f, frenzy.JuiceMultiplier);
 		m_Game.RunUntil(() => ShownFinger() == null && Shown<BubbleTextScreen>() == null && !MonoSingleton<FTUEManager>.Instance.HasActiveFtue);
 		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
 		Assert.Null(UIButtonMob.m_OnlyClickableButton);
+		// The frenzy doubles the mobs' juice while the bar drains
+		Assert.True(hud.m_FrenzyBar.value > 0f && hud.m_FrenzyBar.value < 1f);
 	}
 
 	[Fact]

@@ -78,12 +78,12 @@ public class MiscTests : EngineTest
 		ShopGame.Tap(options, "SFXButton");
 		Assert.False(PlayerProfile.Instance.MusicEnabled);
 		Assert.False(PlayerProfile.Instance.SFXEnabled);
-		Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
+		Assert.Equal(0f, AudioController.GetCurrentMusic().volume);
 		Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
 		Assert.Equal("btn_toggle_off_UI", options.m_Music.GetComponent<UISprite>().spriteName);
 		ShopGame.Tap(options, "MusicButton");
 		Assert.True(PlayerProfile.Instance.MusicEnabled);
-		Assert.True(AudioController.GetCategoryVolume("Music") > 0f);
+		Assert.True(AudioController.GetCurrentMusic().volume > 0f);
 
 		int achievementsShown = Social.AchievementsUIShown;
 		ShopGame.Tap(options, "AchievementsButton");

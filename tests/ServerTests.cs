@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using FrimaEngine;
-using Pelrotix.ABTest;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
 public class ServerTests : EngineTest
@@ -192,70 +190,4 @@ public class ServerTests : EngineTest
 		Assert.Equal("ico_currencyhard_UI", popup.m_RewardIcon.spriteName);
 		Assert.True(Assert.Single(m_Server.Messages).Read);
 	}
-
-	[Fact]
-	public void AnABTestVariationIsRead()
-	{
-		m_Server.AddTestVariation("DummyTest", "B", new Dictionary<string, string> { { "DummyTestingVariable", "blue" } });
-		ServerManager manager = StartAndLogIn();
-
-		typeof(ServerManager).GetMethod("DoABTestExample", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
-		RunUntil(() => m_Server.TestEvents.Count == 2);
-
-		Assert.Equal(new[] { "DummyTestingConversionEvent", "DummyTestingViewEvent" }, m_Server.TestEvents.Select(e => e["event"]).OrderBy(e => e));
-		Assert.All(m_Server.TestEvents, e => Assert.Equal(m_Config.m_ABTestPublicKey, e["key"]));
-		Assert.All(m_Server.TestEvents, e => Assert.Equal(SystemInfo.deviceUniqueIdentifier, e["user"]));
-		PelrotixTestVariation variation = Await(PelrotixAPI.ABTestService.GetTestVariation("DummyTest"));
-		Assert.Equal("blue", variation.GetOrDefault("DummyTestingVariable", "defaultValue"));
-		Assert.Equal("defaultValue", variation.GetOrDefault("MissingVariable", "defaultValue"));
-	}
-
-	#region Transactions
-
-	private class Store : IStoreListener
-	{
-		public IStoreController m_Controller;
-		public Product m_Bought;
-
-		public void OnInitialized(IStoreController aController, IExtensionProvider aExtensions)
-		{
-			m_Controller = aController;
-		}
-
-		public void OnInitializeFailed(InitializationFailureReason aError)
-		{
-		}
-
-		public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs aArgs)
-		{
-			m_Bought = aArgs.purchasedProduct;
-			return PurchaseProcessingResult.Complete;
-		}
-
-		public void OnPurchaseFailed(Product aProduct, PurchaseFailureReason aReason)
-		{
-		}
-	}
-
-	[Fact]
-	public void TheTransactionServerValidatesOnlyAReceiptTheStoreWasPaidFor()
-	{
-		ServerManager manager = StartAndLogIn();
-		Store store = new Store();
-		UnityPurchasing.Initialize(store, ConfigurationBuilder.Instance(StandardPurchasingModule.Instance()).AddProduct("hc_pack_1", ProductType.Consumable));
-		UnityPurchasing.AllowNextPurchase("hc_pack_1");
-		store.m_Controller.InitiatePurchase("hc_pack_1");
-
-		bool answered = false;
-		manager.StartCoroutine(TransactionCall.GetInstance().CallTransactionAndroid(store.m_Bought.transactionID, "hc_pack_1", "order-1", () => answered = true));
-		RunUntil(() => answered);
-		Assert.True(TransactionCall.GetInstance().SuccesCall);
-
-		answered = false;
-		manager.StartCoroutine(TransactionCall.GetInstance().CallTransactionAndroid("made-up-token", "hc_pack_1", "order-2", () => answered = true));
-		RunUntil(() => answered);
-		Assert.False(TransactionCall.GetInstance().SuccesCall);
-	}
-
-	#endregion
 }

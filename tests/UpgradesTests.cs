@@ -234,43 +234,6 @@ public class UpgradesTests : EngineTest
 	}
 
 	[Fact]
-	public void TapsFillTheFrenzyBarAndAFullBarStartsTheFrenzyFromItsButton()
-	{
-		// The player has reached the second planet's second face, where the frenzy bar opens.
-		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(8));
-		Play();
-		FrenzyManager frenzy = FrenzyManager.Instance;
-		FrenzyHUD hud = GameManager.Instance.m_GameUI.m_FrenzyHUD;
-		Assert.Equal(0f, hud.m_FrenzyBar.value);
-
-		m_Scene.TapMobsUntil(() => frenzy.CurrentRage > 0);
-		PlayerLoop.Frame();
-		Assert.Equal(0.25f, hud.m_FrenzyBar.value);
-		Assert.False(frenzy.CanActivateFrenzy());
-		m_Scene.TapButton(GameManager.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
-		Assert.False(frenzy.IsFrenzyActive);
-
-		// Full, the bar is taught: the tutorial points at the frenzy button, which starts the frenzy.
-		m_Scene.TapMobsUntil(() => frenzy.CanActivateFrenzy());
-		Assert.True(PlayerLoop.RunUntil(() =>
-		{
-			m_Scene.ClosePopups();
-			return UIButtonMob.m_OnlyClickableButton == hud.m_FrenzyButton;
-		}, 300));
-		// The player reads the tutorial's bubble, then taps the button.
-		PlayerLoop.RunFrames(10);
-		m_Scene.TapButton(GameManager.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
-
-		Assert.True(frenzy.IsFrenzyActive);
-		Assert.False(GameManager.Instance.IsGamePaused);
-		// The frenzy doubles the juice of the mobs while its bar drains.
-		Assert.Equal(2f, frenzy.JuiceMultiplier);
-		PlayerLoop.RunFrames(30);
-		Assert.True(frenzy.CurrentRage < frenzy.MaxRage);
-		Assert.Empty(m_Scene.Errors);
-	}
-
-	[Fact]
 	public void EachPowerUpUnlocksThroughItsEntryActivatesFromTheHudActsOnTheMobsAndCoolsDown()
 	{
 		UpgradeScreen screen = Play();
