@@ -222,7 +222,7 @@ public class UpgradesTests : EngineTest
 		UpgradeManager.Instance.UnlockUpgrade(ECurveId.ARMAGEDDON_POWERUP, true);
 		powerUps.ActivatePowerUP(EPowerUp.ARMAGEDDON);
 		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
-		CurrencyManager.Instance.AddHardCurrency(100);
+		CurrencyManager.Instance.AddHardCurrency(100, false);
 		UpgradeScreenPerkContent cooldownReset = OpenEntry<UpgradeScreenPerkContent>(screen, UpgradeScreen.UpgradeSection.Shop, x => x.m_Title.text == LocManager.Instance.GetString(LocData.SECTION_SHOP, "SHOP_COOLDOWN_NAME"));
 
 		Click(cooldownReset.m_Button);

@@ -17,8 +17,14 @@ public class GameManager : MonoSingleton<GameManager>, IManager
         STARTING_FACE,
         ROTATING
     };
-    public static class MOBGAMESTATE { public const int MAIN_MENU = (int)MobGameState.CAMERA_HOVER; }
-    public static class GameState { public const int INGAME = (int)MobGameState.STARTING_FACE; }
+    public static class MOBGAMESTATE
+    {
+        public const int MAIN_MENU = (int)MobGameState.CAMERA_HOVER;
+    }
+    public static class GameState
+    {
+        public const int INGAME = (int)MobGameState.STARTING_FACE;
+    }
 
     public bool m_IsGamePaused;
     public bool m_IsMegaBoss;

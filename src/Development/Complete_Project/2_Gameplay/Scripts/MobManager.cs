@@ -21,7 +21,7 @@ public class MobManager : MonoSingleton<MobManager>, IManager
 
     public float m_GlobalMobSpeedMultiplier = 1.0f;
 
-    public MobUnit m_TouchDamage = (MobUnit)100;
+    public MobUnit m_TouchDamage = 100;
 
     public MobConfig m_MobConfig = null;
 

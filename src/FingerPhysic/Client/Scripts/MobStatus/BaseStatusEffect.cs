@@ -61,6 +61,12 @@ public class BaseStatusEffect : BaseBehavior
 
 	#region Behavior
 
+	// The mob is known from the start, so that an effect may read it before its base attaches
+	private void Awake()
+	{
+		m_Mob = GetComponent<Mob>();
+	}
+
 	public override void OnBehaviorAttached()
 	{
 		base.OnBehaviorAttached();

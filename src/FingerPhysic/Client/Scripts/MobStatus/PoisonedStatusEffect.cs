@@ -17,9 +17,9 @@ public class PoisonedStatusEffect : ActiveStatusEffect
         m_FX = EFX.NONE;
         m_StatusEndTimer = 5.0f;
         m_IsAccessingControl = true;
+        m_Forward = m_Mob.transform.forward;
 
         base.OnBehaviorAttached();
-        m_Forward = m_Mob.transform.forward;
 
         m_IsContagious = false;
 

@@ -279,7 +279,7 @@ public class CurrencyManager : MonoSingleton<CurrencyManager>, ISavable
         Save();
     }
 
-    public HardCurrencyGain AddHardCurrency(int aToAdd, bool aBought = false)
+    public HardCurrencyGain AddHardCurrency(int aToAdd, bool aBought)
     {
         HardCurrencyGain hardGained = new HardCurrencyGain();
         hardGained.m_AmountBefore = HardCurrency;

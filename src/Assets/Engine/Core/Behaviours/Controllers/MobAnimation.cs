@@ -15,7 +15,13 @@ public enum MobAnimation
     DayEntrance,
     DayEnd,
     Yawning,
-    Run, Hit, Surprise, Spawn, Unspawn, FrozenWalk, PoisonedWalk
+    Run,
+    Hit,
+    Surprise,
+    Spawn,
+    Unspawn,
+    FrozenWalk,
+    PoisonedWalk
 }
 
 public class MobAnimationController : BaseBehavior

@@ -116,7 +116,7 @@ public class PopupManagerMobs : MonoSingleton<PopupManagerMobs>
 		AddToShow(createdPopup);
 	}
 
-	public void ShowFairyPromoPopup(Action aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback = null)
+	public void ShowFairyPromoPopup(Action aAnswerCallback, BaseFairyBonus aFairyBonus, Action aPopupReadyCallback)
 	{
 		RData popupRData = EPopupEnumMapper.Value[EPopup.FairyPromo];
 		object[] initObjects = new object[] {aFairyBonus, aAnswerCallback};
