@@ -100,7 +100,7 @@ public class BootTests : EngineTest
 		StartToMainScreen();
 		PlayerProfile.Instance.ChangePlayerName("Zorglub", true);
 		PlayerProfile.Instance.MusicEnabled = false;
-		PlayerProgression firstBoss = new PlayerProgression(LevelManager.FACES_PER_PLANET, 1, true);
+		PlayerProgression firstBoss = new PlayerProgression(PlayerProgression.FACES_PER_PLANET, 1, true);
 		LevelManager.Instance.SeeBoss(firstBoss);
 		QuitAndRestart();
 

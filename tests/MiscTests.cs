@@ -258,7 +258,7 @@ public class MiscTests : EngineTest
 	// The moment the first planet's boss is beaten: the spawn manager tells the game manager so.
 	private static void BeatTheBoss()
 	{
-		PlayerProgression boss = new PlayerProgression(LevelManager.FACES_PER_PLANET, 1, true);
+		PlayerProgression boss = new PlayerProgression(PlayerProgression.FACES_PER_PLANET, 1, true);
 		GameManager.Instance.OnSpawnManagerDone(new FaceEnd { m_WaveType = WaveType.BossWave, m_BossWasKilled = true, m_PlayerProgression = boss }, boss);
 	}
 

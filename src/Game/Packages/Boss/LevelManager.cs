@@ -13,7 +13,6 @@ public class LevelManager : MonoSingleton<LevelManager>, ISavable
 {
 	private const int SAVE_VERSION = 0;
 	private const string LEVEL_CONFIG = "Configs/LevelConfig";
-	public const int FACES_PER_PLANET = 6;
 
 	public MobsEvent OnFaceLevelChanged;
 
@@ -69,12 +68,12 @@ public class LevelManager : MonoSingleton<LevelManager>, ISavable
 
 	public int ToPlanetNumber(int aFaceLevel)
 	{
-		return (aFaceLevel - 1) / FACES_PER_PLANET + 1;
+		return new PlayerProgression(aFaceLevel).m_PlanetNumber;
 	}
 
 	public int ToFaceNumber(int aFaceLevel)
 	{
-		return (aFaceLevel - 1) % FACES_PER_PLANET + 1;
+		return new PlayerProgression(aFaceLevel).m_FaceNumber;
 	}
 
 	public void SetPlayerProgression(PlayerProgression aProgression)
@@ -108,9 +107,9 @@ public class LevelManager : MonoSingleton<LevelManager>, ISavable
 			{
 				next = new PlayerProgression(1, next.m_PlanetNumber + 1, false);
 			}
-			else if (next.m_FaceNumber >= FACES_PER_PLANET)
+			else if (next.m_FaceNumber >= PlayerProgression.FACES_PER_PLANET)
 			{
-				next = new PlayerProgression(FACES_PER_PLANET, next.m_PlanetNumber, true);
+				next = PlayerProgression.ToBossPlanetAndFace(next);
 			}
 			else
 			{
@@ -128,7 +127,7 @@ public class LevelManager : MonoSingleton<LevelManager>, ISavable
 
 	public PlayerProgression? TryCreateBossWaveProgression(PlayerProgression aProgression)
 	{
-		PlayerProgression bossWave = new PlayerProgression(FACES_PER_PLANET, aProgression.m_PlanetNumber, true);
+		PlayerProgression bossWave = PlayerProgression.ToBossPlanetAndFace(aProgression);
 		return IsBossAvailable(bossWave) ? bossWave : (PlayerProgression?)null;
 	}
 

@@ -134,42 +134,31 @@ public class FormulaManager : MonoSingleton<FormulaManager>
 
 	public MobUnit GetMobUnitValue(ECurveId aCurveId, ECurveProperty aProperty, int aLevel)
 	{
-		MobFormula formula = GetFormula(aCurveId, aProperty, aLevel);
-		if (formula != null)
-		{
-			return formula.GetMobUnits(GetFormulaLevel(aCurveId, aProperty, aLevel));
-		}
-
-		CurveConfig.GetCurveConfigLevelResult result;
-		float ratio;
-		if (!TryGetConfigLevels(aCurveId, aLevel, out result, out ratio))
-		{
-			return MobUnit.ZERO;
-		}
-
-		MobUnit from = GetConfigMobUnit(result.m_From.GetCurvePropertyData(aProperty), aLevel);
-		MobUnit to = GetConfigMobUnit(result.m_To.GetCurvePropertyData(aProperty), aLevel);
-		return MobUnit.Lerp(from, to, ratio);
+		return GetValue(aCurveId, aProperty, aLevel, (aFormula, aAt) => aFormula.GetMobUnits(aAt), GetConfigMobUnit, MobUnit.Lerp, MobUnit.ZERO);
 	}
 
 	public float GetFloatValue(ECurveId aCurveId, ECurveProperty aProperty, int aLevel)
 	{
+		return GetValue(aCurveId, aProperty, aLevel, (aFormula, aAt) => aFormula.GetFloat(aAt), GetConfigFloat, Mathf.Lerp, 0.0f);
+	}
+
+	// A property's value at a level: from its formula, or else between the config levels around it (aNone without any)
+	private T GetValue<T>(ECurveId aCurveId, ECurveProperty aProperty, int aLevel, System.Func<MobFormula, int, T> aFromFormula,
+		System.Func<CurvePropertyData, int, T> aFromConfig, System.Func<T, T, float, T> aLerp, T aNone)
+	{
 		MobFormula formula = GetFormula(aCurveId, aProperty, aLevel);
 		if (formula != null)
 		{
-			return formula.GetFloat(GetFormulaLevel(aCurveId, aProperty, aLevel));
+			return aFromFormula(formula, GetFormulaLevel(aCurveId, aProperty, aLevel));
 		}
 
 		CurveConfig.GetCurveConfigLevelResult result;
 		float ratio;
 		if (!TryGetConfigLevels(aCurveId, aLevel, out result, out ratio))
 		{
-			return 0.0f;
+			return aNone;
 		}
-
-		float from = GetConfigFloat(result.m_From.GetCurvePropertyData(aProperty), aLevel);
-		float to = GetConfigFloat(result.m_To.GetCurvePropertyData(aProperty), aLevel);
-		return Mathf.Lerp(from, to, ratio);
+		return aLerp(aFromConfig(result.m_From.GetCurvePropertyData(aProperty), aLevel), aFromConfig(result.m_To.GetCurvePropertyData(aProperty), aLevel), ratio);
 	}
 
 	public int GetIntValue(ECurveId aCurveId, ECurveProperty aProperty, int aLevel)
