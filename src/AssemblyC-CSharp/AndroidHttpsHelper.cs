@@ -1,15 +1,10 @@
-using System.Collections.Generic;
-using System.Security.Cryptography.X509Certificates;
-
 /// <summary>
-/// The extra certificates that the game's HTTPS requests trust on Android, added from their PEM text.
+/// The extra certificates that the game's HTTPS requests trust on Android, added from their PEM
+/// text; the requests here trust the system's certificates, so none is kept.
 /// </summary>
 public static class AndroidHttpsHelper
 {
-	private static readonly List<X509Certificate2> s_Certificates = new List<X509Certificate2>();
-
 	public static void AddCertificate(string aPem)
 	{
-		s_Certificates.Add(X509Certificate2.CreateFromPem(aPem));
 	}
 }

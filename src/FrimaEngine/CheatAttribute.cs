@@ -9,19 +9,15 @@ namespace FrimaEngine
 	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
 	public class CheatAttribute : Attribute
 	{
-		public readonly string m_Category;
 		public readonly string m_Name;
-		public readonly object m_DefaultValue;
 
 		public CheatAttribute(string aCategory, string aName)
 		{
-			m_Category = aCategory;
 			m_Name = aName;
 		}
 
 		public CheatAttribute(string aCategory, string aName, object aDefaultValue) : this(aCategory, aName)
 		{
-			m_DefaultValue = aDefaultValue;
 		}
 	}
 }

@@ -6,12 +6,10 @@ namespace FrimaEngine
 	public class EPoolType
 	{
 		public readonly string m_Name;
-		public readonly BasicPoolOption m_Option;
 
 		public EPoolType(string aName, BasicPoolOption aOption)
 		{
 			m_Name = aName;
-			m_Option = aOption;
 		}
 
 		public override string ToString()

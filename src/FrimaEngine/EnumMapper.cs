@@ -46,10 +46,5 @@ namespace FrimaEngine
 				m_Entries.Add(new Entry { m_Key = aKey, m_Value = value });
 			}
 		}
-
-		public bool ContainsKey(TKey aKey)
-		{
-			return m_Entries.Exists(e => EqualityComparer<TKey>.Default.Equals(e.m_Key, aKey));
-		}
 	}
 }

@@ -44,14 +44,6 @@ namespace FrimaEngine
 				action();
 			}
 		}
-
-		public void Clear()
-		{
-			if (m_Actions != null)
-			{
-				m_Actions.Clear();
-			}
-		}
 	}
 
 	/// <summary>

@@ -22,13 +22,5 @@ namespace FrimaEngine
 				aAction(aArg);
 			}
 		}
-
-		public static void SafeInvoke<T1, T2>(this Action<T1, T2> aAction, T1 aArg1, T2 aArg2)
-		{
-			if (aAction != null)
-			{
-				aAction(aArg1, aArg2);
-			}
-		}
 	}
 }

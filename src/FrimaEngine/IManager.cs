@@ -5,10 +5,5 @@ namespace FrimaEngine
 	/// </summary>
 	public interface IManager
 	{
-		bool Initialized { get; }
-
-		void InitManager();
-
-		void UpdateManager(float aDeltaTime);
 	}
 }

@@ -150,7 +150,6 @@ namespace FrimaEngine
 				GameObject instance = Instantiate(prefab, LayerRoot(aLayer), false);
 				instance.name = prefab.name;
 				infos = new ScreenInfos { m_UIScreen = instance.GetComponent<UIScreen>(), m_RData = aScreen, m_Layer = aLayer };
-				infos.m_UIScreen.m_RData = aScreen;
 				m_Screens.Add(infos);
 				OnScreenFinishedLoading(infos);
 			}
@@ -255,12 +254,6 @@ namespace FrimaEngine
 		public Coroutine ChangeLevelWithoutTransition(string aLevel)
 		{
 			return StartCoroutine(LoadLevel(aLevel, false));
-		}
-
-		/// <summary>Changes to the level (scene) named by the asset reference.</summary>
-		public Coroutine ChangeLevel(RData aLevel)
-		{
-			return ChangeLevel(aLevel.name);
 		}
 
 		public Coroutine ChangeLevelWithoutTransition(RData aLevel)

@@ -23,9 +23,6 @@ namespace FrimaEngine
 	{
 		public List<Camera> m_ScreenCameras = new List<Camera>();
 
-		/// <summary>The asset the screen was made from.</summary>
-		public RData m_RData { get; internal set; }
-
 		public virtual void InitInfos(object aInfos)
 		{
 		}

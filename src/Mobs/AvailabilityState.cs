@@ -11,7 +11,6 @@ using com.garrarel.snowstorm.template;
 public class AvailabilityState<T> where T : Template
 {
 	public AvailabilityTemplate mTemplate;
-	public T mObject;
 	public Action<AvailabilityState<T>> mOnStateChanged;
 
 	public bool mAvailable;
@@ -22,7 +21,6 @@ public class AvailabilityState<T> where T : Template
 	public AvailabilityState(AvailabilityTemplate aTemplate, T aObject, Action<AvailabilityState<T>> aOnStateChanged)
 	{
 		mTemplate = aTemplate;
-		mObject = aObject;
 		mOnStateChanged = aOnStateChanged;
 		FindState();
 	}

@@ -38,7 +38,6 @@ public class AudioObject : MonoBehaviour
 		m_Source.playOnAwake = false;
 		m_Source.clip = aItem.Clip;
 		m_Source.loop = aItem.Loop;
-		m_Source.time = aStartTime;
 		m_Source.volume = m_Volume;
 		m_Source.PlayDelayed(aDelay);
 	}

@@ -45,7 +45,6 @@ namespace DG.Tweening
 			if (s_Updater == null)
 			{
 				GameObject go = new GameObject("[DOTween]");
-				go.hideFlags = HideFlags.HideAndDontSave;
 				UnityEngine.Object.DontDestroyOnLoad(go);
 				s_Updater = go.AddComponent<DOTweenComponent>();
 			}

@@ -4,13 +4,6 @@ namespace DG.Tweening
 {
 	public static class TweenExtensions
 	{
-		// Jumps to the end and runs OnComplete (the callbacks inside a sequence only if aWithCallbacks),
-		// then kills the tween.
-		public static void Complete(this Tween aTween)
-		{
-			Complete(aTween, false);
-		}
-
 		public static void Complete(this Tween aTween, bool aWithCallbacks)
 		{
 			if (aTween != null && !aTween.m_IsSequenced)

@@ -30,16 +30,6 @@ namespace EpPathFinding
 			return x * 397 ^ y;
 		}
 
-		public static bool operator ==(GridPos aLeft, GridPos aRight)
-		{
-			return aLeft.Equals(aRight);
-		}
-
-		public static bool operator !=(GridPos aLeft, GridPos aRight)
-		{
-			return !aLeft.Equals(aRight);
-		}
-
 		public override string ToString()
 		{
 			return "(" + x + ", " + y + ")";

@@ -1,11 +1,8 @@
-// Stand-in for the Facebook app events tracker: the events reported are kept in memory, in order.
-using System.Collections.Generic;
+// Stand-in for the Facebook app events tracker: the events reported go nowhere.
 
 public class FacebookEventTracker
 {
 	private static FacebookEventTracker s_Instance;
-
-	public readonly List<string> ReportedEvents = new List<string>();
 
 	public static FacebookEventTracker Instance()
 	{
@@ -14,6 +11,5 @@ public class FacebookEventTracker
 
 	public void ReportAddedToCart(string aProductId, string aCurrency, float aPrice)
 	{
-		ReportedEvents.Add("AddedToCart " + aProductId + " " + aPrice + " " + aCurrency);
 	}
 }

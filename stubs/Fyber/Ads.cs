@@ -1,5 +1,5 @@
 // Stand-in for the Fyber ads SDK (FyberPlugin): ad requests, ads, their results, and the user
-// data given to the SDK (kept in memory).
+// data given to the SDK (not kept).
 namespace FyberPlugin
 {
 	public enum AdFormat
@@ -15,11 +15,8 @@ namespace FyberPlugin
 
 	public class RequestError
 	{
-		public string Description { get; private set; }
-
 		internal RequestError(string aDescription)
 		{
-			Description = aDescription;
 		}
 	}
 
@@ -78,8 +75,6 @@ namespace FyberPlugin
 
 	public class RewardedVideoRequester : Requester
 	{
-		public bool NotifiesUserOnCompletion { get; private set; } = true;
-
 		private RewardedVideoRequester() : base(AdFormat.REWARDED_VIDEO)
 		{
 		}
@@ -91,7 +86,6 @@ namespace FyberPlugin
 
 		public RewardedVideoRequester NotifyUserOnCompletion(bool aNotify)
 		{
-			NotifiesUserOnCompletion = aNotify;
 			return this;
 		}
 	}
@@ -116,29 +110,20 @@ namespace FyberPlugin
 
 	public static class User
 	{
-		public static bool Iap { get; private set; }
-		public static float IapAmount { get; private set; }
-		public static int NumberOfSessions { get; private set; }
-		public static Location Location { get; private set; }
-
 		public static void SetIap(bool aIap)
 		{
-			Iap = aIap;
 		}
 
 		public static void SetIapAmount(float aAmount)
 		{
-			IapAmount = aAmount;
 		}
 
 		public static void SetNumberOfSessions(int aSessions)
 		{
-			NumberOfSessions = aSessions;
 		}
 
 		public static void SetLocation(Location aLocation)
 		{
-			Location = aLocation;
 		}
 	}
 }

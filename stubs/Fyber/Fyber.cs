@@ -11,12 +11,8 @@ namespace FyberPlugin
 	{
 		private readonly string m_AppId;
 		private string m_UserId;
-		private string m_SecurityToken;
 
 		public static bool Started { get; private set; }
-		public static string AppId { get; private set; }
-		public static string UserId { get; private set; }
-		public static string SecurityToken { get; private set; }
 
 		private Fyber(string aAppId)
 		{
@@ -36,16 +32,12 @@ namespace FyberPlugin
 
 		public Fyber WithSecurityToken(string aSecurityToken)
 		{
-			m_SecurityToken = aSecurityToken;
 			return this;
 		}
 
 		// Starts the SDK with the settings given; requests made before fail.
 		public void Start()
 		{
-			AppId = m_AppId;
-			UserId = m_UserId;
-			SecurityToken = m_SecurityToken;
 			Started = true;
 			FyberLogger.Log("started for app " + m_AppId + ", user " + m_UserId);
 		}

@@ -20,7 +20,6 @@ public class GameServer : IDisposable
 		public string FrimaId;
 		public string Token;
 		public int Logins;
-		public Dictionary<string, string> Infos = new Dictionary<string, string>();
 	}
 
 	public class Message
@@ -31,23 +30,13 @@ public class GameServer : IDisposable
 		public bool Read;
 	}
 
-	private class Variation
-	{
-		public string Id;
-		public Dictionary<string, string> Variables;
-	}
-
 	private readonly HttpListener m_Listener = new HttpListener();
 	private readonly object m_Lock = new object();
 	private readonly List<Dictionary<string, string>> m_RoutingRequests = new List<Dictionary<string, string>>();
 	private readonly Dictionary<string, Guest> m_Guests = new Dictionary<string, Guest>();
 	private readonly List<Message> m_Messages = new List<Message>();
-	private readonly List<Dictionary<string, string>> m_SentMessages = new List<Dictionary<string, string>>();
 	private readonly List<Dictionary<string, string>> m_Events = new List<Dictionary<string, string>>();
 	private readonly List<Dictionary<string, string>> m_PixelHits = new List<Dictionary<string, string>>();
-	private readonly Dictionary<string, List<Variation>> m_Tests = new Dictionary<string, List<Variation>>();
-	private readonly Dictionary<string, Variation> m_Assignments = new Dictionary<string, Variation>();
-	private readonly List<Dictionary<string, string>> m_TestEvents = new List<Dictionary<string, string>>();
 	private int m_NextMessageId = 1;
 
 	// The templates version that the routing answer names.
@@ -83,11 +72,9 @@ public class GameServer : IDisposable
 	public List<Dictionary<string, string>> RoutingRequests { get { lock (m_Lock) { return m_RoutingRequests.ToList(); } } }
 	public List<Guest> Guests { get { lock (m_Lock) { return m_Guests.Values.ToList(); } } }
 	public List<Message> Messages { get { lock (m_Lock) { return m_Messages.ToList(); } } }
-	public List<Dictionary<string, string>> SentMessages { get { lock (m_Lock) { return m_SentMessages.ToList(); } } }
 	// Each reported event's fields, with the sessionId, userId and installId of its batch.
 	public List<Dictionary<string, string>> Events { get { lock (m_Lock) { return m_Events.ToList(); } } }
 	public List<Dictionary<string, string>> PixelHits { get { lock (m_Lock) { return m_PixelHits.ToList(); } } }
-	public List<Dictionary<string, string>> TestEvents { get { lock (m_Lock) { return m_TestEvents.ToList(); } } }
 
 	#endregion
 
@@ -101,19 +88,6 @@ public class GameServer : IDisposable
 			Message message = new Message { Id = (m_NextMessageId++).ToString(), FrimaId = aFrimaId, Payload = JsonSerializer.Serialize(aPayload) };
 			m_Messages.Add(message);
 			return message;
-		}
-	}
-
-	// Adds a variation to an A/B test; users are put in the test's variations in turn.
-	public void AddTestVariation(string aTest, string aVariation, Dictionary<string, string> aVariables)
-	{
-		lock (m_Lock)
-		{
-			if (!m_Tests.ContainsKey(aTest))
-			{
-				m_Tests[aTest] = new List<Variation>();
-			}
-			m_Tests[aTest].Add(new Variation { Id = aTest + "/" + aVariation, Variables = aVariables });
 		}
 	}
 
@@ -185,15 +159,14 @@ public class GameServer : IDisposable
 					aStatus = 404;
 					return "Unknown guest";
 				}
-				guest.Infos = infos;
 				return "{}";
 			case "/api/events/batch":
 				ReceiveEvents(aBody);
 				return "{}";
 			case "/api/abtest/variation":
-				return TestVariation(aQuery["test"], aQuery["user"], ref aStatus);
+				aStatus = 404;
+				return "No test " + aQuery["test"];
 			case "/api/abtest/event":
-				m_TestEvents.Add(Fields(aBody));
 				return "{}";
 			case "/api/transaction/android/validate":
 				return ValidateTransaction(Fields(aBody), ref aStatus);
@@ -248,9 +221,6 @@ public class GameServer : IDisposable
 				listed.ForEach(m => m.Read = true);
 				return "[" + string.Join(",", listed.Select(m => "{\"id\":" + JsonSerializer.Serialize(m.Id) + ",\"payload\":" + m.Payload + "}")) + "]";
 			case "send":
-				Dictionary<string, string> sent = Fields(aBody);
-				sent["frima_id"] = aGuest.FrimaId;
-				m_SentMessages.Add(sent);
 				return "{}";
 			case "delete":
 				string id = Fields(aBody).GetValueOrDefault("id", string.Empty);
@@ -292,23 +262,6 @@ public class GameServer : IDisposable
 				m_Events.Add(fields);
 			}
 		}
-	}
-
-	private string TestVariation(string aTest, string aUser, ref int aStatus)
-	{
-		List<Variation> variations;
-		if (aTest == null || !m_Tests.TryGetValue(aTest, out variations))
-		{
-			aStatus = 404;
-			return "No test " + aTest;
-		}
-		Variation variation;
-		if (!m_Assignments.TryGetValue(aTest + "|" + aUser, out variation))
-		{
-			variation = variations[m_Assignments.Keys.Count(k => k.StartsWith(aTest + "|")) % variations.Count];
-			m_Assignments[aTest + "|" + aUser] = variation;
-		}
-		return JsonSerializer.Serialize(new Dictionary<string, object> { { "id", variation.Id }, { "variables", variation.Variables } });
 	}
 
 	private static Dictionary<string, string> Fields(string aJson)

@@ -51,12 +51,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 			private string m_Description;
 			private TimeSpan? m_PlayedTime;
 
-			public Builder WithUpdatedDescription(string aDescription)
-			{
-				m_Description = aDescription;
-				return this;
-			}
-
 			public Builder WithUpdatedPlayedTime(TimeSpan aPlayedTime)
 			{
 				m_PlayedTime = aPlayedTime;

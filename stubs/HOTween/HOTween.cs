@@ -10,11 +10,8 @@ namespace Holoville.HOTween
 {
 	public class Tweener
 	{
-		internal readonly Sequence m_Tweens;
-
 		internal Tweener(Sequence aTweens)
 		{
-			m_Tweens = aTweens;
 		}
 	}
 

@@ -26,12 +26,6 @@ public class EventDelegate
 		m_Callback = aCallback;
 	}
 
-	public EventDelegate(MonoBehaviour aTarget, string aMethodName)
-	{
-		m_Target = aTarget;
-		m_MethodName = aMethodName;
-	}
-
 	// Runs the callback; returns whether there was one to run.
 	public bool Execute()
 	{
@@ -114,21 +108,8 @@ public class EventDelegate
 		return del;
 	}
 
-	public static void Add(List<EventDelegate> aList, EventDelegate aDelegate)
-	{
-		if (aList != null && aDelegate != null && !aList.Contains(aDelegate))
-		{
-			aList.Add(aDelegate);
-		}
-	}
-
 	public static bool Remove(List<EventDelegate> aList, Callback aCallback)
 	{
 		return aList != null && aList.RemoveAll(d => d != null && d.Calls(aCallback)) > 0;
-	}
-
-	public static bool Remove(List<EventDelegate> aList, EventDelegate aDelegate)
-	{
-		return aList != null && aList.Remove(aDelegate);
 	}
 }

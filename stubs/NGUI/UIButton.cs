@@ -28,12 +28,6 @@ public class UIButtonColor : UIWidgetContainer
 	private Color m_DefaultColor = Color.white;
 	protected UIWidget m_Widget;
 
-	public State state
-	{
-		get { return m_State; }
-		set { SetState(value, false); }
-	}
-
 	// The colour of the normal state: the target widget's colour until set.
 	public Color defaultColor
 	{

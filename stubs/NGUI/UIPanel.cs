@@ -1,11 +1,10 @@
 // Stand-in for NGUI's UIPanel: the rectangle that holds widgets, with its alpha, its clipping
-// region and offset, and the camera that sees it.
+// offset, and the camera that sees it.
 using UnityEngine;
 
 public class UIPanel : UIRect
 {
 	[SerializeField] private float m_Alpha = 1f;
-	public Vector4 baseClipRegion;
 	public Vector2 clipOffset;
 	private Camera m_Camera;
 
@@ -28,13 +27,13 @@ public class UIPanel : UIRect
 		}
 	}
 
-	// The clipping region moved by the clip offset; without one, what the camera sees at the panel's depth.
+	// What the camera sees at the panel's depth; without a camera, the point of the clip offset.
 	public override Vector3[] worldCorners
 	{
 		get
 		{
 			Camera cam = mCam;
-			if ((baseClipRegion.z <= 0f || baseClipRegion.w <= 0f) && cam != null)
+			if (cam != null)
 			{
 				float distance = Vector3.Dot(transform.position - cam.transform.position, cam.transform.forward);
 				return new[]
@@ -45,17 +44,8 @@ public class UIPanel : UIRect
 					cam.ViewportToWorldPoint(new Vector3(1f, 0f, distance))
 				};
 			}
-			float x = baseClipRegion.x + clipOffset.x;
-			float y = baseClipRegion.y + clipOffset.y;
-			float halfWidth = baseClipRegion.z * 0.5f;
-			float halfHeight = baseClipRegion.w * 0.5f;
-			return new[]
-			{
-				transform.TransformPoint(new Vector3(x - halfWidth, y - halfHeight)),
-				transform.TransformPoint(new Vector3(x - halfWidth, y + halfHeight)),
-				transform.TransformPoint(new Vector3(x + halfWidth, y + halfHeight)),
-				transform.TransformPoint(new Vector3(x + halfWidth, y - halfHeight))
-			};
+			Vector3 point = transform.TransformPoint(new Vector3(clipOffset.x, clipOffset.y));
+			return new[] { point, point, point, point };
 		}
 	}
 

@@ -1,13 +1,10 @@
-// Stand-in for the Pushwoosh push notifications plugin: registering gives a device token at
-// once; the registration and the tags set are kept in memory.
+// Stand-in for the Pushwoosh push notifications plugin: registering gives a new device token at
+// once; the tags set are not kept.
 using System;
-using System.Collections.Generic;
 
 public class Pushwoosh
 {
 	private static readonly Pushwoosh s_Instance = new Pushwoosh();
-
-	private readonly Dictionary<string, string> m_Tags = new Dictionary<string, string>();
 
 	public event Action<string> OnRegisteredForPushNotifications;
 	// Registration never fails here, so this is never raised.
@@ -20,30 +17,16 @@ public class Pushwoosh
 		get { return s_Instance; }
 	}
 
-	// The device token while registered for push notifications, else null.
-	public string PushToken { get; private set; }
-
-	public IReadOnlyDictionary<string, string> Tags
-	{
-		get { return m_Tags; }
-	}
-
 	public void RegisterForPushNotifications()
 	{
-		if (PushToken == null)
-		{
-			PushToken = Guid.NewGuid().ToString("N");
-		}
-		OnRegisteredForPushNotifications?.Invoke(PushToken);
+		OnRegisteredForPushNotifications?.Invoke(Guid.NewGuid().ToString("N"));
 	}
 
 	public void UnregisterForPushNotifications()
 	{
-		PushToken = null;
 	}
 
 	public void SetStringTag(string aName, string aValue)
 	{
-		m_Tags[aName] = aValue;
 	}
 }

@@ -30,9 +30,6 @@ public class UniRate
 		}
 	}
 
-	// How many times a prompt was shown during this run.
-	public int PromptsShown { get; private set; }
-
 	private UniRate()
 	{
 		if (!PlayerPrefs.HasKey(KEY_FIRST_USE))
@@ -61,7 +58,6 @@ public class UniRate
 	// Shows the rating prompt, answered as "remind me later".
 	public void ShowPrompt()
 	{
-		++PromptsShown;
 		Debug.Log("UniRate: rating prompt shown");
 		SetDate(KEY_REMINDED, DateTime.UtcNow);
 		PlayerPrefs.Save();

@@ -85,7 +85,6 @@ namespace UnityEngine.Purchasing
 	{
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; private set; }
-		public string receipt { get; internal set; }
 		public string transactionID { get; internal set; }
 
 		internal Product(ProductDefinition aDefinition, decimal aPrice)
@@ -182,13 +181,10 @@ namespace UnityEngine.Purchasing
 					return;
 				}
 				product.transactionID = Guid.NewGuid().ToString("N");
-				product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + product.transactionID
-					+ "\",\"Payload\":\"" + aProductId + "\"}";
 				if (product.definition.type == ProductType.NonConsumable)
 				{
 					s_Owned.Add(aProductId);
 				}
-				s_TransactionLog.Add(product.transactionID);
 				s_Paid[product.transactionID] = aProductId;
 				m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
 			}
@@ -197,7 +193,6 @@ namespace UnityEngine.Purchasing
 		private static readonly Dictionary<string, decimal> s_Catalog = new Dictionary<string, decimal>();
 		private static readonly List<string> s_Allowed = new List<string>();
 		private static readonly HashSet<string> s_Owned = new HashSet<string>();
-		private static readonly List<string> s_TransactionLog = new List<string>();
 		private static readonly Dictionary<string, string> s_Paid = new Dictionary<string, string>();
 
 		// Lists the configured products and tells the listener that the store is ready.
@@ -212,10 +207,9 @@ namespace UnityEngine.Purchasing
 			aListener.OnInitialized(new StoreController(aListener, new ProductCollection(products)), new Extensions());
 		}
 
-		// Forgets the transactions that the store has processed.
+		// The store keeps no log of the transactions it has processed.
 		public static void ClearTransactionLog()
 		{
-			s_TransactionLog.Clear();
 		}
 
 		// Whether the store took payment for this product in this transaction: what the game's

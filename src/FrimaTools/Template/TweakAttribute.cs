@@ -8,11 +8,8 @@ namespace FrimaTools.Template
 	[AttributeUsage(AttributeTargets.Field)]
 	public class TweakAttribute : Attribute
 	{
-		public string Category { get; private set; }
-
 		public TweakAttribute(string aCategory)
 		{
-			Category = aCategory;
 		}
 	}
 }

@@ -13,7 +13,6 @@ namespace Pelrotix.Reporting
 		bool AutoSend { get; }
 		TimeSpan AutoSendInterval { get; }
 		void SetContext(string ProjectId, string DeviceType, string BuildVersion, string GameVersion, string DeviceId);
-		Promise<Void> SendEvent(string EventId);
 		Promise<Void> SendEvent(string EventId, Dictionary<string, object> Values);
 		Promise<Void> ForceSendBatchedEvents();
 	}

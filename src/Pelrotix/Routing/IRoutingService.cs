@@ -5,7 +5,5 @@ namespace Pelrotix.Routing
 	/// </summary>
 	public interface IRoutingService
 	{
-		void SetContext(string a_BaseURL, string a_AppName, string a_AppVersion, string a_Environment);
-		Promise<IRoutingData> FetchData(bool a_ForceUpdate = false);
 	}
 }

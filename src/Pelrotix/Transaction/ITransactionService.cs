@@ -5,7 +5,5 @@ namespace Pelrotix.Transaction
 	/// </summary>
 	public interface ITransactionService
 	{
-		Promise<TransactionValidationResponse> ValidateTransaction(object transactionDataObj, int quantity, string appId);
-		Promise<TransactionValidationResponse> ValidateTransaction(object transactionDataObj, int quantity, string appId, string allalorId);
 	}
 }

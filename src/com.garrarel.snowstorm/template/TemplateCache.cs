@@ -41,11 +41,5 @@ namespace com.garrarel.snowstorm.template
 			}
 			return result;
 		}
-
-		public void Clear()
-		{
-			m_ById.Clear();
-			m_All.Clear();
-		}
 	}
 }

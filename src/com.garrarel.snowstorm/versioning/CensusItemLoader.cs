@@ -52,15 +52,6 @@ namespace com.garrarel.snowstorm.versioning
 			StartNext();
 		}
 
-		public void Cancel()
-		{
-			if (m_State != null)
-			{
-				m_State.IsCancelled = true;
-				m_Pending.Clear();
-			}
-		}
-
 		protected abstract List<T> Read(CensusItem aItem, string aText);
 
 		private void StartNext()

@@ -24,11 +24,6 @@ namespace UnityEngine
 
 		public string text { get; private set; }
 
-		public byte[] bytes
-		{
-			get { return System.Text.Encoding.UTF8.GetBytes(text); }
-		}
-
 		// As in Unity, a text asset reads as its text.
 		public override string ToString()
 		{
@@ -49,11 +44,6 @@ namespace UnityEngine
 		}
 
 		#region Loading
-
-		public static Object Load(string aPath)
-		{
-			return Load(aPath, typeof(Object));
-		}
 
 		public static T Load<T>(string aPath) where T : Object
 		{
@@ -81,26 +71,6 @@ namespace UnityEngine
 				return IsArt(aType) ? Placeholder(aPath, aType) : null;
 			}
 			return AsType(asset, aType);
-		}
-
-		public static ResourceRequest LoadAsync(string aPath)
-		{
-			return LoadAsync(aPath, typeof(Object));
-		}
-
-		public static ResourceRequest LoadAsync<T>(string aPath) where T : Object
-		{
-			return LoadAsync(aPath, typeof(T));
-		}
-
-		public static ResourceRequest LoadAsync(string aPath, Type aType)
-		{
-			return new ResourceRequest(Load(aPath, aType));
-		}
-
-		public static Object[] LoadAll(string aPath)
-		{
-			return LoadAll(aPath, typeof(Object));
 		}
 
 		public static T[] LoadAll<T>(string aPath) where T : Object
@@ -131,10 +101,6 @@ namespace UnityEngine
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			return new AsyncOperation { isDone = true };
-		}
-
-		public static void UnloadAsset(Object aAsset)
-		{
 		}
 
 		private static Object AsType(Object aAsset, Type aType)
@@ -387,7 +353,7 @@ namespace UnityEngine
 				{
 					return Convert.ChangeType(aElement.GetDouble(), aType, CultureInfo.InvariantCulture);
 				}
-				if (aType == typeof(Vector2) || aType == typeof(Vector3) || aType == typeof(Vector4) || aType == typeof(Color) || aType == typeof(Quaternion) || aType == typeof(Rect) || aType == typeof(Color32))
+				if (aType == typeof(Vector2) || aType == typeof(Vector3) || aType == typeof(Color) || aType == typeof(Quaternion) || aType == typeof(Rect) || aType == typeof(Color32))
 				{
 					return ReadVector(aElement, aType);
 				}
@@ -446,7 +412,6 @@ namespace UnityEngine
 				}
 				if (aType == typeof(Vector2)) return new Vector2(values[0], values[1]);
 				if (aType == typeof(Vector3)) return new Vector3(values[0], values[1], values[2]);
-				if (aType == typeof(Vector4)) return new Vector4(values[0], values[1], values[2], values[3]);
 				if (aType == typeof(Quaternion)) return new Quaternion(values[0], values[1], values[2], values[3]);
 				if (aType == typeof(Rect)) return new Rect(values[0], values[1], values[2], values[3]);
 				if (aType == typeof(Color32)) return new Color32((byte)values[0], (byte)values[1], (byte)values[2], (byte)values[3]);
@@ -473,16 +438,5 @@ namespace UnityEngine
 				return wanted == typeof(GameObject) || wanted == typeof(Object) ? (Object)go : go.GetComponent(wanted);
 			}
 		}
-	}
-
-	public class ResourceRequest : AsyncOperation
-	{
-		internal ResourceRequest(Object aAsset)
-		{
-			asset = aAsset;
-			isDone = true;
-		}
-
-		public Object asset { get; private set; }
 	}
 }

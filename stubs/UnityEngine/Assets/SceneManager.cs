@@ -15,65 +15,30 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
-
-		public bool IsValid()
-		{
-			return name != null;
-		}
-
-		public bool isLoaded
-		{
-			get { return name != null; }
-		}
 	}
 
 	public static class SceneManager
 	{
-		private static Scene s_Active = new Scene { name = "Start", buildIndex = 0 };
+		private static Scene s_Active = new Scene { name = "Start" };
 		private static Scene? s_Pending;
 		private static LoadSceneMode s_PendingMode;
 		private static AsyncOperation s_PendingOperation;
 
-		// The scenes of the build, by index.
-		public static string[] BuildScenes { get; set; } = new[] { "Start" };
-
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 		public static event Action<Scene> sceneUnloaded;
 		public static event Action<Scene, Scene> activeSceneChanged;
-
-		public static int sceneCount
-		{
-			get { return 1; }
-		}
 
 		public static Scene GetActiveScene()
 		{
 			return s_Active;
 		}
 
-		public static void LoadScene(string aName, LoadSceneMode aMode = LoadSceneMode.Single)
-		{
-			LoadSceneAsync(aName, aMode);
-		}
-
-		public static void LoadScene(int aBuildIndex, LoadSceneMode aMode = LoadSceneMode.Single)
-		{
-			LoadSceneAsync(BuildScenes[aBuildIndex], aMode);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string aName, LoadSceneMode aMode = LoadSceneMode.Single)
 		{
-			int index = Array.IndexOf(BuildScenes, aName);
-			s_Pending = new Scene { name = aName, buildIndex = index };
+			s_Pending = new Scene { name = aName };
 			s_PendingMode = aMode;
 			s_PendingOperation = new AsyncOperation();
 			return s_PendingOperation;
-		}
-
-		public static AsyncOperation LoadSceneAsync(int aBuildIndex, LoadSceneMode aMode = LoadSceneMode.Single)
-		{
-			return LoadSceneAsync(BuildScenes[aBuildIndex], aMode);
 		}
 
 		internal static void ProcessPendingLoad()

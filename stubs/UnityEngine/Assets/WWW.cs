@@ -26,17 +26,8 @@ namespace UnityEngine
 		{
 		}
 
-		public WWW(string aUrl, WWWForm aForm) : this(aUrl, aForm.data, aForm.headers)
-		{
-		}
-
-		public WWW(string aUrl, byte[] aPostData) : this(aUrl, aPostData, null)
-		{
-		}
-
 		public WWW(string aUrl, byte[] aPostData, Dictionary<string, string> aHeaders)
 		{
-			url = aUrl;
 			m_Task = Task.Run(() => Run(aUrl, aPostData, aHeaders));
 			lock (s_Running)
 			{
@@ -55,16 +46,9 @@ namespace UnityEngine
 			Task.WaitAll(running, TimeSpan.FromSeconds(35));
 		}
 
-		public string url { get; private set; }
-
 		public bool isDone
 		{
 			get { return m_Task.IsCompleted; }
-		}
-
-		public float progress
-		{
-			get { return isDone ? 1f : 0f; }
 		}
 
 		public override bool keepWaiting
@@ -90,23 +74,6 @@ namespace UnityEngine
 		public Dictionary<string, string> responseHeaders
 		{
 			get { return isDone ? m_ResponseHeaders : new Dictionary<string, string>(); }
-		}
-
-		public Texture2D texture
-		{
-			get { return new Texture2D(1, 1); }
-		}
-
-		// Blocks until the request is done; for the tests and the start.
-		public void Wait()
-		{
-			try
-			{
-				m_Task.Wait();
-			}
-			catch (AggregateException)
-			{
-			}
 		}
 
 		private async Task Run(string aUrl, byte[] aPostData, Dictionary<string, string> aHeaders)
@@ -169,38 +136,8 @@ namespace UnityEngine
 			return Uri.EscapeDataString(aText).Replace("%20", "+");
 		}
 
-		public static string UnEscapeURL(string aText)
-		{
-			return Uri.UnescapeDataString(aText.Replace("+", " "));
-		}
-
 		public void Dispose()
 		{
-		}
-	}
-
-	public class WWWForm
-	{
-		private readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
-
-		public void AddField(string aName, string aValue)
-		{
-			m_Fields.Add(new KeyValuePair<string, string>(aName, aValue));
-		}
-
-		public void AddField(string aName, int aValue)
-		{
-			AddField(aName, aValue.ToString());
-		}
-
-		public Dictionary<string, string> headers
-		{
-			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-		}
-
-		public byte[] data
-		{
-			get { return Encoding.UTF8.GetBytes(string.Join("&", m_Fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)))); }
 		}
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Component and Behaviour: what is attached to a GameObject.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -40,44 +38,14 @@ namespace UnityEngine
 			return m_GameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type aType)
-		{
-			return m_GameObject.GetComponent(aType);
-		}
-
-		public Component GetComponent(string aType)
-		{
-			return m_GameObject.GetComponent(aType);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return m_GameObject.GetComponents<T>();
 		}
 
-		public Component[] GetComponents(Type aType)
-		{
-			return m_GameObject.GetComponents(aType);
-		}
-
-		public void GetComponents<T>(List<T> aResults)
-		{
-			m_GameObject.GetComponents(aResults);
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return m_GameObject.GetComponentInChildren<T>();
-		}
-
-		public T GetComponentInChildren<T>(bool aIncludeInactive)
-		{
-			return m_GameObject.GetComponentInChildren<T>(aIncludeInactive);
-		}
-
-		public Component GetComponentInChildren(Type aType)
-		{
-			return m_GameObject.GetComponentInChildren(aType);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -90,64 +58,9 @@ namespace UnityEngine
 			return m_GameObject.GetComponentsInChildren<T>(aIncludeInactive);
 		}
 
-		public void GetComponentsInChildren<T>(List<T> aResults)
-		{
-			m_GameObject.GetComponentsInChildren(false, aResults);
-		}
-
-		public void GetComponentsInChildren<T>(bool aIncludeInactive, List<T> aResults)
-		{
-			m_GameObject.GetComponentsInChildren(aIncludeInactive, aResults);
-		}
-
-		public Component[] GetComponentsInChildren(Type aType, bool aIncludeInactive = false)
-		{
-			return m_GameObject.GetComponentsInChildren(aType, aIncludeInactive);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return m_GameObject.GetComponentInParent<T>();
-		}
-
-		public Component GetComponentInParent(Type aType)
-		{
-			return m_GameObject.GetComponentInParent(aType);
-		}
-
-		public T[] GetComponentsInParent<T>(bool aIncludeInactive = false)
-		{
-			return m_GameObject.GetComponentsInParent<T>(aIncludeInactive);
-		}
-
-		public void SendMessage(string aMethodName)
-		{
-			m_GameObject.SendMessage(aMethodName);
-		}
-
-		public void SendMessage(string aMethodName, object aValue)
-		{
-			m_GameObject.SendMessage(aMethodName, aValue);
-		}
-
-		public void SendMessage(string aMethodName, object aValue, SendMessageOptions aOptions)
-		{
-			m_GameObject.SendMessage(aMethodName, aValue, aOptions);
-		}
-
-		public void SendMessage(string aMethodName, SendMessageOptions aOptions)
-		{
-			m_GameObject.SendMessage(aMethodName, null, aOptions);
-		}
-
-		public void SendMessageUpwards(string aMethodName, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver)
-		{
-			m_GameObject.SendMessageUpwards(aMethodName, aValue, aOptions);
-		}
-
-		public void BroadcastMessage(string aMethodName, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver)
-		{
-			m_GameObject.BroadcastMessage(aMethodName, aValue, aOptions);
 		}
 
 		internal override void DestroyNow()

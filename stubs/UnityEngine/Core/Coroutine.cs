@@ -1,6 +1,6 @@
 // Stand-in for Unity's coroutines: Coroutine and the yield instructions (null, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate, WaitUntil, WaitWhile, a nested
-// IEnumerator or Coroutine, CustomYieldInstruction).
+// WaitForSecondsRealtime, WaitForEndOfFrame, a nested IEnumerator or Coroutine,
+// CustomYieldInstruction).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,11 +35,6 @@ namespace UnityEngine
 			{
 				m_Done = true;
 			}
-		}
-
-		internal bool isDone
-		{
-			get { return m_Done; }
 		}
 
 		internal bool WaitsForEndOfFrame
@@ -149,10 +144,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -178,53 +169,14 @@ namespace UnityEngine
 
 		private readonly float m_End;
 
-		public WaitForSecondsRealtime(float aTime)
-		{
-			waitTime = aTime;
-			m_End = Time.realtimeSinceStartup + aTime;
-		}
-
 		public override bool keepWaiting
 		{
 			get { return Time.realtimeSinceStartup < m_End; }
 		}
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> m_Predicate;
-
-		public WaitUntil(Func<bool> aPredicate)
-		{
-			m_Predicate = aPredicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return !m_Predicate(); }
-		}
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> m_Predicate;
-
-		public WaitWhile(Func<bool> aPredicate)
-		{
-			m_Predicate = aPredicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return m_Predicate(); }
-		}
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 }

@@ -60,8 +60,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public bool isStatic { get; set; }
-
 		public bool CompareTag(string aTag)
 		{
 			return tag == aTag;
@@ -202,25 +200,9 @@ namespace UnityEngine
 			return m_Components.FirstOrDefault(c => aType.IsInstanceOfType(c) && !c.m_Destroyed);
 		}
 
-		public Component GetComponent(string aType)
-		{
-			return m_Components.FirstOrDefault(c => c.GetType().Name == aType && !c.m_Destroyed);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return m_Components.Where(c => !c.m_Destroyed).OfType<T>().ToArray();
-		}
-
-		public void GetComponents<T>(List<T> aResults)
-		{
-			aResults.Clear();
-			aResults.AddRange(GetComponents<T>());
-		}
-
-		public Component[] GetComponents(Type aType)
-		{
-			return m_Components.Where(c => aType.IsInstanceOfType(c) && !c.m_Destroyed).ToArray();
 		}
 
 		private IEnumerable<GameObject> SelfAndDescendants(bool aIncludeInactive)
@@ -253,11 +235,6 @@ namespace UnityEngine
 			return GetComponentsInChildren<T>(aIncludeInactive).FirstOrDefault();
 		}
 
-		public Component GetComponentInChildren(Type aType, bool aIncludeInactive = false)
-		{
-			return GetComponentsInChildren(aType, aIncludeInactive).FirstOrDefault();
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
@@ -279,27 +256,9 @@ namespace UnityEngine
 			aResults.AddRange(GetComponentsInChildren<T>(aIncludeInactive));
 		}
 
-		public Component[] GetComponentsInChildren(Type aType, bool aIncludeInactive = false)
-		{
-			return SelfAndDescendants(aIncludeInactive).SelectMany(go => go.GetComponents(aType)).ToArray();
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return GetComponentsInParent<T>(false).FirstOrDefault();
-		}
-
-		public Component GetComponentInParent(Type aType)
-		{
-			for (Transform current = m_Transform; current != null; current = current.parent)
-			{
-				Component found = current.gameObject.GetComponent(aType);
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return null;
 		}
 
 		public T[] GetComponentsInParent<T>(bool aIncludeInactive = false)
@@ -340,22 +299,6 @@ namespace UnityEngine
 			SendMessage(aMethodName, null, aOptions);
 		}
 
-		public void SendMessageUpwards(string aMethodName, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform current = m_Transform; current != null; current = current.parent)
-			{
-				current.gameObject.SendMessage(aMethodName, aValue, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-
-		public void BroadcastMessage(string aMethodName, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject go in SelfAndDescendants(false).ToArray())
-			{
-				go.SendMessage(aMethodName, aValue, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-
 		#endregion
 
 		#region Destruction
@@ -389,50 +332,6 @@ namespace UnityEngine
 		#endregion
 
 		#region Static
-
-		public static GameObject Find(string aName)
-		{
-			foreach (GameObject go in s_SceneObjects.ToArray())
-			{
-				if (!go.activeInHierarchy)
-				{
-					continue;
-				}
-				if (aName.Contains("/"))
-				{
-					string path = aName.TrimStart('/');
-					if (go.GetPath().EndsWith(path) && (go.GetPath() == path || go.GetPath().EndsWith("/" + path)))
-					{
-						return go;
-					}
-				}
-				else if (go.name == aName)
-				{
-					return go;
-				}
-			}
-			return null;
-		}
-
-		internal string GetPath()
-		{
-			return m_Transform.parent == null ? name : m_Transform.parent.gameObject.GetPath() + "/" + name;
-		}
-
-		public static GameObject FindWithTag(string aTag)
-		{
-			return FindGameObjectWithTag(aTag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string aTag)
-		{
-			return FindGameObjectsWithTag(aTag).FirstOrDefault();
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string aTag)
-		{
-			return s_SceneObjects.Where(go => go.activeInHierarchy && go.tag == aTag).ToArray();
-		}
 
 		public static GameObject CreatePrimitive(PrimitiveType aType)
 		{

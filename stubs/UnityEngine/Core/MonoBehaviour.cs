@@ -14,11 +14,6 @@ namespace UnityEngine
 
 		public bool useGUILayout { get; set; } = true;
 
-		public static void print(object aMessage)
-		{
-			Debug.Log(aMessage);
-		}
-
 		#region Coroutines
 
 		public Coroutine StartCoroutine(IEnumerator aRoutine)
@@ -120,30 +115,12 @@ namespace UnityEngine
 			}
 		}
 
-		public void CancelInvoke()
-		{
-			foreach (Coroutine coroutine in m_Coroutines.Where(c => c.m_InvokeName != null).ToArray())
-			{
-				StopCoroutine(coroutine);
-			}
-		}
-
 		public void CancelInvoke(string aMethodName)
 		{
 			foreach (Coroutine coroutine in m_Coroutines.Where(c => c.m_InvokeName == aMethodName).ToArray())
 			{
 				StopCoroutine(coroutine);
 			}
-		}
-
-		public bool IsInvoking()
-		{
-			return m_Coroutines.Any(c => c.m_InvokeName != null && !c.isDone);
-		}
-
-		public bool IsInvoking(string aMethodName)
-		{
-			return m_Coroutines.Any(c => c.m_InvokeName == aMethodName && !c.isDone);
 		}
 
 		#endregion

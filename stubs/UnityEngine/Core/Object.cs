@@ -25,13 +25,6 @@ namespace UnityEngine
 			set { m_Name = value; }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID()
-		{
-			return m_InstanceId;
-		}
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";
@@ -106,11 +99,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void DestroyObject(Object aObject)
-		{
-			Destroy(aObject);
-		}
-
 		internal virtual void DestroyNow()
 		{
 			m_Destroyed = true;
@@ -139,21 +127,6 @@ namespace UnityEngine
 			return Cloner.Clone(aOriginal, aParent, false, null, null);
 		}
 
-		public static Object Instantiate(Object aOriginal, Transform aParent, bool aInstantiateInWorldSpace)
-		{
-			return Cloner.Clone(aOriginal, aParent, aInstantiateInWorldSpace, null, null);
-		}
-
-		public static Object Instantiate(Object aOriginal, Vector3 aPosition, Quaternion aRotation)
-		{
-			return Cloner.Clone(aOriginal, null, true, aPosition, aRotation);
-		}
-
-		public static Object Instantiate(Object aOriginal, Vector3 aPosition, Quaternion aRotation, Transform aParent)
-		{
-			return Cloner.Clone(aOriginal, aParent, true, aPosition, aRotation);
-		}
-
 		public static T Instantiate<T>(T aOriginal) where T : Object
 		{
 			return (T)Cloner.Clone(aOriginal, null, false, null, null);
@@ -167,16 +140,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T aOriginal, Transform aParent, bool aInstantiateInWorldSpace) where T : Object
 		{
 			return (T)Cloner.Clone(aOriginal, aParent, aInstantiateInWorldSpace, null, null);
-		}
-
-		public static T Instantiate<T>(T aOriginal, Vector3 aPosition, Quaternion aRotation) where T : Object
-		{
-			return (T)Cloner.Clone(aOriginal, null, true, aPosition, aRotation);
-		}
-
-		public static T Instantiate<T>(T aOriginal, Vector3 aPosition, Quaternion aRotation, Transform aParent) where T : Object
-		{
-			return (T)Cloner.Clone(aOriginal, aParent, true, aPosition, aRotation);
 		}
 
 		#endregion
@@ -224,19 +187,5 @@ namespace UnityEngine
 		}
 
 		#endregion
-	}
-
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
 	}
 }

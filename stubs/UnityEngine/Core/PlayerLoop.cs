@@ -162,16 +162,11 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
 		private static float s_LevelLoadTime;
 
@@ -179,7 +174,6 @@ namespace UnityEngine
 		{
 			++frameCount;
 			unscaledDeltaTime = aFrameTime;
-			unscaledTime += aFrameTime;
 			realtimeSinceStartup += aFrameTime;
 			deltaTime = aFrameTime * timeScale;
 			time += deltaTime;
@@ -192,7 +186,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = s_LevelLoadTime = 0f;
+			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = s_LevelLoadTime = 0f;
 			frameCount = 0;
 			timeScale = 1f;
 		}

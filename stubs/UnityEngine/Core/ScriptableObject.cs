@@ -18,10 +18,5 @@ namespace UnityEngine
 			Messages.SendScriptable(instance, "OnEnable");
 			return instance;
 		}
-
-		public static ScriptableObject CreateInstance(string aTypeName)
-		{
-			return CreateInstance(Resources.FindType(aTypeName));
-		}
 	}
 }

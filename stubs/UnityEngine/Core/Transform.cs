@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
-		public bool hasChanged { get; set; }
 
 		#region Hierarchy
 
@@ -114,50 +113,6 @@ namespace UnityEngine
 			return Find(aPath);
 		}
 
-		public bool IsChildOf(Transform aParent)
-		{
-			for (Transform current = this; current != null; current = current.m_Parent)
-			{
-				if (current == aParent)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public int GetSiblingIndex()
-		{
-			return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int aIndex)
-		{
-			if (m_Parent != null)
-			{
-				m_Parent.m_Children.Remove(this);
-				m_Parent.m_Children.Insert(Mathf.Clamp(aIndex, 0, m_Parent.m_Children.Count), this);
-			}
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_Children.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return m_Children.ToArray().GetEnumerator();
@@ -217,11 +172,6 @@ namespace UnityEngine
 			return position + rotation * Vector3.Scale(lossyScale, aPoint);
 		}
 
-		public Vector3 TransformPoint(float aX, float aY, float aZ)
-		{
-			return TransformPoint(new Vector3(aX, aY, aZ));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 aPoint)
 		{
 			Vector3 local = Quaternion.Inverse(rotation) * (aPoint - position);
@@ -234,97 +184,11 @@ namespace UnityEngine
 			return rotation * aDirection;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 aDirection)
-		{
-			return Quaternion.Inverse(rotation) * aDirection;
-		}
-
-		public Vector3 TransformVector(Vector3 aVector)
-		{
-			return rotation * Vector3.Scale(lossyScale, aVector);
-		}
-
-		public void Translate(Vector3 aTranslation)
-		{
-			Translate(aTranslation, Space.Self);
-		}
-
-		public void Translate(Vector3 aTranslation, Space aRelativeTo)
-		{
-			position += aRelativeTo == Space.Self ? TransformDirection(aTranslation) : aTranslation;
-		}
-
-		public void Translate(float aX, float aY, float aZ)
-		{
-			Translate(new Vector3(aX, aY, aZ));
-		}
-
-		public void Rotate(Vector3 aEulerAngles)
-		{
-			Rotate(aEulerAngles, Space.Self);
-		}
-
-		public void Rotate(Vector3 aEulerAngles, Space aRelativeTo)
-		{
-			Quaternion delta = Quaternion.Euler(aEulerAngles);
-			if (aRelativeTo == Space.Self)
-			{
-				localRotation = localRotation * delta;
-			}
-			else
-			{
-				rotation = delta * rotation;
-			}
-		}
-
-		public void Rotate(float aX, float aY, float aZ)
-		{
-			Rotate(new Vector3(aX, aY, aZ));
-		}
-
 		public void Rotate(Vector3 aAxis, float aAngle)
 		{
 			localRotation = localRotation * Quaternion.AngleAxis(aAngle, aAxis);
 		}
 
-		public void RotateAround(Vector3 aPoint, Vector3 aAxis, float aAngle)
-		{
-			Quaternion delta = Quaternion.AngleAxis(aAngle, aAxis);
-			position = aPoint + delta * (position - aPoint);
-			rotation = delta * rotation;
-		}
-
-		public void LookAt(Transform aTarget)
-		{
-			LookAt(aTarget.position, Vector3.up);
-		}
-
-		public void LookAt(Vector3 aPoint)
-		{
-			LookAt(aPoint, Vector3.up);
-		}
-
-		public void LookAt(Vector3 aPoint, Vector3 aUp)
-		{
-			Vector3 direction = aPoint - position;
-			if (direction.sqrMagnitude > 0f)
-			{
-				rotation = Quaternion.LookRotation(direction, aUp);
-			}
-		}
-
-		public void SetPositionAndRotation(Vector3 aPosition, Quaternion aRotation)
-		{
-			position = aPosition;
-			rotation = aRotation;
-		}
-
 		#endregion
-	}
-
-	public enum Space
-	{
-		World,
-		Self
 	}
 }

@@ -8,22 +8,14 @@ namespace UnityEngine
 		private const int DefaultSeed = 0;
 
 		private static readonly object s_Lock = new object();
-		private static int s_Seed = DefaultSeed;
 		private static System.Random s_Rng = new System.Random(DefaultSeed);
 
 		public static void InitState(int seed)
 		{
 			lock (s_Lock)
 			{
-				s_Seed = seed;
 				s_Rng = new System.Random(seed);
 			}
-		}
-
-		public static int seed
-		{
-			get { return s_Seed; }
-			set { InitState(value); }
 		}
 
 		// A float in [0, 1], both ends included.
@@ -78,37 +70,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					Vector2 p = new Vector2((float)(NextDouble() * 2 - 1), (float)(NextDouble() * 2 - 1));
-					if (p.sqrMagnitude <= 1f)
-					{
-						return p;
-					}
-				}
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 p = new Vector3((float)(NextDouble() * 2 - 1), (float)(NextDouble() * 2 - 1), (float)(NextDouble() * 2 - 1));
-					float sqr = p.sqrMagnitude;
-					if (sqr <= 1f && sqr > 1E-4f)
-					{
-						return p / (float)Math.Sqrt(sqr);
-					}
-				}
-			}
-		}
-
 		// Uniformly distributed rotation (Shoemake's method).
 		public static Quaternion rotationUniform
 		{
@@ -121,28 +82,5 @@ namespace UnityEngine
 		}
 
 		public static Quaternion rotation { get { return rotationUniform; } }
-
-		public static Color ColorHSV() { return ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f); }
-		public static Color ColorHSV(float hueMin, float hueMax) { return ColorHSV(hueMin, hueMax, 0f, 1f, 0f, 1f, 1f, 1f); }
-
-		public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax)
-		{
-			return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, 0f, 1f, 1f, 1f);
-		}
-
-		public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
-		{
-			return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax, 1f, 1f);
-		}
-
-		public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
-		{
-			float h = Mathf.Lerp(hueMin, hueMax, value);
-			float s = Mathf.Lerp(saturationMin, saturationMax, value);
-			float v = Mathf.Lerp(valueMin, valueMax, value);
-			Color c = Color.HSVToRGB(h, s, v, true);
-			c.a = Mathf.Lerp(alphaMin, alphaMax, value);
-			return c;
-		}
 	}
 }

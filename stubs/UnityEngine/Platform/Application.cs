@@ -18,13 +18,6 @@ namespace UnityEngine
 		LinuxEditor = 16
 	}
 
-	public enum NetworkReachability
-	{
-		NotReachable,
-		ReachableViaCarrierDataNetwork,
-		ReachableViaLocalAreaNetwork
-	}
-
 	public enum SystemLanguage
 	{
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
@@ -58,11 +51,6 @@ namespace UnityEngine
 			get { return Folder("cache"); }
 		}
 
-		public static string dataPath
-		{
-			get { return Path.Combine(AppContext.BaseDirectory, "Assets"); }
-		}
-
 		public static string streamingAssetsPath
 		{
 			get { return Path.Combine(AppContext.BaseDirectory, "Assets", "StreamingAssets"); }
@@ -77,18 +65,12 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isEditor { get; set; }
-		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string version { get; set; } = "1.1.0";
 		public static string bundleIdentifier { get; set; } = "com.frima.mobs";
 		public static string identifier { get { return bundleIdentifier; } }
 		public static string productName { get; set; } = "Mobs";
-		public static string companyName { get; set; } = "Frima";
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static bool runInBackground { get; set; }
 
 		public static void OpenURL(string aUrl)
 		{
@@ -109,36 +91,10 @@ namespace UnityEngine
 		public static int width { get; set; } = 1080;
 		public static int height { get; set; } = 1920;
 		public static float dpi { get; set; } = 320f;
-		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-	}
-
-	public enum ScreenOrientation
-	{
-		Unknown,
-		Portrait,
-		PortraitUpsideDown,
-		LandscapeLeft,
-		LandscapeRight,
-		AutoRotation
-	}
-
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceUniqueIdentifier { get; set; } = "0123456789abcdef";
-		public static string deviceModel { get; set; } = "Stand-in device";
-		public static string deviceName { get; set; } = "Stand-in";
-		public static string operatingSystem { get; set; } = "Android OS 7.0 / API-24";
-		public static int systemMemorySize { get; set; } = 4096;
-		public static int graphicsMemorySize { get; set; } = 1024;
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static string graphicsDeviceName { get; set; } = "Stand-in GPU";
 	}
 }

@@ -2,7 +2,6 @@
 // checks feed (Set... calls); what is fed holds from the next frame on, and the Down/Up queries
 // report what changed between two frames.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -19,9 +18,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -40,42 +36,24 @@ namespace UnityEngine
 		Mouse0 = 323, Mouse1, Mouse2
 	}
 
-	public enum LocationServiceStatus
-	{
-		Stopped,
-		Initializing,
-		Running,
-		Failed
-	}
-
 	public struct LocationInfo
 	{
 		public float latitude { get; set; }
 		public float longitude { get; set; }
-		public float altitude { get; set; }
-		public float horizontalAccuracy { get; set; }
-		public double timestamp { get; set; }
 	}
 
 	public class LocationService
 	{
 		public bool isEnabledByUser { get; set; }
-		public LocationServiceStatus status { get; set; } = LocationServiceStatus.Stopped;
 		public LocationInfo lastData { get; set; }
 
 		public void Start()
 		{
-			status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed;
 		}
 
 		public void Start(float aDesiredAccuracy, float aUpdateDistance)
 		{
 			Start();
-		}
-
-		public void Stop()
-		{
-			status = LocationServiceStatus.Stopped;
 		}
 	}
 
@@ -90,16 +68,9 @@ namespace UnityEngine
 		private static readonly bool[] s_Mouse = new bool[3];
 		private static readonly bool[] s_PreviousMouse = new bool[3];
 		private static Vector3 s_FedMousePosition;
-
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; }
 		public static bool mousePresent { get; set; }
-		public static bool touchSupported { get { return true; } }
 		public static Vector3 mousePosition { get; private set; }
-		public static Vector3 acceleration { get; set; }
 		public static LocationService location { get; } = new LocationService();
-		public static bool anyKey { get { return s_Keys.Count > 0 || s_Mouse.Any(b => b); } }
-		public static bool anyKeyDown { get { return s_Keys.Except(s_PreviousKeys).Any() || Enumerable.Range(0, 3).Any(GetMouseButtonDown); } }
 
 		#region Feeding
 
@@ -147,7 +118,6 @@ namespace UnityEngine
 				if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved)
 				{
 					touch.phase = TouchPhase.Stationary;
-					touch.deltaPosition = Vector2.zero;
 					s_FedTouches[i] = touch;
 				}
 			}
@@ -181,11 +151,6 @@ namespace UnityEngine
 			get { return s_Touches.Length; }
 		}
 
-		public static Touch[] touches
-		{
-			get { return (Touch[])s_Touches.Clone(); }
-		}
-
 		public static Touch GetTouch(int aIndex)
 		{
 			return s_Touches[aIndex];
@@ -206,24 +171,9 @@ namespace UnityEngine
 			return !s_Mouse[aButton] && s_PreviousMouse[aButton];
 		}
 
-		public static bool GetKey(KeyCode aKey)
-		{
-			return s_Keys.Contains(aKey);
-		}
-
 		public static bool GetKeyDown(KeyCode aKey)
 		{
 			return s_Keys.Contains(aKey) && !s_PreviousKeys.Contains(aKey);
-		}
-
-		public static bool GetKeyUp(KeyCode aKey)
-		{
-			return !s_Keys.Contains(aKey) && s_PreviousKeys.Contains(aKey);
-		}
-
-		public static float GetAxis(string aAxisName)
-		{
-			return 0f;
 		}
 	}
 }

@@ -36,11 +36,6 @@ namespace UnityEngine
 			Values[aKey] = aValue.ToString(CultureInfo.InvariantCulture);
 		}
 
-		public static void SetFloat(string aKey, float aValue)
-		{
-			Values[aKey] = aValue.ToString("R", CultureInfo.InvariantCulture);
-		}
-
 		public static void SetString(string aKey, string aValue)
 		{
 			Values[aKey] = aValue;
@@ -51,13 +46,6 @@ namespace UnityEngine
 			string value;
 			int result;
 			return Values.TryGetValue(aKey, out value) && int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : aDefault;
-		}
-
-		public static float GetFloat(string aKey, float aDefault = 0f)
-		{
-			string value;
-			float result;
-			return Values.TryGetValue(aKey, out value) && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : aDefault;
 		}
 
 		public static string GetString(string aKey, string aDefault = "")
@@ -74,11 +62,6 @@ namespace UnityEngine
 		public static void DeleteKey(string aKey)
 		{
 			Values.Remove(aKey);
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
 		}
 
 		public static void Save()

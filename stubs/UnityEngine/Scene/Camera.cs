@@ -24,12 +24,9 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; }
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public bool useOcclusionCulling { get; set; } = true;
-		public int RenderCount { get; private set; }
 
 		public int pixelWidth
 		{
@@ -39,11 +36,6 @@ namespace UnityEngine
 		public int pixelHeight
 		{
 			get { return targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height); }
-		}
-
-		public Rect pixelRect
-		{
-			get { return new Rect(0f, 0f, pixelWidth, pixelHeight); }
 		}
 
 		public float aspect
@@ -59,24 +51,13 @@ namespace UnityEngine
 			}
 		}
 
-		public static Camera current
-		{
-			get { return main; }
-		}
-
 		public static Camera[] allCameras
 		{
 			get { return FindObjectsOfType<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray(); }
 		}
 
-		public static int allCamerasCount
-		{
-			get { return allCameras.Length; }
-		}
-
 		public void Render()
 		{
-			++RenderCount;
 		}
 
 		// Half the size of the view at one unit of distance.

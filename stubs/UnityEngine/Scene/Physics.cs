@@ -8,7 +8,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 
 		protected virtual Bounds LocalBounds
 		{
@@ -29,11 +28,6 @@ namespace UnityEngine
 				}
 				return world;
 			}
-		}
-
-		public Vector3 ClosestPointOnBounds(Vector3 aPosition)
-		{
-			return bounds.ClosestPoint(aPosition);
 		}
 	}
 
@@ -71,33 +65,16 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : Collider
-	{
-	}
-
 	public struct RaycastHit
 	{
 		public Collider collider { get; set; }
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 
 		public Transform transform
 		{
 			get { return collider != null ? collider.transform : null; }
 		}
-
-		public Rigidbody rigidbody
-		{
-			get { return collider != null ? collider.GetComponent<Rigidbody>() : null; }
-		}
-	}
-
-	public class Rigidbody : Component
-	{
-		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
-		public Vector3 velocity { get; set; }
 	}
 
 	public struct LayerMask
@@ -118,11 +95,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask aMask)
 		{
 			return aMask.value;
-		}
-
-		public static implicit operator LayerMask(int aValue)
-		{
-			return new LayerMask { value = aValue };
 		}
 
 		// A name the project's layers do not hold yet gets the next free user layer.
@@ -148,17 +120,11 @@ namespace UnityEngine
 		{
 			return aLayer >= 0 && aLayer < 32 ? s_Names[aLayer] ?? string.Empty : string.Empty;
 		}
-
-		public static int GetMask(params string[] aNames)
-		{
-			return aNames.Aggregate(0, (mask, name) => mask | (1 << NameToLayer(name)));
-		}
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int AllLayers = -1;
 
 		public static RaycastHit[] RaycastAll(Ray aRay, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
 		{
@@ -172,15 +138,10 @@ namespace UnityEngine
 				float distance;
 				if (collider.bounds.IntersectRay(aRay, out distance) && distance <= aMaxDistance)
 				{
-					hits.Add(new RaycastHit { collider = collider, distance = distance, point = aRay.GetPoint(distance), normal = -aRay.direction });
+					hits.Add(new RaycastHit { collider = collider, distance = distance, point = aRay.GetPoint(distance) });
 				}
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
-		}
-
-		public static RaycastHit[] RaycastAll(Vector3 aOrigin, Vector3 aDirection, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(new Ray(aOrigin, aDirection), aMaxDistance, aLayerMask);
 		}
 
 		public static bool Raycast(Ray aRay, out RaycastHit aHit, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
@@ -188,21 +149,6 @@ namespace UnityEngine
 			RaycastHit[] hits = RaycastAll(aRay, aMaxDistance, aLayerMask);
 			aHit = hits.FirstOrDefault();
 			return hits.Length > 0;
-		}
-
-		public static bool Raycast(Ray aRay, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(aRay, aMaxDistance, aLayerMask).Length > 0;
-		}
-
-		public static bool Raycast(Vector3 aOrigin, Vector3 aDirection, out RaycastHit aHit, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
-		{
-			return Raycast(new Ray(aOrigin, aDirection), out aHit, aMaxDistance, aLayerMask);
-		}
-
-		public static bool Raycast(Vector3 aOrigin, Vector3 aDirection, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers)
-		{
-			return Raycast(new Ray(aOrigin, aDirection), aMaxDistance, aLayerMask);
 		}
 	}
 }

@@ -23,37 +23,12 @@ namespace UnityEngine
 		public string m_Parameter;
 	}
 
-	public struct AnimatorStateInfo
-	{
-		internal int m_Hash;
-
-		public float normalizedTime { get; internal set; }
-		public float length { get; internal set; }
-
-		public bool IsName(string aName)
-		{
-			return Animator.StringToHash(aName) == m_Hash;
-		}
-
-		public int shortNameHash
-		{
-			get { return m_Hash; }
-		}
-
-		public int fullPathHash
-		{
-			get { return m_Hash; }
-		}
-	}
-
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
 
 		public float speed { get; set; } = 1f;
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public bool applyRootMotion { get; set; }
-		public AnimatorCullingMode cullingMode { get; set; }
 
 		// The hash of the state that Play asked for last.
 		public int CurrentStateHash { get; private set; }
@@ -85,10 +60,6 @@ namespace UnityEngine
 		public void SetInteger(int aId, int aValue) { m_Parameters[aId] = aValue; }
 		public int GetInteger(string aName) { return GetInteger(StringToHash(aName)); }
 		public int GetInteger(int aId) { return Get<int>(aId); }
-		public void SetFloat(string aName, float aValue) { SetFloat(StringToHash(aName), aValue); }
-		public void SetFloat(int aId, float aValue) { m_Parameters[aId] = aValue; }
-		public float GetFloat(string aName) { return GetFloat(StringToHash(aName)); }
-		public float GetFloat(int aId) { return Get<float>(aId); }
 		public void SetTrigger(string aName) { SetTrigger(StringToHash(aName)); }
 		public void SetTrigger(int aId)
 		{
@@ -131,73 +102,22 @@ namespace UnityEngine
 			}
 		}
 
-		public void CrossFade(string aStateName, float aDuration, int aLayer = -1, float aNormalizedTime = 0f)
-		{
-			Play(aStateName, aLayer, aNormalizedTime);
-		}
-
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int aLayer)
-		{
-			return new AnimatorStateInfo { m_Hash = CurrentStateHash, normalizedTime = 1f, length = 0f };
-		}
-
-		public void Rebind()
-		{
-			m_Parameters.Clear();
-		}
-
 		public void Update(float aDeltaTime)
 		{
 		}
-	}
-
-	public enum AnimatorCullingMode
-	{
-		AlwaysAnimate,
-		CullUpdateTransforms,
-		CullCompletely
-	}
-
-	public enum WrapMode
-	{
-		Default = 0,
-		Once = 1,
-		Loop = 2,
-		PingPong = 4,
-		ClampForever = 8
-	}
-
-	public class AnimationClip : Object
-	{
-		public float length { get; set; }
-		public WrapMode wrapMode { get; set; }
 	}
 
 	public class AnimationState
 	{
 		public string name { get; set; }
 		public float speed { get; set; } = 1f;
-		public float time { get; set; }
-		public float normalizedTime { get; set; }
-		public float length { get; set; }
 		public bool enabled { get; set; }
-		public WrapMode wrapMode { get; set; }
-		public AnimationClip clip { get; set; }
 	}
 
 	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		private readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
-
-		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
 		public string PlayingClip { get; private set; }
-
-		public bool isPlaying
-		{
-			get { return PlayingClip != null; }
-		}
 
 		public AnimationState this[string aName]
 		{
@@ -211,11 +131,6 @@ namespace UnityEngine
 				}
 				return state;
 			}
-		}
-
-		public bool Play()
-		{
-			return Play(clip != null ? clip.name : string.Empty);
 		}
 
 		public bool Play(string aName)
@@ -235,21 +150,12 @@ namespace UnityEngine
 			return PlayingClip == aName;
 		}
 
-		public void Stop()
-		{
-			PlayingClip = null;
-		}
-
 		public void Stop(string aName)
 		{
 			if (PlayingClip == aName)
 			{
 				PlayingClip = null;
 			}
-		}
-
-		public void Sample()
-		{
 		}
 
 		public System.Collections.IEnumerator GetEnumerator()

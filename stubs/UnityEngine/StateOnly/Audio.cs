@@ -5,15 +5,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get; set; }
-		public int channels { get; set; } = 2;
-		public int frequency { get; set; } = 44100;
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	public class AudioSource : Behaviour
@@ -25,12 +16,7 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public float time { get; set; }
-		public float spatialBlend { get; set; }
-		public int priority { get; set; } = 128;
-		public AudioClip LastOneShot { get; private set; }
 
 		public bool isPlaying
 		{
@@ -43,20 +29,10 @@ namespace UnityEngine
 			m_StartTime = Time.time;
 		}
 
-		public void Play(ulong aDelay)
-		{
-			Play();
-		}
-
 		public void PlayDelayed(float aDelay)
 		{
 			Play();
 			m_StartTime += aDelay;
-		}
-
-		public void PlayOneShot(AudioClip aClip, float aVolumeScale = 1f)
-		{
-			LastOneShot = aClip;
 		}
 
 		public void Stop()
@@ -72,10 +48,6 @@ namespace UnityEngine
 		public void UnPause()
 		{
 			m_Playing = true;
-		}
-
-		public static void PlayClipAtPoint(AudioClip aClip, Vector3 aPosition, float aVolume = 1f)
-		{
 		}
 	}
 }

@@ -11,25 +11,14 @@ namespace UnityEngine
 		public bool loop { get; set; } = true;
 		public float startDelay { get; set; }
 		public float startSize { get; set; } = 1f;
-		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public Color startColor { get; set; } = Color.white;
 		public float playbackSpeed { get; set; } = 1f;
-		public float time { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public bool isPaused { get; private set; }
-		public int maxParticles { get; set; } = 1000;
 		internal bool m_EmissionEnabled = true;
-		internal float m_EmissionRate = 10f;
 
 		public bool isPlaying
 		{
 			get { return m_Playing && !isPaused && (loop || Time.time - m_StartTime < startDelay + duration / Mathf.Max(playbackSpeed, 0.0001f)); }
-		}
-
-		public bool isStopped
-		{
-			get { return !isPlaying && !isPaused; }
 		}
 
 		public int particleCount
@@ -40,11 +29,6 @@ namespace UnityEngine
 		public EmissionModule emission
 		{
 			get { return new EmissionModule(this); }
-		}
-
-		public MainModule main
-		{
-			get { return new MainModule(this); }
 		}
 
 		private ParticleSystem[] Systems(bool aWithChildren)
@@ -86,14 +70,6 @@ namespace UnityEngine
 		{
 		}
 
-		public void Simulate(float aTime, bool aWithChildren = true, bool aRestart = true)
-		{
-		}
-
-		public void Emit(int aCount)
-		{
-		}
-
 		public bool IsAlive(bool aWithChildren = true)
 		{
 			foreach (ParticleSystem system in Systems(aWithChildren))
@@ -119,61 +95,6 @@ namespace UnityEngine
 			{
 				get { return m_System.m_EmissionEnabled; }
 				set { m_System.m_EmissionEnabled = value; }
-			}
-
-			public MinMaxCurve rateOverTime
-			{
-				get { return new MinMaxCurve(m_System.m_EmissionRate); }
-				set { m_System.m_EmissionRate = value.constant; }
-			}
-
-			public MinMaxCurve rate
-			{
-				get { return rateOverTime; }
-				set { rateOverTime = value; }
-			}
-		}
-
-		public struct MainModule
-		{
-			private readonly ParticleSystem m_System;
-
-			internal MainModule(ParticleSystem aSystem)
-			{
-				m_System = aSystem;
-			}
-
-			public float duration
-			{
-				get { return m_System.duration; }
-				set { m_System.duration = value; }
-			}
-
-			public bool loop
-			{
-				get { return m_System.loop; }
-				set { m_System.loop = value; }
-			}
-
-			public float simulationSpeed
-			{
-				get { return m_System.playbackSpeed; }
-				set { m_System.playbackSpeed = value; }
-			}
-		}
-
-		public struct MinMaxCurve
-		{
-			public MinMaxCurve(float aConstant)
-			{
-				constant = aConstant;
-			}
-
-			public float constant { get; set; }
-
-			public static implicit operator MinMaxCurve(float aConstant)
-			{
-				return new MinMaxCurve(aConstant);
 			}
 		}
 	}

@@ -8,8 +8,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		bool authenticated { get; }
-		string id { get; }
-		string userName { get; }
 		void Authenticate(Action<bool> aCallback);
 	}
 
@@ -29,7 +27,6 @@ namespace UnityEngine
 		{
 			public bool authenticated { get { return true; } }
 			public string id { get { return "local"; } }
-			public string userName { get { return "Local player"; } }
 
 			public void Authenticate(Action<bool> aCallback)
 			{
@@ -43,7 +40,6 @@ namespace UnityEngine
 		public static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
 
 		public static int AchievementsUIShown { get; private set; }
-		public static int LeaderboardUIShown { get; private set; }
 
 		public static ISocialPlatform Active { get; set; }
 
@@ -71,7 +67,6 @@ namespace UnityEngine
 
 		public static void ShowLeaderboardUI()
 		{
-			++LeaderboardUIShown;
 		}
 	}
 }

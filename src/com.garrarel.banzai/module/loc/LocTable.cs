@@ -12,11 +12,8 @@ namespace com.garrarel.banzai.module.loc
 	{
 		private readonly Dictionary<string, Dictionary<string, string>> m_Sections;
 
-		public string Language { get; private set; }
-
 		private LocTable(string aLanguage, Dictionary<string, Dictionary<string, string>> aSections)
 		{
-			Language = aLanguage;
 			m_Sections = aSections;
 		}
 

@@ -16,11 +16,8 @@ namespace com.garrarel.snowstorm.versioning.census
 			get { return s_Instance; }
 		}
 
-		public int Version { get; private set; }
-
 		public void Set(int aVersion, List<CensusItem> aItems)
 		{
-			Version = aVersion;
 			m_Items = aItems ?? new List<CensusItem>();
 		}
 

@@ -11,10 +11,5 @@ namespace frima.common.patterns
 		{
 			get { return s_Instance ?? (s_Instance = new T()); }
 		}
-
-		public static bool IsInstantiated
-		{
-			get { return s_Instance != null; }
-		}
 	}
 }

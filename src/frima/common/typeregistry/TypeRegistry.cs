@@ -33,11 +33,5 @@ namespace frima.common.typeregistry
 				}
 			}
 		}
-
-		public static Type FindType(string aName)
-		{
-			Type type;
-			return aName != null && s_Types.TryGetValue(aName, out type) ? type : null;
-		}
 	}
 }

@@ -7,16 +7,6 @@ namespace frima.engine.logging
 	/// </summary>
 	public static class Log
 	{
-		public static void Info(object aKey, string aMessage)
-		{
-			Debug.Log("[" + aKey + "] " + aMessage);
-		}
-
-		public static void Warning(object aKey, string aMessage)
-		{
-			Debug.LogWarning("[" + aKey + "] " + aMessage);
-		}
-
 		public static void Error(object aKey, string aMessage)
 		{
 			Debug.LogError("[" + aKey + "] " + aMessage);

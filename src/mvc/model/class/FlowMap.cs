@@ -35,11 +35,6 @@ public class FlowMap
 		Refresh(true);
 	}
 
-	public Vector3 Goal
-	{
-		get { return m_Goal; }
-	}
-
 	public int GetDistAt(int aX, int aY)
 	{
 		if (m_Grid == null || aX < 0 || aY < 0 || aX >= m_Grid.GetLength(0) || aY >= m_Grid.GetLength(1))

@@ -39,11 +39,6 @@ public class BaseStatusEffect : BaseBehavior
 
 	#region Properties
 
-	public MobStatus Status
-	{
-		get { return m_Status; }
-	}
-
 	// Number of mobs that this effect's chain of spreading already reached
 	public int MobSpread
 	{

@@ -14,7 +14,6 @@ using frima.localization.driver.messaging;
 public class Quest
 {
 	#region Reward templates
-	public const string REWARD_JUICE = "559bd49200e29d350000001c";
 	public const string REWARD_HARD_CURRENCY = "559bd45e007247ba0000001a";
 	public const string REWARD_PRESTIGE = "559d8453001af9800000014d";
 	public const string REWARD_STARS = "56957c52003ac0060000001b";
