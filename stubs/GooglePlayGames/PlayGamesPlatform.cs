@@ -1,6 +1,5 @@
-// Stand-in for Google Play Games' PlayGamesPlatform: showing a leaderboard only counts as shown
-// (through UnityEngine.Social) and remembers which board was asked for; the saved games are files
-// of the run (GooglePlayGames.BasicApi.SavedGame).
+// Stand-in for Google Play Games' PlayGamesPlatform: showing a leaderboard remembers which board
+// was asked for; the saved games are files of the run (GooglePlayGames.BasicApi.SavedGame).
 using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 

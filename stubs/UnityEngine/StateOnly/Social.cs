@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Social: a local player who is signed in; reported achievement
-// progress and scores are kept in memory, and the native windows only count as shown.
+// progress and scores are kept in memory, and the achievements window only counts as shown.
 using System;
 using System.Collections.Generic;
 

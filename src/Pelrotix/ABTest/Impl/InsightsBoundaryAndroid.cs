@@ -11,7 +11,7 @@ using Logger = Pelrotix.Impl.Logging.Logger;
 namespace Pelrotix.ABTest.Impl
 {
 	/// <summary>
-	/// The insights platform's side on Android: asks the insights server with WWW for a user's variation
+	/// Stands in for the native insights SDK. The insights platform's side on Android: asks the insights server with WWW for a user's variation
 	/// of a test, keeps the variables of the variations it got, and posts the recorded events. Without
 	/// a user id, the user is the device, as for the native insights SDK.
 	/// </summary>
