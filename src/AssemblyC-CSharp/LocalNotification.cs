@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// The notifications that the device shows while the game is closed; no notification is scheduled.
 /// </summary>

@@ -9,11 +9,8 @@ namespace FrimaEngine
 	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
 	public class CheatAttribute : Attribute
 	{
-		public readonly string m_Name;
-
 		public CheatAttribute(string aCategory, string aName)
 		{
-			m_Name = aName;
 		}
 
 		public CheatAttribute(string aCategory, string aName, object aDefaultValue) : this(aCategory, aName)

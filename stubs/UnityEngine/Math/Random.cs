@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Random: random numbers from one seeded generator, so runs repeat unless reseeded.
-using System;
 
 namespace UnityEngine
 {
@@ -69,18 +68,5 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		// Uniformly distributed rotation (Shoemake's method).
-		public static Quaternion rotationUniform
-		{
-			get
-			{
-				double u1 = NextDouble(), u2 = NextDouble() * 2 * Math.PI, u3 = NextDouble() * 2 * Math.PI;
-				double a = Math.Sqrt(1 - u1), b = Math.Sqrt(u1);
-				return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
-			}
-		}
-
-		public static Quaternion rotation { get { return rotationUniform; } }
 	}
 }

@@ -109,9 +109,7 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
-		public string name { get; set; }
 		public float speed { get; set; } = 1f;
-		public bool enabled { get; set; }
 	}
 
 	public class Animation : Behaviour, System.Collections.IEnumerable
@@ -126,7 +124,7 @@ namespace UnityEngine
 				AnimationState state;
 				if (!m_States.TryGetValue(aName, out state))
 				{
-					state = new AnimationState { name = aName };
+					state = new AnimationState();
 					m_States[aName] = state;
 				}
 				return state;
@@ -136,7 +134,6 @@ namespace UnityEngine
 		public bool Play(string aName)
 		{
 			PlayingClip = aName;
-			this[aName].enabled = true;
 			return true;
 		}
 

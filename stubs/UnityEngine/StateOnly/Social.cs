@@ -26,7 +26,6 @@ namespace UnityEngine
 		private class LocalUser : ILocalUser
 		{
 			public bool authenticated { get { return true; } }
-			public string id { get { return "local"; } }
 
 			public void Authenticate(Action<bool> aCallback)
 			{

@@ -1,5 +1,3 @@
-using FrimaEngine;
-
 /// <summary>
 /// The cheat menu's base class.
 /// </summary>
