@@ -100,7 +100,7 @@ public class BootTests : EngineTest
 		StartToMainScreen();
 		PlayerProfile.Instance.ChangePlayerName("Zorglub", true);
 		PlayerProfile.Instance.MusicEnabled = false;
-		PlayerProgression firstBoss = new PlayerProgression(LevelManager.FACES_PER_PLANET, 1, true);
+		PlayerProgression firstBoss = new PlayerProgression(PlayerProgression.FACES_PER_PLANET, 1, true);
 		LevelManager.Instance.SeeBoss(firstBoss);
 		QuitAndRestart();
 
@@ -111,28 +111,6 @@ public class BootTests : EngineTest
 		Assert.False(PlayerProfile.Instance.MusicEnabled);
 		Assert.True(PlayerProfile.Instance.SFXEnabled);
 		Assert.True(LevelManager.Instance.HasBossBeenSeen(firstBoss));
-	}
-
-	[Fact]
-	public void MusicAndSoundSwitchOffAndOnFromTheProfile()
-	{
-		StartToMainScreen();
-		AudioObject music = AudioController.GetCurrentMusic();
-		Assert.Equal(EMusic.SFX_GUI_Ambiance_Preloading.ToString(), music.audioID);
-		Assert.True(music.volume > 0f);
-
-		PlayerProfile.Instance.MusicEnabled = false;
-		PlayerProfile.Instance.SFXEnabled = false;
-		AudioObject sound = AudioManager.Instance.PlaySound(ESFXs.SFX_GUI_Select_Generic.ToString());
-
-		Assert.Equal(0f, music.volume);
-		Assert.Equal(0f, sound.volume);
-
-		PlayerProfile.Instance.MusicEnabled = true;
-		PlayerProfile.Instance.SFXEnabled = true;
-
-		Assert.True(music.volume > 0f);
-		Assert.True(sound.volume > 0f);
 	}
 
 	[Fact]

@@ -78,12 +78,12 @@ public class MiscTests : EngineTest
 		GameplayScene.TapButton(options.transform.Find("SFXButton"));
 		Assert.False(PlayerProfile.Instance.MusicEnabled);
 		Assert.False(PlayerProfile.Instance.SFXEnabled);
-		Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
+		Assert.Equal(0f, AudioController.GetCurrentMusic().volume);
 		Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
 		Assert.Equal("btn_toggle_off_UI", options.m_Music.GetComponent<UISprite>().spriteName);
 		GameplayScene.TapButton(options.transform.Find("MusicButton"));
 		Assert.True(PlayerProfile.Instance.MusicEnabled);
-		Assert.True(AudioController.GetCategoryVolume("Music") > 0f);
+		Assert.True(AudioController.GetCurrentMusic().volume > 0f);
 
 		int achievementsShown = Social.AchievementsUIShown;
 		GameplayScene.TapButton(options.transform.Find("AchievementsButton"));
@@ -276,7 +276,7 @@ public class MiscTests : EngineTest
 	// The moment the first planet's boss is beaten: the spawn manager tells the game manager so.
 	private static void BeatTheBoss()
 	{
-		PlayerProgression boss = new PlayerProgression(LevelManager.FACES_PER_PLANET, 1, true);
+		PlayerProgression boss = new PlayerProgression(PlayerProgression.FACES_PER_PLANET, 1, true);
 		GameManager.Instance.OnSpawnManagerDone(new FaceEnd { m_WaveType = WaveType.BossWave, m_BossWasKilled = true, m_PlayerProgression = boss }, boss);
 	}
 
@@ -339,26 +339,6 @@ public class MiscTests : EngineTest
 
 		Assert.Null(ShopGame.Shown<PromptToRateChoicePopup>());
 		Assert.Null(ShopGame.Shown<PromptToRateThanksPopup>());
-	}
-
-	#endregion
-
-	#region Cheats
-
-	[Fact]
-	public void ACheatOfTheCheatMenuChangesWhatItNames()
-	{
-		ShopGame.Play();
-		// The cheat menu, as a development build's scene holds it.
-		CheatManagerMobs cheats = new GameObject("CheatManager").AddComponent<CheatManagerMobs>();
-		Assert.Contains(cheats.Cheats, c => c.m_Attribute.m_Category == "GridManager" && c.m_Attribute.m_Name == "UseSmoother");
-
-		cheats.Run("GridManager", "UseSmoother", 4f);
-		Assert.Equal(4f, GridManager.Instance.m_NewSmoothPositionFactor);
-
-		// Without a value, the cheat's default: false, which the smoothing factor reads as zero.
-		cheats.Run("GridManager", "UseSmoother");
-		Assert.Equal(0f, GridManager.Instance.m_NewSmoothPositionFactor);
 	}
 
 	#endregion

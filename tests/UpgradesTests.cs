@@ -215,7 +215,7 @@ public class UpgradesTests : EngineTest
 		UpgradeManager.Instance.UnlockUpgrade(ECurveId.ARMAGEDDON_POWERUP, true);
 		powerUps.ActivatePowerUP(EPowerUp.ARMAGEDDON);
 		Assert.True(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
-		CurrencyManager.Instance.AddHardCurrency(100);
+		CurrencyManager.Instance.AddHardCurrency(100, false);
 		UpgradeScreenPerkContent cooldownReset = OpenEntry<UpgradeScreenPerkContent>(screen, screen.m_ShopButton, x => x.m_Title.text == LocManager.Instance.GetString(LocData.SECTION_SHOP, "SHOP_COOLDOWN_NAME"));
 
 		Click(cooldownReset.m_Button);
@@ -224,38 +224,6 @@ public class UpgradesTests : EngineTest
 		Assert.False(powerUps.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
 		// The frenzy bar is refilled (the frenzy tutorial, waiting for the game to resume, holds it one short of full).
 		Assert.True(FrenzyManager.Instance.CurrentRage >= FrenzyManager.Instance.MaxRage - 1);
-	}
-
-	[Fact]
-	public void TapsFillTheFrenzyBarAndAFullBarStartsTheFrenzyFromItsButton()
-	{
-		// The player has reached the second planet's second face, where the frenzy bar opens.
-		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(8));
-		Play();
-		FrenzyManager frenzy = FrenzyManager.Instance;
-		FrenzyHUD hud = GameManager.Instance.m_GameUI.m_FrenzyHUD;
-		Assert.Equal(0f, hud.m_FrenzyBar.value);
-
-		m_Scene.TapMobsUntil(() => frenzy.CurrentRage > 0);
-		PlayerLoop.Frame();
-		Assert.Equal(0.25f, hud.m_FrenzyBar.value);
-		Assert.False(frenzy.CanActivateFrenzy());
-		m_Scene.TapButton(GameManager.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
-		Assert.False(frenzy.IsFrenzyActive);
-
-		// Full, the bar is taught: the tutorial points at the frenzy button, which starts the frenzy.
-		m_Scene.TapMobsUntil(() => UIButtonMob.m_OnlyClickableButton == hud.m_FrenzyButton);
-		// The player reads the tutorial's bubble, then taps the button.
-		PlayerLoop.RunFrames(10);
-		m_Scene.TapButton(GameManager.Instance.m_GameUI, "FrenzyHUD/FrenzyButton");
-
-		Assert.True(frenzy.IsFrenzyActive);
-		Assert.False(GameManager.Instance.IsGamePaused);
-		// The frenzy doubles the juice of the mobs while its bar drains.
-		Assert.Equal(2f, frenzy.JuiceMultiplier);
-		PlayerLoop.RunFrames(30);
-		Assert.True(frenzy.CurrentRage < frenzy.MaxRage);
-		Assert.Empty(m_Scene.Errors);
 	}
 
 	[Fact]

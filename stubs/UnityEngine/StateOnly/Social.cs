@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Social: a local player who is signed in; reported achievement
-// progress and scores are kept in memory, and the native windows only count as shown.
+// progress and scores are kept in memory, and the achievements window only counts as shown.
 using System;
 using System.Collections.Generic;
 
@@ -8,8 +8,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		bool authenticated { get; }
-		string id { get; }
-		string userName { get; }
 		void Authenticate(Action<bool> aCallback);
 	}
 
@@ -28,8 +26,6 @@ namespace UnityEngine
 		private class LocalUser : ILocalUser
 		{
 			public bool authenticated { get { return true; } }
-			public string id { get { return "local"; } }
-			public string userName { get { return "Local player"; } }
 
 			public void Authenticate(Action<bool> aCallback)
 			{
@@ -43,7 +39,6 @@ namespace UnityEngine
 		public static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
 
 		public static int AchievementsUIShown { get; private set; }
-		public static int LeaderboardUIShown { get; private set; }
 
 		public static ISocialPlatform Active { get; set; }
 
@@ -71,7 +66,6 @@ namespace UnityEngine
 
 		public static void ShowLeaderboardUI()
 		{
-			++LeaderboardUIShown;
 		}
 	}
 }

@@ -39,11 +39,6 @@ public class BaseStatusEffect : BaseBehavior
 
 	#region Properties
 
-	public MobStatus Status
-	{
-		get { return m_Status; }
-	}
-
 	// Number of mobs that this effect's chain of spreading already reached
 	public int MobSpread
 	{
@@ -60,6 +55,12 @@ public class BaseStatusEffect : BaseBehavior
 	#endregion
 
 	#region Behavior
+
+	// The mob is known from the start, so that an effect may read it before its base attaches
+	private void Awake()
+	{
+		m_Mob = GetComponent<Mob>();
+	}
 
 	public override void OnBehaviorAttached()
 	{
