@@ -3,6 +3,7 @@
 // closes the popups, presses Play and taps at what the game camera shows.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using FrimaEngine;
 using UnityEngine;
 
@@ -48,8 +49,9 @@ public sealed class GameplayScene : IDisposable
 
 	/// <summary>
 	/// Closes the popups that have shown for a while (the player reads them first): a tutorial bubble
-	/// is tapped through (the player taps the name field and types a name when it asks; one whose
-	/// buttons the game hid waits for what it asks), another popup is closed as the back button does;
+	/// is tapped through by its button that shows (the player taps the name field and types a name
+	/// when it asks; one whose buttons the game hid waits for what it asks), another popup by its
+	/// close button, or else by the back key;
 	/// the upgrade panel that a tutorial step opened is closed by its play button.
 	/// </summary>
 	public void ClosePopups()
@@ -84,19 +86,25 @@ public sealed class GameplayScene : IDisposable
 					Input.SetInputString(PLAYER_NAME);
 					PlayerLoop.Frame();
 				}
-				if (bubble != null && !bubble.m_Button.activeSelf && !bubble.m_NameButton.activeSelf)
-				{
-					continue;
-				}
-				if (popup is BaseBubbleScreen)
-				{
-					((BaseBubbleScreen)popup).ShowNext();
-				}
-				else
-				{
-					popup.ClosePopup();
-				}
+				TapThrough(popup);
 			}
+		}
+	}
+
+	/// <summary>
+	/// Taps a popup's button as a player does: a bubble's button or a close button that shows, else
+	/// (not for a bubble, whose buttons the game hid) the back key.
+	/// </summary>
+	public static void TapThrough(MobsPopup aPopup)
+	{
+		Transform button = aPopup.GetComponentsInChildren<UIButton>().Select(b => b.transform).FirstOrDefault(b => b.name == "Button" || b.name == "NameButton" || b.name == "CloseButton");
+		if (button != null)
+		{
+			TapButton(button);
+		}
+		else if (!(aPopup is BaseBubbleScreen))
+		{
+			UITests.PressBack();
 		}
 	}
 

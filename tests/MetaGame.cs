@@ -100,7 +100,7 @@ public sealed class MetaGame : IDisposable
 		RunFrames(30);
 		foreach (MobsPopup popup in UnityEngine.Object.FindObjectsOfType<MobsPopup>())
 		{
-			popup.ClosePopup();
+			GameplayScene.TapThrough(popup);
 		}
 		return this;
 	}

@@ -74,37 +74,10 @@ public abstract class MonsterWaveTest : EngineTest
 		m_Game.TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayButton");
 	}
 
-	// The popups shown, since the frame they showed or the player last tapped them
-	private readonly Dictionary<MobsPopup, int> m_ShownPopups = new Dictionary<MobsPopup, int>();
-
 	// The player taps through the bubbles and closes the popups, once they have shown a few frames
 	protected bool CloseTheShownPopups()
 	{
-		MobsPopup[] shown = UnityEngine.Object.FindObjectsOfType<MobsPopup>();
-		foreach (MobsPopup gone in m_ShownPopups.Keys.Except(shown).ToList())
-		{
-			m_ShownPopups.Remove(gone);
-		}
-		foreach (MobsPopup popup in shown)
-		{
-			int since;
-			if (!m_ShownPopups.TryGetValue(popup, out since))
-			{
-				m_ShownPopups[popup] = Time.frameCount;
-			}
-			else if (Time.frameCount - since >= 5)
-			{
-				m_ShownPopups[popup] = Time.frameCount;
-				if (popup is BaseBubbleScreen)
-				{
-					((BaseBubbleScreen)popup).ShowNext();
-				}
-				else
-				{
-					popup.ClosePopup();
-				}
-			}
-		}
+		m_Game.ClosePopups();
 		return true;
 	}
 

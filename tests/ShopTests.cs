@@ -52,11 +52,10 @@ public static class ShopGame
 		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 	}
 
-	/// <summary>Taps the named button of a screen: NGUI sends it OnClick.</summary>
+	/// <summary>Taps the named button of a screen where the screen's camera shows it.</summary>
 	public static void Tap(Component aScreen, string aButton)
 	{
-		Transform button = aScreen.GetComponentsInChildren<Transform>(true).First(t => t.name == aButton);
-		button.gameObject.SendMessage("OnClick");
+		GameplayScene.TapButton(aScreen.GetComponentsInChildren<Transform>(true).First(t => t.name == aButton));
 	}
 
 	/// <summary>Runs until the main screen shows.</summary>

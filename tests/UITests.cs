@@ -199,7 +199,7 @@ public class UITests : EngineTest
 			Assert.True(PlayerLoop.RunUntil(() => (popup = manager.GetPopup<MobsPopup>() as MobsPopup) != null, 60), show.Key + " did not open\n" + string.Join("\n", m_Errors));
 			Assert.Equal(show.Key, popup.name);
 
-			popup.ClosePopup();
+			GameplayScene.TapThrough(popup);
 			Assert.True(PlayerLoop.RunUntil(() => manager.CurrentPopupCount == 0, 60), show.Key + " did not close\n" + string.Join("\n", m_Errors));
 		}
 		AssertNoErrors();
