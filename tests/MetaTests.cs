@@ -280,38 +280,39 @@ public class LeaderboardTests : MetaTest
 
 public class GameFeedbackTests : EngineTest
 {
-	private readonly MetaGame m_Game;
+	private readonly GameplayScene m_Scene;
 
 	public GameFeedbackTests()
 	{
-		m_Game = new MetaGame();
+		m_Scene = new GameplayScene();
 	}
 
 	public override void Dispose()
 	{
-		m_Game.Dispose();
+		m_Scene.Dispose();
 		base.Dispose();
 	}
 
 	[Fact]
 	public void AWaveEndedWithEveryMobKilledShowsTheMissionCompleteFeedback()
 	{
-		m_Game.Play();
+		// A player on the third face, past the tutorial's upgrade step.
+		LevelManager.Instance.SetPlayerProgression(new PlayerProgression(3, 1));
+		m_Scene.Play();
 		GameFeedbackScreen feedback = (GameFeedbackScreen)ScreenManager.Instance.GetScreen(ScreenEnumMapper.Value[EScreen.GameFeedback]);
-		Assert.False(feedback.gameObject.activeSelf);
 
-		m_Game.RunUntil(() =>
+		// Each face's perfect wave shows it; it hides at its animation's end, then the player goes on to the next face.
+		for (int face = 3; face <= 4; ++face)
 		{
-			Mob mob = MonoSingleton<MobManager>.Instance.GetAllMobs().FirstOrDefault(aMob => !aMob.IsSpawningOrUnspawning());
-			if (mob != null)
-			{
-				m_Game.Tap(mob.m_Position);
-			}
-			return feedback.gameObject.activeSelf;
-		});
+			Assert.False(feedback.gameObject.activeSelf);
+			m_Scene.TapMobsUntil(() => feedback.gameObject.activeSelf);
 
-		Assert.Equal("Perfect!", feedback.m_ObjectiveUi.m_TitleLabel.text);
-		Assert.Equal("You get", feedback.m_ObjectiveUi.m_YouGetLabel.text);
-		Assert.Equal(1, MonoSingleton<ObjectiveManager>.Instance.NbWavesDone);
+			Assert.True(feedback.gameObject.activeSelf);
+			Assert.Equal("Perfect!", feedback.m_ObjectiveUi.m_TitleLabel.text);
+			Assert.Equal("You get", feedback.m_ObjectiveUi.m_YouGetLabel.text);
+			Assert.Equal(face, LevelManager.Instance.FaceLevel);
+			m_Scene.TapMobsUntil(() => !feedback.gameObject.activeSelf && UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>() != null && UnityEngine.Object.FindObjectOfType<FullscreenBlocker>() == null);
+			m_Scene.TapButton(UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>(), "NextBtn");
+		}
 	}
 }

@@ -136,9 +136,11 @@ public class UITests : EngineTest
 			Assert.Same(shown, ScreenManager.Instance.GetScreen(data));
 			Assert.Equal(data.name, shown.name);
 
+			// The game feedback hides itself when given its infos: hiding it keeps it, hidden, for the feedbacks to come.
+			bool kept = value == EScreen.GameFeedback;
 			screens.HideScreen(data);
-			Assert.True(PlayerLoop.RunUntil(() => shown == null, 60), value + " did not close\n" + string.Join("\n", m_Errors));
-			Assert.Null(ScreenManager.Instance.GetScreen(data));
+			Assert.True(PlayerLoop.RunUntil(() => kept ? !shown.gameObject.activeSelf : shown == null, 60), value + " did not close\n" + string.Join("\n", m_Errors));
+			Assert.Equal(kept ? shown : null, ScreenManager.Instance.GetScreen(data));
 		}
 		AssertNoErrors();
 	}

@@ -17,6 +17,9 @@ namespace FrimaEngine
 
 		/// <summary>The screen is leaving: showing it again makes a new one.</summary>
 		public bool m_Hiding;
+
+		/// <summary>The screen hid itself when given its infos (its owner shows it): hiding it deactivates it and keeps it.</summary>
+		public bool m_Kept;
 	}
 
 	/// <summary>
@@ -31,7 +34,8 @@ namespace FrimaEngine
 	/// <summary>
 	/// Shows screens and popups from their prefabs (RData) in named layers: a screen is made
 	/// once, given its infos, and plays its intro with input blocked; hiding plays its outro and
-	/// destroys it. It also changes the level (scene), behind the transition screen or not.
+	/// destroys it (a screen that hid itself when given its infos is deactivated and kept). It also
+	/// changes the level (scene), behind the transition screen or not.
 	/// </summary>
 	public class ScreenManager : MonoSingleton<ScreenManager>
 	{
@@ -157,6 +161,7 @@ namespace FrimaEngine
 			UIScreen screen = infos.m_UIScreen;
 			screen.gameObject.SetActive(true);
 			screen.InitInfos(aInfos);
+			infos.m_Kept = !screen.gameObject.activeSelf;
 			ChangeScreenInput(infos, false);
 			yield return screen.StartIntro();
 			if (screen != null)
@@ -218,6 +223,11 @@ namespace FrimaEngine
 		{
 			if (aInfos == null || aInfos.m_UIScreen == null || aInfos.m_Hiding)
 			{
+				yield break;
+			}
+			if (aInfos.m_Kept)
+			{
+				aInfos.m_UIScreen.gameObject.SetActive(false);
 				yield break;
 			}
 			aInfos.m_Hiding = true;
