@@ -136,9 +136,11 @@ public class UITests : EngineTest
 			Assert.Same(shown, ScreenManager.Instance.GetScreen(data));
 			Assert.Equal(data.name, shown.name);
 
+			// The game feedback hides itself when given its infos: hiding it keeps it, hidden, for the feedbacks to come.
+			bool kept = value == EScreen.GameFeedback;
 			screens.HideScreen(data);
-			Assert.True(PlayerLoop.RunUntil(() => shown == null, 60), value + " did not close\n" + string.Join("\n", m_Errors));
-			Assert.Null(ScreenManager.Instance.GetScreen(data));
+			Assert.True(PlayerLoop.RunUntil(() => kept ? !shown.gameObject.activeSelf : shown == null, 60), value + " did not close\n" + string.Join("\n", m_Errors));
+			Assert.Equal(kept ? shown : null, ScreenManager.Instance.GetScreen(data));
 		}
 		AssertNoErrors();
 	}
@@ -199,7 +201,7 @@ public class UITests : EngineTest
 			Assert.True(PlayerLoop.RunUntil(() => (popup = manager.GetPopup<MobsPopup>() as MobsPopup) != null, 60), show.Key + " did not open\n" + string.Join("\n", m_Errors));
 			Assert.Equal(show.Key, popup.name);
 
-			popup.ClosePopup();
+			GameplayScene.TapThrough(popup);
 			Assert.True(PlayerLoop.RunUntil(() => manager.CurrentPopupCount == 0, 60), show.Key + " did not close\n" + string.Join("\n", m_Errors));
 		}
 		AssertNoErrors();
