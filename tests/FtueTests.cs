@@ -173,6 +173,7 @@ public class FtueTests : EngineTest
 		PlayerLoop.RunFrames(5);
 		Assert.Null(ShownFinger());
 		Assert.False(MonoSingleton<GameManager>.Instance.IsGamePaused);
+		Assert.Empty(m_Game.Errors);
 
 		// Face 3: the step ends as its wave starts
 		m_Game.Restart();
