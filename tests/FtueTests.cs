@@ -57,8 +57,6 @@ public class FtueTests : EngineTest
 		return screen != null && screen.gameObject.activeInHierarchy ? screen : null;
 	}
 
-	// The face selector's play: the player's progression moves to the face, the world turns to
-	// it and the game plays it
 	// Turns the bubble's page while it still shows its first one
 	private void PassFirstPage(UIScreen aBubble, UILabel aText, string aFirstPage)
 	{
@@ -69,6 +67,8 @@ public class FtueTests : EngineTest
 		}
 	}
 
+	// The face selector's play: the player's progression moves to the face, the world turns to
+	// it and the game plays it
 	private void PlayFace(int aFace)
 	{
 		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(new PlayerProgression(aFace, 1));
