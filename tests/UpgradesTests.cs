@@ -226,24 +226,30 @@ public class UpgradesTests : EngineTest
 		Assert.True(FrenzyManager.Instance.CurrentRage >= FrenzyManager.Instance.MaxRage - 1);
 	}
 
-	[Fact]
-	public void EachPowerUpUnlocksThroughItsEntryActivatesFromTheHudActsOnTheMobsAndCoolsDown()
+	// Buys each power-up's entry in the power-up section, which unlocks it
+	private void UnlockThroughTheirEntries(UpgradeScreen aScreen, params EPowerUp[] aPowerUps)
 	{
-		UpgradeScreen screen = Play();
-		UpgradeManager upgrades = UpgradeManager.Instance;
 		PowerUpsManager powerUps = PowerUpsManager.Instance;
-		// The player has played the faces that the power-ups ask for.
-		StarManager.Instance.SetStars(new PlayerProgression(18), 1);
-		GiveJuice(new MobUnit(1, 3));
-		foreach (EPowerUp powerUp in new[] { EPowerUp.FINGER, EPowerUp.MONSTER, EPowerUp.ARMAGEDDON })
+		foreach (EPowerUp powerUp in aPowerUps)
 		{
-			UpgradableConfig config = upgrades.GetUpgradeConfig(powerUps.GetCurve(powerUp));
+			UpgradableConfig config = UpgradeManager.Instance.GetUpgradeConfig(powerUps.GetCurve(powerUp));
 			string title = LocManager.Instance.GetString(config.m_LocSection.ToString(), config.m_NameId);
-			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(screen, screen.m_PowerupButton, x => x.m_Title.text == title);
+			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(aScreen, aScreen.m_PowerupButton, x => x.m_Title.text == title);
 			Assert.False(powerUps.IsPowerUpUnlocked(powerUp));
 			Click(entry.m_Button);
 			Assert.True(powerUps.IsPowerUpUnlocked(powerUp));
 		}
+	}
+
+	[Fact]
+	public void EachPowerUpUnlocksThroughItsEntryActivatesFromTheHudActsOnTheMobsAndCoolsDown()
+	{
+		UpgradeScreen screen = Play();
+		PowerUpsManager powerUps = PowerUpsManager.Instance;
+		// The player has played the faces that the power-ups ask for.
+		StarManager.Instance.SetStars(new PlayerProgression(18), 1);
+		GiveJuice(new MobUnit(1, 3));
+		UnlockThroughTheirEntries(screen, EPowerUp.FINGER, EPowerUp.MONSTER, EPowerUp.ARMAGEDDON);
 		GameplayScene.TapButton(screen.m_OpenButtonIcon);
 		Assert.False(screen.IsPanelOpen);
 		PlayerLoop.RunFrames(2);
@@ -288,15 +294,7 @@ public class UpgradesTests : EngineTest
 		// The player has played the faces that the power-ups ask for.
 		StarManager.Instance.SetStars(new PlayerProgression(36), 1);
 		GiveJuice(new MobUnit(1, 3));
-		foreach (EPowerUp powerUp in new[] { EPowerUp.JUICY, EPowerUp.FLY, EPowerUp.FRENZY })
-		{
-			UpgradableConfig config = UpgradeManager.Instance.GetUpgradeConfig(powerUps.GetCurve(powerUp));
-			string title = LocManager.Instance.GetString(config.m_LocSection.ToString(), config.m_NameId);
-			UpgradeScreenPowerupContent entry = OpenEntry<UpgradeScreenPowerupContent>(screen, screen.m_PowerupButton, x => x.m_Title.text == title);
-			Assert.False(powerUps.IsPowerUpUnlocked(powerUp));
-			Click(entry.m_Button);
-			Assert.True(powerUps.IsPowerUpUnlocked(powerUp));
-		}
+		UnlockThroughTheirEntries(screen, EPowerUp.JUICY, EPowerUp.FLY, EPowerUp.FRENZY);
 		GameplayScene.TapButton(screen.m_OpenButtonIcon);
 		PlayerLoop.RunFrames(2);
 
