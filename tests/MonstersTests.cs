@@ -689,7 +689,8 @@ public class BossTests : MonsterWaveTest
 		MegaBossMonster megaBoss = InterractiveObjectManager.Instance.GetActiveMegaBossMonster();
 		BossBarContainer bar = GameManager.Instance.m_GameUI.m_BossContainer;
 		Assert.True(SpawnManager.Instance.IsInMegaBossWave);
-		Assert.True(RunFor(3f, () => megaBoss.IsActive() && megaBoss.IsMegaBossActive));
+		// The finger that the tutorial points at the mega boss has loaded: no loading blocks the taps.
+		Assert.True(RunFor(3f, () => megaBoss.IsActive() && megaBoss.IsMegaBossActive && UnityEngine.Object.FindObjectOfType<FullscreenBlocker>() == null));
 		Assert.True(bar.m_BossContainer.activeInHierarchy);
 		Assert.Equal(megaBoss.BossName, bar.m_BossNameLabel.text);
 		MobUnit hp = megaBoss.HP;
@@ -760,7 +761,8 @@ public class FingerStatusTests : MonsterWaveTest
 	{
 		PlayWaveOf(ECurveId.SAW_MONSTER, 5);
 		Assert.True(RunFor(10f, () => Mobs.Count >= 3));
-		Mob mob = Mobs.First();
+		// A mob that no control of the screens covers, where a tap reaches it.
+		Mob mob = Mobs.First(m => !UnityEngine.Object.FindObjectsOfType<UICamera>().Any(c => Physics.RaycastAll(c.cachedCamera.ScreenPointToRay(Camera.main.WorldToScreenPoint(m.m_Position)), Mathf.Infinity, 1 << LayerMask.NameToLayer("UI")).Length > 0));
 
 		Tap(mob.m_Position);
 

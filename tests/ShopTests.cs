@@ -462,6 +462,31 @@ public class FairyTests : EngineTest
 		Assert.False(FairyManager.Instance.IsNextFairyAvailable);
 	}
 
+	// Puts the mob on the ground under a button.
+	private static void PutUnder(Mob aMob, Transform aButton)
+	{
+		aMob.m_Position = InputManager.Instance.GetGroundWorldPositionFromScreenPos(GameplayScene.CameraOf(aButton).WorldToScreenPoint(aButton.position));
+	}
+
+	[Fact]
+	public void TheTapsOnTheFairyAndOnItsDeclinedVideoHitNoMobBehindThem()
+	{
+		FairyHud hud = UntilFairy();
+		// This roll asks for a video.
+		UnityEngine.Random.InitState(1);
+		Mob mob = MobManager.Instance.GetAllMobs()[0];
+		PutUnder(mob, hud.m_TriggerButton.transform);
+		GameplayScene.TapButton(hud.m_TriggerButton.transform);
+		ShopGame.RunUntil(() => ShopGame.Shown<FairyVideoCurrency>() != null || ShopGame.Shown<FairyVideoPowerup>() != null);
+		PlayerLoop.RunFrames(5);
+		MobsPopup proposal = (MobsPopup)ShopGame.Shown<FairyVideoCurrency>() ?? ShopGame.Shown<FairyVideoPowerup>();
+		PutUnder(mob, proposal.transform.Find("NoButton"));
+		ShopGame.Tap(proposal, "NoButton");
+
+		Assert.Null(m_Given);
+		Assert.Equal(1f, mob.HealthRatio);
+	}
+
 	[Fact]
 	public void AVideoFairyGivesItsBonusDoubledAfterTheAd()
 	{
@@ -494,7 +519,7 @@ public class FairyTests : EngineTest
 		FairyHud hud = UntilFairy();
 		// A player who met the fairy before; this roll of the fairy's dice brings the promotion.
 		FTUEManager.Instance.m_FairyFTUE.Complete();
-		UnityEngine.Random.InitState(3);
+		UnityEngine.Random.InitState(2);
 		GameplayScene.TapButton(hud.m_TriggerButton.transform);
 
 		NewsPopup promotion = ShopGame.RunUntilNewsPopup();

@@ -309,6 +309,9 @@ public class UpgradesTests : EngineTest
 		Click(widgets.Single(x => x.m_PowerUpType == EPowerUp.FLY).m_Button);
 		List<InterractiveObject> flies = InterractiveObjectManager.Instance.GetInterractiveObjectByType(EInterractiveObject.POWERUP_FLIES);
 		Assert.Equal(2, flies.Count);
+		// A mob that walks by a fly.
+		Assert.True(PlayerLoop.RunUntil(() => MobManager.Instance.GetAllMobs().Count > 0, 300));
+		MobManager.Instance.GetAllMobs()[0].m_Position = flies[0].transform.position + new Vector3(flies[0].GetComponent<StaticMagnet>().m_EffectRange / 2f, 0f, 0f);
 		Assert.True(PlayerLoop.RunUntil(() => MobManager.Instance.GetAllMobs().Exists(aMob => flies.Exists(aFly =>
 		{
 			Vector3 toFly = aFly.transform.position - aMob.m_Position;
