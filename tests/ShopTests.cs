@@ -472,6 +472,7 @@ public class FairyTests : EngineTest
 	public void TheTapsOnTheFairyAndOnItsDeclinedVideoHitNoMobBehindThem()
 	{
 		FairyHud hud = UntilFairy();
+		ShopGame.RunUntil(() => MobManager.Instance.GetAllMobs().Count > 0);
 		// This roll asks for a video.
 		UnityEngine.Random.InitState(1);
 		Mob mob = MobManager.Instance.GetAllMobs()[0];
