@@ -147,6 +147,48 @@ public sealed class GameplayScene : IDisposable
 		}
 	}
 
+	/// <summary>Presses the screen at a point, moves the finger by aMove in ten steps, a frame each, then lifts it.</summary>
+	public static void DragScreen(Vector2 aFrom, Vector2 aMove)
+	{
+		Vector2 finger = aFrom;
+		Input.SetTouches(new Touch { fingerId = 0, position = finger, phase = TouchPhase.Began });
+		for (int i = 0; i < 10; ++i)
+		{
+			PlayerLoop.Frame();
+			finger += aMove * 0.1f;
+			Input.SetTouches(new Touch { fingerId = 0, position = finger, phase = TouchPhase.Moved });
+		}
+		PlayerLoop.Frame();
+		Input.SetTouches(new Touch { fingerId = 0, position = finger, phase = TouchPhase.Ended });
+		PlayerLoop.Frame();
+		Input.SetTouches();
+	}
+
+	/// <summary>
+	/// Drags a list as a player does until aDone holds: the finger presses the shown entry nearest the
+	/// end it moves from (the lowest when it moves up, aMove above 0) and moves aMove pixels, then the list settles.
+	/// </summary>
+	public static bool DragListUntil(UIScrollList aList, float aMove, Func<bool> aDone)
+	{
+		return PlayerLoop.RunUntil(() =>
+		{
+			if (aDone())
+			{
+				return true;
+			}
+			Transform entry = aList.Children.Where(c => c.m_Model != null && Shows(c.m_Model.transform)).Select(c => c.m_Model.transform).OrderBy(t => t.position.y * aMove).First();
+			DragScreen(aList.m_Cam.WorldToScreenPoint(entry.position), new Vector2(0f, aMove));
+			PlayerLoop.RunFrames(30);
+			return false;
+		}, 20);
+	}
+
+	/// <summary>Whether the camera that shows the control has it within its view's height.</summary>
+	public static bool Shows(Transform aControl)
+	{
+		return Mathf.Abs(CameraOf(aControl).WorldToViewportPoint(aControl.position).y - 0.5f) < 0.5f;
+	}
+
 	/// <summary>Touches the screen where the game camera shows the position, for one frame, then lifts the finger.</summary>
 	public void Tap(Vector3 aWorldPosition)
 	{

@@ -105,34 +105,11 @@ public static class ShopGame
 
 	/// <summary>
 	/// The shop's crystal bundle of that name, once the player has dragged the list up (the finger
-	/// pressed on the lowest article that shows) until the bundle shows.
+	/// pressed on the lowest entry that shows) until the bundle shows.
 	/// </summary>
 	public static UpgradeScreenShopContent Bundle(UpgradeScreenShopSection aShop, string aName)
 	{
-		Camera camera = aShop.m_Scroll.m_Cam;
-		Func<Component, bool> shows = c => Mathf.Abs(camera.WorldToViewportPoint(c.transform.position).y - 0.5f) < 0.5f;
-		RunUntil(() =>
-		{
-			if (ShownEntries<UpgradeScreenShopContent>().Exists(c => c.m_CurrencyLabel.text == aName && shows(c.m_Button)))
-			{
-				return true;
-			}
-			UIButtonMob article = aShop.m_Scroll.GetComponentsInChildren<UIButtonMob>().Where(b => b.isEnabled && b.GetComponent<UIDragScrollCamera>() != null && shows(b)).OrderBy(b => b.transform.position.y).First();
-			Vector2 finger = camera.WorldToScreenPoint(article.transform.position);
-			Input.SetTouches(new Touch { fingerId = 0, position = finger, phase = TouchPhase.Began });
-			for (int i = 0; i < 10; ++i)
-			{
-				PlayerLoop.Frame();
-				finger.y += 30f;
-				Input.SetTouches(new Touch { fingerId = 0, position = finger, phase = TouchPhase.Moved });
-			}
-			PlayerLoop.Frame();
-			Input.SetTouches(new Touch { fingerId = 0, position = finger, phase = TouchPhase.Ended });
-			PlayerLoop.Frame();
-			Input.SetTouches();
-			PlayerLoop.RunFrames(30);
-			return false;
-		}, 20);
+		GameplayScene.DragListUntil(aShop.m_Scroll, 300f, () => ShownEntries<UpgradeScreenShopContent>().Exists(c => c.m_CurrencyLabel.text == aName && GameplayScene.Shows(c.m_Button.transform)));
 		return Entry<UpgradeScreenShopContent>(c => c.m_CurrencyLabel.text == aName);
 	}
 

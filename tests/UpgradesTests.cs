@@ -31,7 +31,7 @@ public class UpgradesTests : EngineTest
 		return GameManager.Instance.m_UpgradeScreen;
 	}
 
-	// Opens the upgrade screen (its open button) on a section (the section's button) and gives the entry of that type that aMatch picks.
+	// Opens the upgrade screen (its open button) on a section (the section's button) and gives the entry of that type that aMatch picks, once the list is dragged to it.
 	private static T OpenEntry<T>(UpgradeScreen aScreen, UIButtonMob aSectionButton, Func<T, bool> aMatch) where T : ScrollableRenderer
 	{
 		if (!aScreen.IsPanelOpen)
@@ -40,12 +40,10 @@ public class UpgradesTests : EngineTest
 		}
 		Click(aSectionButton);
 		UIScrollListMob list = aScreen.CurrentScrollList;
-		int index = -1;
-		Assert.True(PlayerLoop.RunUntil(() => (index = list.Children.FindIndex(x => x.m_Model is T && aMatch((T)x.m_Model))) >= 0, 30));
-		// The player scrolls the list to the entry
-		list.ScrollToFirst(index);
-		PlayerLoop.Frame();
-		return (T)list.Children[index].m_Model;
+		T entry = null;
+		// The section opens its list at the top: the player drags it up until the entry shows
+		Assert.True(GameplayScene.DragListUntil(list, 300f, () => (entry = list.Children.Select(x => x.m_Model).OfType<T>().FirstOrDefault(x => aMatch(x) && GameplayScene.Shows(x.transform))) != null));
+		return entry;
 	}
 
 	// Taps the button where its camera shows it.
@@ -84,6 +82,9 @@ public class UpgradesTests : EngineTest
 		Assert.Equal(MobUnit.ZERO, CurrencyManager.Instance.JuiceQuantity);
 		Assert.Equal("Lvl 2", flameThrower.m_LevelLabel.text);
 		Assert.True(FormulaManager.Instance.GetMobUnitValue(ECurveId.FLAME_THROWER, ECurveProperty.DPS, 2) > damage);
+
+		// The list drags up to its last monster
+		Assert.Same(OpenEntry<UpgradeScreenMonsterContent>(screen, screen.m_MonsterButton, x => x.m_Title.text == "Teleport Monster"), screen.CurrentScrollList.LastRenderer.m_Model);
 	}
 
 	[Fact]
