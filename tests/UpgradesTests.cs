@@ -52,6 +52,16 @@ public class UpgradesTests : EngineTest
 		GameplayScene.TapButton(aButton.transform);
 	}
 
+	// Presses the prestige choice's slider knob, drags it to the end of its track on that side (-1 the left end, 1 the right end) and lifts the finger.
+	private static void DragSlider(PrestigeChoiceScreen aChoice, float aSide)
+	{
+		UISliderController slider = aChoice.m_Slider;
+		Camera camera = aChoice.m_ScreenCameras[0];
+		Vector3 knob = camera.WorldToScreenPoint(slider.m_SliderBtn.transform.position);
+		Vector3 end = slider.m_InputCollider.bounds.center + Vector3.right * (aSide * slider.m_InputCollider.bounds.extents.x);
+		GameplayScene.DragScreen(knob, camera.WorldToScreenPoint(end) - knob);
+	}
+
 	private static void GiveJuice(MobUnit aJuice)
 	{
 		CurrencyManager.Instance.AddJuice(aJuice, CurrencyManager.JuiceSource.CHEAT);
@@ -153,7 +163,7 @@ public class UpgradesTests : EngineTest
 		PrestigeChoiceScreen choice = null;
 		Assert.True(PlayerLoop.RunUntil(() => (choice = UnityEngine.Object.FindObjectOfType<PrestigeChoiceScreen>()) != null, 60));
 		PlayerLoop.Frame();
-		choice.m_Slider.SetIndex(1, false);
+		DragSlider(choice, 1f);
 		Assert.Equal("0", choice.m_JuiceLabel.text);
 		m_Scene.TapButton(choice, "BuyButton");
 		Assert.True(PlayerLoop.RunUntil(() => !PrestigeManager.Instance.isDoingPrestige, 1200));
@@ -175,13 +185,13 @@ public class UpgradesTests : EngineTest
 		UpgradeScreenPrestigeContent prestige = OpenEntry<UpgradeScreenPrestigeContent>(screen, screen.m_BuffButton, x => true);
 		Click(prestige.m_Button);
 		PrestigeConfirmPopup popup = null;
-		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PrestigeConfirmPopup>()) != null, 60));
+		Assert.True(PlayerLoop.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PrestigeConfirmPopup>()) != null && popup.m_PrestigeLabel.text == relics.ToString(), 60));
 		m_Scene.TapButton(popup, "YesButton");
 		PrestigeChoiceScreen choice = null;
 		Assert.True(PlayerLoop.RunUntil(() => (choice = UnityEngine.Object.FindObjectOfType<PrestigeChoiceScreen>()) != null, 60));
 		PlayerLoop.Frame();
 
-		choice.m_Slider.SetIndex(0, false);
+		DragSlider(choice, -1f);
 		m_Scene.TapButton(choice, "BuyButton");
 		Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<PrestigeScreen>() != null, 60));
 		Assert.True(PlayerLoop.RunUntil(() => !PrestigeManager.Instance.isDoingPrestige, 3000));
