@@ -102,7 +102,7 @@ public class FtueTests : EngineTest
 		m_Game.UntilMainScreen();
 		step = MonoSingleton<FTUEManager>.Instance.m_TapFirstMob;
 		Assert.True(step.IsComplete);
-		m_Game.TapButton(Shown<MainScreen>(), "PlayButton");
+		m_Game.TapButton(Shown<MainScreen>(), "PlayOverlay/PlayButton");
 		m_Game.UntilMobsRun();
 		// The finger would show a few seconds after the first mobs run
 		m_Game.RunFor(5);

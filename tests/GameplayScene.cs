@@ -43,7 +43,7 @@ public sealed class GameplayScene : IDisposable
 			ClosePopups();
 			return UnityEngine.Object.FindObjectOfType<MobsPopup>() == null && UnityEngine.Object.FindObjectOfType<FullscreenBlocker>() == null;
 		}, 300);
-		TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayButton");
+		TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayOverlay/PlayButton");
 		UntilMobsWalk();
 	}
 

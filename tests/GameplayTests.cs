@@ -219,7 +219,7 @@ public class PlanetProgressionTests : EngineTest
 			m_Scene.ClosePopups();
 			return UnityEngine.Object.FindObjectOfType<MobsPopup>() == null && UnityEngine.Object.FindObjectOfType<FullscreenBlocker>() == null;
 		}, 300);
-		m_Scene.TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayButton");
+		m_Scene.TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayOverlay/PlayButton");
 		return ShownSelector();
 	}
 
@@ -244,8 +244,11 @@ public class PlanetProgressionTests : EngineTest
 		PlayerLoop.RunUntil(() => !WorldManager.Instance.IsRotating, 300);
 		Assert.Equal(1, WorldManager.Instance.CurrentWorldFaceId);
 
+		// Its Play plays that face: a second tap, where the main screen's Play stands, does not bring the selector back
 		m_Scene.TapButton(selector, "Play2Button");
+		m_Scene.TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayOverlay/PlayButton");
 		m_Scene.UntilMobsWalk();
+		Assert.Null(UnityEngine.Object.FindObjectOfType<MainLevelSelector>());
 		Assert.Equal("FingerWave1", SpawnManager.Instance.CurrentWaveConfig.name);
 		Assert.Equal(new PlayerProgression(1, 1), LevelManager.Instance.PlayerProgression);
 	}

@@ -109,7 +109,7 @@ public sealed class MetaGame : IDisposable
 	public void Play()
 	{
 		UntilMainScreen();
-		TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayButton");
+		TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayOverlay/PlayButton");
 		UntilMobsRun();
 	}
 

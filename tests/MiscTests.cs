@@ -109,7 +109,7 @@ public class MiscTests : EngineTest
 
 		GameplayScene.TapScreen(options.m_ScreenCameras[0].WorldToScreenPoint(options.transform.Find("BackButton").position), 2);
 		main = ShopGame.RunUntilMainScreen();
-		GameplayScene.TapScreen(main.m_ScreenCameras[0].WorldToScreenPoint(main.transform.Find("PlayButton").position), 2);
+		GameplayScene.TapScreen(main.m_ScreenCameras[0].WorldToScreenPoint(main.transform.Find("PlayOverlay/PlayButton").position), 2);
 		ShopGame.RunUntil(() => GameManager.Instance.GetMobGameState() == GameManager.GameState.INGAME, 2000);
 	}
 
@@ -159,7 +159,7 @@ public class MiscTests : EngineTest
 		MobUnit mobJuice = FormulaManager.Instance.GetMobUnitValue(ECurveId.MOB, ECurveProperty.JUICE, LevelManager.Instance.FaceLevel);
 		QuitAndStayAway(TimeSpan.FromHours(2));
 
-		GameplayScene.TapButton(ShopGame.MainScreenWithoutNews().transform.Find("PlayButton"));
+		GameplayScene.TapButton(ShopGame.MainScreenWithoutNews().transform.Find("PlayOverlay/PlayButton"));
 		ShopGame.RunUntil(() => ShopGame.Shown<IdleJuicePopup>() != null && ShopGame.Shown<IdleJuicePopup>().m_QuantityLabel.text != string.Empty);
 		IdleJuicePopup popup = ShopGame.Shown<IdleJuicePopup>();
 		MobUnit juice = CurrencyManager.Instance.JuiceQuantity;

@@ -71,7 +71,7 @@ public abstract class MonsterWaveTest : EngineTest
 		MobManager.Instance.MobKilled.Register((aSource, aKiller) => m_Kills.Add(aKiller), MobManager.Instance);
 		MobManager.Instance.MobFinished.Register(aMob => ++m_Fled, MobManager.Instance);
 		PlayerLoop.RunUntil(() => CloseTheShownPopups() && false, 30);
-		m_Game.TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayButton");
+		m_Game.TapButton(UnityEngine.Object.FindObjectOfType<MainScreen>(), "PlayOverlay/PlayButton");
 	}
 
 	// The player taps through the bubbles and closes the popups, once they have shown a few frames
