@@ -248,6 +248,33 @@ public class FtueTests : EngineTest
 		Assert.True(MonoSingleton<InterractiveObjectManager>.Instance.GetActiveBossMonster().GetNormalizedHP() <= 0.75f);
 	}
 
+	[Fact]
+	public void TheEatingMonstersFingerShowsAfterTheFlameThrowersAndEndsOnATap()
+	{
+		// Planet 1's third face with the flame thrower: its wave brings the flame thrower, whose
+		// finger shows first, and the eating monster
+		m_Game.UntilMainScreen();
+		MonoSingleton<PlayerProfile>.Instance.ChangePlayerName("Bob", true);
+		MonoSingleton<LevelManager>.Instance.SetPlayerProgression(new PlayerProgression(3, 1));
+		MonoSingleton<UpgradeManager>.Instance.UnlockUpgrade(ECurveId.FLAME_THROWER, true);
+		m_Game.TapButton(Shown<MainScreen>(), "PlayOverlay/PlayButton");
+		ReadStillframe();
+		m_Game.RunUntil(() => ShownFinger() != null);
+
+		// Played again, the wave shows the finger on the eating monster, which the player taps
+		m_Game.Restart();
+		m_Game.UntilMainScreen();
+		m_Game.TapButton(Shown<MainScreen>(), "PlayOverlay/PlayButton");
+		EatingMonster eater = null;
+		m_Game.RunUntil(() => ShownFinger() != null && (eater = MonoSingleton<InterractiveObjectManager>.Instance.GetInterractiveObjectCopy().OfType<EatingMonster>().FirstOrDefault()) != null);
+		FingerScreen finger = ShownFinger();
+		PlayerLoop.RunFrames(2);
+		Assert.Equal((Vector2)finger.m_ScreenCameras[0].ScreenToWorldPoint(Camera.main.WorldToScreenPoint(eater.transform.position)), (Vector2)finger.m_Finger.position);
+		m_Game.Tap(eater.transform.position);
+		PlayerLoop.RunFrames(5);
+		Assert.Null(ShownFinger());
+	}
+
 	// The player reads the still frame that shows a new monster, page after page
 	private void ReadStillframe()
 	{
