@@ -88,7 +88,7 @@ public static class ShopGame
 	/// <summary>Plays from the main screen until the face's first wave runs.</summary>
 	public static void Play()
 	{
-		Tap(MainScreenWithoutNews(), "PlayOverlay/PlayButton");
+		Tap(MainScreenWithoutNews(), "PlayButton");
 		RunUntil(() => GameManager.Instance.GetMobGameState() == GameManager.GameState.INGAME && SpawnManager.Instance.CanShowUpgradeScreen, 2000);
 	}
 
