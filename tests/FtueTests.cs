@@ -166,6 +166,9 @@ public class FtueTests : EngineTest
 		// The finger points at the quick upgrade of the finger: the player opens it and buys
 		GameUI gameUI = MonoSingleton<GameManager>.Instance.m_GameUI;
 		int fingerLevel = MonoSingleton<UpgradeManager>.Instance.GetObjectLevel(ECurveId.FINGER);
+		// The quick upgrade's panel, still closed, takes no tap
+		m_Game.TapButton(gameUI, "QuickUpgrade/FingerWidget/Panel/UpgradeButton");
+		Assert.Equal(fingerLevel, MonoSingleton<UpgradeManager>.Instance.GetObjectLevel(ECurveId.FINGER));
 		m_Game.TapButton(gameUI, "QuickUpgrade/FingerWidget/ShowButton");
 		m_Game.TapButton(gameUI, "QuickUpgrade/FingerWidget/Panel/UpgradeButton");
 		Assert.Equal(fingerLevel + 1, MonoSingleton<UpgradeManager>.Instance.GetObjectLevel(ECurveId.FINGER));

@@ -2,7 +2,8 @@
 // until reset) and the state it was told to play, Animation its playing clip; no animation runs.
 // The animation events of a controller's clips are listed on the controller: an Animator sends
 // them to its GameObject when the state that plays the clip is played or entered (by a trigger or a
-// bool set true), or as long after as the event's time in the clip.
+// bool set true), or as long after as the event's time in the clip. A clip that shows or hides a
+// child is listed the same way, with the child's path instead of a message.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,7 +16,8 @@ namespace UnityEngine
 
 	// An animation event of a state's clip: the state (played by its name, or entered by the trigger,
 	// or the bool set true, that leads to it) and the message, with its string parameter, sent to the
-	// animator's GameObject m_Time seconds after the state starts
+	// animator's GameObject m_Time seconds after the state starts; or, with m_Path, the child at that
+	// path under the animator that the clip makes active (m_Active) or inactive as the state starts
 	[System.Serializable]
 	public class AnimatorStateEvent
 	{
@@ -24,6 +26,8 @@ namespace UnityEngine
 		public string m_Function;
 		public string m_Parameter;
 		public float m_Time;
+		public string m_Path;
+		public bool m_Active;
 	}
 
 	public class Animator : Behaviour
@@ -110,6 +114,11 @@ namespace UnityEngine
 				if (aTrigger && !string.IsNullOrEmpty(stateEvent.m_State))
 				{
 					CurrentStateHash = StringToHash(stateEvent.m_State);
+				}
+				if (!string.IsNullOrEmpty(stateEvent.m_Path))
+				{
+					transform.Find(stateEvent.m_Path).gameObject.SetActive(stateEvent.m_Active);
+					continue;
 				}
 				if (stateEvent.m_Time > 0f)
 				{
