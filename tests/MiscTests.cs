@@ -114,6 +114,25 @@ public class MiscTests : EngineTest
 	}
 
 	[Fact]
+	public void TheOptionsOpenedDuringAFaceGoBackToItAndTheirHomeQuitsItForTheMainScreen()
+	{
+		ShopGame.Play();
+		GameUI gameUI = GameManager.Instance.m_GameUI;
+		ShopGame.Tap(gameUI, "OptionButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<OptionScreen>() != null);
+		Assert.True(GameManager.Instance.IsGamePaused);
+
+		ShopGame.Tap(ShopGame.Shown<OptionScreen>(), "BackButton");
+		Assert.Null(ShopGame.Shown<OptionScreen>());
+		Assert.False(GameManager.Instance.IsGamePaused);
+
+		ShopGame.Tap(gameUI, "OptionButton");
+		ShopGame.RunUntil(() => ShopGame.Shown<OptionScreen>() != null);
+		ShopGame.Tap(ShopGame.Shown<OptionScreen>(), "HomeButton");
+		ShopGame.RunUntil(() => GameManager.Instance.GetMobGameState() == GameManager.MOBGAMESTATE.MAIN_MENU && ShopGame.Shown<MainScreen>() != null, 2000);
+	}
+
+	[Fact]
 	public void TheCreditsShowTheirRolesScrollAndCloseWhenTheScrollEnds()
 	{
 		OptionScreen options = OpenOptions();
