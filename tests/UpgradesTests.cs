@@ -118,6 +118,25 @@ public class UpgradesTests : EngineTest
 	}
 
 	[Fact]
+	public void ATapOnTheOpenUpgradePanelReachesNoControlBehindItAndATapBesideItClosesIt()
+	{
+		UpgradeScreen screen = Play();
+		GameUI gameUI = GameManager.Instance.m_GameUI;
+		GameplayScene.TapButton(screen.m_OpenButtonIcon);
+
+		// The stage's button, which leaves the face for its objectives, lies under the panel
+		GameplayScene.TapButton(gameUI.m_StageSprite.transform);
+		PlayerLoop.RunFrames(60);
+		Assert.True(screen.IsPanelOpen);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<NewObjectiveScreen>());
+
+		// The power-ups lie below it: the tap closes the panel and reaches no power-up
+		GameplayScene.TapButton(gameUI.GetComponent<PowerupHUD>().m_PowerupWidgets[0].m_Button.transform);
+		Assert.False(screen.IsPanelOpen);
+		Assert.Empty(m_Scene.Errors);
+	}
+
+	[Fact]
 	public void ANewBuffOfferedOnTheNewBuffScreenIsBoughtWithRelicsAndApplies()
 	{
 		UpgradeScreen screen = Play();

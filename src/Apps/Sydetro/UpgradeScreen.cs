@@ -280,6 +280,7 @@ public class UpgradeScreen : UIScreen
             FTUEManager.m_OnFTUECompleted += OnFTUEStepCompleted;
         }
         GameManager.Instance.m_UpgradeScreen = this;
+        EventDelegate.Add(GameManager.Instance.m_GameUI.m_UpgradeMenuBlocker.onClick, OnBlockerClicked);
         m_LetterNewsFilter = (News x) =>
         {
             if (x.m_Template != null)
