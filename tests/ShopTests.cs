@@ -109,7 +109,7 @@ public static class ShopGame
 	/// </summary>
 	public static UpgradeScreenShopContent Bundle(UpgradeScreenShopSection aShop, string aName)
 	{
-		GameplayScene.DragListUntil(aShop.m_Scroll, 300f, () => ShownEntries<UpgradeScreenShopContent>().Exists(c => c.m_CurrencyLabel.text == aName && GameplayScene.Shows(c.m_Button.transform)));
+		Assert.True(GameplayScene.DragListUntil(aShop.m_Scroll, 300f, () => ShownEntries<UpgradeScreenShopContent>().Exists(c => c.m_CurrencyLabel.text == aName && GameplayScene.Shows(c.m_Button.transform))));
 		return Entry<UpgradeScreenShopContent>(c => c.m_CurrencyLabel.text == aName);
 	}
 
