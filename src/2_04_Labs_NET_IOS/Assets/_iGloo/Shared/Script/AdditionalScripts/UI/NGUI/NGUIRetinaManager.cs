@@ -45,7 +45,7 @@ public class NGUIRetinaManager:MonoSingleton<NGUIRetinaManager>
         m_ResoltuionRef = new Dictionary<string, int>();
 		m_RetinaInfo = new List<NGUIRetinaInfo>();
  
-		m_RDataPathCongigs = NGUIRetinaSettings.STRING_PATH_CONFIGS.Split(new string[] {"Resources/"}, System.StringSplitOptions.RemoveEmptyEntries )[1];
+		m_RDataPathCongigs = NGUIRetinaSettings.STRING_PATH_CONFIGS.Split(new string[] {"Resources/"}, 2, System.StringSplitOptions.RemoveEmptyEntries )[1];
 		m_RDataNameConfigs = NGUIRetinaSettings.STRING_NAME_RETINA_CONFIG;
 		
 		RData l_rDataConfig = new RData(m_RDataPathCongigs, m_RDataNameConfigs, typeof(NGUIRetinaSettings));
@@ -99,6 +99,11 @@ public class NGUIRetinaManager:MonoSingleton<NGUIRetinaManager>
                     m_CurrentDefUsed = l_RetinaInfo.m_ResolutionName;
                     return;
                 }
+            }
+            if (string.IsNullOrEmpty(m_CurrentDefUsed))
+            {
+                // The screen is below every range: take the one with the lowest minimum height
+                m_CurrentDefUsed = m_RetinaInfo.OrderBy(l_Info => l_Info.m_MinHeight).First().m_ResolutionName;
             }
         }
     }
