@@ -125,8 +125,12 @@ public class MarketingEventManager : FrimaEngine.MonoSingleton<MarketingEventMan
 	
 	public void RemoveEvent(EventTemplate aEvent)
 	{
-		m_ActiveEvents.Remove(aEvent);
-		m_ActiveAvailability.Clear();
+		int index = m_ActiveEvents.IndexOf(aEvent);
+		if(index >= 0)
+		{
+			m_ActiveEvents.RemoveAt(index);
+			m_ActiveAvailability.RemoveAt(index);
+		}
 		UpdateTargetsActivated();
 		
 		UpdateTheme();
@@ -161,6 +165,7 @@ public class MarketingEventManager : FrimaEngine.MonoSingleton<MarketingEventMan
 		m_ActiveTheme = EGameTheme.DEFAULT;
 
 		m_ActiveEvents.Clear();
+		m_ActiveAvailability.Clear();
 		
 	}
 	#endregion
