@@ -117,9 +117,9 @@ public class AnimationManager : MonoSingleton<AnimationManager>
             tmpStrings = tmpLines[i + 1].Split(separatorLines, System.StringSplitOptions.RemoveEmptyEntries);
             Vector3 tmpCurrPos = new Vector3()
             {
-                x = float.Parse(tmpStrings[0]),
-                y = float.Parse(tmpStrings[1]),
-                z = float.Parse(tmpStrings[2]),
+                x = float.Parse(tmpStrings[0], System.Globalization.CultureInfo.InvariantCulture),
+                y = float.Parse(tmpStrings[1], System.Globalization.CultureInfo.InvariantCulture),
+                z = float.Parse(tmpStrings[2], System.Globalization.CultureInfo.InvariantCulture),
             };
 
             if (i > 0)
@@ -144,9 +144,9 @@ public class AnimationManager : MonoSingleton<AnimationManager>
             tmpStrings = tmpLines[i + 2].Split(separatorLines, System.StringSplitOptions.RemoveEmptyEntries);
             Vector3 tmpCurrRot = new Vector3()
             {
-                x = float.Parse(tmpStrings[0]) + 90,
-                y = float.Parse(tmpStrings[1]),
-                z = float.Parse(tmpStrings[2]),
+                x = float.Parse(tmpStrings[0], System.Globalization.CultureInfo.InvariantCulture) + 90,
+                y = float.Parse(tmpStrings[1], System.Globalization.CultureInfo.InvariantCulture),
+                z = float.Parse(tmpStrings[2], System.Globalization.CultureInfo.InvariantCulture),
             };
 
             if (i > 0)
