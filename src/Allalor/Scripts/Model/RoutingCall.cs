@@ -208,7 +208,11 @@ public class RoutingCall
                 }
                 catch
                 {
-
+                    m_AnswerReady = true;
+                    m_SuccessCall = false;
+                    m_VersionFromRouting = m_OfflinePresentVersion;
+                    aCallback.Invoke();
+                    yield break;
                 }
 
                 m_CdnPath = json["cdn-path"].As<string>();
