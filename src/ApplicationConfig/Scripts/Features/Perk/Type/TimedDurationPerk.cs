@@ -89,7 +89,10 @@ public abstract class TimedDurationPerk : BasePerk
 		}
 
 		if( m_IsActive )
+		{
+			m_RemainingTime = m_EndTime - DateTime.UtcNow;
 			StartPerk();
+		}
 	}
 	#endregion
 	#region API
