@@ -116,6 +116,7 @@ public class MoveWith2Fingers : AbstractCamera
         else
         {
             m_TouchId = -1;
+            m_TouchId2 = -1;
             m_IsDualTouching = false;
         }
     }
