@@ -52,6 +52,8 @@ public class BossBarContainer : UnityBehaviour
 						m_CurrentMegaBoss = list[0] as MegaBossMonster;
 					}
 				}
+				if (m_CurrentMegaBoss == null)
+					return;
 				m_BossNameLabel.text = m_CurrentMegaBoss.BossName;
 				
 				m_BossTimeProgressBar.value = m_CurrentMegaBoss.GetNormalizedTimeLeft();
@@ -77,6 +79,8 @@ public class BossBarContainer : UnityBehaviour
 					}
 				}
 
+				if (m_CurrentBoss == null)
+					return;
 				m_BossTimeProgressBar.value = m_CurrentBoss.GetNormalizedTimeLeft();
 				int timeTmp = (int)(m_CurrentBoss.TimeLeft * 100f);
 				m_BossTimeLabel.text = ((float)timeTmp / 100f).ToString();
