@@ -64,7 +64,7 @@ public class VortexMonster : InterractiveObject
 		m_DPS =  MonoSingleton<FormulaManager>.Instance.GetMobUnitValue(ECurveId.VORTEX_MONSTER, ECurveProperty.DPS, m_Level);
 		m_JuiceForce =  MonoSingleton<FormulaManager>.Instance.GetMobUnitValue(ECurveId.VORTEX_MONSTER, ECurveProperty.FORCE, m_Level);
 		m_ActualJuicePerMob = MonoSingleton<FormulaManager>.Instance.GetMobUnitValue(ECurveId.MOB, ECurveProperty.JUICE, MonoSingleton<LevelManager>.Instance.FaceLevel); 
-		m_PowerRatio = 0.1f + Mathf.Clamp01((float)(m_JuiceForce/m_ActualJuicePerMob))/0.9f;
+		m_PowerRatio = 0.1f + Mathf.Clamp01((float)(m_JuiceForce/m_ActualJuicePerMob))*0.9f;
 	}
 
 	public override void RegisterObject()

@@ -76,7 +76,7 @@ public class VacuumMonster : InterractiveObject
         m_JuiceForce = FormulaManager.Instance.GetMobUnitValue(ECurveId.VACUUM_MONSTER, ECurveProperty.FORCE, m_Level);
         m_ActualJuicePerMob = FormulaManager.Instance.GetMobUnitValue(ECurveId.MOB, ECurveProperty.JUICE, LevelManager.Instance.FaceLevel);
 
-        m_PowerRatio = 0.1f + Mathf.Clamp01((float)(m_JuiceForce / m_ActualJuicePerMob)) / 0.9f;
+        m_PowerRatio = 0.1f + Mathf.Clamp01((float)(m_JuiceForce / m_ActualJuicePerMob)) * 0.9f;
     }
 
     protected override void ComputeAffectedTile()
