@@ -86,7 +86,7 @@ public class EatingMonster : InterractiveObject
         }
 
         m_ScanZoneTime += Time.deltaTime;
-        if(m_ScanZoneTime > m_ScanZoneTimer)
+        if(m_ScanZoneTime > m_ScanZoneTimer && m_ActiveEye > 0)
         {
             m_ScanZoneTime = 0f;
             bool mobAtProx = HasMobAtProximity();
@@ -238,7 +238,7 @@ public class EatingMonster : InterractiveObject
     {
         m_IsStun = true;
 
-        m_FrimaAnim.PlayAnim(ANIM_HURT, OnHurtAnimEnd);
+        m_FrimaAnim.PlayAnim(ANIM_STUN);
         m_StunTime = 0f;
     }
 
