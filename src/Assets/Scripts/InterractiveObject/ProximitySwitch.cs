@@ -54,6 +54,7 @@ public class ProximitySwitch : InterractiveObject
                         }
                     }
                     Destroy(this);
+                    return;
                 }
             }
         }
