@@ -78,7 +78,8 @@ namespace Pelrotix.Reporting.Impl
                         }
 
                         resolver.Fulfill();
-                    });
+                    })
+                    .Catch(resolver.Reject);
             });
         }
 
@@ -183,7 +184,8 @@ namespace Pelrotix.Reporting.Impl
                            }
 
                            resolver.Fulfill();
-                       });
+                       })
+                       .Catch(resolver.Reject);
                 });
         }
     }

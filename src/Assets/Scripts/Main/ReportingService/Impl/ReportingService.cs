@@ -382,6 +382,7 @@ namespace Pelrotix.Reporting.Impl
                 if ( t_CurrentSessionId.CompareTo(m_SessionId) == 0)
                 {
                     var tCurrentSourceData = m_CurrentSessionData;
+                    m_DataCache[t_CurrentSessionId] = tCurrentSourceData;
                     GatherBatchedEventsForSession(a_BatchData, tCurrentSourceData, t_CurrentSessionId);
                     GatherBatchedEventsRecursive(a_BatchData).Then( () => {resolver.Fulfill();});
                 }
@@ -436,8 +437,6 @@ namespace Pelrotix.Reporting.Impl
             {
                 a_BatchData.m_BatchedSessionList.Add(tSessionData);
             }
-            
-            a_BatchData.m_CurrentSessionIndex++;
         }
         
         private Promise<Void> SendBatchedEvents()
@@ -671,8 +670,8 @@ namespace Pelrotix.Reporting.Impl
         {
             Logger.Debug("Launching AutoSendTimer");
             
-            // If the timer isn't set to be firing OR the request is already running, we shouldn't be enqueing up this timer
-            if (!m_AutoSend || m_IsRunningSendRequest)
+            // If the timer isn't set to be firing, we shouldn't be enqueing up this timer
+            if (!m_AutoSend)
             {
                 return;
             }
@@ -763,7 +762,8 @@ namespace Pelrotix.Reporting.Impl
             return new Promise<SessionData>((resolver) =>
                                     {
                                         var tLoadedData = new SessionData();
-                                        tLoadedData.SetSerializedData(m_FileIO.ReadFile(PERSISTENT_FOLDER_NAME, a_SessionId), m_Threading).Then(() => { resolver.Fulfill(tLoadedData); });
+                                        tLoadedData.SetSerializedData(m_FileIO.ReadFile(PERSISTENT_FOLDER_NAME, a_SessionId), m_Threading).Then(() => { resolver.Fulfill(tLoadedData); })
+                                                   .Catch((ex) => { resolver.Reject(ex); });
                                     });
         }
        
