@@ -393,6 +393,11 @@ public class FrenzyManager : AbstractManager<FrenzyManager>, ISavable
             m_KillCount = m_CurrentLevel.m_KillsToReachLevel - 1;
             m_LevelDelay = 0;
         }
+        else
+        {
+            m_KillCount = 0;
+            m_LevelDelay = 0;
+        }
     }
 
     /// <summary>
