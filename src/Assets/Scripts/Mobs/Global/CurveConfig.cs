@@ -18,9 +18,10 @@ public class CurveConfig : ScriptableObject
     public void Sort()
     {
         m_CurveConfigLevelsSortedByLevel = new Dictionary<int, CurveConfigLevel>();
-        for (int i = 0; i < m_CurveConfigLevels.Count; i++)
+        List<CurveConfigLevel> sortedLevels = m_CurveConfigLevels.OrderBy(l => l.m_Level).ToList();
+        for (int i = 0; i < sortedLevels.Count; i++)
         {
-            CurveConfigLevel configLevel = m_CurveConfigLevels[i];
+            CurveConfigLevel configLevel = sortedLevels[i];
             if (m_CurveConfigLevelsSortedByLevel.ContainsKey(configLevel.m_Level))
             {
             }
