@@ -75,6 +75,8 @@ public class CreditsScreen : UIScreen
       m_Panel.alpha = panelAlpha;
 
       if (panelAlpha >= 1) yield break;
+
+      yield return null;
     }
   }
 
