@@ -652,6 +652,16 @@ public class SpawnManager : AbstractManager<SpawnManager>
         }
 
         ExitMegaBossWave.Invoke();
+
+        m_FaceEnd = new FaceEnd
+        {
+            m_BossWasKilled = m_MegaBossBeaten,
+            m_WaveType = WaveType.MegaBossWave,
+            m_PlayerProgression = m_FaceStart.m_PlayerProgression,
+            m_FaceCompletionAtStart = m_FaceStart.m_FaceCompletionAtStart,
+            m_PotentialStars = 0,
+            m_FaceCompletionAtEnd = 0,
+        };
     }
 
     //============================================================//
