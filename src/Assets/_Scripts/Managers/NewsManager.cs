@@ -71,7 +71,7 @@ public class NewsManager : MonoSingleton<NewsManager>, ISavable
 
         int iCountNews = saveNews.Count;
         News news = null;
-        for (int i = 0; i < iCountNews; ++i)
+        for (int i = 0; i < saveNews.Count; ++i)
         {
             news = saveNews[i];
             if (news.m_Template != null)
