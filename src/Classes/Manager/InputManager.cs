@@ -142,7 +142,7 @@ public class InputManager : FrimaEngine.MonoSingleton<InputManager> {
                     touchInfo.m_ScreenPosCur = GetTouchPos(i); //use final touch so it doesn't change
                     touchInfo.m_ScreenPosDelta = touchInfo.m_ScreenPosCur - touchInfo.m_ScreenPosLast;
                     touchInfo.m_TimeTouch += Time.deltaTime;
-                    touchInfo.m_IsOverGUI = (UICamera.hoveredObject != null && UICamera.hoveredObject.activeSelf && UICamera.hoveredObject.layer == (int)m_NGUILayer);
+                    touchInfo.m_IsOverGUI = (UICamera.hoveredObject != null && UICamera.hoveredObject.activeSelf && ((1 << UICamera.hoveredObject.layer) & (int)m_NGUILayer) != 0);
                     touchInfo.m_UIHit = UICamera.hoveredObject;
                     touchInfo.m_ScreenDistanceTraveled += touchInfo.m_ScreenPosDelta.magnitude;
                     touchInfo.m_NGUIUnderInput = GetNGUIUnderInputPosition(touchInfo.m_ScreenPosCur);
@@ -172,8 +172,8 @@ public class InputManager : FrimaEngine.MonoSingleton<InputManager> {
                 if (Physics.Raycast(touchRay, out hit, 1000,  (int)m_CollisionLayer)) {
                     touchInfo.m_GroundHit = hit;
                     touchInfo.m_TouchingGround = true;
-                    if (newTouchInfo && object_hit.transform) {
-                        touchInfo.m_StartedOn = object_hit.transform.gameObject;
+                    if (newTouchInfo && !touchInfo.m_TouchingInteractiveObject) {
+                        touchInfo.m_StartedOn = hit.transform.gameObject;
                     }
                 }
                 else {
@@ -208,10 +208,10 @@ public class InputManager : FrimaEngine.MonoSingleton<InputManager> {
                 }
                 
                 touchInfo.m_IsClick = GetIsClick(touchInfo);
-                touchInfo.m_IsDown = GetIsDown (touchInfo.m_TouchID);
-                touchInfo.m_IsUp = GetIsUp (touchInfo.m_TouchID);
-                touchInfo.m_IsMove = GetIsMove (touchInfo.m_TouchID, touchInfo.m_ScreenPosDelta);
-                touchInfo.m_IsHeldDown = GetIsHeldDown(touchInfo.m_TouchID, touchInfo.m_TimeTouch);
+                touchInfo.m_IsDown = GetIsDown (GetTouchIndex(touchInfo.m_TouchID));
+                touchInfo.m_IsUp = GetIsUp (GetTouchIndex(touchInfo.m_TouchID));
+                touchInfo.m_IsMove = GetIsMove (GetTouchIndex(touchInfo.m_TouchID), touchInfo.m_ScreenPosDelta);
+                touchInfo.m_IsHeldDown = GetIsHeldDown(GetTouchIndex(touchInfo.m_TouchID), touchInfo.m_TimeTouch);
                 if (touchInfo.m_IsClick && OnClick != null) {
                     OnClick(touchInfo);
                 }
@@ -306,6 +306,15 @@ public class InputManager : FrimaEngine.MonoSingleton<InputManager> {
         return null;
     }
     
+    private int GetTouchIndex(int aTouchID) {
+        for (int i = 0; i < Input.touchCount; i++) {
+            if (Input.GetTouch(i).fingerId == aTouchID) {
+                return i;
+            }
+        }
+        return Input.touchCount;
+    }
+
     private bool GetIsDown(int aIndex) {
         if (Input.touchCount > aIndex) {
             return Input.GetTouch(aIndex).phase== TouchPhase.Began;
