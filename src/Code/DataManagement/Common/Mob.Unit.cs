@@ -521,7 +521,7 @@ public struct MobUnit
 
     public static MobUnit operator /(double a1, MobUnit a2)
     {
-        return a2 / a1;
+        return (MobUnit)a1 / a2;
     }
 
     public static bool operator >(MobUnit a1, MobUnit a2)
