@@ -237,8 +237,13 @@ public class MobFormula
                 aP.m_DelayZero == lReturn.Exponentials[i].m_DelayZero)
             {
                 lSet = true;
-                lReturn.Exponentials[i].m_Base *= aP.m_Base;
-                lReturn.Exponentials[i].m_Multiplier *= aP.m_Multiplier;
+                ExponentParameter tOld = lReturn.Exponentials[i];
+                ExponentParameter tMerged = new ExponentParameter(1f, 1f, 1, 0);
+                tMerged.m_Base = tOld.m_Base * aP.m_Base;
+                tMerged.m_Multiplier = tOld.m_Multiplier * aP.m_Multiplier;
+                tMerged.m_Delay = tOld.m_Delay;
+                tMerged.m_DelayZero = tOld.m_DelayZero;
+                lReturn.Exponentials[i] = tMerged;
                 break;
             }
         }
