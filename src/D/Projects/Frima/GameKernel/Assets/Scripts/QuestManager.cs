@@ -230,6 +230,12 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavable
                     }
                 }
             }
+            else
+            {
+                aBinReader.ReadInt32();
+                aBinReader.ReadBoolean();
+                aBinReader.ReadInt64();
+            }
         }
         if (aVersion >= 1)
         {
@@ -259,6 +265,12 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavable
                         lQ.m_LastCompleted = DateTimeUtil.MillisecToDate(lTime * 1000, true);
                     }
                 }
+                else
+                {
+                    aBinReader.ReadInt32();
+                    aBinReader.ReadBoolean();
+                    aBinReader.ReadInt64();
+                }
             }
 
             lNumQuests = aBinReader.ReadInt32();
@@ -283,6 +295,12 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavable
                     {
                         lQ.m_LastCompleted = DateTimeUtil.MillisecToDate(lTime * 1000, true);
                     }
+                }
+                else
+                {
+                    aBinReader.ReadInt32();
+                    aBinReader.ReadBoolean();
+                    aBinReader.ReadInt64();
                 }
             }
             m_QuestsDoneToday = aBinReader.ReadInt32();
