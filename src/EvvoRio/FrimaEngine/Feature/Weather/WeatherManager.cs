@@ -257,7 +257,7 @@ public class WeatherManager : MonoSingleton<WeatherManager>, IManager
 		{
 			CombineAtmosphereAndWeather(m_ActualAtmosphereAndWeather, m_ActualAtmosphere, m_ActualWeatherSystem);
 
-			TweenAtmosphere(m_ActualAtmosphere, m_SpaceAtmosphere, m_ActualAtmosphereAndWeather, m_SpaceGameCameraRatio);
+			TweenAtmosphere(m_ActualAtmosphereAndWeather, m_SpaceAtmosphere, m_ActualAtmosphereAndWeather, m_SpaceGameCameraRatio);
 
 			RefreshAtmosphere();
 		}
@@ -266,6 +266,11 @@ public class WeatherManager : MonoSingleton<WeatherManager>, IManager
 	public void SetWeatherSystem(WeatherSystem aWeatherSystem)
 	{
 		m_WeatherSystemTweenTime = 0f;
+		if(m_ActualWeatherSystem == null)
+		{
+			m_ActualWeatherSystem = aWeatherSystem.Clone();
+			m_ActualWeatherSystem.m_AtmosphereOverrideForce = 0f;
+		}
 		m_FromWeatherSystem = m_ActualWeatherSystem.Clone();
 		m_ToWeatherSystem = aWeatherSystem;
 
@@ -333,6 +338,12 @@ public class WeatherManager : MonoSingleton<WeatherManager>, IManager
 
 	private void CombineAtmosphereAndWeather(AtmosphereData aOutputAtmosphere, AtmosphereData aAtmosphere, WeatherSystem aWeather)
 	{
+		if(aWeather == null)
+		{
+			TweenAtmosphere(aAtmosphere, aAtmosphere, aOutputAtmosphere, 0f);
+			return;
+		}
+
 		float force = aWeather.m_AtmosphereOverrideForce;
 
 		// Fog
