@@ -144,6 +144,7 @@ public class BaseStatusEffect : BaseBehavior
 		if (effect != null)
 		{
 			m_MobSpread++;
+			effect.MobSpread = m_MobSpread;
 		}
 		return effect;
 	}
