@@ -22,6 +22,7 @@ namespace FrimaEngine
 		public float m_Speed = 1f;
 
 		private Clip m_Current;
+		private bool m_Loop;
 		private float m_Time;
 		private Action m_OnDone;
 		private List<LegacyAnimEvent> m_Events;
@@ -41,6 +42,7 @@ namespace FrimaEngine
 		public void PlayAnim(string aAnim, Action aOnDone = null, List<LegacyAnimEvent> aEvents = null)
 		{
 			m_Current = GetClip(aAnim);
+			m_Loop = m_Current.m_Loop;
 			m_Time = 0f;
 			m_OnDone = aOnDone;
 			m_Events = aEvents != null ? new List<LegacyAnimEvent>(aEvents) : null;
@@ -60,7 +62,14 @@ namespace FrimaEngine
 		public void GoToRandomFrame(string aAnim)
 		{
 			PlayAnim(aAnim);
+			m_Loop = true;
 			m_Time = UnityEngine.Random.Range(0f, m_Current.m_Length);
+			Animation animation = GetComponent<Animation>();
+			if (animation != null && animation[aAnim] != null)
+			{
+				animation[aAnim].wrapMode = WrapMode.Loop;
+				animation[aAnim].normalizedTime = m_Current.m_Length > 0f ? m_Time / m_Current.m_Length : 0f;
+			}
 		}
 
 		/// <summary>How far the clip is played (0 to 1), 0 when that clip is not playing.</summary>
@@ -89,7 +98,7 @@ namespace FrimaEngine
 			{
 				return;
 			}
-			if (m_Current.m_Loop)
+			if (m_Loop)
 			{
 				m_Time = m_Current.m_Length > 0f ? m_Time % m_Current.m_Length : 0f;
 				m_NextEvent = 0;

@@ -161,9 +161,17 @@ namespace UnityEngine
 		}
 	}
 
+	public enum WrapMode
+	{
+		Default = 0,
+		Loop = 2,
+	}
+
 	public class AnimationState
 	{
 		public float speed { get; set; } = 1f;
+		public WrapMode wrapMode { get; set; }
+		public float normalizedTime { get; set; }
 	}
 
 	public class Animation : Behaviour, System.Collections.IEnumerable
