@@ -161,7 +161,7 @@ namespace FrimaEngine
 				try
 				{
 					aOnRejected(Error);
-					resolver.Reject(Error);
+					resolver.Fulfill(Value);
 				}
 				catch (Exception e)
 				{
