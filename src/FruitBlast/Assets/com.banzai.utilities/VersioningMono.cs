@@ -711,6 +711,10 @@ public class VersioningManager : MonoSingleton<VersioningManager>, IManager, ISa
                     continue;           // Ignore directories
                 }
                 String entryFileName = zipEntry.Name;
+                if (!Path.GetFullPath(Path.Combine(outFolder, entryFileName)).StartsWith(Path.GetFullPath(outFolder), StringComparison.Ordinal))
+                {
+                    continue;           // Ignore entries outside the output folder
+                }
 
                 byte[] buffer = new byte[4096];
                 Stream zipStream = zf.GetInputStream(zipEntry);
