@@ -285,8 +285,12 @@ public class InterstitialTests : EngineTest
 	[Fact]
 	public void AnInterstitialShowsBetweenFacesForAPlayerWhoNeverPaid()
 	{
-		// A player who has been beyond the twelfth face.
+		// A player who has been beyond the twelfth face, whose account is five days old, in an eighth session.
 		AnalyticsManager.Instance.MaxFaceLevel = 13;
+		typeof(AnalyticsManager).GetField("m_AccountCreation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(AnalyticsManager.Instance, DateTime.UtcNow.AddDays(-5));
+		AnalyticsManager.Instance.SessionPlayed = 8;
+		// The ads are asked for again within the next refresh of their availability.
+		ShopGame.RunUntil(() => FyberManager.Instance.InterstitialAvailable, 700);
 		m_Scene.Play();
 		PlayFaceAndGoOn();
 

@@ -143,7 +143,7 @@ public class FyberManager : MonoSingleton<FyberManager>
 	/// <summary>
 	/// The m can retry.
 	/// </summary>
-	private bool m_CanRetry;
+	private bool m_CanRetry = true;
 
 	/// <summary>
 	/// The m last started inter.
@@ -226,7 +226,7 @@ public class FyberManager : MonoSingleton<FyberManager>
 	{
 		get
 		{
-			return m_AndroidAppId;
+			return Application.platform == RuntimePlatform.IPhonePlayer ? m_IosAppId : m_AndroidAppId;
 		}
 	}
 	
@@ -238,7 +238,7 @@ public class FyberManager : MonoSingleton<FyberManager>
 	{
 		get
 		{
-			return m_AndroidSecurityToken;
+			return Application.platform == RuntimePlatform.IPhonePlayer ? m_IosSecurityToken : m_AndroidSecurityToken;
 		}
 	}
 	
@@ -272,7 +272,7 @@ public class FyberManager : MonoSingleton<FyberManager>
 		TimeSpan t_TimeSpanSinceLastInterSeen = DateTime.Now -m_LastStartedInter;
 		bool t_LastAdVideoDateCheck = t_TimeSpanSinceLastInterSeen.TotalSeconds > SECONDS_BETWEEN_ADS;
 
-		return true;
+		return t_SessionCheck && t_SpentAmountCheck && t_AccountAgeCheck && t_LastAdVideoDateCheck;
 	}
 
 	#endregion
@@ -358,12 +358,12 @@ public class FyberManager : MonoSingleton<FyberManager>
 
 			if (m_CanRetry) 
 			{
-				if(DateTime.Now - m_LastStartedRequestingVid > TimeSpan.FromSeconds (20))
+				if(m_RequestingVideo && DateTime.Now - m_LastStartedRequestingVid > TimeSpan.FromSeconds (20))
 				{
 					ResetRequestingVid();
 				}
 
-				if(DateTime.Now - m_LastStartedRequestingInter > TimeSpan.FromSeconds (20))
+				if(m_RequestingInterstitial && DateTime.Now - m_LastStartedRequestingInter > TimeSpan.FromSeconds (20))
 				{
 					ResetRequestingInter();
 				}
@@ -678,6 +678,8 @@ public class FyberManager : MonoSingleton<FyberManager>
 	/// <param name="aRequestError">A structure containing information about the error that occured</param>
 	void OnAdRequestFail(RequestError aRequestError)
 	{
+		m_RequestingVideo = false;
+		m_RequestingInterstitial = false;
 	}
 	
 	/// <summary>
