@@ -6,10 +6,12 @@ namespace General
 	public class Pair<T1, T2>
 	{
 		public T1 first;
+		public T2 second;
 
 		public Pair(T1 aFirst, T2 aSecond)
 		{
 			first = aFirst;
+			second = aSecond;
 		}
 	}
 }
