@@ -28,7 +28,7 @@ public class MainSelectorFaceProgression2 : MonoBehaviour
 	
 	void Update()
 	{
-		if (m_AnimatorState != m_Animator.GetInteger("state"))
+		if (m_Animator != null && m_AnimatorState != m_Animator.GetInteger("state"))
 		{
 			m_Animator.SetInteger("state", m_AnimatorState);
 			m_Animator.Play("Reset");
@@ -53,7 +53,7 @@ public class MainSelectorFaceProgression2 : MonoBehaviour
 	{
 		aFaceIndex = ((aFaceIndex - 1) % 6) + 1;
 
-		Show();
+		Show(aFaceIsBehind);
 		m_FaceIndex = aFaceIndex;
 
 		aFaceIndex = MonoSingleton<LevelManager>.Instance.PlanetIndex * 6 + aFaceIndex;
