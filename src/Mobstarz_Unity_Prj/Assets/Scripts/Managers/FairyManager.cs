@@ -33,6 +33,8 @@ public class FairyManager : AbstractManager<FairyManager>
     public FrimaEvent<BaseFairyBonus, bool> OnDisplayFairyText;
 
     private List<BaseFairyBonus> m_FairyBonuses;
+    // The weights that the loaded assets had before any change, kept for the whole run as the assets are
+    private static Dictionary<BaseFairyBonus, float> m_BaseWeights = new Dictionary<BaseFairyBonus, float>();
     private StateMachine m_StateMachine;
 
     public float m_MinTimer = 30f;
@@ -151,6 +153,7 @@ public class FairyManager : AbstractManager<FairyManager>
     public override void InitManager()
     {
         this.m_FairyBonuses = UnityEngine.Resources.LoadAll<BaseFairyBonus>(FairyManager.FAIRIES_CONFIG_PATH).ToList<BaseFairyBonus>();
+        this.m_FairyBonuses.Where(b => !m_BaseWeights.ContainsKey(b)).ToList().ForEach(b => m_BaseWeights.Add(b, b.m_RandomWeight));
 
         this.m_StateMachine = new StateMachine();
         this.m_StateMachine.AddState((Enum)FairyManager.State.WAITING_FOR_FAIRY, StateMachine.TypeActionState.OnEnter, OnWaitingForFairyEnter);
@@ -358,6 +361,10 @@ public class FairyManager : AbstractManager<FairyManager>
                         m_FairyBonuses[i].m_RandomWeight = 0.2f;
                     }
 
+                }
+                else
+                {
+                    m_FairyBonuses[i].m_RandomWeight = m_BaseWeights[m_FairyBonuses[i]];
                 }
 
                 m_FairyBonuses[i].m_RandomWeight *= (0.33f + Mathf.Min((float)m_DisplaysSinceHC, 15f) / 13f);
