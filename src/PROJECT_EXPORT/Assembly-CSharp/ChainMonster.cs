@@ -210,8 +210,13 @@ public class ChainMonster : InterractiveObject
     }
     private void OnUpdateAttackTarget()
     {
-        this.AttackMobs();
-        this.m_SM.SetState(ChainMonster.State.MOVE_TO_TARGET);
+        this.m_ScanZoneTime += Time.deltaTime;
+        if (this.m_ScanZoneTime >= this.m_ScanZoneTimer)
+        {
+            this.m_ScanZoneTime -= this.m_ScanZoneTimer;
+            this.AttackMobs();
+            this.m_SM.SetState(ChainMonster.State.MOVE_TO_TARGET);
+        }
     }
     private void OnEnterFullControl()
     {
