@@ -43,7 +43,7 @@ public class PlanetSelector : UIScreen
 		longestFaceIndex = longestFaceIndex < 1 ? 1 : longestFaceIndex;
 
 		m_UnpooledFirst = longestFaceIndex; 
-		m_UnpooledLast = longestFaceIndex + 4 * 4;
+		m_UnpooledLast = longestFaceIndex + 5 * 4 - 1;
 		
 		for (int i = 0; i < 5 * 4; ++i)
 		{
