@@ -82,6 +82,15 @@ public class TopHudContainer : MonoBehaviour
 
         curStarCount = MonoSingleton<ObjectiveManager>.Instance.NbOfStars;
 
+        if (m_StarsIsOn == null || m_StarsIsOn.Count < m_Stars.Count)
+        {
+            m_StarsIsOn = new List<bool>();
+            for (int i = 0; i < m_Stars.Count; i++)
+            {
+                m_StarsIsOn.Add(false);
+            }
+        }
+
         for (int i = 0; i < m_Stars.Count; i++)
         {
             ratio = MonoSingleton<ObjectiveManager>.Instance.RatioToLoseStar(i);
