@@ -27,6 +27,7 @@ public class TweenAnchorAndAlpha : TweenAnchor
     public List<TweenColorInfo> mTweenColorInInfo = new List<TweenColorInfo>();
     public List<TweenColorInfo> mTweenColorOutInfo = new List<TweenColorInfo>();
     public Color mInitialColor = new Color();
+    private Coroutine mTweenInRoutine;
 
     //------------------------------------------------------------------------------------
     protected override void Awake()
@@ -40,7 +41,7 @@ public class TweenAnchorAndAlpha : TweenAnchor
     public override void TweenIn()
     {
         base.TweenIn();
-        StartCoroutine(UpdateTweenIn());
+        mTweenInRoutine = StartCoroutine(UpdateTweenIn());
     }
 
 
@@ -48,6 +49,7 @@ public class TweenAnchorAndAlpha : TweenAnchor
     public override void TweenOut()
     {
         base.TweenOut();
+        if (mTweenInRoutine != null) StopCoroutine(mTweenInRoutine);
         StartCoroutine(UpdateTweenOut());
     }
 
