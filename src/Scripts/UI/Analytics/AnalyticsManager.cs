@@ -331,7 +331,7 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>, ISavable
         a_BinWriter.Write(m_LastPromptSession);
         a_BinWriter.Write(m_HasEverRated);
         a_BinWriter.Write(m_LifetimeStars);
-        a_BinWriter.Write(m_TotalStarsFromQuests);
+        a_BinWriter.Write(m_TotalQuestStars);
         a_BinWriter.Write(m_ConsecutiveRetry);
         a_BinWriter.Write(m_LifetimeFails);
         if (m_LastFaceTry == null)
@@ -436,7 +436,7 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>, ISavable
         if( a_Version >= 7 )
         {
             m_LifetimeStars = a_BinReader.ReadInt32();
-            m_TotalStarsFromQuests = a_BinReader.ReadInt32();
+            m_TotalQuestStars = a_BinReader.ReadInt32();
             m_ConsecutiveRetry = a_BinReader.ReadInt32();
             m_LifetimeFails = a_BinReader.ReadInt32();
             m_LastFaceTry = new FaceEndObjective();
