@@ -357,7 +357,7 @@ public class IAPManager : MonoSingleton<IAPManager>, IStoreListener, ISavable {
 					()=> {
 						InvokeCallbackOnIAP();
 					},
-					null);
+					aOkPopup => BackButtonManager.RemoveBackButtonBlocker(this));
 			} else {
 				MonoSingleton<PopupManagerMobs>.Instance.ShowGenericOkPopup(
 					MonoSingleton<LocManager>.Instance.GetString(LocData.SECTION_SHOP, "SHOP_IAP_POPUP_TITLE"),
