@@ -295,7 +295,7 @@ public class CameraManager : MonoSingleton<CameraManager>
 	{
 		if (aStart)
 		{
-			StartCoroutine("TweenToMainLevelSelector");
+			StartCoroutine("TweenToMainLevelSelector", -1f);
 		}
 		else
 		{
