@@ -46,6 +46,8 @@ public class UpgradeScreenTimedQuest : UpgradeScreenBaseContent
 
 	private bool m_IsFingerDisplayed;
 
+	private Coroutine m_TimerCoroutine;
+
 	public override void Show(UpgradeScreen.ScrollData aScrollData)
 	{
 		HideBreadcrumbs();
@@ -92,13 +94,17 @@ public class UpgradeScreenTimedQuest : UpgradeScreenBaseContent
 
 		SetSpecialQuestDisplay();
 
+		if(m_TimerCoroutine != null)
+		{
+			StopCoroutine(m_TimerCoroutine);
+		}
 		if(m_IsDaily)
 		{
-			StartCoroutine(RefreshDailyTime());
+			m_TimerCoroutine = StartCoroutine(RefreshDailyTime());
 		}
 		else
 		{
-			StartCoroutine(RefreshTime());
+			m_TimerCoroutine = StartCoroutine(RefreshTime());
 		}
 
 		if(m_Quest.IsQuestCeption())
@@ -175,7 +181,11 @@ public class UpgradeScreenTimedQuest : UpgradeScreenBaseContent
 			QuestManager.Instance.OnQuestCollectedEvent.Unregister(CallRefresh);
 		}
 
-		StopCoroutine(RefreshTime());
+		if(m_TimerCoroutine != null)
+		{
+			StopCoroutine(m_TimerCoroutine);
+			m_TimerCoroutine = null;
+		}
 
         if(m_IsFingerDisplayed)
         {
