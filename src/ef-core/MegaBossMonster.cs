@@ -105,7 +105,7 @@ public class MegaBossMonster : InterractiveObject
             AudioManager.Instance.PlaySound(ESFXs.SFX_Map_MobsHole_Appear.ToString(), 1.0f, 0.0f, 0.0f);
         }
 
-        if (m_HP < 0)
+        if (m_HP <= m_ZeroHP)
         {
             m_HP = 0;
             m_SM.SetState(State.DEATH);
@@ -134,7 +134,7 @@ public class MegaBossMonster : InterractiveObject
     {
         m_HP -= aDamage;
 
-        if (m_HP < 0)
+        if (m_HP <= m_ZeroHP)
         {
             m_HP = 0;
             m_SM.SetState(State.DEATH);
