@@ -219,7 +219,7 @@ public class WaveSelectionManager : MonoSingleton<WaveSelectionManager>, ISavabl
             }
         }
 
-        if (aMonsterToPriorize != ECurveId.NONE)
+        if (aMonsterToPriorize != ECurveId.NONE && aMonsterToPriorize != ECurveId.INVALID_ALL)
         {
             PriorizeWaveByMonster(m_PlayableWaveConfigs, aMonsterToPriorize);
         }
