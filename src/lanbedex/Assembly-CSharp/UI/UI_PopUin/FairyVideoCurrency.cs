@@ -26,6 +26,7 @@ public class FairyVideoCurrency : MobsPopup
         object[] array = (object[])a_Infos;
         m_FairyBonus = (array[0] as BaseFairyBonus);
         m_Callback = (array[1] as Action<bool>);
+        m_CallbackInvoked = false;
 
         if (m_FairyBonus.IsHardCurrency())
         {

@@ -26,6 +26,7 @@ public class FairyRewardPowerupPopup : MobsPopup
 		object[] infos = (object[])a_Infos;
 		m_FairyBonus = infos[0] as BaseFairyBonus;
 		m_Callback = infos[1] as System.Action;
+		m_InvokedCallback = false;
 		
 		m_TitleLabel.text = MonoSingleton<LocManager>.Instance.GetString(LocData.SECTION_POPUP, "POPUP_FUGLY_VIDEO_AD_REWARD_TITLE");
 		m_MessageLabel.text = MonoSingleton<LocManager>.Instance.GetString(LocData.SECTION_POPUP, "POPUP_FUGLY_VIDEO_AD_REWARD_DESCRIPTION");
