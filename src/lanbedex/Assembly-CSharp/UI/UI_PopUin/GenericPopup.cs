@@ -31,6 +31,7 @@ public class GenericPopup : MobsPopup
         m_Message = (string)array[1];
         m_Callback = (array[2] as Action<bool>);
         m_IsAdds = (bool)array[3];
+        m_InvokedPopup = false;
 
         m_TitleLabel.text = m_Title;
         if (m_IsAdds)

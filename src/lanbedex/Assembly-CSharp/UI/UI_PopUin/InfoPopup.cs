@@ -21,6 +21,7 @@ public class InfoPopup : MobsPopup
         m_TitleLabel.text = (string)array[0];
         m_DescLabel.text = (string)array[1];
         m_Callback = (Action<bool>)array[2];
+        m_InvokedCallback = false;
         m_CloseButtonText.text = MonoSingleton<LocManager>.Instance.GetString(LocData.SECTION_POPUP, "POPUP_PLAY");
     }
 

@@ -32,6 +32,7 @@ public class PrestigeConfirmPopup : MobsPopup
 		m_Prestige = (string)values[1];
 		m_CallbackYes = values[2] as Action;
 		m_CallbackNo = values[3] as Action;
+		m_InvokedCallback = false;
 		
 		m_TitleLabel.text = MonoSingleton<LocManager>.Instance.GetString(LocData.SECTION_PRESTIGE_MENU, "PRESTIGE_CHOICE_POPUP_TITLE", MonoSingleton<PlayerProfile>.Instance.PlayerName);
 		m_MessageLabel.text = MonoSingleton<LocManager>.Instance.GetString(LocData.SECTION_PRESTIGE_MENU, "PRESTIGE_CHOICE_POPUP_DESCRIPTION");
