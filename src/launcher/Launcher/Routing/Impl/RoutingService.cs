@@ -101,6 +101,7 @@ namespace Pelrotix.Routing.Impl {
                                       var wrappedException = new System.FormatException("Fetch request was completed but an error occurred during answer parsing. Please make sure the source data is properly formatted.\n Error message: " + ex.Message, ex);
                                       Logger.Error(wrappedException.Message);
                                       resolver.Reject(wrappedException);
+                                      return;
                                   }
 
                                   // Resolve
@@ -144,6 +145,12 @@ namespace Pelrotix.Routing.Impl {
                                 var value = data.GetValueOrDefault(a_Key, a_DefaultValue);
                                 resolver.Fulfill(value);
                             }
+                        ).Catch(
+                            ex =>
+                            {
+                                Logger.Warn("An error occurred during data fetching making it impossible to resolve your request, returning default value = " + a_DefaultValue);
+                                resolver.Fulfill(a_DefaultValue);
+                            }
                         );
                     }
                 }
@@ -173,7 +180,22 @@ namespace Pelrotix.Routing.Impl {
                         m_DataPromise.Then(
                             (data) =>
                             {
-                                resolver.Fulfill(data.GetValueOrCrash<T>(a_Key));
+                                T value;
+                                try
+                                {
+                                    value = data.GetValueOrCrash<T>(a_Key);
+                                }
+                                catch (System.Exception ex)
+                                {
+                                    resolver.Reject(ex);
+                                    return;
+                                }
+                                resolver.Fulfill(value);
+                            }
+                        ).Catch(
+                            ex =>
+                            {
+                                resolver.Reject(ex);
                             }
                         );
                     }
