@@ -147,8 +147,8 @@ public class GridManager : MonoSingleton<GridManager>, IManager
     }
     public Vector3 GetRandomWorldPosition()
     {
-        int lX = UnityEngine.Random.Range(0, m_GridSizeX + 1);
-        int lY = UnityEngine.Random.Range(0, m_GridSizeY + 1);
+        int lX = UnityEngine.Random.Range(0, m_GridSizeX);
+        int lY = UnityEngine.Random.Range(0, m_GridSizeY);
 
         return GetWorldPositionByGridPos(lX, lY);
     }
@@ -410,8 +410,13 @@ public class GridManager : MonoSingleton<GridManager>, IManager
         for (int i = 0; i < m_GridSizeX; ++i)
         {
             for (int j = 0; j < m_GridSizeY; ++j)
+            {
                 m_Grid[i, j].Reset();
+                for (int k = 0; k < m_SearchGridList.Count; ++k)
+                    m_SearchGridList[k].SetWalkableAt(i, j, true);
+            }
         }
+        m_WallVersion++;
     }
 
     public List<Mob> GetSurroundingMobs(Mob aMob, int aGridRadius, bool doNotIncludeSelf = true)
