@@ -142,7 +142,9 @@ public class MiscTests : EngineTest
 		PlayerLoop.Frame();
 
 		Assert.True(credits.m_Animator.GetBool("In"));
-		Assert.True(credits.m_Panel.alpha >= 1f);
+		// The panel fades in over the next frames
+		Assert.InRange(credits.m_Panel.alpha, 0.01f, 0.99f);
+		ShopGame.RunUntil(() => credits.m_Panel.alpha >= 1f, 30);
 		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_CREDITS, "CREDITS_JOB_EXECUTIVE_PRODUCER"), credits.m_Roles[0].text);
 		Assert.Equal(LocManager.Instance.GetString(LocData.SECTION_CREDITS, "CREDITS_FMC"), credits.m_Roles[32].text);
 
