@@ -709,6 +709,29 @@ public class BossTests : MonsterWaveTest
 		Assert.Empty(Errors);
 	}
 
+	[Fact]
+	public void ABossTakesATapWhileAnotherFingerRestsOnTheFace()
+	{
+		PlayBossOf(1);
+		BossMonster boss = InterractiveObjectManager.Instance.GetActiveBossMonster();
+		Assert.True(RunFor(5f, () => boss.TimeLeft < boss.m_FightDuration));
+		Vector3 bossOnScreen = Camera.main.WorldToScreenPoint(boss.transform.position);
+		Vector2 rest = new Vector2(Screen.width * 0.5f, Screen.height * 0.9f);
+		// The resting finger kept its id 1 after the first finger lifted; the tapping finger takes id 0
+		Input.SetTouches(new Touch { fingerId = 1, position = rest, phase = TouchPhase.Began });
+		PlayerLoop.Frame();
+		MobUnit hp = boss.HP;
+
+		Input.SetTouches(new Touch { fingerId = 1, position = rest, phase = TouchPhase.Stationary }, new Touch { fingerId = 0, position = bossOnScreen, phase = TouchPhase.Began });
+		PlayerLoop.Frame();
+		Input.SetTouches(new Touch { fingerId = 1, position = rest, phase = TouchPhase.Stationary }, new Touch { fingerId = 0, position = bossOnScreen, phase = TouchPhase.Ended });
+		PlayerLoop.Frame();
+		Input.SetTouches();
+		PlayerLoop.Frame();
+
+		Assert.True(boss.HP < hp);
+	}
+
 	[Theory]
 	[InlineData(1)]
 	[InlineData(5)]
