@@ -176,6 +176,34 @@ public class ServerTests : EngineTest
 		Assert.Equal(PelrotixAPI.ReportingService.InstallUID, Assert.Single(m_Server.PixelHits)["uid"]);
 	}
 
+	// A run of the program that the player leaves before its events were sent.
+	private void RunAndLeave()
+	{
+		new GameObject("ProfileManager").AddComponent<ProfileManager>();
+		new GameObject("SaveManager").AddComponent<SaveManager>();
+		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
+		StartAndLogIn();
+		PlayerLoop.SendToAll("OnApplicationPause", true);
+	}
+
+	private static void SendKeptEvents()
+	{
+		Promise<Void> sending = PelrotixAPI.ReportingService.ForceSendBatchedEvents();
+		ShopGame.RunUntil(() => sending.State == PromiseState.Fulfilled);
+	}
+
+	[Fact]
+	public void TheEventsOfEachRunThePlayerLeftBeforeTheyWereSentAllReachTheServer()
+	{
+		RunAndLeave();
+		Restart();
+		RunAndLeave();
+
+		SendKeptEvents();
+
+		Assert.Equal(new[] { "InitialLoading_Started", "LoginSuccessful", "InitialLoading_Started", "LoginSuccessful" }, m_Server.Events.Select(e => e["eventId"]));
+	}
+
 	[Fact]
 	public void AnUnreadMessageShowsInItsPopupIsMarkedReadAndDeletedWhenClosed()
 	{
