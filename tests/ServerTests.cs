@@ -205,6 +205,21 @@ public class ServerTests : EngineTest
 	}
 
 	[Fact]
+	public void ASessionFileCutShortIsPassedOverAndTheNextRunsEventsStillReachTheServer()
+	{
+		RunAndLeave();
+		// The device stopped while it wrote the session's file: the file holds only its first half.
+		string file = System.IO.Directory.GetFiles(System.IO.Path.Combine(Application.persistentDataPath, "73EBCD51EB954928BD9B4615CCB07EBE")).Single(f => System.IO.Path.GetFileName(f) != "sessions");
+		System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Substring(0, 100));
+		Restart();
+		RunAndLeave();
+
+		SendKeptEvents();
+
+		Assert.Equal(new[] { "InitialLoading_Started", "LoginSuccessful" }, m_Server.Events.Select(e => e["eventId"]));
+	}
+
+	[Fact]
 	public void AnUnreadMessageShowsInItsPopupIsMarkedReadAndDeletedWhenClosed()
 	{
 		string frimaId = StartAndLogIn().GetGuestFrimaId();
