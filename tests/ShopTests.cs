@@ -301,6 +301,18 @@ public class InterstitialTests : EngineTest
 	}
 
 	[Fact]
+	public void APlayerInTheFirstSessionOfANewAccountSeesNoInterstitial()
+	{
+		AnalyticsManager.Instance.MaxFaceLevel = 13;
+		m_Scene.Play();
+		PlayFaceAndGoOn();
+		m_Scene.UntilMobsWalk();
+
+		Assert.Equal(2, LevelManager.Instance.FaceLevel);
+		Assert.Equal(0, AnalyticsManager.Instance.InterstialAdsSeen);
+	}
+
+	[Fact]
 	public void APlayerWhoPaidSeesNoInterstitial()
 	{
 		AnalyticsManager.Instance.MaxFaceLevel = 13;
