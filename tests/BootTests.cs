@@ -95,6 +95,21 @@ public class BootTests : EngineTest
 	}
 
 	[Fact]
+	public void OnADeviceWhoseLanguageWritesDecimalsWithACommaTheGameReachesTheMainScreen()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+		try
+		{
+			StartToMainScreen();
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
 	public void ASecondStartLoadsWhatTheFirstSaved()
 	{
 		StartToMainScreen();
