@@ -365,6 +365,19 @@ public class UpgradesTests : EngineTest
 	}
 
 	[Fact]
+	public void AfterAPauseInTheTapsTheKillsAtTheLowestFrenzyLevelBringTheNextLevelCloser()
+	{
+		Play();
+		// The player stops tapping for a while, then taps the face's mobs.
+		PlayerLoop.RunFrames(300);
+		int kills = 0;
+		MobManager.Instance.MobKilled.Register((aSource, aWhat) => ++kills, GameManager.Instance);
+		m_Scene.TapMobsUntil(() => kills >= 8);
+
+		Assert.True(FrenzyManager.Instance.GetCurrentLevelProgression() > 0.5f);
+	}
+
+	[Fact]
 	public void TheQuestTabShowsTheQuestEntriesWithTheirTimeLeftAndTheClaimButtonOnlyForADoneQuest()
 	{
 		UpgradeScreen screen = Play();
