@@ -184,10 +184,10 @@ public class BootTests : EngineTest
 		Assert.Equal("Waking up the mobs", LocManager.Instance.GetString(LocData.SECTION_HOME, "HOME_LOADING_MESSAGE_1"));
 	}
 
-	[Fact]
-	public void ANewerTemplatesVersionThatTheRoutingNamesIsLoadedFromTheCdn()
+	/// <summary>A CDN folder of the run that holds the game's templates (V117) and a newer version 118 whose census
+	/// names its own aTemplate, made by aNewJson from the build's one; returns the folder.</summary>
+	internal static string CdnWithNewerTemplate(string aTemplate, System.Func<string, string> aNewJson)
 	{
-		// The CDN holds the game's templates and a newer census whose language list is English and French only.
 		string cdn = Path.Combine(Application.RunFolder, "cdn");
 		string inBuild = Path.Combine(Application.streamingAssetsPath, "Templates", "versioning", "V117");
 		foreach (string file in Directory.GetFiles(inBuild, "*.json", SearchOption.AllDirectories))
@@ -197,8 +197,16 @@ public class BootTests : EngineTest
 			File.Copy(file, copy);
 		}
 		Directory.CreateDirectory(Path.Combine(cdn, "versioning", "V118", "templates"));
-		File.WriteAllText(Path.Combine(cdn, "versioning", "V118", "census.json"), File.ReadAllText(Path.Combine(inBuild, "census.json")).Replace("V117/templates/ClientEnumTemplate", "V118/templates/ClientEnumTemplate"));
-		File.WriteAllText(Path.Combine(cdn, "versioning", "V118", "templates", "ClientEnumTemplate.json"),
+		File.WriteAllText(Path.Combine(cdn, "versioning", "V118", "census.json"), File.ReadAllText(Path.Combine(inBuild, "census.json")).Replace("V117/templates/" + aTemplate, "V118/templates/" + aTemplate));
+		File.WriteAllText(Path.Combine(cdn, "versioning", "V118", "templates", aTemplate + ".json"), aNewJson(File.ReadAllText(Path.Combine(inBuild, "templates", aTemplate + ".json"))));
+		return cdn;
+	}
+
+	[Fact]
+	public void ANewerTemplatesVersionThatTheRoutingNamesIsLoadedFromTheCdn()
+	{
+		// The CDN holds the game's templates and a newer census whose language list is English and French only.
+		string cdn = CdnWithNewerTemplate("ClientEnumTemplate", aInBuild =>
 			"[{ \"Id\": \"" + LocData.ENUM_TEMPLATE_ID + "\", \"enumName\": \"Language\", \"enumFields\": [\"58a000000000000000000001\", \"58a000000000000000000002\"] }]");
 		m_Server.CdnFolder = cdn;
 		m_Server.TemplatesVersion = 118;

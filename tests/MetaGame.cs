@@ -14,6 +14,9 @@ public sealed class MetaGame : IDisposable
 {
 	private GameServer m_Server;
 
+	/// <summary>The server stand-in that the game's current launch talks to.</summary>
+	public GameServer Server { get { return m_Server; } }
+
 	/// <summary>The exceptions and errors logged since the game started.</summary>
 	public readonly List<string> Errors = new List<string>();
 

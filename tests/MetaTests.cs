@@ -1,5 +1,6 @@
 // Quests, achievements, leaderboards, stillframes and game feedback, from the start of the game:
 // the managers as the Start scene's launcher creates them.
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using FrimaEngine;
@@ -28,7 +29,7 @@ public abstract class MetaTest : EngineTest
 
 public class QuestTests : EngineTest
 {
-	private readonly MetaGame m_Game;
+	private MetaGame m_Game;
 
 	public QuestTests()
 	{
@@ -151,6 +152,37 @@ public class QuestTests : EngineTest
 		Assert.Single(Quests.m_ActiveDaily, quest => Quests.IsDailyPermaQuest(quest));
 		Assert.Equal(2, Quests.m_ActiveDaily.Count(quest => !yesterday.Contains(quest)));
 		Assert.All(Quests.m_ActiveDaily.Where(quest => quest != toCollect), quest => Assert.Equal(0, quest.m_CurrentProgression));
+	}
+
+	[Fact]
+	public void TheDailiesKeepTheirProgressionWhenANewerTemplatesVersionNoLongerHasASavedQuest()
+	{
+		m_Game.Play();
+		Quest levelUp = Quests.m_ActiveDaily.First(quest => quest.m_QuestType == EQuestType.LEVEL_UP);
+		MonoSingleton<CurrencyManager>.Instance.AddJuice(new MobUnit(1, 2), CurrencyManager.JuiceSource.MOB);
+		MonoSingleton<UpgradeManager>.Instance.UpgradeObject(ECurveId.FINGER);
+		Assert.Equal("1/3", levelUp.GetProgressionString());
+
+		// The CDN holds a newer templates version whose quests lack the first one of the game's own.
+		string cdn = BootTests.CdnWithNewerTemplate("QuestTemplate", aInBuild =>
+		{
+			System.Text.Json.Nodes.JsonArray quests = System.Text.Json.Nodes.JsonNode.Parse(aInBuild).AsArray();
+			quests.RemoveAt(0);
+			return quests.ToJsonString();
+		});
+
+		// The player closes the game and opens it again.
+		Application.Quit();
+		m_Game.Dispose();
+		Restart();
+		// A new launch starts with no templates loaded.
+		typeof(frima.common.patterns.Singleton<com.garrarel.snowstorm.template.TemplateManager>).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		m_Game = new MetaGame();
+		m_Game.Server.CdnFolder = cdn;
+		m_Game.Server.TemplatesVersion = 118;
+		m_Game.UntilManagersReady();
+
+		Assert.Equal("1/3", Quests.m_ActiveDaily.Single(quest => quest.m_Template.Id == levelUp.m_Template.Id).GetProgressionString());
 	}
 }
 
