@@ -90,7 +90,7 @@ public class MobsPelrotixMessaging
 
     public void SendMessage(string target, string textValue)
     {
-        vn<string> message = new vn<string>(textValue);
+        MessageValue<string> message = new MessageValue<string>(textValue);
 
         PelrotixAPI.MessagingService
             .SendMessage(target, message)

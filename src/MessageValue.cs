@@ -1,11 +1,11 @@
 /// <summary>
 /// The payload of a message sent through the messaging service: one value.
 /// </summary>
-public class vn<T>
+public class MessageValue<T>
 {
 	public T value;
 
-	public vn(T aValue)
+	public MessageValue(T aValue)
 	{
 		value = aValue;
 	}
