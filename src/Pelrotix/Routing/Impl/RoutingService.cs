@@ -180,17 +180,7 @@ namespace Pelrotix.Routing.Impl {
                         m_DataPromise.Then(
                             (data) =>
                             {
-                                T value;
-                                try
-                                {
-                                    value = data.GetValueOrCrash<T>(a_Key);
-                                }
-                                catch (System.Exception ex)
-                                {
-                                    resolver.Reject(ex);
-                                    return;
-                                }
-                                resolver.Fulfill(value);
+                                resolver.Fulfill(data.GetValueOrCrash<T>(a_Key));
                             }
                         ).Catch(
                             ex =>
