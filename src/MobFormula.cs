@@ -238,12 +238,7 @@ public class MobFormula
             {
                 lSet = true;
                 ExponentParameter tOld = lReturn.Exponentials[i];
-                ExponentParameter tMerged = new ExponentParameter(1f, 1f, 1, 0);
-                tMerged.m_Base = tOld.m_Base * aP.m_Base;
-                tMerged.m_Multiplier = tOld.m_Multiplier * aP.m_Multiplier;
-                tMerged.m_Delay = tOld.m_Delay;
-                tMerged.m_DelayZero = tOld.m_DelayZero;
-                lReturn.Exponentials[i] = tMerged;
+                lReturn.Exponentials[i] = new ExponentParameter(tOld.m_Multiplier * aP.m_Multiplier, tOld.m_Base * aP.m_Base, tOld.m_Delay, tOld.m_DelayZero);
                 break;
             }
         }
