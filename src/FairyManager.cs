@@ -153,7 +153,10 @@ public class FairyManager : AbstractManager<FairyManager>
     public override void InitManager()
     {
         this.m_FairyBonuses = UnityEngine.Resources.LoadAll<BaseFairyBonus>(FairyManager.FAIRIES_CONFIG_PATH).ToList<BaseFairyBonus>();
-        this.m_FairyBonuses.Where(b => !m_BaseWeights.ContainsKey(b)).ToList().ForEach(b => m_BaseWeights.Add(b, b.m_RandomWeight));
+        foreach (BaseFairyBonus bonus in this.m_FairyBonuses)
+        {
+            m_BaseWeights.TryAdd(bonus, bonus.m_RandomWeight);
+        }
 
         this.m_StateMachine = new StateMachine();
         this.m_StateMachine.AddState((Enum)FairyManager.State.WAITING_FOR_FAIRY, StateMachine.TypeActionState.OnEnter, OnWaitingForFairyEnter);
