@@ -41,6 +41,7 @@ public class GameServer : IDisposable
 	private static readonly JsonSerializerOptions s_KeptForm = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 
 	private readonly HttpListener m_Listener = new HttpListener();
+	private Thread m_Thread;
 	private readonly object m_Lock = new object();
 	private readonly List<Dictionary<string, string>> m_RoutingRequests = new List<Dictionary<string, string>>();
 	private readonly Dictionary<string, Guest> m_Guests = new Dictionary<string, Guest>();
@@ -73,13 +74,15 @@ public class GameServer : IDisposable
 			server.m_Messages.AddRange(kept.Messages);
 		}
 		server.m_Listener.Start();
-		new Thread(server.Listen) { IsBackground = true, Name = "GameServer" }.Start();
+		server.m_Thread = new Thread(server.Listen) { IsBackground = true, Name = "GameServer" };
+		server.m_Thread.Start();
 		return server;
 	}
 
 	public void Dispose()
 	{
 		m_Listener.Close();
+		m_Thread.Join();
 	}
 
 	private static string KeptFile
