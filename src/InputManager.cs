@@ -208,10 +208,11 @@ public class InputManager : FrimaEngine.MonoSingleton<InputManager> {
                 }
                 
                 touchInfo.m_IsClick = GetIsClick(touchInfo);
-                touchInfo.m_IsDown = GetIsDown (GetTouchIndex(touchInfo.m_TouchID));
-                touchInfo.m_IsUp = GetIsUp (GetTouchIndex(touchInfo.m_TouchID));
-                touchInfo.m_IsMove = GetIsMove (GetTouchIndex(touchInfo.m_TouchID), touchInfo.m_ScreenPosDelta);
-                touchInfo.m_IsHeldDown = GetIsHeldDown(GetTouchIndex(touchInfo.m_TouchID), touchInfo.m_TimeTouch);
+                int touchIndex = GetTouchIndex(touchInfo.m_TouchID);
+                touchInfo.m_IsDown = GetIsDown (touchIndex);
+                touchInfo.m_IsUp = GetIsUp (touchIndex);
+                touchInfo.m_IsMove = GetIsMove (touchIndex, touchInfo.m_ScreenPosDelta);
+                touchInfo.m_IsHeldDown = GetIsHeldDown(touchIndex, touchInfo.m_TimeTouch);
                 if (touchInfo.m_IsClick && OnClick != null) {
                     OnClick(touchInfo);
                 }
