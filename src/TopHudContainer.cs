@@ -63,16 +63,6 @@ public class TopHudContainer : MonoBehaviour
         m_JuiceText.text = text;
         m_ObjectiveJuiceBar.SetBarPercentage(
             MonoSingleton<ObjectiveManager>.Instance.ObjectiveCompletionSur100 / 100f);
-
-
-        if (m_StarsIsOn == null || m_StarsIsOn.Count < m_Stars.Count)
-        {
-            m_StarsIsOn = new List<bool>();
-            for (int i = 0; i < m_Stars.Count; i++)
-            {
-                m_StarsIsOn.Add(false);
-            }
-        }
     }
 
     private void UpdateStars()
