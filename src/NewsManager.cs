@@ -69,7 +69,6 @@ public class NewsManager : MonoSingleton<NewsManager>, ISavable
     {
         List<News> saveNews = m_News.FindAll((News tNews) => tNews.m_Shown && ((tNews.m_Template) != null || (tNews.m_TemplateQuest) != null));
 
-        int iCountNews = saveNews.Count;
         News news = null;
         for (int i = 0; i < saveNews.Count; ++i)
         {
