@@ -153,14 +153,8 @@ public class ServerTests : EngineTest
 	[Fact]
 	public void AGameEventReachesTheServerWithItsFields()
 	{
-		// The scene's managers that the Starter turns on before the ServerManager.
-		new GameObject("ProfileManager").AddComponent<ProfileManager>();
-		new GameObject("SaveManager").AddComponent<SaveManager>();
-		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-		StartAndLogIn();
-
 		// The player leaves the game, and the reporting service sends what it kept.
-		PlayerLoop.SendToAll("OnApplicationPause", true);
+		RunAndLeave();
 		Await(PelrotixAPI.ReportingService.ForceSendBatchedEvents());
 
 		List<Dictionary<string, string>> events = m_Server.Events;
@@ -176,7 +170,8 @@ public class ServerTests : EngineTest
 		Assert.Equal(PelrotixAPI.ReportingService.InstallUID, Assert.Single(m_Server.PixelHits)["uid"]);
 	}
 
-	// A run of the program that the player leaves before its events were sent.
+	// A run of the program that the player leaves before its events were sent: the scene's managers that
+	// the Starter turns on before the ServerManager, then the ServerManager.
 	private void RunAndLeave()
 	{
 		new GameObject("ProfileManager").AddComponent<ProfileManager>();
