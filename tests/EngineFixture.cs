@@ -18,9 +18,9 @@ public abstract class EngineTest : IDisposable
 	}
 
 	// Ends the scene and forgets what the game keeps for the whole process (the singletons' destroyed
-	// instances, the routing answer, the transaction caller, the buttons' shared click delay, the ads
-	// SDK's listeners, the session's wave count, the loaded assets), as when the program is started
-	// again; the run folder stays.
+	// instances, the routing answer, the transaction caller, the loaded templates, the buttons' shared
+	// click delay, the ads SDK's listeners, the session's wave count, the loaded assets), as when the
+	// program is started again; the run folder stays.
 	protected static void Restart()
 	{
 		PlayerLoop.Reset();
@@ -44,6 +44,7 @@ public abstract class EngineTest : IDisposable
 		}
 		typeof(RoutingCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(TransactionCall).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(frima.common.patterns.Singleton<com.garrarel.snowstorm.template.TemplateManager>).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(UIButtonMob).GetField("m_FrameDelay", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new FrameDelay { m_FrameDelay = 2 });
 		UIButtonMob.m_OnlyClickableButton = null;
 		typeof(SpawnManager).GetField("m_WavesThisSession", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);

@@ -175,8 +175,6 @@ public class QuestTests : EngineTest
 		Application.Quit();
 		m_Game.Dispose();
 		Restart();
-		// A new launch starts with no templates loaded.
-		typeof(frima.common.patterns.Singleton<com.garrarel.snowstorm.template.TemplateManager>).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		m_Game = new MetaGame();
 		m_Game.Server.CdnFolder = cdn;
 		m_Game.Server.TemplatesVersion = 118;
