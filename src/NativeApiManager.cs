@@ -312,6 +312,18 @@ public class NativeApiManager : MonoSingleton<NativeApiManager>, IManager
                     // File not existing / cloud file corrupted.
                     aSuccess = false;
                 }
+                else
+                {
+                    try
+                    {
+                        new ZipFile(new MemoryStream(aData)).Close();
+                    }
+                    catch (ZipException)
+                    {
+                        // Cloud file that is no archive.
+                        aSuccess = false;
+                    }
+                }
 
                 StartCoroutine(ReloadGameCoroutine(aSuccess, aData));
                 MainManager.Instance.HideAllLoading();
@@ -509,12 +521,12 @@ public class NativeApiManager : MonoSingleton<NativeApiManager>, IManager
             DirectoryInfo directory = new DirectoryInfo(path);
             string basePath = Path.GetFullPath(path);
             string basePrefix = basePath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? basePath : basePath + Path.DirectorySeparatorChar;
-            foreach (FileInfo file in directory.GetFiles()) file.Delete();
-            foreach (DirectoryInfo subDirectory in directory.GetDirectories()) subDirectory.Delete(true);
 
             using (MemoryStream inputStream = new MemoryStream(aData))
             {
                 zipFile = new ZipFile(inputStream);
+                foreach (FileInfo file in directory.GetFiles()) file.Delete();
+                foreach (DirectoryInfo subDirectory in directory.GetDirectories()) subDirectory.Delete(true);
                 
                 foreach (ZipEntry entry in zipFile)
                 {
