@@ -271,6 +271,28 @@ public class MiscTests : EngineTest
 	}
 
 	[Fact]
+	public void ACloudSaveThatIsNoArchiveLeavesTheLocalSaveAsItWas()
+	{
+		OptionScreen options = OpenOptions();
+		CurrencyManager.Instance.AddHardCurrency(10, false);
+		int hardCurrency = CurrencyManager.Instance.HardCurrency;
+		Directory.CreateDirectory(Path.GetDirectoryName(CloudFile));
+		File.WriteAllBytes(CloudFile, new byte[] { 1, 2, 3 });
+		CloudSavePopup cloud = OpenCloudSave(options);
+
+		GameplayScene.TapButton(cloud.transform.Find("DownloadButton"));
+		ShopGame.RunUntil(() => ShopGame.Shown<CloudSavePopup>() == null);
+		PlayerLoop.RunFrames(100);
+
+		Assert.False(MainManager.Instance.m_IsRestoringCloudSave);
+		Assert.Equal(hardCurrency, CurrencyManager.Instance.HardCurrency);
+		Application.Quit();
+		RestartGame();
+		ShopGame.RunUntilMainScreen();
+		Assert.Equal(hardCurrency, CurrencyManager.Instance.HardCurrency);
+	}
+
+	[Fact]
 	public void ACloudSaveDatedLaterThanNowIsDeletedBeforeTheNewOneIsWritten()
 	{
 		// A device whose clock runs a day ahead saved to the cloud.
