@@ -83,13 +83,31 @@ public class PowerUpsManager : MonoSingleton<PowerUpsManager>, ISavable
         for (int i = 0; i < num; i++)
         {
             EPowerUp powerType = (EPowerUp)a_BinReader.ReadInt32();
+            bool found = false;
 
             for (int j = 0; j < m_Powerups.Count; j++)
             {
                 if (m_Powerups[j].m_PowerUpType == powerType)
                 {
                     m_Powerups[j].LoadGameData(a_BinReader, a_Version);
+                    found = true;
                 }
+            }
+
+            if (!found)
+            {
+                // A power-up that this build lacks: its data is read and dropped, as BasePowerUp.LoadGameData reads it.
+                a_BinReader.ReadBoolean();
+                if (a_Version == 0)
+                {
+                    a_BinReader.ReadInt64();
+                }
+                else
+                {
+                    a_BinReader.ReadSingle();
+                }
+                a_BinReader.ReadSingle();
+                a_BinReader.ReadSingle();
             }
         }
     }
