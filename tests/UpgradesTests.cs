@@ -2,6 +2,7 @@
 // plays the first face and buys through the upgrade screen's entries.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using FrimaEngine;
 using UnityEngine;
@@ -9,7 +10,7 @@ using Xunit;
 
 public class UpgradesTests : EngineTest
 {
-	private readonly GameplayScene m_Scene;
+	private GameplayScene m_Scene;
 
 	public UpgradesTests()
 	{
@@ -362,6 +363,36 @@ public class UpgradesTests : EngineTest
 			Assert.False(powerUps.IsPowerUpActive(powerUp));
 		}
 		Assert.Empty(m_Scene.Errors);
+	}
+
+	[Fact]
+	public void APowerUpKeepsItsCooldownAfterARestartWhoseSaveHoldsAPowerUpThatThisBuildLacks()
+	{
+		Play();
+		UpgradeManager.Instance.UnlockUpgrade(ECurveId.ARMAGEDDON_POWERUP, true);
+		PowerUpsManager.Instance.ActivatePowerUP(EPowerUp.ARMAGEDDON);
+		Application.Quit();
+		// The save, as a build with a seventh power-up wrote it: that power-up's entry comes first.
+		string file = Path.Combine(ProfileManager.ProfileFolder, ApplicationConfig.ManagerId.PowerupsManager + ".sav");
+		byte[] saved = File.ReadAllBytes(file);
+		using (BinaryWriter writer = new BinaryWriter(File.Create(file)))
+		{
+			writer.Write(saved, 0, 4);
+			writer.Write(BitConverter.ToInt32(saved, 4) + 1);
+			writer.Write(6);
+			writer.Write(true);
+			writer.Write(30f);
+			writer.Write(60f);
+			writer.Write(5f);
+			writer.Write(saved, 8, saved.Length - 8);
+		}
+		m_Scene.Dispose();
+		Restart();
+		m_Scene = new GameplayScene();
+
+		Play();
+
+		Assert.True(PowerUpsManager.Instance.IsPowerUpOnCooldown(EPowerUp.ARMAGEDDON));
 	}
 
 	[Fact]
