@@ -37,7 +37,7 @@ public class PerkManager : MonoSingleton<PerkManager> , ISavable
     private bool m_Initialized;
     #endregion
 
-    private static readonly int SAVE_VERSION = 1;
+    private static readonly int SAVE_VERSION = 2;
     #region public properties
     public DateTime CurrentTime
     {
@@ -106,13 +106,16 @@ public class PerkManager : MonoSingleton<PerkManager> , ISavable
 
     public void OnSaveToFile(System.IO.BinaryWriter a_BinWriter)
     {
-        // Save all the configs
+        // Save all the configs, each one's data after its length
         int l_Count = m_PerkConfigs.Count;
         a_BinWriter.Write(l_Count);
         foreach(KeyValuePair<string, BasePerk> l_Perk in m_PerkConfigs)
         {
             a_BinWriter.Write(l_Perk.Key);
-            l_Perk.Value.SaveGameData(a_BinWriter);
+            System.IO.MemoryStream l_Data = new System.IO.MemoryStream();
+            l_Perk.Value.SaveGameData(new System.IO.BinaryWriter(l_Data));
+            a_BinWriter.Write((int)l_Data.Length);
+            a_BinWriter.Write(l_Data.ToArray());
         }
     }
     public void OnLoadFromFile(System.IO.BinaryReader a_BinReader, int a_Version)
@@ -123,9 +126,15 @@ public class PerkManager : MonoSingleton<PerkManager> , ISavable
         for (int l_PerkIndex = 0; l_PerkIndex < l_PerkCount; ++l_PerkIndex)
         {
             string l_PerkTemplateId = a_BinReader.ReadString();
+            // From version 2 on, the length of a perk's data lets the data of a perk whose config is gone be passed over
+            int l_DataLength = a_Version >= 2 ? a_BinReader.ReadInt32() : 0;
             if (m_PerkConfigs.TryGetValue(l_PerkTemplateId, out l_Perk))
             {
                 l_Perk.LoadGameData(a_BinReader, a_Version);
+            }
+            else
+            {
+                a_BinReader.ReadBytes(l_DataLength);
             }
         }
     }
