@@ -145,7 +145,7 @@ public static class ShopGame
 
 public class ShopTests : EngineTest
 {
-	private readonly GameServer m_Server;
+	private GameServer m_Server;
 
 	public ShopTests()
 	{
@@ -205,6 +205,35 @@ public class ShopTests : EngineTest
 		Assert.Equal(juice + given, CurrencyManager.Instance.JuiceQuantity);
 		Assert.True(PerkManager.Instance.GetPerk("55b25d1d00c1b19d0000000e").IsActive());
 		Assert.Null(ShopGame.Shown<NotEnoughHCPopup>());
+	}
+
+	[Fact]
+	public void ABoughtPerkStaysActiveAfterARestartWhoseBuildNoLongerHasAPerkSavedBeforeIt()
+	{
+		// This build has one perk more, whose config comes first.
+		string perks = Path.Combine(Resources.RootPath, "Configs", "Perks");
+		string retired = Path.Combine(perks, "0RetiredPerk.json");
+		File.WriteAllText(retired, File.ReadAllText(Path.Combine(perks, "MakeItJuicePerk.json")).Replace("55b25d1d00c1b19d0000000e", "55b25d1d00c1b19d00000099"));
+		try
+		{
+			ShopGame.OpenShop();
+			UpgradeScreenPerkContent makeItJuice = ShopGame.Entry<UpgradeScreenPerkContent>(c => c.m_Title.text == LocManager.Instance.GetString("SHOP", "SHOP_MAKE_IT_JUICE_NAME"));
+			CurrencyManager.Instance.AddHardCurrency(60, false);
+			GameplayScene.TapButton(makeItJuice.m_Button.transform);
+			Assert.True(PerkManager.Instance.GetPerk("55b25d1d00c1b19d0000000e").IsActive());
+			Application.Quit();
+		}
+		finally
+		{
+			File.Delete(retired);
+		}
+		m_Server.Dispose();
+		Restart();
+		m_Server = ShopGame.Start();
+
+		ShopGame.RunUntil(() => PerkManager.IsInstantiated && PerkManager.Instance.Initialized);
+
+		Assert.True(PerkManager.Instance.GetPerk("55b25d1d00c1b19d0000000e").IsActive());
 	}
 
 	[Fact]
