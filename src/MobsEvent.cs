@@ -59,15 +59,17 @@ public struct MobsEvent
 
     public void Invoke()
     {
-        for (int i = Actions.Count - 1; i >= 0; --i)
+        // The handlers as the event starts: one that a handler unregisters before its turn is passed over
+        Registration[] l_Actions = Actions.ToArray();
+        for (int i = l_Actions.Length - 1; i >= 0; --i)
         {
-            if (Actions[i].m_Action != null && (Actions[i].m_Component || Actions[i].m_CheckComponent == false))
+            if (Actions.Contains(l_Actions[i]) && l_Actions[i].m_Action != null && (l_Actions[i].m_Component || l_Actions[i].m_CheckComponent == false))
 	        {
-                Actions[i].m_Action();
+                l_Actions[i].m_Action();
 	        }
             else
             {
-                Actions.RemoveAt(i);
+                Actions.Remove(l_Actions[i]);
             }
         }
     }
@@ -134,15 +136,17 @@ public struct MobsEvent<T1>
 
     public void Invoke(T1 aArgs)
     {
-        for (int i = Actions.Count - 1; i >= 0; --i)
+        // The handlers as the event starts: one that a handler unregisters before its turn is passed over
+        Registration[] l_Actions = Actions.ToArray();
+        for (int i = l_Actions.Length - 1; i >= 0; --i)
         {
-            if (Actions[i].m_Action != null && (Actions[i].m_Component || Actions[i].m_CheckComponent == false))
+            if (Actions.Contains(l_Actions[i]) && l_Actions[i].m_Action != null && (l_Actions[i].m_Component || l_Actions[i].m_CheckComponent == false))
             {
-                Actions[i].m_Action(aArgs);
+                l_Actions[i].m_Action(aArgs);
             }
             else
             {
-                Actions.RemoveAt(i);
+                Actions.Remove(l_Actions[i]);
             }
         }
     }
@@ -209,15 +213,17 @@ public struct MobsEvent<T1, T2>
 
     public void Invoke(T1 aArgs1, T2 aArgs2)
     {
-        for (int i = Actions.Count - 1; i >= 0; --i)
+        // The handlers as the event starts: one that a handler unregisters before its turn is passed over
+        Registration[] l_Actions = Actions.ToArray();
+        for (int i = l_Actions.Length - 1; i >= 0; --i)
         {
-            if (Actions[i].m_Action != null && (Actions[i].m_Component || Actions[i].m_CheckComponent == false))
+            if (Actions.Contains(l_Actions[i]) && l_Actions[i].m_Action != null && (l_Actions[i].m_Component || l_Actions[i].m_CheckComponent == false))
             {
-                Actions[i].m_Action(aArgs1, aArgs2);
+                l_Actions[i].m_Action(aArgs1, aArgs2);
             }
             else
             {
-                Actions.RemoveAt(i);
+                Actions.Remove(l_Actions[i]);
             }
         }
     }
@@ -285,15 +291,17 @@ public struct MobsEvent<T1, T2, T3>
 
     public void Invoke(T1 aArgs1, T2 aArgs2, T3 aArgs3)
     {
-        for (int i = Actions.Count - 1; i >= 0; --i)
+        // The handlers as the event starts: one that a handler unregisters before its turn is passed over
+        Registration[] l_Actions = Actions.ToArray();
+        for (int i = l_Actions.Length - 1; i >= 0; --i)
         {
-            if (Actions[i].m_Action != null && (Actions[i].m_Component || Actions[i].m_CheckComponent == false))
+            if (Actions.Contains(l_Actions[i]) && l_Actions[i].m_Action != null && (l_Actions[i].m_Component || l_Actions[i].m_CheckComponent == false))
             {
-                Actions[i].m_Action(aArgs1, aArgs2, aArgs3);
+                l_Actions[i].m_Action(aArgs1, aArgs2, aArgs3);
             }
             else
             {
-                Actions.RemoveAt(i);
+                Actions.Remove(l_Actions[i]);
             }
         }
     }
@@ -360,15 +368,17 @@ public struct MobsEvent<T1, T2, T3, T4>
 
     public void Invoke(T1 aArgs1, T2 aArgs2, T3 aArgs3, T4 aArgs4)
     {
-        for (int i = Actions.Count - 1; i >= 0; --i)
+        // The handlers as the event starts: one that a handler unregisters before its turn is passed over
+        Registration[] l_Actions = Actions.ToArray();
+        for (int i = l_Actions.Length - 1; i >= 0; --i)
         {
-            if (Actions[i].m_Action != null && (Actions[i].m_Component || Actions[i].m_CheckComponent == false))
+            if (Actions.Contains(l_Actions[i]) && l_Actions[i].m_Action != null && (l_Actions[i].m_Component || l_Actions[i].m_CheckComponent == false))
             {
-                Actions[i].m_Action(aArgs1, aArgs2, aArgs3, aArgs4);
+                l_Actions[i].m_Action(aArgs1, aArgs2, aArgs3, aArgs4);
             }
             else
             {
-                Actions.RemoveAt(i);
+                Actions.Remove(l_Actions[i]);
             }
         }
     }
