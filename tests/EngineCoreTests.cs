@@ -66,6 +66,29 @@ public class FrimaEventTests : EngineTest
 
 		Assert.Equal(new[] { "first False", "second False", "second True" }, calls);
 	}
+
+	[Fact]
+	public void AMobsEventHandlerThatUnregistersAHandlerBeforeItsTurnOrClearsTheEventLeavesTheOthersCalledAtMostOnce()
+	{
+		List<string> calls = new List<string>();
+		MobsEvent<int> unregistering = new MobsEvent<int>();
+		System.Action<int> first = aValue => calls.Add("first");
+		unregistering.Register(first, null);
+		unregistering.Register(aValue => calls.Add("second"), null);
+		unregistering.Register(aValue => { calls.Add("third"); unregistering.Unregister(first); }, null);
+
+		unregistering.Invoke(1);
+
+		Assert.Equal(new[] { "third", "second" }, calls);
+		calls.Clear();
+		MobsEvent clearing = new MobsEvent();
+		clearing.Register(() => calls.Add("first"));
+		clearing.Register(() => { calls.Add("second"); clearing.Clear(); });
+
+		clearing.Invoke();
+
+		Assert.Equal(new[] { "second" }, calls);
+	}
 }
 
 public class StateMachineTests : EngineTest
