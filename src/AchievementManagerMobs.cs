@@ -237,7 +237,7 @@ public class AchievementManagerMobs : MonoSingleton<AchievementManagerMobs>, ISa
 				{
 					if(aAchievementID.Equals(ma.m_GooglePlayId))
 					{
-						return new KeyValuePair<int, int>(((IntAchievementData)(object)achievement).CurrentQuantity, (int)ma.m_Goal.Value);
+						return new KeyValuePair<int, int>((int)((MobUnitAchievementData)achievement).CurrentQuantity.Value, (int)ma.m_Goal.Value);
 					}
 				}
 			}
