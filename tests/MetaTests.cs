@@ -247,6 +247,8 @@ public class AchievementTests : MetaTest
 		AssertFirstTierReported(EAchievement.BOSSES_KILLED);
 		AssertFirstTierReported(EAchievement.PRESTIGE_COUNT);
 		Assert.Equal("100/1000", Achievements.GetAchievement(EAchievement.MOBS_KILLED).GetProgressionString());
+		// A mob unit achievement's tier, looked up by its id: its quantity and goal without their units.
+		Assert.Equal(new System.Collections.Generic.KeyValuePair<int, int>(1, 1), Achievements.GetAchievement("achievement_lifetime_juice_2"));
 	}
 }
 public class StillframeTests : MetaTest
